@@ -16,7 +16,7 @@ namespace ZallaFen.Controls.IO
         private string msFormatString = "";
         private string msValuePraefix = "";
         private bool mbUseParentFont = true;
-        private ZallaFen.DataHandler.SupportedDatabases mDbType = ZallaFen.DataHandler.SupportedDatabases.MSSqlServer;
+        private ZallaFen.DataHandler.SupportedDatabases mDbType = ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer;
 
         #region Readonly-Properties
         public SDCheckedComboBox()
@@ -127,8 +127,8 @@ namespace ZallaFen.Controls.IO
                     {
                         // Only string and date type codes use ValuePraefix and FormatString; other
                         // types ignore both.
-                        if (TypeCode == (int)DataTypes.enuPeldaTix.SDTypeString ||
-                            TypeCode == (int)DataTypes.enuPeldaTix.SDTpeDate)
+                        if (TypeCode == (int)DataTypes.enuPeldaTix.TypeString ||
+                            TypeCode == (int)DataTypes.enuPeldaTix.TypeDate)
                         {                            
                             if (this.FormatString == "")
                             {
@@ -180,8 +180,8 @@ namespace ZallaFen.Controls.IO
                     if (Properties.Items[i].CheckState == CheckState.Checked)
                     {
                         bOK = true;
-                        if (TypeCode == (int)DataTypes.enuPeldaTix.SDTypeString ||
-                            TypeCode == (int)DataTypes.enuPeldaTix.SDTpeDate)
+                        if (TypeCode == (int)DataTypes.enuPeldaTix.TypeString ||
+                            TypeCode == (int)DataTypes.enuPeldaTix.TypeDate)
                         {
                             if (this.FormatString == "")
                             {
@@ -253,21 +253,21 @@ namespace ZallaFen.Controls.IO
                     msNoValue = "";
                     switch (enuTypeCodes)
                     {
-                        case DataTypes.enuPeldaTix.SDTypeByte:
-                        case DataTypes.enuPeldaTix.SDTypeShort:
-                        case DataTypes.enuPeldaTix.SDTypeInteger:
-                        case DataTypes.enuPeldaTix.SDTypeLong:
-                        case DataTypes.enuPeldaTix.SDTypeCurrency:
-                        case DataTypes.enuPeldaTix.SDTypeSingle:
-                        case DataTypes.enuPeldaTix.SDTypeDouble:
-                        case DataTypes.enuPeldaTix.SDTypeDecimal:
+                        case DataTypes.enuPeldaTix.TypeByte:
+                        case DataTypes.enuPeldaTix.TypeInt16:
+                        case DataTypes.enuPeldaTix.TypeInt32:
+                        case DataTypes.enuPeldaTix.TypeInt64:
+                        case DataTypes.enuPeldaTix.TypeCurrency:
+                        case DataTypes.enuPeldaTix.TypeSingle:
+                        case DataTypes.enuPeldaTix.TypeDouble:
+                        case DataTypes.enuPeldaTix.TypeDecimal:
                             msNoValue = "0";
                             break;
-                        case DataTypes.enuPeldaTix.SDTypeObject:
-                        case DataTypes.enuPeldaTix.SDTypeDateTime:
-                        case DataTypes.enuPeldaTix.SDTypeSmallDateTime:
-                        case DataTypes.enuPeldaTix.SDTypeBoolean:
-                        case DataTypes.enuPeldaTix.SDTypeGUID:
+                        case DataTypes.enuPeldaTix.TypeObject:
+                        case DataTypes.enuPeldaTix.TypeDateTime:
+                        case DataTypes.enuPeldaTix.TypeSqlSmallDateTime:
+                        case DataTypes.enuPeldaTix.TypeBoolean:
+                        case DataTypes.enuPeldaTix.TypeGuid:
                             msNoValue = "NULL";
                             break;
                         default:

@@ -79,7 +79,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception eX)
 			{
-				this._clsExHandler.HandleException(eX, enuExHandling.Continue);				
+				this._clsExHandler.HandleException(eX, enuExHandling.IgnoreException);				
 			}
 			return dtReturn;
 		}
@@ -100,7 +100,7 @@ namespace ZenlaVik.Tables
 				strQuery = "";
 				// MSSql and OLEDB take TOP 1, the other databases LIMIT 1; keep both branches
 				// filtering on the same conditions.
-				if(this.mDatabaseType == DataHandler.SupportedDatabases.MSSql || this.mDatabaseType == DataHandler.SupportedDatabases.OLEDB)
+				if(this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
 				{
 					strQuery = "SELECT TOP 1 * FROM " + this.Tablename + 
 						" WHERE" + 
@@ -158,7 +158,7 @@ namespace ZenlaVik.Tables
 			try
 			{				
 				strQuery = "";
-				if(this.mDatabaseType == DataHandler.SupportedDatabases.MSSql || this.mDatabaseType == DataHandler.SupportedDatabases.OLEDB)
+				if(this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
 				{
 					strQuery = "SELECT TOP 1 * FROM " + this.Tablename + 
 						" WHERE" + 
@@ -191,7 +191,7 @@ namespace ZenlaVik.Tables
 				// Fallback when no cash account carries this VAT rate: take the cash account with
 				// the lowest ID regardless of VAT, so the caller still gets one whenever any cash
 				// account exists.
-				if(this.mDatabaseType == DataHandler.SupportedDatabases.MSSql || this.mDatabaseType == DataHandler.SupportedDatabases.OLEDB)
+				if(this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
 				{
 					strQuery = "SELECT TOP 1 * FROM "  + this.Tablename + 
 						" WHERE" + 
@@ -252,7 +252,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception eX)
 			{
-				this._clsExHandler.HandleException(eX, enuExHandling.Continue);				
+				this._clsExHandler.HandleException(eX, enuExHandling.IgnoreException);				
 			}
 		}
         
@@ -288,7 +288,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception eX)
 			{
-				this._clsExHandler.HandleException(eX, enuExHandling.Continue);				
+				this._clsExHandler.HandleException(eX, enuExHandling.IgnoreException);				
 				return null;
 			}			
 		}
@@ -324,7 +324,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception eX)
 			{
-				this._clsExHandler.HandleException(eX, enuExHandling.Continue);				
+				this._clsExHandler.HandleException(eX, enuExHandling.IgnoreException);				
 			}
 			// Null when the query failed.
 			return dtReturn;

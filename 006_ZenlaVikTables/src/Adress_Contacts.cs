@@ -35,7 +35,7 @@ namespace ZenlaVik.Tables
 		{
 			get 
             {
-                if (Constants.Read(Constants.TypeAttentionTo, Convert.ToInt32(IdAttentionTo), enuExHandling.DoNothing)) 
+                if (Constants.Read(Constants.TypeAttentionTo, Convert.ToInt32(IdAttentionTo), enuExHandling.IgnoreException)) 
                     return Constants.ReplaceVarsContact(Constants.Lettering.ToString(), Title.ToString(), Forename.ToString(), Surname.ToString()); 
                 else 
                     return "";
@@ -155,7 +155,7 @@ namespace ZenlaVik.Tables
         }
         public string Salutation
 		{
-            get { if (Constants.Read(Constants.TypeSalutation, Convert.ToInt32(IdSalutation), enuExHandling.DoNothing)) return Constants.ReplaceVarsContact(Constants.Lettering.ToString(), Title.ToString(), Forename.ToString(), Surname.ToString()); else return ""; }
+            get { if (Constants.Read(Constants.TypeSalutation, Convert.ToInt32(IdSalutation), enuExHandling.IgnoreException)) return Constants.ReplaceVarsContact(Constants.Lettering.ToString(), Title.ToString(), Forename.ToString(), Surname.ToString()); else return ""; }
            		
 		}
 		public object Street
@@ -237,7 +237,7 @@ namespace ZenlaVik.Tables
 		private string SqlText(string value)
 		{
 			if (value == null) return null;
-			if (mDatabaseType == DataHandler.SupportedDatabases.MySQL || mDatabaseType == DataHandler.SupportedDatabases.MySQLWeb)
+			if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
 				value = value.Replace("\\", "\\\\");
 			return value.Replace("'", "''");
 		}
@@ -251,7 +251,7 @@ namespace ZenlaVik.Tables
                 res = DataHandler.CString(FieldValGet("City"));
                 if (String.IsNullOrEmpty(res))
                 {
-                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.DoNothing))
+                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.IgnoreException))
                         res = this.Adress.City.ToString();
                 }
 			}
@@ -269,7 +269,7 @@ namespace ZenlaVik.Tables
                 res = DataHandler.CString(FieldValGet("Zip"));
                 if (String.IsNullOrEmpty(res))
                 {
-                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.DoNothing))
+                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.IgnoreException))
                         res = this.Adress.Zip.ToString();
                 }
 			}
@@ -287,7 +287,7 @@ namespace ZenlaVik.Tables
 				res = DataHandler.CString(FieldValGet("Street"));
                 if (String.IsNullOrEmpty(res))
                 {
-                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.DoNothing))
+                    if (this.Adress.Read(IdAdress.ToString(), enuExHandling.IgnoreException))
                         res = this.Adress.Street.ToString();
                 }
 			}
@@ -307,7 +307,7 @@ namespace ZenlaVik.Tables
 					sValue = DataHandler.CString(FieldValGet("IdCountry"));
                     if (String.IsNullOrEmpty(sValue)) 
                     {
-                        if (this.Adress.Read(IdAdress.ToString(), enuExHandling.DoNothing))
+                        if (this.Adress.Read(IdAdress.ToString(), enuExHandling.IgnoreException))
                             sValue = this.Adress.IdCountry.ToString();
                     }
 				}
@@ -678,7 +678,7 @@ namespace ZenlaVik.Tables
 					sIdAdressFilter = " AND IdAdress='" + SqlText(sIdAdress) + "' ";
 				}
 
-				if (mDatabaseType == DataHandler.SupportedDatabases.MySQL || mDatabaseType == DataHandler.SupportedDatabases.MySQLWeb)
+				if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
 				{
 					sql = "SELECT * FROM " 
 						+ this.Tablename 
@@ -768,7 +768,7 @@ namespace ZenlaVik.Tables
 			}
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, enuExHandling.Fatal );				
+				_clsExHandler.HandleException(ex, enuExHandling.ThrowException );				
 			}
 			finally
 			{

@@ -52,10 +52,10 @@ namespace ZenlaVik.Tables
             //Type conversions needed because of ODBC specialities
             iIndex = FieldIndex("DateOfReport");
             // ODBC returns this column in a form that needs the ODBC date type for conversion.
-            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.SDODBCDate;
+            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
 
             iIndex = FieldIndex("DateOfReportEnd");
-            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.SDODBCDate;
+            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
         }
 		#region Public properties, get/set fields form field array
 		public object IdEmployee1
@@ -163,7 +163,7 @@ namespace ZenlaVik.Tables
                 {
                     // On a query error the message is shown and the property reports no
                     // attachment.
-                    this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Display);
+                    this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 finally
                 {
@@ -240,8 +240,8 @@ namespace ZenlaVik.Tables
                         // ADDHISTTYPE.
                         sHistoryTypeText += " (SELECT Lettering FROM tblConstants WHERE tblConstants.Grouping='ADDHISTTYPE' AND tblConstants.Nr=CLng(IIF(IdHistoryType Is NULL,0,IIF(IdHistoryType='',0,IdHistoryType)))) AS HistoryTypeText ";
                         break;
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.Ole:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.SqlServerExpress:
                         // MSSQL and OLE convert the type to int. NULL is mapped to 0 first.
                         sHistoryTypeText = sHistoryTypeText + " (SELECT Lettering FROM tblConstants WHERE tblConstants.Grouping='ADDHISTTYPE' AND tblConstants.Nr=CONVERT(int, " + DataHandler.IsNullCondition("IdHistoryType", "0", this.mDatabaseType) + ")) AS HistoryTypeText ";
                         break;
@@ -286,7 +286,7 @@ namespace ZenlaVik.Tables
 
                     // An entry counts as undischarged while its report date is still after the
                     // current moment. Entries due earlier are left out.
-                    sWhere += "(H.DateOfReport > " + DataHandler.CSqlVal(DateTime.Now, DataTypes.enuPeldaTix.SDDate, this.mDatabaseType) + ")";
+                    sWhere += "(H.DateOfReport > " + DataHandler.CSqlVal(DateTime.Now, DataTypes.enuPeldaTix.TypeDate, this.mDatabaseType) + ")";
                 }
 
                 if (bIsCompletelyProcessed)
@@ -310,7 +310,7 @@ namespace ZenlaVik.Tables
             catch (Exception ex)
             {
                 // On error the message is shown and null is returned instead of a table.
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Display);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -342,7 +342,7 @@ namespace ZenlaVik.Tables
                 string sIdDocType = NumericSqlLiteral(idDocType);
                 string sIdDoc = NumericSqlLiteral(idDoc);
                 // MySQL and SQLite need LIMIT. The other supported databases take TOP 1 instead.
-                if (this.mDatabaseType == DataHandler.SupportedDatabases.MySQL || this.mDatabaseType == DataHandler.SupportedDatabases.Sqlite)
+                if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql || this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                     sSql = "SELECT * FROM tblAdress_History WHERE ReferToIdCompany=" + sIdCompany + " AND ReferToIdDocType=" + sIdDocType + " AND ReferToIdDoc=" + sIdDoc + " LIMIT 1";
                 else
                     sSql = "SELECT TOP 1 * FROM tblAdress_History WHERE ReferToIdCompany=" + sIdCompany + " AND ReferToIdDocType=" + sIdDocType + " AND ReferToIdDoc=" + sIdDoc;
@@ -356,7 +356,7 @@ namespace ZenlaVik.Tables
                 // No match is reported through the exception handler, with the key joined as
                 // company-doctype-doc, e.g. "5-2-1001". The catch below hands it to onEx, so the
                 // caller decides between display, suppress or fire.
-                this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.SEntryNotFound, idCompany.ToString() + "-" + idDocType.ToString() + "-" + idDoc.ToString());
+                this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, idCompany.ToString() + "-" + idDocType.ToString() + "-" + idDoc.ToString());
                 return false;
             }
             catch (Exception ex)
@@ -379,11 +379,11 @@ namespace ZenlaVik.Tables
         {
             // Fire means an empty or over-long ID throws here and Update stops before anything is
             // saved.
-            this.CheckId(this.ID, ExHandler.enuExHandling.Fire);
+            this.CheckId(this.ID, ExHandler.enuExHandling.ThrowException);
             // In add mode a duplicate ID is rejected before the row is written. The existence
             // check is suppressed so only the duplicate message surfaces.
-            if (this.EditMode == TableHandler.enuEditModes.EditModeAdd && this.Exists(this.ID.ToString(), ExHandler.enuExHandling.Suppress))
-                this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.SIdAlreadyExists, this.ID);
+            if (this.EditMode == TableHandler.enuEditModes.EditModeAdd && this.Exists(this.ID.ToString(), ExHandler.enuExHandling.IgnoreException))
+                this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, this.ID);
             base.Update();
         }
 
@@ -398,8 +398,8 @@ namespace ZenlaVik.Tables
 			try
 			{
 				// Field check
-				DataHandler.CheckValue(id, DataTypes.enuPeldaTix.SDODBCString,
-						1, 50, ExHandler.enuExHandling.Fire, "ID");
+				DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString,
+						1, 50, ExHandler.enuExHandling.ThrowException, "ID");
 			}
 			catch (Exception ex)
 			{

@@ -46,11 +46,11 @@ namespace ZenlaVik.Tables
             Init("tblAppointments");
 
             int intFNr = this.FieldIndex("Begins");
-            this._arrFields[intFNr].TypeCode = enuPeldaTix.SD_DbTimestamp;
+            this._arrFields[intFNr].TypeCode = enuPeldaTix.TypeDateTimeMs;
             intFNr = this.FieldIndex("Ends");
-            this._arrFields[intFNr].TypeCode = enuPeldaTix.SD_DbTimestamp;
+            this._arrFields[intFNr].TypeCode = enuPeldaTix.TypeDateTimeMs;
             intFNr = this.FieldIndex("Remind");
-            this._arrFields[intFNr].TypeCode = enuPeldaTix.SD_DbDateTime;
+            this._arrFields[intFNr].TypeCode = enuPeldaTix.TypeDateTime;
         }
 
         /// <summary>
@@ -293,11 +293,11 @@ namespace ZenlaVik.Tables
             string sAppointmentTypeText = "";
             switch (this.mDatabaseType)
             {
-                case SupportedDatabases.MsAccess:
+                case SupportedDatabases.MSAccess:
                     sAppointmentTypeText = sAppointmentTypeText + " (SELECT Lettering FROM tblConstants WHERE tblConstants.Grouping='APPCLASS' AND tblConstants.Nr=CLng(" + DataHandler.IsNullCondition("AppointmentType", "0", this.mDatabaseType) + ")) AS AppointmentTypeText ";
                     sEmployee = "(E.Surname + ' ' + E.Forename) ";
                     break;
-                case SupportedDatabases.MsSql:
+                case SupportedDatabases.MicrosoftSqlServer:
                 case SupportedDatabases.SqlAzure:
                     sAppointmentTypeText = sAppointmentTypeText + " (SELECT Lettering FROM tblConstants WHERE tblConstants.Grouping='APPCLASS' AND tblConstants.Nr=CONVERT(int, " + DataHandler.IsNullCondition("AppointmentType", "0", this.mDatabaseType) + ")) AS AppointmentTypeText ";
                     sEmployee = "(E.Surname + ' ' + E.Forename) ";
@@ -313,8 +313,8 @@ namespace ZenlaVik.Tables
                 selSql = "SELECT DISTINCT ";
                 switch (this.mDatabaseType)
                 {
-                    case SupportedDatabases.MsAccess:
-                    case SupportedDatabases.MsSql:
+                    case SupportedDatabases.MSAccess:
+                    case SupportedDatabases.MicrosoftSqlServer:
                     case SupportedDatabases.SqlAzure:
                         selSql = selSql + " TOP 100 PERCENT ";
                         break;
@@ -322,10 +322,10 @@ namespace ZenlaVik.Tables
                 selSql = selSql + "T.ID, T.IdEmployee, C.IdEmployee AS CIdEmployee, T.Subject, T.Location, T.ReferToIdCompany, T.ReferToIdDocType, T.Begins, T.Ends, C.IdAdress, T.Export,T.ReferToIdDoc, T.Repeat, T.AppointmentType, T.IdOutlook, T.IsApproved, T.IsProcessed,";
                 switch (this.mDatabaseType)
                 {
-                    case SupportedDatabases.MsAccess:
+                    case SupportedDatabases.MSAccess:
                         selSql = selSql + "T.Remark ";
                         break;
-                    case SupportedDatabases.MsSql:
+                    case SupportedDatabases.MicrosoftSqlServer:
                     case SupportedDatabases.SqlAzure:
                         selSql = selSql + "CONVERT(varchar(100), T.Remark) AS Remark ";
                         break;
@@ -341,10 +341,10 @@ namespace ZenlaVik.Tables
                 selSql = selSql + sEmployee + ", ";
                 switch (this.mDatabaseType)
                 {
-                    case SupportedDatabases.MsAccess:
+                    case SupportedDatabases.MSAccess:
                         selSql = selSql + "T.Remark ";
                         break;
-                    case SupportedDatabases.MsSql:
+                    case SupportedDatabases.MicrosoftSqlServer:
                     case SupportedDatabases.SqlAzure:
                         selSql = selSql + "CONVERT(varchar(100), T.Remark) ";
                         break;
@@ -366,8 +366,8 @@ namespace ZenlaVik.Tables
                 selSql = "SELECT ";
                 switch (this.mDatabaseType)
                 {
-                    case SupportedDatabases.MsAccess:
-                    case SupportedDatabases.MsSql:
+                    case SupportedDatabases.MSAccess:
+                    case SupportedDatabases.MicrosoftSqlServer:
                     case SupportedDatabases.SqlAzure:
                         selSql = selSql + " TOP 100 PERCENT ";
                         break;
@@ -421,23 +421,23 @@ namespace ZenlaVik.Tables
             if (DataHandler.CString(bOnlyUndischarged) != "")
             {
                 sWhere = this.CheckWhereHaving(sWhere, ShowAppointmentsFromEmployees);
-                sWhere = sWhere + " (Begins > " + DataHandler.CSqlVal( DateTime.Now, enuPeldaTix.SD_DbTimestamp,this.mDatabaseType) + " OR Remind > " + DataHandler.CSqlVal( DateTime.Now, enuPeldaTix.SD_DbTimestamp,this.mDatabaseType) + ")";
+                sWhere = sWhere + " (Begins > " + DataHandler.CSqlVal( DateTime.Now, enuPeldaTix.TypeDateTimeMs,this.mDatabaseType) + " OR Remind > " + DataHandler.CSqlVal( DateTime.Now, enuPeldaTix.TypeDateTimeMs,this.mDatabaseType) + ")";
             }
             if (DataHandler.CString(bExport) != "")
             {
                 sWhere = this.CheckWhereHaving(sWhere, ShowAppointmentsFromEmployees);
-                sWhere = sWhere + " " + "Export" + "=" + DataHandler.CSqlVal(bExport, enuPeldaTix.SD_DbBoolean, this.mDatabaseType);
+                sWhere = sWhere + " " + "Export" + "=" + DataHandler.CSqlVal(bExport, enuPeldaTix.TypeBoolean, this.mDatabaseType);
             }
             if (DataHandler.CString(bOnlyApproved) != "")
             {
                 sWhere = this.CheckWhereHaving(sWhere, ShowAppointmentsFromEmployees);
-                sWhere = sWhere + " IsApproved" + "=" + DataHandler.CSqlVal(bOnlyApproved, enuPeldaTix.SD_DbBoolean, this.mDatabaseType);
+                sWhere = sWhere + " IsApproved" + "=" + DataHandler.CSqlVal(bOnlyApproved, enuPeldaTix.TypeBoolean, this.mDatabaseType);
             }
             if (DataHandler.CString(bCompletelyProcessed) != "")
             {
                 sWhere = this.CheckWhereHaving(sWhere, ShowAppointmentsFromEmployees);
                 bool bInverted = DataHandler.CBoolean(bCompletelyProcessed);
-                sWhere = sWhere + " IsProcessed" + "=" + DataHandler.CSqlVal((Object)!bInverted, enuPeldaTix.SD_DbBoolean, this.mDatabaseType);
+                sWhere = sWhere + " IsProcessed" + "=" + DataHandler.CSqlVal((Object)!bInverted, enuPeldaTix.TypeBoolean, this.mDatabaseType);
             }
             if (DataHandler.CString(sIdAppointmentType) != "")
             {
@@ -514,7 +514,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, enuExHandling.ShowSimpleErrorMsg);
+                this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -536,13 +536,13 @@ namespace ZenlaVik.Tables
                 DateTime dtNow = DateTime.Now;
                 string strSql = "";
 
-                if (this.mDatabaseType == SupportedDatabases.MsSql || this.mDatabaseType == SupportedDatabases.MsAccess || this.mDatabaseType == SupportedDatabases.SqlAzure)
+                if (this.mDatabaseType == SupportedDatabases.MicrosoftSqlServer || this.mDatabaseType == SupportedDatabases.MSAccess || this.mDatabaseType == SupportedDatabases.SqlAzure)
                 {
-                    strSql = "SELECT TOP 1 * FROM " + this.Tablename + " WHERE ( Remind IS NOT NULL AND Remind <= " + DataHandler.CSqlVal(dtNow, enuPeldaTix.SD_DbTimestamp, this.mDatabaseType);
+                    strSql = "SELECT TOP 1 * FROM " + this.Tablename + " WHERE ( Remind IS NOT NULL AND Remind <= " + DataHandler.CSqlVal(dtNow, enuPeldaTix.TypeDateTimeMs, this.mDatabaseType);
                 }
                 else
                 {
-                    strSql = "SELECT * FROM " + this.Tablename + " WHERE ( Remind IS NOT NULL AND Remind <= " + DataHandler.CSqlVal(dtNow, enuPeldaTix.SD_DbTimestamp, this.mDatabaseType);
+                    strSql = "SELECT * FROM " + this.Tablename + " WHERE ( Remind IS NOT NULL AND Remind <= " + DataHandler.CSqlVal(dtNow, enuPeldaTix.TypeDateTimeMs, this.mDatabaseType);
                 }
                 if (idEmployee=="")
                 {
@@ -553,7 +553,7 @@ namespace ZenlaVik.Tables
                     strSql = strSql + " AND (IdEmployee='" + SqlString(idEmployee, this.mDatabaseType) + "' OR ((SELECT COUNT(IdAuto) FROM tblAppointments_Contacts WHERE IdAppointment = ID AND IdEmployee = '" + SqlString(idEmployee, this.mDatabaseType) + "') > 0))";
                 }
                 strSql = strSql +") ORDER BY Remind ASC";
-                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.Sqlite)
+                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.MariaDB)
                 {
                     strSql = strSql + " LIMIT 1";
                 }
@@ -567,7 +567,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    this._clsExHandler.ThrowException(enuMsgNoPs.E00103);
+                    this._clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
@@ -597,7 +597,7 @@ namespace ZenlaVik.Tables
             try
             {
                 string sSql = "";
-                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.Sqlite)
+                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.MariaDB)
                 {
                     sSql = "SELECT * FROM tblAppointments WHERE ReferToIdCompany=" + SqlNumber(idCompany) + " AND ReferToIdDocType=" + SqlNumber(idDocType) + " AND ReferToIdDoc=" + SqlNumber(idDoc) + " LIMIT 1";
                 }
@@ -614,7 +614,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    this._clsExHandler.ThrowException(enuMsgNoPs.E00101, idCompany.ToString() +"-"+ idDocType.ToString() +"-"+ idDoc.ToString());
+                    this._clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, idCompany.ToString() +"-"+ idDocType.ToString() +"-"+ idDoc.ToString());
                     return false;
                 }
             }
@@ -644,7 +644,7 @@ namespace ZenlaVik.Tables
             try
             {
                 string sSql = "";
-                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.Sqlite)
+                if (this.mDatabaseType == SupportedDatabases.MySql || this.mDatabaseType == SupportedDatabases.MariaDB)
                 {
                     sSql = "SELECT * FROM tblAppointments WHERE IdOutlook='" + SqlString(idOutlook, this.mDatabaseType) +"' LIMIT 1";
                 }
@@ -755,7 +755,7 @@ namespace ZenlaVik.Tables
                 try
                 {
                     string sSql = "";
-                    if (mDatabaseType == SupportedDatabases.MsAccess || mDatabaseType == SupportedDatabases.MsSql || mDatabaseType == SupportedDatabases.SqlAzure)
+                    if (mDatabaseType == SupportedDatabases.MSAccess || mDatabaseType == SupportedDatabases.MicrosoftSqlServer || mDatabaseType == SupportedDatabases.SqlAzure)
                     {
                         sSql = "SELECT TOP 1 ID FROM tblAdress_History WHERE IdAppointment='" + SqlString(this.ID.ToString(), mDatabaseType) + "'";
                     }
@@ -773,7 +773,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    this._clsExHandler.HandleException(ex, enuExHandling.ShowSimpleErrorMsg);
+                    this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                     return "";
                 }
                 finally
@@ -990,7 +990,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    this._clsExHandler.HandleException(ex, enuExHandling.ShowSimpleErrorMsg);
+                    this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                     return bRtn;
                 }
                 finally
@@ -1022,7 +1022,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    this._clsExHandler.HandleException(ex, enuExHandling.ShowSimpleErrorMsg);
+                    this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                     return bRtn;
                 }
                 finally

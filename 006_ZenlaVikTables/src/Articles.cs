@@ -69,7 +69,7 @@ namespace ZenlaVik.Tables
                 CheckId(id, enuExHandling.ThrowException);
                 if (Exists(id, enuExHandling.IgnoreException))
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.LoadTable_RecordAlreadyExists, id);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
             base.Add();
@@ -123,7 +123,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                     return 0;
                 }
             }
@@ -143,7 +143,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                     return 0;
                 }
             }
@@ -176,7 +176,7 @@ namespace ZenlaVik.Tables
             try
             {
                 int iMaxLength = _arrFields[PrimaryKeyIndex].MaxLength;
-                DataHandler.CheckValue(id, enuPeldaTix.Text, 1, iMaxLength, enuExHandling.ThrowException, "ID");
+                DataHandler.CheckValue(id, enuPeldaTix.TypeString, 1, iMaxLength, enuExHandling.ThrowException, "ID");
                 return true;
             }
             catch (Exception ex)
@@ -271,8 +271,8 @@ namespace ZenlaVik.Tables
                 {
                     switch (mDatabaseType)
                     {
-                        case DataHandler.SupportedDatabases.Access:
-                        case DataHandler.SupportedDatabases.SqlServer:
+                        case DataHandler.SupportedDatabases.MSAccess:
+                        case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         case DataHandler.SupportedDatabases.SqlServerExpress:
                             sqltemp += "TOP " + iMaxRecords.ToString();
                             break;
@@ -282,11 +282,11 @@ namespace ZenlaVik.Tables
                 sqltemp = sqltemp + "A.FreeTextField1, A.FreeTextField2, A.FreeTextField3, A.FreeTextField4, A.FreeTextField5, A.EAN,";
                 sqltemp = sqltemp + "T.Description, T.ArticleType,";
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF(A.SalesMeasure Is NULL,A.PurchaseMeasure,A.SalesMeasure) AS Measure,";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "ISNULL(A.SalesMeasure, A.PurchaseMeasure) AS Measure,";
                 }
@@ -300,11 +300,11 @@ namespace ZenlaVik.Tables
                 {
                     sqlPartWhere = " AND (IdCompany=" + SqlInteger(idCompany) + ")";
                 }
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF(A.MustHaveStock=" + DataHandler.CSqlBool(false, mDatabaseType) + ",0,IIF((SELECT SUM(Stock) AS SumTemp FROM tblArticles_Stock WHERE (A.ID = tblArticles_Stock.IdArticle)" + sqlPartWhere + ") Is NULL,0,(SELECT SUM(Stock) AS SumTemp FROM tblArticles_Stock WHERE (A.ID = tblArticles_Stock.IdArticle)" + sqlPartWhere + "))) AS SumStock,";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "CASE WHEN A.MustHaveStock=" + DataHandler.CSqlBool(false, mDatabaseType) + " THEN 0 ELSE (SELECT ISNULL(SUM(Stock), 0) AS SumTemp FROM tblArticles_Stock WHERE (A.ID = tblArticles_Stock.IdArticle)" + sqlPartWhere + ") END AS SumStock,";
                 }
@@ -318,11 +318,11 @@ namespace ZenlaVik.Tables
                 {
                     sqlPartWhere = " AND D.IdCompany=" + SqlInteger(idCompany);
                 }
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF((SELECT SUM(P.Quantity - QuantityDelivered) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=15 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") Is NULL,0,(SELECT SUM(P.Quantity - QuantityDelivered) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=15 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ")) AS SumOrders,";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "(SELECT ISNULL(SUM(P.Quantity - QuantityDelivered), 0) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=15 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") AS SumOrders,";
                 }
@@ -332,11 +332,11 @@ namespace ZenlaVik.Tables
                 }
 
                 //Sum POrders
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF((SELECT SUM(P.Quantity - QuantityDelivered) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=50 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") Is NULL,0,(SELECT SUM(P.Quantity - QuantityDelivered) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=50 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ")) AS SumPOrders,";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "(SELECT ISNULL(SUM(P.Quantity - QuantityDelivered), 0) AS Qty FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=50 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") AS SumPOrders,";
                 }
@@ -346,11 +346,11 @@ namespace ZenlaVik.Tables
                 }
 
                 //SumManuOrders
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF((SELECT SUM(QuantityProduction) AS Qty FROM tblDocs D WHERE D.IdDocType=21 AND D.IdArticleProduction=A.ID AND D.CompletelyProcessed=0" + sqlPartWhere + ") Is NULL,0,(SELECT SUM(QuantityProduction) AS Qty FROM tblDocs D WHERE D.IdDocType=21 AND D.IdArticleProduction=A.ID AND D.CompletelyProcessed=0" + sqlPartWhere + ")) AS SumManuOrders,";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "(SELECT ISNULL(SUM(QuantityProduction), 0) AS Qty FROM tblDocs D WHERE D.IdDocType=21 AND D.IdArticleProduction=A.ID AND D.CompletelyProcessed=0" + sqlPartWhere + ") AS SumManuOrders,";
                 }
@@ -360,11 +360,11 @@ namespace ZenlaVik.Tables
                 }
 
                 //SumNManuOrders
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqltemp = sqltemp + "IIF((SELECT SUM((P.Quantity - P.QuantityDelivered) * QuantityProduction) AS Qty FROM tblDocs AS D INNER JOIN tblDocs_Details AS P ON D.IdDoc = P.IdDoc AND D.IdDocType = P.IdDocType AND D.IdCompany = P.IdCompany WHERE P.IdDocType=21 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") Is NULL,0,(SELECT SUM((P.Quantity - P.QuantityDelivered) * QuantityProduction) AS Qty FROM tblDocs AS D INNER JOIN tblDocs_Details AS P ON D.IdDoc = P.IdDoc AND D.IdDocType = P.IdDocType AND D.IdCompany = P.IdCompany WHERE P.IdDocType=21 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ")) AS SumNManuOrders";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 {
                     sqltemp = sqltemp + "(SELECT ISNULL(SUM((P.Quantity - P.QuantityDelivered) * QuantityProduction), 0) AS Qty FROM tblDocs AS D INNER JOIN tblDocs_Details AS P ON D.IdDoc = P.IdDoc AND D.IdDocType = P.IdDocType AND D.IdCompany = P.IdCompany WHERE P.IdDocType=21 AND P.IdArticle=A.ID AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0" + sqlPartWhere + ") AS SumNManuOrders";
                 }
@@ -397,7 +397,7 @@ namespace ZenlaVik.Tables
                     switch (mDatabaseType)
                     {
                         case DataHandler.SupportedDatabases.MySql:
-                        case DataHandler.SupportedDatabases.SQLite:
+                        case DataHandler.SupportedDatabases.MariaDB:
                             sqltemp = sqltemp + " LIMIT " + iMaxRecords.ToString();
                             break;
                     }
@@ -423,7 +423,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnTrue);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             return dtResult;
         }
@@ -538,7 +538,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnTrue);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             return dtResult;
         }
@@ -572,7 +572,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
 
@@ -647,7 +647,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -716,7 +716,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -812,7 +812,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
             finally
@@ -978,7 +978,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
             finally
@@ -1035,7 +1035,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
 
@@ -1054,12 +1054,12 @@ namespace ZenlaVik.Tables
                 // Orderstring
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         sql = sql + " ORDER BY IIF(A.DescriptionLine1 = '" + sLike + "',0,(IIF(A.DescriptionLine1 LIKE '" + sLike + "%',1,2)))";
                         break;
-                    case DataHandler.SupportedDatabases.SqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     case DataHandler.SupportedDatabases.SqlServerExpress:
-                    case DataHandler.SupportedDatabases.SQLite:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sql = sql + " ORDER BY CASE WHEN A.DescriptionLine1 = '" + sLike + "' THEN 0 WHEN A.DescriptionLine1 LIKE '" + sLike + "%' THEN 1 WHEN A.DescriptionLine1 LIKE '%" + sLike + "' THEN 3 ELSE 2 END";
                         break;
                 }
@@ -1071,7 +1071,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             return dt;
 
@@ -1103,7 +1103,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1193,7 +1193,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnTrue);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             return dt;
         }
@@ -1317,7 +1317,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return null;
             }
         }
@@ -1370,7 +1370,7 @@ namespace ZenlaVik.Tables
 
                     switch (mDatabaseType)
                     {
-                        case DataHandler.SupportedDatabases.Access:
+                        case DataHandler.SupportedDatabases.MSAccess:
                             sqlMultiplier = " Quantity * IIF(D.IdDocType = 35,-1,1)";
                             break;
                         default:
@@ -1419,7 +1419,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return null;
             }
         }
@@ -1456,7 +1456,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                     return 0;
                 }
             }
@@ -1612,7 +1612,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
             finally
@@ -1656,7 +1656,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
             finally
@@ -1676,7 +1676,7 @@ namespace ZenlaVik.Tables
             sNetFormulaSimple = "Round(" + TableHandler.cPiecePriceFormulaSimple + " * (100 + AdditionalRebat) / 100,2)";
             try
             {
-                string sSQl = "SELECT SUM(" + sNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IdArticle='" + EscapeSqlText(Convert.ToString(ID)) + "' AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
+                string sSQl = "SELECT SUM(" + sNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IdArticle='" + EscapeSqlText(Convert.ToString(ID)) + "' AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
                 if (idCompany != "")
                 {
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
@@ -1687,7 +1687,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1770,7 +1770,7 @@ namespace ZenlaVik.Tables
                 sResult = formula.Replace(DataHandler.SysDecimalSign, ".");
                 string sqlMetalPrice = "";
                 string sMetalPrice = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.SQLite)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     sqlMetalPrice = "(SELECT a.PricePer1 AS Price FROM tblMetalPricing AS a WHERE a.Materialnumber=" + idMaterial.ToString() + " And a.Metaldate=(Select MAX(MetalDate) from tblMetalPricing Where Materialnumber=" + idMaterial.ToString() + ") LIMIT 1)";
                 }
@@ -1821,7 +1821,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return "";
             }
         }
@@ -1841,7 +1841,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    if (mDatabaseType == DataHandler.SupportedDatabases.SQLite)
+                    if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                     {
                         sqlMetalPrice = "SELECT a.PricePer1 AS Price FROM tblMetalPricing AS a WHERE a.Materialnumber=" + sMetalPrice + " And a.Metaldate=(Select MAX(MetalDate) from tblMetalPricing Where Materialnumber=" + sMetalPrice + ") LIMIT 1";
                     }
@@ -1916,7 +1916,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IdArticle='" + EscapeSqlText(Convert.ToString(ID)) + "' AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
+                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IdArticle='" + EscapeSqlText(Convert.ToString(ID)) + "' AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
                 if (idCompany != "")
                 {
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
@@ -1927,7 +1927,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1941,7 +1941,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
+                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
                 if (idArticle != null)
                 {
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
@@ -1952,7 +1952,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1966,7 +1966,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
+                string sSQl = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType) + " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
                 if (idArticle != null)
                 {
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
@@ -1981,7 +1981,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1996,7 +1996,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                string sSQl = "SELECT SUM(" + TableHandler.cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType);
+                string sSQl = "SELECT SUM(" + TableHandler.cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType);
                 if (idArticle != null)
                 {
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
@@ -2007,7 +2007,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2023,7 +2023,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                string sSQl = "SELECT SUM(" + TableHandler.cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.DateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.Bool, mDatabaseType);
+                string sSQl = "SELECT SUM(" + TableHandler.cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND DateOfMovement <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND IsPurchase=" + DataHandler.CSqlVal(purchase, enuPeldaTix.TypeBoolean, mDatabaseType);
                 if (idArticle != null)
                 {
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
@@ -2038,7 +2038,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2096,7 +2096,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2167,7 +2167,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2238,7 +2238,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2308,7 +2308,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -2388,10 +2388,10 @@ namespace ZenlaVik.Tables
                 sWhere = " AND D.PosType IN ('A','M','G','R')";
 
                 string sqlPartDate = "";
-                sqlPartDate = " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.DateTimeOnly, mDatabaseType) + " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + DataHandler.CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.DateTimeOnly, mDatabaseType);
+                sqlPartDate = " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) + " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + DataHandler.CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDateTime, mDatabaseType);
                 sWhere = sWhere + sqlPartDate;
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqlVATFormula = "(IIf(" + DataHandler.IsNullCondition("T.IdDeliveryAdress", mDatabaseType) + "='', R.IdCountry," + DataHandler.IsNullCondition("T.IdDeliveryCountry","0",mDatabaseType)+"))";
                     sqlPrice = " * (IIf(D.IdVAT=1,(SELECT VAT1 FROM tblCountries Where " + sqlVATFormula + " = tblCountries.Nr),IIf(D.IdVAT=2,(SELECT VAT2 FROM tblCountries Where " + sqlVATFormula + " = tblCountries.Nr),IIf(D.IdVAT=3,(SELECT VAT3 FROM tblCountries Where " + sqlVATFormula + " = tblCountries.Nr),IIf(D.IdVAT=4,(SELECT VAT4 FROM tblCountries Where " + sqlVATFormula + " = tblCountries.Nr),IIf(D.IdVAT=5,(SELECT VAT5 FROM tblCountries Where " + sqlVATFormula + " = tblCountries.Nr),0)))))/100)";
@@ -2407,39 +2407,39 @@ namespace ZenlaVik.Tables
                 {
                     sqlPurchase = sqlPurchase + "(D.Quantity - D.QuantityDelivered) * Round(D.PurchasePriceMisc,4) / D.PriceUnit";
                     sqlQuantity = sqlQuantity + "D.Quantity - D.QuantityDelivered";
-                    if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                    if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                     {
-                        sqlNet = sqlNet + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaR + "," + TableHandler.cPosPriceFormulaR + ")";
-                        sqlVAT = sqlVAT + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaR + sqlPrice + "," + TableHandler.cPosPriceFormulaR + sqlPrice + ")";
+                        sqlNet = sqlNet + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaR + "," + TableHandler.cPosPriceFormulaR + ")";
+                        sqlVAT = sqlVAT + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaR + sqlPrice + "," + TableHandler.cPosPriceFormulaR + sqlPrice + ")";
                     }
                     else
                     {
-                        sqlNet = sqlNet + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaR + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaR + ") END)";
-                        sqlVAT = sqlVAT + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaR + sqlPrice + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaR + sqlPrice + ") END)";
+                        sqlNet = sqlNet + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaR + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaR + ") END)";
+                        sqlVAT = sqlVAT + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaR + sqlPrice + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaR + sqlPrice + ") END)";
                     }
                 }
                 else
                 {
                     sqlPurchase = sqlPurchase + "D.Quantity * Round(D.PurchasePriceMisc,4) / D.PriceUnit";
                     sqlQuantity = sqlQuantity + "D.Quantity";
-                    if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                    if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                     {
-                        sqlNet = sqlNet + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaD + "," + TableHandler.cPosPriceFormulaD + ")";
+                        sqlNet = sqlNet + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaD + "," + TableHandler.cPosPriceFormulaD + ")";
                         sqlNet = sqlNet + " * IIF(D.PosType='G',-1,1)";
 
-                        sqlVAT = sqlVAT + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaD + sqlPrice + "," + TableHandler.cPosPriceFormulaD + sqlPrice + ")";
+                        sqlVAT = sqlVAT + "IIF(T.DocsShowRebatInPiecePrice=" + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + TableHandler.cPosPriceSimpleFormulaD + sqlPrice + "," + TableHandler.cPosPriceFormulaD + sqlPrice + ")";
                         sqlVAT = sqlVAT + " * IIF(D.PosType='G',-1,1)";
                     }
                     else
                     {
-                        sqlNet = sqlNet + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaD + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaD + ") END)";
+                        sqlNet = sqlNet + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaD + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaD + ") END)";
                         sqlNet = sqlNet + " * (CASE D.PosType WHEN 'G' THEN -1 ELSE 1 END)";
 
-                        sqlVAT = sqlVAT + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaD + sqlPrice + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaD + sqlPrice + ") END)";
+                        sqlVAT = sqlVAT + "(CASE T.DocsShowRebatInPiecePrice WHEN " + DataHandler.CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceSimpleFormulaD + sqlPrice + ") WHEN " + DataHandler.CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + TableHandler.cPosPriceFormulaD + sqlPrice + ") END)";
                         sqlVAT = sqlVAT + " * (CASE D.PosType WHEN 'G' THEN -1 ELSE 1 END)";
                     }
                 }
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sqlPurchase = sqlPurchase + " * IIF(D.PosType='G',-1,1)";
                     sqlQuantity = sqlQuantity + " * IIF(D.PosType='G',-1,1)";
@@ -2496,7 +2496,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ReturnNothing);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return null;
             }
             finally
@@ -2983,7 +2983,7 @@ namespace ZenlaVik.Tables
             {
                 if (Exists(ID.ToString(), enuExHandling.IgnoreException))
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.LoadTable_RecordAlreadyExists, ID);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, ID);
                 }
             }
             base.Update();
@@ -3002,13 +3002,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.FindFirst:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sqlKey + " <= " + key + sWhere + " ORDER BY " + sqlKey + " DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sqlKey + " <= " + key + sWhere + " ORDER BY " + sqlKey + " DESC LIMIT 1";
                                 break;
                         }
@@ -3016,13 +3016,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.FindNext:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sqlKey + " >= " + key + sWhere + " ORDER BY " + sqlKey + " ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sqlKey + " >= " + key + sWhere + " ORDER BY " + sqlKey + " ASC LIMIT 1";
                                 break;
                         }
@@ -3030,13 +3030,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveFirst:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " ASC LIMIT 1";
                                 break;
                         }
@@ -3044,13 +3044,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MovePrevious:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sqlKey + " < " + key + sWhere + " ORDER BY " + sqlKey + " DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sqlKey + " < " + key + sWhere + " ORDER BY " + sqlKey + " DESC LIMIT 1";
                                 break;
                         }
@@ -3058,13 +3058,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveNext:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sqlKey + " > " + key + sWhere + " ORDER BY " + sqlKey + " ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sqlKey + " > " + key + sWhere + " ORDER BY " + sqlKey + " ASC LIMIT 1";
                                 break;
                         }
@@ -3072,13 +3072,13 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveLast:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sql = "SELECT * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " DESC LIMIT 1";
                                 break;
                         }
@@ -3086,8 +3086,8 @@ namespace ZenlaVik.Tables
                     default:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.Access:
-                            case DataHandler.SupportedDatabases.SqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
                                 if (!string.IsNullOrEmpty(key))
                                 {
@@ -3106,7 +3106,7 @@ namespace ZenlaVik.Tables
                                 }
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.SQLite:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 if (!string.IsNullOrEmpty(key))
                                 {
                                     sql = "SELECT * FROM " + Tablename + " WHERE " + sqlKey + "=" + key + sWhere + " LIMIT 1";
@@ -3142,11 +3142,11 @@ namespace ZenlaVik.Tables
                 {
                     if (iDirection == TableHandler.enuMoveDirections.MoveTo)
                     {
-                        _clsExHandler.ThrowException(enuMsgNoPs.LoadTable_RecordDoesNotExist, sVal, Tablename);
+                        _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, sVal, Tablename);
                     }
                     else
                     {
-                        _clsExHandler.ThrowException(enuMsgNoPs.LoadTable_RecordNotFound);
+                        _clsExHandler.ThrowException(enuMsgNoPs.NoMoreRecords);
                     }
                     return false;
 
@@ -3201,7 +3201,7 @@ namespace ZenlaVik.Tables
             try
             {
                 string sql = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress || mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress || mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sql = "SELECT TOP 1 * FROM tblArticles WHERE EAN='" + EscapeSqlText(sEAN) + "'";
                 }
@@ -3219,7 +3219,7 @@ namespace ZenlaVik.Tables
                 else
                 {
                     dr.Close();
-                    if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress  || mDatabaseType==DataHandler.SupportedDatabases.Access)
+                    if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress  || mDatabaseType==DataHandler.SupportedDatabases.MSAccess)
                     {
                         sql = "SELECT TOP 1 * FROM tblArticles WHERE EAN2='" + EscapeSqlText(sEAN) + "'";
                     }

@@ -163,7 +163,7 @@ namespace ZenlaVik.Tables
 					// Read loads the part into the shared Articles handler, so the properties used
 					// below belong to this part. A part that cannot be read adds nothing, and no
 					// error is raised.
-					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						float fltQuantity = Convert.ToSingle(row["Quantity"]);
 						//Mengeneinheitfaktor;
@@ -186,7 +186,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -236,7 +236,7 @@ namespace ZenlaVik.Tables
 				da.Fill(dst);
 				foreach (DataRow row in dst.Tables[0].Rows)
 				{
-					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						//wenn salarymaterials ausgewählt sind - nur mit diesen rechnen, wenn nicht alles andere
 						if ((bonlySalaryArticles == false) || ((bonlySalaryArticles != false) && ((!Articles.IsLoanArticle) == false)))
@@ -268,7 +268,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -300,7 +300,7 @@ namespace ZenlaVik.Tables
 
 				foreach (DataRow row in dst.Tables[0].Rows)
 				{
-					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						float fltQuantity = Convert.ToSingle(row["Quantity"]);
 						//Mengeneinheitfaktor;
@@ -327,7 +327,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -357,7 +357,7 @@ namespace ZenlaVik.Tables
 
 				foreach (DataRow row in dst.Tables[0].Rows)
 				{
-					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent) == true)
+					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException) == true)
 					{
 						if (Articles.IsLoanArticle == false)
 						{
@@ -395,7 +395,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -445,7 +445,7 @@ namespace ZenlaVik.Tables
 				da.Fill(dst);
 				foreach (DataRow row in dst.Tables[0].Rows)
 				{
-					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+					if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						//wenn salarymaterials ausgewählt sind - nur mit diesen rechnen, wenn nicht alles andere
 						if ((bonlySalaryArticles == false) || ((bonlySalaryArticles != false) && ((!Articles.IsLoanArticle) == false)))
@@ -475,7 +475,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -503,7 +503,7 @@ namespace ZenlaVik.Tables
 					da.Fill(dst);
 					foreach (DataRow row in dst.Tables[0].Rows)
 					{
-						if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+						if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 						{
 							float fltQuantity = Convert.ToSingle(row["Quantity"]);
 							//Mengeneinheitfaktor;
@@ -529,7 +529,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception Exc)
 				{
-					_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+					_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 					return 0.0;
 				}
 				return dblSum;
@@ -564,7 +564,7 @@ namespace ZenlaVik.Tables
 					da.Fill(dst);
 					foreach (DataRow row in dst.Tables[0].Rows)
 					{
-						if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.Silent))
+						if (Articles.Read(row["ArticleId"].ToString(), ExHandler.enuExHandling.IgnoreException))
 						{
 							float fltQuantity = Convert.ToSingle(row["Quantity"]);
 							//Mengeneinheitfaktor;
@@ -583,7 +583,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblSum;
@@ -618,7 +618,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception exc)
 			{
-				_clsExHandler.HandleException(exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(exc, ExHandler.enuExHandling.IgnoreException);
 				return 0;
 			}
 			finally
@@ -646,7 +646,7 @@ namespace ZenlaVik.Tables
 			{
 				// Delete errors are passed on to the caller, while the cost sums resume and return
 				// 0.
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Throw);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -673,7 +673,7 @@ namespace ZenlaVik.Tables
 				{
 					// The line filter is parsed as a number, so "3" and "3.0" select the same
 					// position.
-					sSql += " AND S.Line=" + DataHandler.CSqlVal(DataHandler.CDouble(line), DataTypes.enuPeldaTix.Float, mDatabaseType);
+					sSql += " AND S.Line=" + DataHandler.CSqlVal(DataHandler.CDouble(line), DataTypes.enuPeldaTix.TypeDouble, mDatabaseType);
 				}
 				sSql += " ORDER BY S.Line ASC";
 				dta = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb,Transaction, sSql);
@@ -700,7 +700,7 @@ namespace ZenlaVik.Tables
 			//try to overwrite?
 			if (ArticleId.ToString() == msIdArticle)
 			{
-				_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.m20tryoverwrite);
+				_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.AssemblyCannotContainItself);
 			}
 			base.Update();
 		}

@@ -46,9 +46,9 @@ namespace ZenlaVik.Tables
 			int iIdx = FieldIndex ("IdAuto");
 			_arrFields[iIdx].PrimaryKey = true;
 			iIdx = FieldIndex("FromDate");
-			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.Date;
+			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.TypeDate;
 			iIdx = FieldIndex("ToDate");
-			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.Date;
+			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.TypeDate;
 		}
 
 		#endregion  Initialization / Disposal
@@ -177,7 +177,7 @@ namespace ZenlaVik.Tables
 			else
 				sSql += " AND UseForSale=" + DataHandler.CSqlBool(true, mDatabaseType);
 			//ausserdem muss die Menge grösser gleich Mindestmengenangabe des Textes existieren
-			sSql += " AND QuantityFrom<=" + DataHandler.CSqlVal(dblQuantity, DataTypes.enuPeldaTix.Float, mDatabaseType);
+			sSql += " AND QuantityFrom<=" + DataHandler.CSqlVal(dblQuantity, DataTypes.enuPeldaTix.TypeDouble, mDatabaseType);
 			return sSql;
 		}
 
@@ -208,7 +208,7 @@ namespace ZenlaVik.Tables
 				string sSql = sBaseSql;
 
 				//und die passende Menge
-				sSql += " AND QuantityTo>=" + DataHandler.CSqlVal(dblQuantity, DataTypes.enuPeldaTix.Float, mDatabaseType);
+				sSql += " AND QuantityTo>=" + DataHandler.CSqlVal(dblQuantity, DataTypes.enuPeldaTix.TypeDouble, mDatabaseType);
 				//aufsteigend sortieren
 				sSql += GetExtension(dDocDate);
 				// Rows come sorted by IdAdress. The callers keep the last qualifying row, so this
@@ -245,7 +245,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return dtbTable;
 
 			}
@@ -294,7 +294,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblPrice;
@@ -342,7 +342,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return 0.0;
 			}
 			return dblPrice;
@@ -390,7 +390,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.IgnoreException);
 				return "";
 			}
 			return sDescription;
@@ -443,7 +443,7 @@ namespace ZenlaVik.Tables
 			}
 			catch(Exception exc)
 			{
-				_clsExHandler.HandleException(exc, ExHandler.enuExHandling.Resume);
+				_clsExHandler.HandleException(exc, ExHandler.enuExHandling.IgnoreException);
 				return 0;
 			}
 			finally
@@ -472,7 +472,7 @@ namespace ZenlaVik.Tables
 				{
 					// Unlike the lookups, errors here are passed on to the caller instead of being
 					// swallowed.
-					_clsExHandler.HandleException(exc, ExHandler.enuExHandling.Throw);
+					_clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
 				}
 			}
 			finally
@@ -503,7 +503,7 @@ namespace ZenlaVik.Tables
 			}
 			catch(Exception Exc)
 			{
-				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.Throw);
+				_clsExHandler.HandleException(Exc, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{

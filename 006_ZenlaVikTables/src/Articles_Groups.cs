@@ -114,7 +114,7 @@ namespace ZenlaVik.Tables
                 ScreenHandler.ListControlFill(ctlX, DataTable(), "Lettering", "ID", false, emptyItem);
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
         }
 
         /// <summary>
@@ -136,11 +136,11 @@ namespace ZenlaVik.Tables
                 // Description NULL. Example: ID 10, Lettering NULL gives "10 - ".
                 string sSQL = "SELECT ID, Lettering, ";
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSQL = sSQL + "ID + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS Description";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.Sql2005 || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sSQL = sSQL + "ID + ' - ' + ISNULL(Lettering, '') AS Description";
                 }
@@ -167,7 +167,7 @@ namespace ZenlaVik.Tables
                 ScreenHandler.ListControlFill(ctlX, retDS.Tables[0], DisplayMember, "ID", false, emptyItem);
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
         }
 
         /// <summary>
@@ -180,11 +180,11 @@ namespace ZenlaVik.Tables
             {
                 string sSQL = "SELECT ID, Lettering, ";
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSQL = sSQL + "ID + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS Description";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.Sql2005 || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sSQL = sSQL + "ID + ' - ' + ISNULL(Lettering, '') AS Description";
                 }
@@ -205,7 +205,7 @@ namespace ZenlaVik.Tables
                 ScreenHandler.ListControlFill(ctlX, retDS.Tables[0], DisplayMember, "ID", false, emptyItem);
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
         }
 
         /// <summary>
@@ -226,11 +226,11 @@ namespace ZenlaVik.Tables
             {
                 string sSQL = "SELECT ID, Lettering, ";
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSQL = sSQL + "ID + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS Description";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.Sql2005 || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sSQL = sSQL + "ID + ' - ' + ISNULL(Lettering, '') AS Description";
                 }
@@ -253,7 +253,7 @@ namespace ZenlaVik.Tables
                 ScreenHandler.ListControlFill(ctlX, retDS.Tables[0], DisplayMember, "ID", false, emptyItem);
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
         }
 
         /// <summary>
@@ -281,11 +281,11 @@ namespace ZenlaVik.Tables
             {
                 string sSQL = "SELECT ID, Lettering, ";
 
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSQL = sSQL + "ID + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS Description";
                 }
-                else if (mDatabaseType == DataHandler.SupportedDatabases.Sql2005 || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
+                else if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sSQL = sSQL + "ID + ' - ' + ISNULL(Lettering, '') AS Description";
                 }
@@ -335,7 +335,7 @@ namespace ZenlaVik.Tables
                 return retDS.Tables[0];
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); return null; }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); return null; }
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace ZenlaVik.Tables
 
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
 
             return retVal;
         }
@@ -414,7 +414,7 @@ namespace ZenlaVik.Tables
                 else
                 {
                     //Sätze: " wurde(n) in der Tabelle/Ansicht nicht gefunden."
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbAdr037);
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
 
                     return false;
                 }
@@ -456,7 +456,7 @@ namespace ZenlaVik.Tables
 
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); }
         }
 
     }

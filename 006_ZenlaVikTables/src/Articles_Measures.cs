@@ -112,7 +112,7 @@ namespace ZenlaVik.Tables
                 cmdText = "";
 
                 //Construct cmdText
-                if (mDatabaseType == DataHandler.SupportedDatabases.PostgreSql ||
+                if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB ||
                     mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     cmdText = "SELECT * FROM tblArticles_Measures WHERE Measure='" + SqlText(sMeasure) + "' AND ID='" + SqlText(sID) + "' LIMIT 1";
@@ -136,7 +136,7 @@ namespace ZenlaVik.Tables
                 else //Satz nicht vorhanden
                 {
                     //: " wurde(n) in der Tabelle/Ansicht nicht gefunden."
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbAdr037, sMeasure);
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sMeasure);
 
                     return false;
                 }
@@ -170,7 +170,7 @@ namespace ZenlaVik.Tables
                 string cmdText = "";
 
                 //Construct cmdText
-                if (mDatabaseType == DataHandler.SupportedDatabases.PostgreSql ||
+                if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB ||
                     mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     cmdText = "SELECT * FROM tblArticles_Measures WHERE ID='" + SqlText(sID) + "' LIMIT 1";
@@ -191,7 +191,7 @@ namespace ZenlaVik.Tables
                 }
                 else //Satz nicht gefunden
                 {
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbAdr037, sID);
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sID);
                     return false;
                 }
             }
@@ -229,7 +229,7 @@ namespace ZenlaVik.Tables
                 return DataHandler.CInt(Command.ExecuteScalar());
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); return 0; }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); return 0; }
             finally { CommandClear(); }
         }
         #endregion "Methods"

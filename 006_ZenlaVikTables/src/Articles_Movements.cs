@@ -376,7 +376,7 @@ namespace ZenlaVik.Tables
                 return Convert.ToInt32(Command.ExecuteScalar());
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Log); return 0; }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException); return 0; }
             finally { CommandClear(); }
         }
 
@@ -396,7 +396,7 @@ namespace ZenlaVik.Tables
                 Command.ExecuteNonQuery();
             }
             catch (Exception ex)
-            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Rethrow); }
+            { _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException); }
             finally { CommandClear(); }
         }
 
@@ -432,7 +432,7 @@ namespace ZenlaVik.Tables
                 string line = SqlNumber(sLine);
 
                 // Only PostgreSql and MySql use LIMIT. The other engines take TOP.
-                if (mDatabaseType == DataHandler.SupportedDatabases.PostgreSql ||
+                if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB ||
                     mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     cmdText = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + IdCompany + " AND IdDocType=" + IdDocType + " AND IdDoc=" + IdDoc + " AND Line=" + line + " LIMIT 1";
@@ -499,7 +499,7 @@ namespace ZenlaVik.Tables
                 {
                     // The not-found message shows only company and document, not the document type
                     // or line.
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbAdr037, IdCompany + "/" + IdDoc);
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, IdCompany + "/" + IdDoc);
 
                     return false;
                 }

@@ -245,7 +245,7 @@ namespace ZenlaVik.Tables{
 			}
 			catch (System.Exception e)
 			{
-				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Log);
+				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.LogException);
 				return (0);
 			}
 			finally {
@@ -268,7 +268,7 @@ namespace ZenlaVik.Tables{
 				
 			}
 			catch (System.Exception e)	{
-				_clsExHandler.HandleException(e ,ZallaFen.ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e ,ZallaFen.ExHandler.enuExHandling.ThrowException);
 			}
 			finally {
 				CommandClear();
@@ -339,7 +339,7 @@ namespace ZenlaVik.Tables{
 			}
 			catch (System.Exception e)
 			{
-				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 			}
 			finally {
 				// The reader may already be closed in the success path, hence the IsClosed check.
@@ -366,7 +366,7 @@ namespace ZenlaVik.Tables{
 				
 			}
 			catch (System.Exception e)	{
-				_clsExHandler.HandleException(e ,ZallaFen.ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e ,ZallaFen.ExHandler.enuExHandling.ThrowException);
 			}
 			finally {
 				CommandClear();
@@ -391,7 +391,7 @@ namespace ZenlaVik.Tables{
 				}
 			}
 			catch (System.Exception e){
-				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 			}
 			finally {
 				CommandClear();

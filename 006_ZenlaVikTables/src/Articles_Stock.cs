@@ -174,7 +174,7 @@ namespace ZenlaVik.Tables {
 		catch (System.Exception e)
 		{
 				
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Log);
+			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.LogException);
 			return(0);
 		}
 		finally
@@ -199,7 +199,7 @@ namespace ZenlaVik.Tables {
 				
 		}	
 		catch (System.Exception e) {
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 		}
 		finally {
 			CommandClear();
@@ -254,16 +254,16 @@ namespace ZenlaVik.Tables {
 		// MustHaveStock flag becomes 'Ja' or 'Nein'; any other database type gets no Lagerfaehig
 		// column.
 		switch (db) {
-			case DataHandler.SupportedDatabases.MsAccess:
+			case DataHandler.SupportedDatabases.MSAccess:
 				sSql += "IIF(IIF((Select MustHaveStock From tblArticles AS A Where A.ID = S.IdArticle) IS NULL, 0, (Select MustHaveStock From tblArticles AS A Where A.ID = S.IdArticle )) = 0 , 'Nein', 'Ja' ) AS Lagerfaehig, ";
 				break;
-			case DataHandler.SupportedDatabases.Postgres:
-			case DataHandler.SupportedDatabases.MsSql:
+			case DataHandler.SupportedDatabases.SqlServerExpress:
+			case DataHandler.SupportedDatabases.MicrosoftSqlServer:
 				sSql += "Case When IsNull((Select MustHaveStock From tblArticles AS A Where A.ID = S.IdArticle), 0) = 0 Then 'Nein' ELSE 'Ja' END AS Lagerfaehig, ";
 				break;
 			case DataHandler.SupportedDatabases.MySql:
-			case DataHandler.SupportedDatabases.Pervasive:
-			case DataHandler.SupportedDatabases.Oracle:
+			case DataHandler.SupportedDatabases.MariaDB:
+			case DataHandler.SupportedDatabases.MySqlOdbc:
 				sSql += "Case When IfNull((Select MustHaveStock From tblArticles AS A Where A.ID = S.IdArticle), 0) = 0 Then 'Nein' ELSE 'Ja' END AS Lagerfaehig, ";
 				break;
 		}

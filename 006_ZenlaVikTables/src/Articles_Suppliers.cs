@@ -212,7 +212,7 @@ namespace ZenlaVik.Tables {
 			_iEditMode = ZallaFen.TableHandler.enuEditModes.EditModeNone;
 		}	
 		catch (System.Exception e) {
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 			
 		}
 		finally {
@@ -236,7 +236,7 @@ namespace ZenlaVik.Tables {
 		}
 		catch (System.Exception e)
 		{
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 		}
 		finally
 		{
@@ -265,7 +265,7 @@ namespace ZenlaVik.Tables {
 		}
 		catch (System.Exception e)
 		{
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.Rethrow);
+			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
 		}
 		finally
 		{

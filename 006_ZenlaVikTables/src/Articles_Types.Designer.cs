@@ -45,10 +45,10 @@ namespace ZenlaVik.Tables {
             try {
                 var strSQL = "SELECT ID, Description, ";
 
-                if (mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MsAccess) {
+                if (mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MSAccess) {
                     strSQL += "ID + ' - ' + IIF(Description IS NULL, '', Description) AS Lettering";
                 }
-                else if (mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MsSql || mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MsSqlCe) {
+                else if (mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServerCompact) {
                     strSQL += "ID + ' - ' + ISNULL(Description, '') AS Lettering";
                 }
                 else {

@@ -75,7 +75,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, (ExHandler.enuExHandling.Description));
+                _clsExHandler.HandleException(ex, (ExHandler.enuExHandling.ShowErrorMessage));
             }
             finally
             {
@@ -111,10 +111,10 @@ namespace ZenlaVik.Tables
                         case DataHandler.SupportedDatabases.MySql:
                             sEmp = "(SELECT CONCAT(" + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + ",', '," + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + ") From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                             break;
-                        case DataHandler.SupportedDatabases.Access:
+                        case DataHandler.SupportedDatabases.MSAccess:
                             sEmp = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                             break;
-                        case DataHandler.SupportedDatabases.SQLlServer:
+                        case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         default:
                             sEmp = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                             break;
@@ -161,7 +161,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return iResult;
             }
             finally
@@ -272,12 +272,12 @@ namespace ZenlaVik.Tables
                     sEmp = "(SELECT CONCAT(" + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + ",', '," + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + ") From tblEmployees AS EM WHERE EM.ID=CA.IdEmployee) AS Employee";
                     sActionType = "CASE CA.IdActionType WHEN 1 THEN 'Sofortmaßnahme' WHEN 2 THEN 'geplante Abstellmaßnahme' WHEN 3 THEN 'eingeführte Abstellmaßnahme' ELSE 'Vermeidung' END AS ActionType";
                     break;
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     sAttachmentCount = "IIF((SELECT COUNT(IdAuto) FROM tblFileAttachments WHERE SourceTable='tblComplaint' AND SourceField='IdComplaint' AND SourceId=CStr(C.IdComplaint))=0,0,1) AS AttachmentCount";
                     sEmp = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=CA.IdEmployee) AS Employee";
                     sActionType = "IIF(CA.IdActionType=1,'Sofortmaßnahme',IIF(CA.IdActionType=2,'geplante Abstellmaßnahme',IIF(CA.IdActionType=3,'eingeführte Abstellmaßnahme','Vermeidung'))) AS ActionType";
                     break;
-                case DataHandler.SupportedDatabases.SQLlServer:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                 default:
                     sAttachmentCount = "CASE WHEN (SELECT COUNT(IdAuto) FROM tblFileAttachments WHERE SourceTable='tblComplaint' AND SourceField='IdComplaint' AND SourceId=CONVERT(varchar,C.IdComplaint))=0 THEN 0 ELSE 1 END AS AttachmentCount";
                     sEmp = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=CA.IdEmployee) AS Employee";
@@ -310,7 +310,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, (ExHandler.enuExHandling.Description));
+                _clsExHandler.HandleException(ex, (ExHandler.enuExHandling.ShowErrorMessage));
             }
             finally
             {
@@ -348,10 +348,10 @@ namespace ZenlaVik.Tables
                     case DataHandler.SupportedDatabases.MySql:
                         sParam = "(SELECT CONCAT(" + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + ",', '," + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + ") From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                         break;
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         sParam = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                         break;
-                    case DataHandler.SupportedDatabases.SQLlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     default:
                         sParam = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + " + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=T.IdEmployee) AS Employee";
                         break;
@@ -405,7 +405,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return iResult;
             }
             finally
@@ -692,7 +692,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Description);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return (false);
             }
             finally
@@ -754,7 +754,7 @@ namespace ZenlaVik.Tables
                 // The source rows are read through this.Actions, which is bound to the original
                 // complaint. The new rows are written through cCopyValue.Actions, so the two never
                 // mix.
-                DataTable dt = Actions.Query(DataHandler.CInt(this.IdComplaint), ExHandler.enuExHandling.Description);
+                DataTable dt = Actions.Query(DataHandler.CInt(this.IdComplaint), ExHandler.enuExHandling.ShowErrorMessage);
                 foreach (DataRow dr in dt.Rows)
                 {
                     cCopyValue.Actions.Add();
@@ -778,7 +778,7 @@ namespace ZenlaVik.Tables
                     cCopyValue.Actions.Update();
                 }
 
-                dt = Team.Query(DataHandler.CInt(this.IdComplaint), "", ExHandler.enuExHandling.Description);
+                dt = Team.Query(DataHandler.CInt(this.IdComplaint), "", ExHandler.enuExHandling.ShowErrorMessage);
                 foreach (DataRow dr in dt.Rows)
                 {
                     cCopyValue.Team.Add();
@@ -796,7 +796,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Description);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally
             {

@@ -443,7 +443,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, enuExHandling.None);
+					_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 				}
 				return bOut;
 			}
@@ -463,7 +463,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, enuExHandling.None);
+					_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 				}
 				return iOut;
 			}
@@ -481,7 +481,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.None);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 }
                 return iOut;
             }
@@ -505,7 +505,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, enuExHandling.None);
+					_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 				}
 				return bOut;
 			}
@@ -529,7 +529,7 @@ namespace ZenlaVik.Tables
                     // empty.
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), enuExHandling.None);
+                        this.Employees.Read(IdClerk.ToString(), enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing && this.Employees.ID.ToString() == IdClerk.ToString())
                     {
@@ -549,7 +549,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), enuExHandling.None);
+                        this.Employees.Read(IdClerk.ToString(), enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing && this.Employees.ID.ToString() == IdClerk.ToString())
                     {
@@ -569,7 +569,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), enuExHandling.None);
+                        this.Employees.Read(IdClerk.ToString(), enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing && this.Employees.ID.ToString() == IdClerk.ToString())
                     {
@@ -768,7 +768,7 @@ namespace ZenlaVik.Tables
 		{
 			get
             {
-                if (this.Countries.Read(IdDeliveryCountry.ToString(), enuExHandling.None))
+                if (this.Countries.Read(IdDeliveryCountry.ToString(), enuExHandling.IgnoreException))
                 {
                     return this.Countries.Country.ToString();
                 }
@@ -809,7 +809,7 @@ namespace ZenlaVik.Tables
 				// the result is empty when either is 0.
 				if (DataHandler.IsDate(this.DeliveryDate))
 				{
-					return DataHandler.FormatValue(this.DeliveryDate, enuPeldaTix.ShortDate);
+					return DataHandler.FormatValue(this.DeliveryDate, enuPeldaTix.TypeDate);
 				}
 				else if (DataHandler.CInt(this.DeliveryYear) > 0 && DataHandler.CInt(this.DeliveryWeek) > 0)
 				{
@@ -958,7 +958,7 @@ namespace ZenlaVik.Tables
 						// therefore writes IdDoc as a side effect and has to happen before
 						// SqlInsert is built.
 						int lNextId = DocsIds.GetNextId(miIdCompany, miIdDocType);
-						while (this.Exists(lNextId, enuExHandling.None))
+						while (this.Exists(lNextId, enuExHandling.IgnoreException))
 						{
 							lNextId += 1;
 						}
@@ -1018,7 +1018,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.None);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -1109,7 +1109,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.None);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                     return 0;
                 }
             }
@@ -1140,7 +1140,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.None);
+                    _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                     return 0;
                 }
             }
@@ -1259,15 +1259,15 @@ namespace ZenlaVik.Tables
             try 
 			{
 				DataHandler.CheckValue(IdDoc,
-						enuPeldaTix.Integer32,
+						enuPeldaTix.TypeInt32,
 						"1",
 						"",
-						enuExHandling.Exception,
+						enuExHandling.ThrowException,
 						"ID");
 			}
 			catch (Exception ex)
 			{
-				_clsExHandler.HandleException(ex,enuExHandling.Exception);
+				_clsExHandler.HandleException(ex,enuExHandling.ThrowException);
 			}
 		}
         // =================================================================
@@ -1324,7 +1324,7 @@ namespace ZenlaVik.Tables
                 // calculation into a single line with quantity 1 at the computed SalesPrice.
                 if (!bUseOnlyOneRow)
                 {
-                    DataTable dtList = this.Details.Query("", "", enuExHandling.Exception);
+                    DataTable dtList = this.Details.Query("", "", enuExHandling.ThrowException);
                     int Line = 1;
                     int iTemp;
                     foreach (DataRow dr in dtList.Rows)
@@ -1356,7 +1356,7 @@ namespace ZenlaVik.Tables
                     // The fallback article number stays when line 1 of this calculation cannot be
                     // read.
                     clsNew.Details.IdArticle = "999999";
-                    if (Details.Read("1", enuExHandling.None))
+                    if (Details.Read("1", enuExHandling.IgnoreException))
                     {
                         clsNew.Details.IdArticle = Details.IdArticle;
                         clsNew.Details.DescriptionLine1 = Details.DescriptionLine1;
@@ -1388,7 +1388,7 @@ namespace ZenlaVik.Tables
                 {
                     this.Transaction.Rollback();
                 }
-                _clsExHandler.HandleException(ex, enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
             }
             finally
             {
@@ -1443,7 +1443,7 @@ namespace ZenlaVik.Tables
 
                 // Detail lines are renumbered consecutively from 1, and their primary key fields
                 // come from the new header rather than from the source.
-                DataTable dtList = this.Details.Query("", "", enuExHandling.Exception);
+                DataTable dtList = this.Details.Query("", "", enuExHandling.ThrowException);
                 int Line = 1;
                 foreach (DataRow dr in dtList.Rows)
                 {
@@ -1477,7 +1477,7 @@ namespace ZenlaVik.Tables
                 {
                     this.Transaction.Rollback();
                 }
-                _clsExHandler.HandleException(ex, enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
             }
             finally
             {
@@ -1541,7 +1541,7 @@ namespace ZenlaVik.Tables
                 {
                     this.Transaction.Rollback();
                 }
-                _clsExHandler.HandleException(ex, enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 return false;
             }
             finally
@@ -1584,7 +1584,7 @@ namespace ZenlaVik.Tables
                 // outcome then depends on OnEx, and with None the result is false.
                 if (iCount == 0)
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.NO_DATASET_FOR_ID, idDoc, this.Tablename);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, idDoc, this.Tablename);
                 }
                 bOut = true;
             }
@@ -1646,7 +1646,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.None);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
         }
         // =================================================================
@@ -1809,7 +1809,7 @@ namespace ZenlaVik.Tables
                     // another id.
                     if (this.Adress.IsNothing || this.Adress.ID.ToString() != this.IdAdress.ToString())
                     {
-                        this.Adress.Read(this.IdAdress.ToString(), enuExHandling.None);
+                        this.Adress.Read(this.IdAdress.ToString(), enuExHandling.IgnoreException);
                     }
                     if (!this.Adress.IsNothing)
                     {
@@ -1832,7 +1832,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.None);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return "";
             }
         }
@@ -1849,16 +1849,16 @@ namespace ZenlaVik.Tables
                 // from the direction clause.
                 switch (this.mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.SqlServer:
-                    case DataHandler.SupportedDatabases.Access:
-                    case DataHandler.SupportedDatabases.Oracle:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.SqlServerExpress:
                         strSql = "SELECT TOP 1 * FROM " + this.Tablename
                             + " WHERE IdCompany=" + this.miIdCompany
                             + " AND IdDocType=" + this.miIdDocType
                             ;
                         break;
-                    case DataHandler.SupportedDatabases.MariaDb:
-                    case DataHandler.SupportedDatabases.Postgre:
+                    case DataHandler.SupportedDatabases.MariaDB:
+                    case DataHandler.SupportedDatabases.MySql:
                         strSql = "SELECT * FROM " + this.Tablename
                             + " WHERE IdCompany=" + this.miIdCompany
                             + " AND IdDocType=" + this.miIdDocType
@@ -1895,8 +1895,8 @@ namespace ZenlaVik.Tables
                         break;
                 }
 
-                if ((this.mDatabaseType == DataHandler.SupportedDatabases.MariaDb)
-                    || (this.mDatabaseType == DataHandler.SupportedDatabases.Postgre)
+                if ((this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
+                    || (this.mDatabaseType == DataHandler.SupportedDatabases.MySql)
                     )
                 {
                     strSql += " LIMIT 1";
@@ -1916,11 +1916,11 @@ namespace ZenlaVik.Tables
                 // reports "record not found".
                 if (Direction == enuMoveDirections.MoveTo)
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.NO_DATASET_FOR_ID, miIdCompany + "/" + this.IdDoc);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, miIdCompany + "/" + this.IdDoc);
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.RECORD_NOT_FOUND);
+                    _clsExHandler.ThrowException(enuMsgNoPs.NoMoreRecords);
                 }
                 return false;
             }
@@ -1958,7 +1958,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, enuExHandling.None);
+					_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 				}
                 return fOut;
 			}
@@ -1976,7 +1976,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, enuExHandling.None);
+					_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 				}
                 return fOut;
 			}
@@ -1992,7 +1992,7 @@ namespace ZenlaVik.Tables
             // The status field name is put into the SQL text as it is. Only the names used in this
             // class are passed in here.
             this.Command.CommandText = "UPDATE " + Tablename
-                + " SET " + statusField + "=" + DataHandler.CSqlVal(status, enuPeldaTix.Boolean,this.mDatabaseType)
+                + " SET " + statusField + "=" + DataHandler.CSqlVal(status, enuPeldaTix.TypeBoolean,this.mDatabaseType)
                 + this.SqlWhere;
             Command.ExecuteNonQuery();
             // The in-memory value is updated to match the stored one without going through Update,
@@ -2024,7 +2024,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.None);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return null;
             }
         }
@@ -2035,7 +2035,7 @@ namespace ZenlaVik.Tables
 			try 
 			{
 				// Kundendaten
-				this.Adress.Read(DataHandler.CString(this.IdAdress),enuExHandling.Exception);
+				this.Adress.Read(DataHandler.CString(this.IdAdress),enuExHandling.ThrowException);
 
 				// Inverse Zuschläge für EK-Brechnung
 				this.AdditionalRebat		= DataHandler.NegateValue(this.AdditionalRebat);
@@ -2100,7 +2100,7 @@ namespace ZenlaVik.Tables
 				{
                     this.Transaction.Rollback();
 				}
-				_clsExHandler.HandleException(ex,enuExHandling.Exception);
+				_clsExHandler.HandleException(ex,enuExHandling.ThrowException);
 			}
 			finally
 			{

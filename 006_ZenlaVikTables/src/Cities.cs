@@ -124,7 +124,7 @@ namespace ZenlaVik.Tables
                 else
                 {
                     //No record
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoRecord);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound);
                     // ThrowException is expected to raise, which lands in the catch below; the
                     // return here only covers the case where it does not.
                     return false;
@@ -134,7 +134,7 @@ namespace ZenlaVik.Tables
             {
                 // With NoHandler the error is swallowed and the caller only sees false, so "not
                 // found" and "query failed" look the same.
-                if (onEx != ZallaFen.ExHandler.enuExHandling.NoHandler)
+                if (onEx != ZallaFen.ExHandler.enuExHandling.IgnoreException)
                 {
                     _clsExHandler.HandleException(ex, onEx);
                 }
@@ -190,13 +190,13 @@ namespace ZenlaVik.Tables
                 else
                 {
                     //No record
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoRecord);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                if (onEx != ZallaFen.ExHandler.enuExHandling.NoHandler)
+                if (onEx != ZallaFen.ExHandler.enuExHandling.IgnoreException)
                 {
                     _clsExHandler.HandleException(ex, onEx);
                 }
@@ -242,13 +242,13 @@ namespace ZenlaVik.Tables
                 else
                 {
                     //No record
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoRecord);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                if (onEx != ZallaFen.ExHandler.enuExHandling.NoHandler)
+                if (onEx != ZallaFen.ExHandler.enuExHandling.IgnoreException)
                 {
                     _clsExHandler.HandleException(ex, onEx);
                 }
@@ -298,13 +298,13 @@ namespace ZenlaVik.Tables
                 else
                 {
                     //No record
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoRecord);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                if (onEx != ZallaFen.ExHandler.enuExHandling.NoHandler)
+                if (onEx != ZallaFen.ExHandler.enuExHandling.IgnoreException)
                 {
                     _clsExHandler.HandleException(ex, onEx);
                 }
@@ -346,9 +346,9 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                // Errors are passed on with enuExHandling.Exception, so the method returns null
+                // Errors are passed on with enuExHandling.ThrowException, so the method returns null
                 // only if that handler does not rethrow.
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             return dtbTable;
         }
@@ -386,7 +386,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
         #endregion

@@ -107,12 +107,12 @@ namespace ZenlaVik.Tables
         {
             // Nr must be text of length 1 to 99; a failing value is treated as a critical
             // exception before any lookup runs.
-            ZallaFen.DataHandler.CheckValue(nr, ZallaFen.DataTypes.enuPeldaTix.Text, 1, 99, ZallaFen.ExHandler.enuExHandling.CriticalException);
+            ZallaFen.DataHandler.CheckValue(nr, ZallaFen.DataTypes.enuPeldaTix.TypeString, 1, 99, ZallaFen.ExHandler.enuExHandling.ThrowException);
             //Nr exists
-            if (this.Exists(nr.ToString(), ZallaFen.ExHandler.enuExHandling.NoHandler))
+            if (this.Exists(nr.ToString(), ZallaFen.ExHandler.enuExHandling.IgnoreException))
             {
                 // Raised when the number is already taken, so no duplicate record is started.
-                _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.KeyNoMulti, nr);
+                _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordAlreadyExists, nr);
             }
 
             //Adds new record
@@ -182,7 +182,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -213,7 +213,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             return dtbTable;
         }

@@ -538,15 +538,15 @@ namespace ZenlaVik.Tables
                 // "5 - Cash"; a null Lettering gives "5 - ".
                 switch (mDatabaseType)
                 {
-                    case ZallaFen.DataHandler.SupportedDatabases.Access:
+                    case ZallaFen.DataHandler.SupportedDatabases.MSAccess:
                         {
                             // Access has no ISNULL or CONCAT in this form, so IIF and CSTR are
                             // used.
                             strSql += "CSTR(Nr) + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS Description";
                             break;
                         }
-                    case ZallaFen.DataHandler.SupportedDatabases.SqlServer:
-                    case ZallaFen.DataHandler.SupportedDatabases.AzureSql:
+                    case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlAzure:
                         {
                             // A null Lettering would make the whole sum null in SQL Server, so it
                             // is replaced by an empty string.
@@ -574,7 +574,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
                 // If the query fails before Fill adds a table, Tables[0] raises a new exception
                 // from the catch block.
                 return dsDataSet.Tables[0];
@@ -607,7 +607,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
                 return dsDataSet.Tables[0];
             }
         }
@@ -655,7 +655,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Exception);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -734,7 +734,7 @@ namespace ZenlaVik.Tables
             {
                 // Write failures are treated as critical, unlike the list methods, which use the
                 // plain Exception level.
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.CriticalException);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -833,13 +833,13 @@ namespace ZenlaVik.Tables
                 strPhrase.Replace("{Skonto%}", ZallaFen.DataHandler.FormatValue(PayDisc, "0.0"));
                 //Net till date
                 strPhrase.Replace("{Nettoziel}", ZallaFen.DataHandler.FormatValue(DocDate.AddDays(Convert.ToDouble(PayDays)),
-                    ZallaFen.DataTypes.enuPeldaTix.Date));
+                    ZallaFen.DataTypes.enuPeldaTix.TypeDate));
                 //Discount till date
                 strPhrase.Replace("{Skontoziel}", ZallaFen.DataHandler.FormatValue(DocDate.AddDays(Convert.ToDouble(PayDiscDays)),
-                    ZallaFen.DataTypes.enuPeldaTix.Date));
+                    ZallaFen.DataTypes.enuPeldaTix.TypeDate));
                 //Discount amount
                 strPhrase.Replace("{Skontowert}", ZallaFen.DataHandler.FormatValue(PayDiscVal,
-                    ZallaFen.DataTypes.enuPeldaTix.Decimal));
+                    ZallaFen.DataTypes.enuPeldaTix.TypeDecimal));
                 // Gross amount is the discount value times 100 divided by the percent, then the
                 // discount is taken off, for example 3 at 2 % gives 150, and 150 minus 3 gives
                 // 147.
@@ -849,7 +849,7 @@ namespace ZenlaVik.Tables
                 PayDiscVal1 = PayDiscVal1 + PayDiscVal;
                 //Payment amount with discount
                 strPhrase.Replace("{Skontozahlungswert}", ZallaFen.DataHandler.FormatValue(PayDiscVal1,
-                    ZallaFen.DataTypes.enuPeldaTix.Decimal));
+                    ZallaFen.DataTypes.enuPeldaTix.TypeDecimal));
             }
             catch
             {

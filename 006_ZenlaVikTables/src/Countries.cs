@@ -114,7 +114,7 @@ namespace ZenlaVik.Tables
          {
             // Errors are ignored, so a failed query leaves the control as it was without any
             // message.
-            _clsExHandler.HandleException(x, ExHandler.enuExHandling.Ignore);
+            _clsExHandler.HandleException(x, ExHandler.enuExHandling.IgnoreException);
          }
       }
       public void FillListControlISO(Control ctlX, string emptyItem)
@@ -131,7 +131,7 @@ namespace ZenlaVik.Tables
          }
          catch (Exception x)
          {
-            _clsExHandler.HandleException(x, ExHandler.enuExHandling.Ignore);
+            _clsExHandler.HandleException(x, ExHandler.enuExHandling.IgnoreException);
          }
       }
 
@@ -180,7 +180,7 @@ namespace ZenlaVik.Tables
          }
          catch (Exception exSql)
          {
-            _clsExHandler.HandleException(exSql, ExHandler.enuExHandling.Ignore);
+            _clsExHandler.HandleException(exSql, ExHandler.enuExHandling.IgnoreException);
          }
          // Returns null when the query failed, because errors are ignored and dt keeps its initial
          // value.
@@ -201,7 +201,7 @@ namespace ZenlaVik.Tables
             string sCountrySql = (sCountry ?? "").Replace("'", "''");
             // SQL Server dialects take TOP, every other database type here is given LIMIT; if
             // duplicates exist only the first row found is loaded.
-            if (mDatabaseType == DataHandler.SupportedDatabases.SQLServer ||
+            if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
                 mDatabaseType == DataHandler.SupportedDatabases.SQLLocalDB)
             {
                strSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE Shortcut='" + sCountrySql + "'";

@@ -211,9 +211,9 @@ namespace ZenlaVik.Tables
       {
          try
          {
-            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeCodeBytes, "1");
-            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeCodeIntegers, "1");
-            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeCodeWortNZ, "1");
+            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeByte, "1");
+            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt32, "1");
+            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeWord, "1");
          }
          catch (Exception x)
          {
@@ -250,16 +250,16 @@ namespace ZenlaVik.Tables
             // exception handler.
             switch (mDatabaseType)
             {
-               case DataHandler.SupportedDatabases.SQLServer:
+               case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                case DataHandler.SupportedDatabases.SQLLocalDB:
-               case DataHandler.SupportedDatabases.SQLCompact:
+               case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                   strSql = "SELECT TOP 1 * FROM " + Tablename +
                             " WHERE IdCompany=" + miIdCompany +
                             " AND IdDocType=" + miIdDocType +
                             " AND IdDoc=" + miIdDoc;
                   break;
-               case DataHandler.SupportedDatabases.MySQL:
-               case DataHandler.SupportedDatabases.PostgreSQL:	
+               case DataHandler.SupportedDatabases.MySql:
+               case DataHandler.SupportedDatabases.MariaDB:	
                   strSql = "SELECT * FROM " + Tablename +
                            " WHERE IdCompany=" + miIdCompany +
                            " AND IdDocType=" + miIdDocType +
@@ -267,8 +267,8 @@ namespace ZenlaVik.Tables
                   break;
             }
             // LIMIT is appended after the switch so it stays the last clause of the statement.
-            if (mDatabaseType == DataHandler.SupportedDatabases.MySQL
-               || mDatabaseType == DataHandler.SupportedDatabases.PostgreSQL)
+            if (mDatabaseType == DataHandler.SupportedDatabases.MySql
+               || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
             {
                strSql += " LIMIT 1";
             }
@@ -314,16 +314,16 @@ namespace ZenlaVik.Tables
             string strSql = "";
             switch (mDatabaseType)
             {
-               case DataHandler.SupportedDatabases.SQLServer:
+               case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                case DataHandler.SupportedDatabases.SQLLocalDB:
-               case DataHandler.SupportedDatabases.SQLCompact:
+               case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                   strSql = "SELECT TOP 1 * FROM " + Tablename +
                             " WHERE IdCompany=" + miIdCompany +
                             " AND IdDocType=" + miIdDocType +
                             " AND IdDoc=" + miIdDoc;
                   break;
-               case DataHandler.SupportedDatabases.MySQL:
-               case DataHandler.SupportedDatabases.PostgreSQL:	
+               case DataHandler.SupportedDatabases.MySql:
+               case DataHandler.SupportedDatabases.MariaDB:	
                   strSql = "SELECT * FROM " + Tablename +
                            " WHERE IdCompany=" + miIdCompany +
                            " AND IdDocType=" + miIdDocType +
@@ -364,8 +364,8 @@ namespace ZenlaVik.Tables
                   strSql += " AND Line=@Line";
                   break;
             }
-            if (mDatabaseType == DataHandler.SupportedDatabases.MySQL
-               || mDatabaseType == DataHandler.SupportedDatabases.PostgreSQL)
+            if (mDatabaseType == DataHandler.SupportedDatabases.MySql
+               || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
             {
                strSql += " LIMIT 1";
             }
@@ -393,7 +393,7 @@ namespace ZenlaVik.Tables
             }
             else
             {
-               _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.BeginnOrEndOfTable);
+               _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoMoreRecords);
             }
             return false;
          }

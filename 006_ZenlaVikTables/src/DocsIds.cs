@@ -165,7 +165,7 @@ namespace ZenlaVik.Tables
          {
             // A missing range is created with defaults first, so the read below finds a record and
             // a new pair starts at number 1.
-            if (!Exists(IdCompany, IdDocType, ExHandler.enuExHandling.None))
+            if (!Exists(IdCompany, IdDocType, ExHandler.enuExHandling.IgnoreException))
             {
                Add();
                // The key is set after Add, because Add resets the record and would clear values
@@ -174,13 +174,13 @@ namespace ZenlaVik.Tables
                this.IdDocType = IdDocType;
                Update();
             }
-            Read(IdCompany, IdDocType, ExHandler.enuExHandling.Throw);
+            Read(IdCompany, IdDocType, ExHandler.enuExHandling.ThrowException);
             // wenn UseNextDocIdFrom gefüllt ist, muss dieser Datensatz gelesen werden
             if (Convert.ToInt32(UseNextDocIdFrom) != 0)
             {
                // Reads the shared range of the referenced document type; only one level is
                // followed, so a chain of references is not resolved further.
-               Read(IdCompany, UseNextDocIdFrom, ExHandler.enuExHandling.Throw);
+               Read(IdCompany, UseNextDocIdFrom, ExHandler.enuExHandling.ThrowException);
             }
             iNextId = Convert.ToInt32(NextDocId);
 
@@ -207,7 +207,7 @@ namespace ZenlaVik.Tables
          int iId = 0;
          try
          {
-            Read(IdCompany, IdDocType, ExHandler.enuExHandling.Throw);
+            Read(IdCompany, IdDocType, ExHandler.enuExHandling.ThrowException);
             // Returns 0 when the type keeps its own range or the record could not be read.
             if (Convert.ToInt32(UseNextDocIdFrom) != 0)
             {
@@ -231,13 +231,13 @@ namespace ZenlaVik.Tables
       {
          try
          {
-            Read(IdCompany, IdDocType, ExHandler.enuExHandling.Throw);
+            Read(IdCompany, IdDocType, ExHandler.enuExHandling.ThrowException);
             // wenn UseNextDocIdFrom gefüllt ist, muss dieser Datensatz gelesen werden
             int iDocType;
             if (Convert.ToInt32(UseNextDocIdFrom) != 0)
             {
                iDocType = Convert.ToInt32(UseNextDocIdFrom);
-               Read(IdCompany, iDocType, ExHandler.enuExHandling.Throw);
+               Read(IdCompany, iDocType, ExHandler.enuExHandling.ThrowException);
             }
             else
             {
@@ -274,7 +274,7 @@ namespace ZenlaVik.Tables
          try
          {
             // Checks the company id before querying; the empty argument is passed as it stands.
-            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeCodeBytes, "");
+            DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeByte, "");
             string strSql = @"SELECT * FROM " + Tablename + @" WHERE IdCompany=@IdCompany AND IdDocType=@IdDocType";
             Command.CommandText = strSql;
             AddParameter("@IdCompany", IdCompany);

@@ -78,14 +78,14 @@ namespace ZenlaVik.Tables
 
 					foreach (DataRow _drMovements in _tblMovements.Rows)
 					{
-						if (Articles.Read(_drMovements["IdArticle"].ToString(),ExHandler.enuExHandling.StopRethrow))
+						if (Articles.Read(_drMovements["IdArticle"].ToString(),ExHandler.enuExHandling.ThrowException))
 						{
 
 							if (!Articles.HasAssembly || bStockbookMainArticle)
 							{
 
 								if (_clsStock.Read(Convert.ToInt32(IdCompany), _drMovements["IdArticle"].ToString(), _drMovements["IdStockRoom"],
-								ExHandler.enuExHandling.NoHandling))
+								ExHandler.enuExHandling.IgnoreException))
 								{
 									_clsStock.Edit();
 
@@ -100,7 +100,7 @@ namespace ZenlaVik.Tables
 								{
 									//nƒchsten Lagerplatz suchen!
 									_tblArticleQuery = _clsStock.Query(_drMovements["IdArticle"].ToString(), "",true,
-											ExHandler.enuExHandling.StopRethrow);
+											ExHandler.enuExHandling.ThrowException);
 
 									if (_tblArticleQuery.Rows.Count > 0)
 									{
@@ -108,7 +108,7 @@ namespace ZenlaVik.Tables
 										if (_tblArticleQuery.Select("IdStockroom="+DataHandler.CInt(_drMovements["A_IdStockRoom"]), "").Length > 0)
 										{
 											if (_clsStock.Read(Convert.ToInt32(IdCompany), _drMovements["IdArticle"].ToString(), _drMovements["A_IdStockRoom"],
-												ExHandler.enuExHandling.NoHandling))
+												ExHandler.enuExHandling.IgnoreException))
 											{
 												_clsStock.Edit();
 
@@ -124,7 +124,7 @@ namespace ZenlaVik.Tables
 										else
 										{
 											if (_clsStock.Read(Convert.ToInt32(IdCompany), _drMovements["IdArticle"].ToString(), _tblArticleQuery.Rows[0]["IdStockRoom"],
-												ExHandler.enuExHandling.NoHandling))
+												ExHandler.enuExHandling.IgnoreException))
 											{
 												_clsStock.Edit();
 
@@ -174,7 +174,7 @@ namespace ZenlaVik.Tables
 								if (AssemblyVersion > 0)
 								{
 									DocsMerchandise_Details_AssembliesHeader clsDetailsAssemblyHeader = new DocsMerchandise_Details_AssembliesHeader(_conDb, Transaction);
-									if (clsDetailsAssemblyHeader.Read(AssemblyVersion.ToString(), ExHandler.enuExHandling.NoHandling))
+									if (clsDetailsAssemblyHeader.Read(AssemblyVersion.ToString(), ExHandler.enuExHandling.IgnoreException))
 									{
 										resolvedArticles = clsDetailsAssemblyHeader.ResolveAssembly(true);
 									}
@@ -188,7 +188,7 @@ namespace ZenlaVik.Tables
 									if (DataHandler.CBoolean(resolvedArticle["MustHaveStock"]))
 									{
 										if (_clsStock.Read(Convert.ToInt32(IdCompany), resolvedArticle["IdArticle"].ToString(), _drMovements["IdStockRoom"],
-											ExHandler.enuExHandling.NoHandling))
+											ExHandler.enuExHandling.IgnoreException))
 										{
 											_clsStock.Edit();
 
@@ -202,12 +202,12 @@ namespace ZenlaVik.Tables
 										else
 										{
 											_tblArticleQuery = _clsStock.Query(resolvedArticle["IdArticle"].ToString(), "", true,
-												ExHandler.enuExHandling.StopRethrow);
+												ExHandler.enuExHandling.ThrowException);
 
 											if (_tblArticleQuery.Rows.Count > 0)
 											{
 												if (_clsStock.Read(Convert.ToInt32(IdCompany), resolvedArticle["IdArticle"].ToString(), _tblArticleQuery.Rows[0]["IdStockRoom"],
-													ExHandler.enuExHandling.NoHandling))
+													ExHandler.enuExHandling.IgnoreException))
 												{
 													_clsStock.Edit();
 
@@ -264,7 +264,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 
 			}
 			finally
@@ -301,13 +301,13 @@ namespace ZenlaVik.Tables
 						Articles_Stock _clsStock = new Articles_Stock(_conDb, Transaction);
 						foreach (DataRow _drMovements in _dsMovements.Tables[0].Rows)
 						{
-							if (Articles.Read(_drMovements["IdArticle"].ToString(),ExHandler.enuExHandling.StopRethrow))
+							if (Articles.Read(_drMovements["IdArticle"].ToString(),ExHandler.enuExHandling.ThrowException))
 							{
 								var Quantity = Convert.ToSingle(_drMovements["Quantity"]);
 								if (!Articles.HasAssembly || bStockbookMainArticle)
 								{
 									if (!_clsStock.Read(Convert.ToInt32(IdCompany), _drMovements["IdArticle"].ToString(), _drMovements["IdStockRoom"],
-										ExHandler.enuExHandling.NoHandling))
+										ExHandler.enuExHandling.IgnoreException))
 									{
 										_clsStock.Add();
 										_clsStock.IdCompany = IdCompany;
@@ -336,7 +336,7 @@ namespace ZenlaVik.Tables
 								}
 								else //subarticle stock movements (for non-prios only!)
 								{
-									DataTable assemblyArticles = Articles.Assembly.Query("",ExHandler.enuExHandling.StopRethrow);
+									DataTable assemblyArticles = Articles.Assembly.Query("",ExHandler.enuExHandling.ThrowException);
 									foreach (DataRow assemblyArticle in assemblyArticles.Rows)
 									{
 										float q = 0;
@@ -344,7 +344,7 @@ namespace ZenlaVik.Tables
 										{
 											q = Quantity * DataHandler.CFloat(assemblyArticle["Quantity"]);
 											if (!_clsStock.Read(Convert.ToInt32(IdCompany), assemblyArticle["ArticleId"].ToString(), _drMovements["IdStockRoom"],
-												ExHandler.enuExHandling.NoHandling))
+												ExHandler.enuExHandling.IgnoreException))
 											{
 												_clsStock.Add();
 												_clsStock.IdCompany = IdCompany;
@@ -424,7 +424,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -477,7 +477,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -512,7 +512,7 @@ namespace ZenlaVik.Tables
 					_bTrans=true;
 				}
 
-				Command.CommandText = "UPDATE tblVouchers Set AmountOfPayment=" + DataHandler.CSqlVal(dblAmount, enuPeldaTix.Double) +
+				Command.CommandText = "UPDATE tblVouchers Set AmountOfPayment=" + DataHandler.CSqlVal(dblAmount, enuPeldaTix.TypeDouble) +
 					" WHERE IdCompany=" + IdCompany + " AND IdDocType=" + IdDocType +  " AND IdDoc='" + IdDoc+"'";
 				Command.ExecuteNonQuery();
 
@@ -528,7 +528,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -571,7 +571,7 @@ namespace ZenlaVik.Tables
 
 				if (voucherCount == 1)
 				{
-					sqlAdd = ",AmountOfPayment=" + DataHandler.CSqlVal(dblSumPayment, enuPeldaTix.Double);
+					sqlAdd = ",AmountOfPayment=" + DataHandler.CSqlVal(dblSumPayment, enuPeldaTix.TypeDouble);
 				}
 				
 				sql = "UPDATE tblVouchers SET Remark='" + (sRemark ?? "").Replace("'", "''") + "', TypeOfBooking="+iPaymentType.ToString() +",IdClerk='"+ msUserId + "' ";
@@ -598,7 +598,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -646,7 +646,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.StopRethrow);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -681,7 +681,7 @@ namespace ZenlaVik.Tables
 			}		
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.NoHandling);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 			}
 			finally
 			{
@@ -701,7 +701,7 @@ namespace ZenlaVik.Tables
 				AddCommandParameter("@IdCompany", IdCompany);
 				int iDocCount = Convert.ToInt32(Command.ExecuteScalar());
 				if (iDocCount == 0)
-					this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.EntryNotFound, IdCompany + "|" + IdDoc + "|" + IdDocType, this.Tablename);
+					this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, IdCompany + "|" + IdDoc + "|" + IdDocType, this.Tablename);
 				return true;
 			}
 			catch (Exception ex)
@@ -726,7 +726,7 @@ namespace ZenlaVik.Tables
 				AddCommandParameter("@IdCompany", IdCompany);
 				int iDocCount = Convert.ToInt32(Command.ExecuteScalar());
 				if (iDocCount == 0)
-					this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.EntryNotFound, IdCompany + "|" + IdDoc + "|" + IdDocType, this.Tablename);
+					this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, IdCompany + "|" + IdDoc + "|" + IdDocType, this.Tablename);
 				return true;
 			}
 			catch (Exception ex)

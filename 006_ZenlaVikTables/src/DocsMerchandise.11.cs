@@ -117,7 +117,7 @@ namespace ZenlaVik.Tables
                                 // If the cash account for this rate cannot be read, VAT1 keeps the
                                 // document account. VAT2 still holds the document account either
                                 // way.
-                                if (Accounts.ReadCashAccount(DataHandler.CDouble(oVoucher.VAT1), ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort))
+                                if (Accounts.ReadCashAccount(DataHandler.CDouble(oVoucher.VAT1), ExHandler.enuExHandling.LogException))
                                 {
                                     oVoucher.IdAccountVAT1 = Accounts.ID;
                                 }
@@ -185,7 +185,7 @@ namespace ZenlaVik.Tables
                             oVoucher.DateOfPayment = DateTimeUtilities.AddTimeToDate(DataHandler.CDate(oVoucher.DateOfVoucher));
                             oVoucher.AmountOfPayment = oVoucher.GrossAmount;
                             oVoucher.IdAccountVAT2 = oVoucher.IdAccountVAT1;
-                            if (Accounts.ReadCashAccount(DataHandler.CDouble(oVoucher.VAT1), ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort))
+                            if (Accounts.ReadCashAccount(DataHandler.CDouble(oVoucher.VAT1), ExHandler.enuExHandling.LogException))
                             {
                                 oVoucher.IdAccountVAT1 = Accounts.ID;
                             }
@@ -216,7 +216,7 @@ namespace ZenlaVik.Tables
                 {
                     this.Transaction.Rollback();
                 }
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndFurtherHandling);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowAndThrow);
             }
             finally
             {
@@ -248,7 +248,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return fOut;
             }
@@ -270,7 +270,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return fOut;
             }
@@ -297,7 +297,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -328,7 +328,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -353,7 +353,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -378,7 +378,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -403,7 +403,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -427,7 +427,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -451,7 +451,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndHandlingAbort);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 }
                 return bOut;
             }
@@ -485,7 +485,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
             }
             return iRet;
         }
@@ -521,7 +521,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
             }
             return sRet;
         }
@@ -541,7 +541,7 @@ namespace ZenlaVik.Tables
                 string sVatCountryColumn = "";
                 // Without VAT settings, the plain VAT1 to VAT5 country columns are used and only
                 // one row is evaluated.
-                if (!VAT_Settings.Read(VATSettings.ToString(), ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort))
+                if (!VAT_Settings.Read(VATSettings.ToString(), ExHandler.enuExHandling.LogException))
                 {
                     bVatSettingsExist = false;
                 }
@@ -564,7 +564,7 @@ namespace ZenlaVik.Tables
                 // Access has no CASE expression, so the same choice is built with nested IIf. Both
                 // branches must keep the same mapping: ids 1 to 4 select their own column, and any
                 // other id falls to column 5.
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access) //Access uses the IIF() Function to provide Internal if-statements
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess) //Access uses the IIF() Function to provide Internal if-statements
                 {
                     if (bVatSettingsExist)
                     {
@@ -661,7 +661,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
             }
             return sRet;
         }
@@ -702,7 +702,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorInLogFileAndHandlingAbort);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
             }
             return iRet;
         }
@@ -769,7 +769,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndFurtherHandling);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowAndThrow);
             }
             return sRet;
         }
@@ -828,7 +828,7 @@ namespace ZenlaVik.Tables
                 {
                     this.Transaction.Rollback();
                 }
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ErrorMessageAndFurtherHandling);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowAndThrow);
                 return false;
             }
             finally

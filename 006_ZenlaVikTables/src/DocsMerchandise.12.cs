@@ -16,15 +16,15 @@ namespace ZenlaVik.Tables
                 // treated as an empty id.
                 string sIdOutlook = (idOutlook ?? "").Replace("'", "''");
                 switch (mDatabaseType) { 
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                     // Access and SQL Server restrict the result with TOP 1, MySql and OleDb with
                     // LIMIT 1. Any other database type leaves the command empty.
-                    case DataHandler.SupportedDatabases. _MSSQLServer:
-                    case DataHandler.SupportedDatabases.MSSQLServer:
+                    case DataHandler.SupportedDatabases. SqlServerExpress:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sCmd = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType + " AND IdOutlook='" + sIdOutlook + "'";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.OleDb:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sCmd = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType + " AND IdOutlook='" + sIdOutlook + "' LIMIT 1";
                         break;
                     default:
@@ -43,14 +43,14 @@ namespace ZenlaVik.Tables
                     dr.Close();
                     // Every loaded document ends up with a recipient record: if recipient "1" is
                     // not found, a new one is added.
-                    if (! Recipients.Read("1", ExHandler.enuExHandling.NoRaisingNorHandling)) {
+                    if (! Recipients.Read("1", ExHandler.enuExHandling.IgnoreException)) {
                         Recipients.Add();
                     }
                     return true;
                 }
                 // A missing row goes through the exception handler, so onEx decides whether the
                 // caller sees an exception or just false.
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordMatchesTheSearchCriteria);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
                 return false;
             } catch (Exception ex) {
                 _clsExHandler.HandleException(ex, onEx);
@@ -69,7 +69,7 @@ namespace ZenlaVik.Tables
         public void UpdateStatus(string statusField, bool status) {
             // statusField is put into the SQL verbatim, so it must be a real column name of this
             // table.
-            Command.CommandText = "UPDATE " + Tablename + " SET " + statusField + "=" + CSqlVal(status, enuPeldaTix.Boolean, mDatabaseType) + SqlWhere ;
+            Command.CommandText = "UPDATE " + Tablename + " SET " + statusField + "=" + CSqlVal(status, enuPeldaTix.TypeBoolean, mDatabaseType) + SqlWhere ;
             Command.ExecuteNonQuery();
             // The in-memory field is kept in step with the row just written, so no re-read is
             // needed.
@@ -85,7 +85,7 @@ namespace ZenlaVik.Tables
         /// This overload changes any document by key without touching the loaded record's fields.
         /// </summary>
         public void UpdateStatus(int iIdCompany, int iIdDocType, int iIdDoc, string statusField, bool status) {
-            Command.CommandText = "UPDATE " + Tablename + " SET " + statusField + "=" + CSqlVal(status, enuPeldaTix.Boolean, mDatabaseType) 
+            Command.CommandText = "UPDATE " + Tablename + " SET " + statusField + "=" + CSqlVal(status, enuPeldaTix.TypeBoolean, mDatabaseType) 
                 + " WHERE IdCompany=" + iIdCompany + " AND IdDocType=" + iIdDocType + " AND IdDoc=" + iIdDoc;
             Command.ExecuteNonQuery();
             if (statusField == "CompletelyProcessed") { 
@@ -110,7 +110,7 @@ namespace ZenlaVik.Tables
             // UPDATE is issued.
             if (f > 0) {
                 switch (mDatabaseType) {
-                    case DataHandler.SupportedDatabases.Access :
+                    case DataHandler.SupportedDatabases.MSAccess :
                         DataTable dtbl = new DataTable("Data");
                         DataSet ds = new DataSet();
 
@@ -140,9 +140,9 @@ namespace ZenlaVik.Tables
                                 // then it is set to its full quantity, so closing the document
                                 // marks such lines as fully delivered.
                                 if (CDouble(dtbl.Rows[i]["QDelivered"]) > 0) { 
-                                    s += CSqlVal(CDouble(dtbl.Rows[i]["QDelivered"]), enuPeldaTix.Float, mDatabaseType);
+                                    s += CSqlVal(CDouble(dtbl.Rows[i]["QDelivered"]), enuPeldaTix.TypeDouble, mDatabaseType);
                                 } else {
-                                    s += CSqlVal(CDouble(dtbl.Rows[i]["Quantity"]), enuPeldaTix.Float, mDatabaseType);
+                                    s += CSqlVal(CDouble(dtbl.Rows[i]["Quantity"]), enuPeldaTix.TypeDouble, mDatabaseType);
                                 }
                                 // SqlWhere limits the update to the current document, and Line
                                 // picks the one row within it.
@@ -197,15 +197,15 @@ namespace ZenlaVik.Tables
                 string sCmd = "SELECT DISTINCT D.IdCompany,D.IdDocType,D.IdDoc,D.IdDocSpecification,D.DocDate,T.DocText,D.CompletelyProcessed,S.Description, ";
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // When a detail line carries no own source (0), the document header's
                         // source is taken instead; this covers documents linked per line as well
                         // as per header.
                         sCmd += "IIF(P.SourceIdDoc=0,D.SourceIdDoc,P.SourceIdDoc) AS SourceIdDoc, IIF(P.SourceIdDocType=0,D.SourceIdDocType,P.SourceIdDocType) AS SourceIdDocType, IIF(P.SourceIdCompany=0,D.SourceIdCompany,P.SourceIdCompany) AS SourceIdCompany ";
                         break;
-                    case DataHandler.SupportedDatabases. _MSSQLServer:
-                    case DataHandler.SupportedDatabases.OleDb:
-                    case DataHandler.SupportedDatabases.MSSQLServer:
+                    case DataHandler.SupportedDatabases. SqlServerExpress:
+                    case DataHandler.SupportedDatabases.MariaDB:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     case DataHandler.SupportedDatabases.MySql:
                         sCmd += "CASE WHEN P.SourceIdDoc=0 THEN D.SourceIdDoc ELSE P.SourceIdDoc END AS SourceIdDoc, CASE WHEN P.SourceIdDocType=0 THEN D.SourceIdDocType ELSE P.SourceIdDocType END AS SourceIdDocType, CASE WHEN P.SourceIdCompany=0 THEN D.SourceIdCompany ELSE P.SourceIdCompany END AS SourceIdCompany ";
                         break;
@@ -225,7 +225,7 @@ namespace ZenlaVik.Tables
             catch (Exception ex)
             {
                 // Errors are swallowed and null is returned, so callers must check for null.
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return null;                
             }
         }
@@ -245,7 +245,7 @@ namespace ZenlaVik.Tables
                 string sCmd = "SELECT DISTINCT D.IdCompany,D.IdDocType,D.IdDoc,D.IdDocSpecification, ";
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         sCmd += "IIF(P.SourceIdDoc=0,D.SourceIdDoc,P.SourceIdDoc) AS SourceIdDoc, IIF(P.SourceIdDocType=0,D.SourceIdDocType,P.SourceIdDocType) AS SourceIdDocType, IIF(P.SourceIdCompany=0,D.SourceIdCompany,P.SourceIdCompany) AS SourceIdCompany, ";
                         // The source document's text, date and status are pulled by subqueries on
                         // the source key resolved the same way, line source first, then header
@@ -261,9 +261,9 @@ namespace ZenlaVik.Tables
                                                                 "AND IdDocType = IIF(P.SourceIdDocType=0,D.SourceIdDocType,P.SourceIdDocType) " +
                                                                 "AND IdCompany = IIF(P.SourceIdCompany=0,D.SourceIdCompany,P.SourceIdCompany)) AS SourceCompletelyProcessed ";
                         break;
-                    case DataHandler.SupportedDatabases.MSSQLServer:
-                    case DataHandler.SupportedDatabases. _MSSQLServer:
-                    case DataHandler.SupportedDatabases.OleDb:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases. SqlServerExpress:
+                    case DataHandler.SupportedDatabases.MariaDB:
                     case DataHandler.SupportedDatabases.MySql:
                         sCmd += "CASE WHEN P.SourceIdDoc=0 THEN D.SourceIdDoc ELSE P.SourceIdDoc END AS SourceIdDoc, CASE WHEN P.SourceIdDocType=0 THEN D.SourceIdDocType ELSE P.SourceIdDocType END AS SourceIdDocType, CASE WHEN P.SourceIdCompany=0 THEN D.SourceIdCompany ELSE P.SourceIdCompany END AS SourceIdCompany, ";
                         sCmd += "(SELECT DocText FROM tblDocs_Types WHERE ID = CASE WHEN P.SourceIdDocType = 0 THEN D.SourceIdDocType ELSE P.SourceIdDocType END) AS SourceDocText, ";
@@ -291,7 +291,7 @@ namespace ZenlaVik.Tables
                 return ds.Tables[0];
             }
             catch (Exception ex) {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return null;                
             }
         }
@@ -318,7 +318,7 @@ namespace ZenlaVik.Tables
                 return ds.Tables[0];
             }
             catch (Exception ex) {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return null;                
             }
         }
@@ -336,7 +336,7 @@ namespace ZenlaVik.Tables
                 // aborts the save before any write.
                 if ((int)IdDocType == cDocTypeInvoice || (int)IdDocType == cDocTypeCreditAdvice)
                 {
-                    Accounts.Exists(CString(IdAccount), ExHandler.enuExHandling.Raise);
+                    Accounts.Exists(CString(IdAccount), ExHandler.enuExHandling.ThrowException);
                 }
                 // The rebate is stored with its sign negated on every save.
                 AdditionalRebat = NegateValue(AdditionalRebat);
@@ -345,7 +345,7 @@ namespace ZenlaVik.Tables
                 // day of that week, after the week has been checked.
                 if (HasDateOfDelivery && !HasFixDateOfDelivery)
                 {
-                    CheckWeek(DeliveryYear, DeliveryWeek, ExHandler.enuExHandling.Handle, "DeliveryWeek");
+                    CheckWeek(DeliveryYear, DeliveryWeek, ExHandler.enuExHandling.ShowErrorMessage, "DeliveryWeek");
                     DeliveryDate = DateTimeUtilities.FirstDayOfWeek(Convert.ToInt32(DeliveryYear), Convert.ToInt32(DeliveryWeek));
                 }
                 if (Transaction == null)
@@ -402,7 +402,7 @@ namespace ZenlaVik.Tables
                     Transaction.Rollback();
                 }
                 // The error is raised again after the rollback, so callers see a failed save.
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Raise);                
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);                
             }
             finally
             {
@@ -499,7 +499,7 @@ namespace ZenlaVik.Tables
 
                         // Each pass reads the current source and moves to its own source; the loop
                         // stops at a document with no source or when a read fails.
-                        while (BwdDocs.Read(sIdDoc, sIdDocType, sIdCompany, ExHandler.enuExHandling.NoRaisingNorHandling) ) { 
+                        while (BwdDocs.Read(sIdDoc, sIdDocType, sIdCompany, ExHandler.enuExHandling.IgnoreException) ) { 
                             if (CInt(BwdDocs.SourceIdDoc) > 0) {
                                 sIdDocType = BwdDocs.SourceIdDocType.ToString();
                                 sIdDoc = BwdDocs.SourceIdDoc.ToString() ;
@@ -624,7 +624,7 @@ namespace ZenlaVik.Tables
         }
         catch (Exception ex) {
             // Errors are ignored and whatever was found so far is reported.
-            _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+            _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
         }
         return bNewRecordsFound;
     }

@@ -42,7 +42,7 @@ namespace ZenlaVik.Tables
                 for (int i = 0; i < mdtblHistory.Rows.Count; i++)
                 {
                     //Nicht immer informationen über SourceIdDoc geschrieben werden da auslesen des Wertes sehr aufreaubend.
-                    if (!bOnlyDocText && DataHandler.CInt(mdtblHistory.Rows[i]["SourceIdDoc"])==0 && clsDocs.Read(mdtblHistory.Rows[i]["IdDoc"].ToString(), mdtblHistory.Rows[i]["IdDocType"].ToString(), mdtblHistory.Rows[i]["IdCompany"].ToString(), ExHandler.enuExHandling.CustomHandling))
+                    if (!bOnlyDocText && DataHandler.CInt(mdtblHistory.Rows[i]["SourceIdDoc"])==0 && clsDocs.Read(mdtblHistory.Rows[i]["IdDoc"].ToString(), mdtblHistory.Rows[i]["IdDocType"].ToString(), mdtblHistory.Rows[i]["IdCompany"].ToString(), ExHandler.enuExHandling.IgnoreException))
                     {
 
                         // The direct source is taken only if that document is already a row of the
@@ -96,7 +96,7 @@ namespace ZenlaVik.Tables
             {
                 // Errors are reported and not rethrown. Rows processed before the failure keep
                 // their changes.
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.CustomAfterFormShow);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 
             }
 
@@ -148,7 +148,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.CustomAfterFormShow);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 
             }
             return boolAdded;
@@ -239,7 +239,7 @@ namespace ZenlaVik.Tables
                             // Articles is a shared reader. Reading a component below replaces the
                             // current article, so IsLoanArticle and SalesMeasure always belong to
                             // the row being added.
-                            if (Articles.Read(idArticle, ExHandler.enuExHandling.CustomHandling))
+                            if (Articles.Read(idArticle, ExHandler.enuExHandling.IgnoreException))
                             {
                                 if (Articles.IsLoanArticle)
                                 {
@@ -250,7 +250,7 @@ namespace ZenlaVik.Tables
                                 // used instead of a stored version.
                                 if (assemblyVersion != "0")
                                 {
-                                    if (AssemblyHeaders.Read(assemblyVersion, ExHandler.enuExHandling.CustomHandling))
+                                    if (AssemblyHeaders.Read(assemblyVersion, ExHandler.enuExHandling.IgnoreException))
                                     {
                                         dtblassemblydetails = AssemblyHeaders.ResolveAssembly(true);
                                     }
@@ -298,7 +298,7 @@ namespace ZenlaVik.Tables
                                  }
                                 else
                                 {
-                                    if (AssemblyHeaders.Read(assemblyVersion, ExHandler.enuExHandling.CustomHandling))
+                                    if (AssemblyHeaders.Read(assemblyVersion, ExHandler.enuExHandling.IgnoreException))
                                     {
                                         dtblassemblydetails = AssemblyHeaders.ResolveAssembly(true);
 

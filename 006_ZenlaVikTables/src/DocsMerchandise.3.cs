@@ -27,7 +27,7 @@ namespace ZenlaVik.Tables
             string sQuery = "SELECT *, SumPosInclVat_Final + TollTaxesBonusValue AS SumPosInclVat_FinalTTB, ";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     sQuery += " IIF(SumPos_Final=0 OR SumVat_Final=0, 0, ROUND(((SumVat_Final + SumPos_Final) / SumPos_Final) - 1, 2)) AS VatPercent ";
                     break;
                 default:
@@ -40,7 +40,7 @@ namespace ZenlaVik.Tables
             sQuery += " FROM (SELECT O.IdCompany, O.IdDocType, O.DocText, O.IdDoc, O.SourceId,  O.IdDocSpecification, IdClerk, IdRepresentative, PartInvoiceSumFromPayments, SourceIdDocType, SourceIdDoc, VatSetting, PosCount, SumPos, SumVat, SumPosInclVat, IdAdress, CompanyName1, CompanyName2, Street, Zip, City, IdCountry, Country, DocDate, LastUser, LastUpdated, HasInvoice, SentAsMail, Subject, Ordertext, SumNetPayment, SumPayment, PartInvoiceCount, PartInvoiceFromRelationCount, SumPos_PartInvoice_tmp AS SumPos_PartInvoice, VatValue_PartInvoice_tmp AS VatValue_PartInvoice,SumPosInclVat_PartInvoice_tmp AS SumPosInclVat_PartInvoice, SumPayment_PartInvoice_tmp, SumNetPayment_PartInvoice_tmp, VatCount, Vat0Count, SumPosVat0, VatValue0, Vat1Count, SumPosVat1, VatValue1, Vat2Count, SumPosVat2, VatValue2, Vat3Count, SumPosVat3, VatValue3, Vat4Count, SumPosVat4, VatValue4, Vat5Count, SumPosVat5, VatValue5, UseVatCount1, CompletelyProcessed, VoucherGenerated, PrintoutOk, DeliveryYear, DeliveryWeek, DeliveryDate, FreeStatus1, FreeStatus2, FreeStatus3, XMLExported, YEAR(DocDate) AS DocDate_Year, MONTH(DocDate) AS DocDate_Month, Toll, StreetTaxes, PaymentBonus,";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // For invoices (type 30), partial invoices already billed are subtracted.
                     // PartInvoiceSumFromPayments = 0 subtracts the position sums of the partial
                     // invoices. Otherwise their voucher payments are subtracted, and for the VAT
@@ -73,7 +73,7 @@ namespace ZenlaVik.Tables
             {
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // AttachmentCount is only a 0/1 flag meaning "has at least one
                         // attachment". It is not a count.
                         sQuery += ", IIF((SELECT COUNT(IdAuto) FROM tblFileAttachments AS FA WHERE FA.SourceTable='tblDocs' AND FA.SourceField='IdDoc|IdDocType|IdCompany' AND FA.SourceId=O.SourceId)=0,0,1) AS AttachmentCount, ";
@@ -83,15 +83,15 @@ namespace ZenlaVik.Tables
                         sQuery += "IIF(O.IdDocSpecification = 0, O.DocText, (SELECT Description FROM tblDocs_Specifications AS S WHERE S.ID = O.IdDocSpecification)) AS DocSpecification, ";
                         sQuery += "IIF(O.SourceIdDoc = 0, NULL, O.SourceIdDoc) AS SourceIdDocText, IIF(O.SourceIdDoc = 0, NULL, (SELECT DocText FROM tblDocs_Types AS T WHERE T.ID = O.SourceIdDocType)) AS SourceIdDocTypeText ";
                         break;
-                    case DataHandler.SupportedDatabases.MsSql:
-                    case DataHandler.SupportedDatabases.SqLite:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.SqlServerExpress:
                         sQuery += ", CASE WHEN (SELECT COUNT(IdAuto) FROM tblFileAttachments AS FA WHERE FA.SourceTable='tblDocs' AND FA.SourceField='IdDoc|IdDocType|IdCompany' AND FA.SourceId=O.SourceId)=0 THEN 0 ELSE 1 END AS AttachmentCount, ";
                         sQuery += "CASE WHEN (O.IdDocType=" + cDocTypeInvoice + " AND O.CompletelyProcessed=1) THEN 1 ELSE 0 END AS InvoiceCompleteCount, CASE WHEN (O.IdDocType IN (" + cDocTypeOrder + "," + cDocTypeOrderService + ") AND O.HasInvoice=1) THEN 1 ELSE 0 END AS HasInvoiceCount, ";
                         sQuery += "CASE WHEN O.IdDocSpecification = 0 THEN O.DocText ELSE (SELECT Description FROM tblDocs_Specifications AS S WHERE S.ID = O.IdDocSpecification) END AS DocSpecification, ";
                         sQuery += "CASE WHEN O.SourceIdDoc = 0 THEN NULL ELSE O.SourceIdDoc END AS SourceIdDocText, CASE WHEN O.SourceIdDoc = 0 THEN NULL ELSE (SELECT DocText FROM tblDocs_Types AS T WHERE T.ID = O.SourceIdDocType) END AS SourceIdDocTypeText ";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.PostgreSql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         // MySql and PostgreSql get an explicit integer cast so the flag columns
                         // come back as integers.
                         sQuery += ", CAST(CASE WHEN (SELECT COUNT(IdAuto) FROM tblFileAttachments AS FA WHERE FA.SourceTable='tblDocs' AND FA.SourceField='IdDoc|IdDocType|IdCompany' AND FA.SourceId=O.SourceId)=0 THEN 0 ELSE 1 END AS signed integer) AS AttachmentCount, ";
@@ -104,15 +104,15 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
-                    case DataHandler.SupportedDatabases.MsSql:
-                    case DataHandler.SupportedDatabases.SqLite:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.SqlServerExpress:
                         // TOP 1 and LIMIT 1 keep these subqueries from failing when several
                         // employees share a shortcut.
                         sQuery += "(SELECT TOP 1 RTRIM(Forename) + ' ' + RTRIM(Surname) FROM tblEmployees WHERE Shortcut = O.LastUser) AS LastUserName, (SELECT TOP 1 RTRIM(Forename) + ' ' + RTRIM(Surname) FROM tblEmployees WHERE ID = O.IdClerk) AS ClerkName";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.PostgreSql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sQuery += "(SELECT CONCAT(RTRIM(Forename), ' ', RTRIM(Surname)) FROM tblEmployees WHERE Shortcut = O.LastUser LIMIT 1) AS LastUserName, (SELECT CONCAT(RTRIM(Forename), ' ', RTRIM(Surname)) FROM tblEmployees WHERE ID = O.IdClerk LIMIT 1) AS ClerkName";
                         break;
                 }
@@ -128,7 +128,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // When relation-based partial invoices exist (PartInvoiceFromRelationCount >
                     // 0), their summed tmp2 values replace the source-link values from tmp1. The
                     // two sources are never added together.
@@ -157,7 +157,7 @@ namespace ZenlaVik.Tables
                                                 + "Select J.*,";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     sQuery += "IIF(VATID_PartInvoice2=1,VAT1,IIF(VATID_PartInvoice2=2,VAT2,IIF(VATID_PartInvoice2=3,VAT3,IIF(VATID_PartInvoice2=4,VAT4,VAT5)))) AS VATPercent_PartInvoice2 ";
                     break;
                 default:
@@ -168,7 +168,7 @@ namespace ZenlaVik.Tables
                                                 + "SELECT S.IdCompany, S.IdDocType, S.DocText, S.IdDoc, S.SourceId, S.IdDocSpecification, S.IdClerk, S.IdRepresentative, S.PartInvoiceSumFromPayments, S.SourceIdDocType, S.SourceIdDoc, S.VatSetting, S.PosCount, S.SumPos, S.SumVat, S.SumPosInclVat, S.IdAdress, S.CompanyName1, S.CompanyName2, S.Street, S.Zip, S.City, S.IdCountry, S.Country, S.DocDate, S.LastUser, S.LastUpdated, S.HasInvoice, S.SentAsMail, S.Subject, S.Ordertext, S.SumNetPayment, S.SumPayment, S.VatCount,Vat0Count, SumPosVat0, VatValue0, Vat1Count, SumPosVat1, VatValue1, Vat2Count, SumPosVat2, VatValue2, Vat3Count, SumPosVat3, VatValue3, Vat4Count, SumPosVat4, VatValue4, Vat5Count, SumPosVat5, VatValue5, UseVatCount1, S.PartInvoiceCount, S.PartInvoiceFromRelationCount, SumPos_PartInvoice1_tmp AS SumPos_PartInvoice_tmp1, VatValue_PartInvoice1_tmp AS VatValue_PartInvoice_tmp1, SumPosInclVat_PartInvoice1_tmp AS SumPosInclVat_PartInvoice_tmp1, SumNetPayment_PartInvoice1, SumPayment_PartInvoice1, I.IdDoc AS IdDoc_PartInvoice2, I.IdDocType AS IdDocType_PartInvoice2, I.IdDocSpecification AS IdDocSpecification_PartInvoice2, I.Vat1 AS VatSetting_PartInvoice2, S.CompletelyProcessed, S.VoucherGenerated, S.PrintoutOk, S.DeliveryYear, S.DeliveryWeek, S.DeliveryDate, S.FreeStatus1, S.FreeStatus2, S.FreeStatus3, S.XMLExported, S.Toll, S.StreetTaxes, S.PaymentBonus,";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     sQuery += "IIF(I.IdDocType IN (30,35,45), (Select SUM((AmountOfPayment / (100 + VAT1)) * 100) FROM tblVouchers AS V WHERE V.IdDoc = CStr(I.IdDoc) AND V.IdCompany = I.IdCompany AND V.IdDocType = I.IdDocType),0) AS SumNetPayment_PartInvoice2, "
                         + "IIF(I.IdDocType IN (30,35,45), (Select SUM(AmountOfPayment) FROM tblVouchers AS V WHERE V.IdDoc = CStr(I.IdDoc) AND V.IdCompany = I.IdCompany AND V.IdDocType = I.IdDocType),0) AS SumPayment_PartInvoice2, ";
 
@@ -190,14 +190,14 @@ namespace ZenlaVik.Tables
             sQuery += " FROM ((((" + Environment.NewLine + Environment.NewLine; //Products
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // The extraction that turns TargetId into IdDoc_PartInvoiceRel differs per
                     // engine because LastEntry differs per engine. Change the LastEntry expression
                     // and the substring expression together.
                     sQuery += "SELECT R.*, CLng(IIF(LastEntry=0,0, Mid(TargetId,TextLen + 1, LastEntry))) AS IdDoc_PartInvoiceRel ";
                     break;
-                case DataHandler.SupportedDatabases.MsSql:
-                case DataHandler.SupportedDatabases.SqLite:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.SqlServerExpress:
                     // Takes TextLen2 - TextLen - LastEntry characters after the prefix, so
                     // everything between the prefix and the last '|'. Example: TextLen 5, TargetId
                     // length 12, last '|' 3 from the end gives 12 - 5 - 3 = 4 characters.
@@ -215,14 +215,14 @@ namespace ZenlaVik.Tables
             sQuery += " FROM (SELECT Q.*, R.TargetId, ";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // Access computes LastEntry as the position of the first '|' after the first
                     // TextLen characters, minus one, so it is the length of the id text that
                     // follows that prefix; 0 when there is no '|' after the prefix or no TargetId.
                     sQuery += "IIF(TargetId IS NOT NULL, Instr(Mid(TargetId, TextLen + 1, LEN(TargetId)-TextLen), '|') - 1,0) AS LastEntry, IIF(TargetId IS NOT NULL, LEN(TargetId),0) AS TextLen2 ";
                     break;
-                case DataHandler.SupportedDatabases.MsSql:
-                case DataHandler.SupportedDatabases.SqLite:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.SqlServerExpress:
                     // On MsSql and SqLite LastEntry is the position of the last '|' counted from
                     // the end of TargetId, for example 3 for a TargetId ending in "|12". It is
                     // then used as an offset from the end, not as a length.
@@ -245,7 +245,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // Voucher payments are summed for linked documents of types 30, 35 and 45. For
                     // all other types the result is 0.
                     sQuery += "IIF(W.IdDocType_PartInvoice1 IN (30,35,45), (Select SUM((AmountOfPayment / (100 + VAT1)) * 100) FROM tblVouchers AS V WHERE V.IdDoc = CStr(W.IdDoc_PartInvoice1) AND V.IdCompany = W.IdCompany AND V.IdDocType = W.IdDocType_PartInvoice1),0) AS SumNetPayment_PartInvoice1_tmp, "
@@ -269,7 +269,7 @@ namespace ZenlaVik.Tables
                 + "SELECT VS2.*,";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     sQuery += "IIF(VATID_PartInvoice1=1,VAT1,IIF(VATID_PartInvoice1=2,VAT2,IIF(VATID_PartInvoice1=3,VAT3,IIF(VATID_PartInvoice1=4,VAT4,VAT5)))) AS VATPercent_PartInvoice1 ";
                     break;
                 default:
@@ -283,7 +283,7 @@ namespace ZenlaVik.Tables
                                         + "H.CompletelyProcessed, H.VoucherGenerated, H.PrintoutOk, H.DeliveryYear, H.DeliveryWeek, H.DeliveryDate, H.FreeStatus1, H.FreeStatus2, H.FreeStatus3, H.XMLExported, ";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // Partial-invoice positions count only for specifications 3010 and 3011.
                     // Credit positions of type 'G' are negated. When DocsShowRebatInPiecePrice is
                     // set, the piece price is taken as it is. Otherwise both percentage surcharges
@@ -316,7 +316,7 @@ namespace ZenlaVik.Tables
                 "Vat0Count, SumPosVat0, VatValue0, Vat1Count, SumPosVat1, VatValue1, Vat2Count, SumPosVat2, VatValue2, Vat3Count, SumPosVat3, VatValue3, Vat4Count, SumPosVat4, VatValue4, Vat5Count, SumPosVat5, VatValue5, ";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // UseVatCount1 is the lowest VAT slot that has at least one position, or 6
                     // when the document has no positions in any slot.
                     sQuery += "IIF(Vat0Count>0,0,IIF(Vat1Count>0,1,IIF(Vat2Count>0,2,IIF(Vat3Count>0,3,IIF(Vat4Count>0,4,IIF(Vat5Count>0,5,6)))))) AS UseVatCount1 ";
@@ -332,7 +332,7 @@ namespace ZenlaVik.Tables
                                                  + "SELECT G.IdCompany, G.IdDocType, G.DocText, G.IdDoc, G.SourceId, G.TextLen, G.IdClerk, G.IdRepresentative, G.IdDocSpecification, G.PartInvoiceSumFromPayments, G.SourceIdDocType, G.SourceIdDoc, G.VatSetting, COUNT(IdVat) AS PosCount, ROUND(SUM(SumPos),2) AS SumPos_tmp, ROUND(SUM(VATValue),2) AS SumVat, ROUND(SUM(SumPosInclVat),2) AS SumPosInclVat_tmp, IdAdress, CompanyName1, CompanyName2, Street, Zip, City, IdCountry, Country, DocDate, LastUser, LastUpdated, HasInvoice, SentAsMail, Subject, Ordertext, ";
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // Net payment takes the VAT out of each voucher amount: AmountOfPayment / (100
                     // + VAT1) * 100. Example: 107.70 at VAT1 7.7 gives 100.00. Access compares the
                     // text IdDoc in vouchers, so the id is converted with CStr first.

@@ -37,7 +37,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // SourceId is the composite key written as "company|doctype|doc". It must
                     // match tblRelations.SourceId exactly for the part-invoice count to work.
                     // TextLen is the length of the prefix before IdDoc. For example, company 1,
@@ -45,13 +45,13 @@ namespace ZenlaVik.Tables
                     SourceIdFragment = "CStr(D.IdCompany) + '|' + CStr(D.IdDocType) + '|' + CStr(D.IdDoc) AS SourceId";
                     TextLenFragment = "LEN(CStr(D.IdCompany) + '|' + CStr(D.IdDocType) + '|') AS TextLen";
                     break;
-                case DataHandler.SupportedDatabases.Sql:
-                case DataHandler.SupportedDatabases.Compact:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                     SourceIdFragment = "CONVERT(varchar,D.IdCompany) + '|' + CONVERT(varchar,D.IdDocType) + '|' + CONVERT(varchar,D.IdDoc) AS SourceId";
                     TextLenFragment = "LEN(CONVERT(varchar,D.IdCompany) + '|' + CONVERT(varchar,D.IdDocType) + '|') AS TextLen";
                     break;
                 case DataHandler.SupportedDatabases.MySql:
-                case DataHandler.SupportedDatabases.Odbc:
+                case DataHandler.SupportedDatabases.MariaDB:
                     SourceIdFragment = "CONCAT(CAST(D.IdCompany AS char), '|', CAST(D.IdDocType AS char), '|', CAST(D.IdDoc AS char)) AS SourceId";
                     TextLenFragment = "LENGTH(CONCAT(CAST(D.IdCompany AS char), '|', CAST(D.IdDocType AS char), '|')) AS TextLen";
                     break;
@@ -81,7 +81,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // A VATID outside 1 to 5, including a null one from the LEFT JOIN on
                     // tblVAT_Settings, yields a VATPercent of 0, so that position carries no VAT.
                     sSql = sSql +
@@ -123,7 +123,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // VATID turns the position's VAT slot (IdVAT) into the slot configured in
                     // tblVAT_Settings for this document. Any IdVAT other than 1 to 4 falls through
                     // to VATSetting5.
@@ -143,9 +143,9 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
-                case DataHandler.SupportedDatabases.Sql:
-                case DataHandler.SupportedDatabases.Compact:
+                case DataHandler.SupportedDatabases.MSAccess:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                     // SQL Server does not allow ORDER BY inside a derived table unless TOP is
                     // present. TOP 100 PERCENT lets the caller's ORDER BY stay in the innermost
                     // select for Access, Sql and Compact. MySql and Odbc take no TOP keyword.
@@ -167,7 +167,7 @@ namespace ZenlaVik.Tables
 
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Access:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // Access stores true as -1, so the rebate-in-piece-price flag is tested
                     // against -1 here and against 1 in the other branch.
                     sSql = sSql + "IIF(IIF(IdDeliveryAdress Is Null,'',IdDeliveryAdress)='',IdCountry,IdDeliveryCountry) AS IdCountry_tmp, " +
@@ -282,7 +282,7 @@ namespace ZenlaVik.Tables
 
             // If the document's VAT setting cannot be read, the rates are taken straight from the
             // joined country row instead of through the configured slot mapping.
-            if (!VAT_Settings.Read(VATSettings.ToString(), SDExHandling.ReturnNull))
+            if (!VAT_Settings.Read(VATSettings.ToString(), SDExHandling.IgnoreException))
             {
                 showVatActive = false;
             }
@@ -296,7 +296,7 @@ namespace ZenlaVik.Tables
                 showVAT = false;
                 // Liefertext ist vorhanden, dann ist zu prüfen, ob Firmenland dem Lieferland entspricht.
                 sCountrySource = SDDataHandler.IsNullCondition("tblDocs.IdDeliveryCountry", "0", mDatabaseType);
-                if (Companies.Read(IdCompany.ToString(), SDExHandling.ReturnNull) && 
+                if (Companies.Read(IdCompany.ToString(), SDExHandling.IgnoreException) && 
                     SDDataHandler.CInt(Companies.IdCountry) == SDDataHandler.CInt(IdCountry))
                 {
                     // Land der Firma und des Lieferlands sind gleich, die Standard MwSt. gilt.
@@ -306,7 +306,7 @@ namespace ZenlaVik.Tables
             }
 
             string sVatWhere = "";
-            if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+            if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
             {
                 if (showVatActive)
                 {
@@ -370,7 +370,7 @@ namespace ZenlaVik.Tables
             if (showVatActive)
             {
                 sPosTypeFragment += "SELECT Round(";
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sPosTypeFragment += "IIF(tblDocs_Details.PosType='G', -1, 1) * ";
                 }
@@ -382,7 +382,7 @@ namespace ZenlaVik.Tables
             else
             {
                 sPosTypeFragment = "SELECT SUM(";
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sPosTypeFragment += "IIF(tblDocs_Details.PosType='G', -1, 1) * ";
                 }
@@ -645,7 +645,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, SDExHandling.ReturnDefaultValue);
+                _clsExHandler.HandleException(ex, SDExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -683,7 +683,7 @@ namespace ZenlaVik.Tables
                 {
                     // On failure, three zero sums are returned rather than an exception being
                     // thrown.
-                    _clsExHandler.HandleException(ex, SDExHandling.ReturnDefaultValue);
+                    _clsExHandler.HandleException(ex, SDExHandling.IgnoreException);
                     return new double[3];
                 }
             }

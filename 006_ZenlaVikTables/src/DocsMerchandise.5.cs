@@ -128,7 +128,7 @@ namespace ZenlaVik.Tables {
 				// On any failure the caller gets three zeros (net, gross, VAT) instead of an
 				// exception, after the handler has logged the SQL.
 				dblAmounts = new double[3];
-				_clsExHandler.HandleException(exc, enuExHandling.ProduceExecptionWithSQLQuery);
+				_clsExHandler.HandleException(exc, enuExHandling.LogException);
 				return dblAmounts;
 			}
 		}
@@ -148,11 +148,11 @@ namespace ZenlaVik.Tables {
 					// stays the same in every dialect.
 					SqlStmt += "Round(IIF(IdDocType = 35, -1.0, (IIF(IdDocSpecification IN (3010, 3011), (IIF(IncludedInvoice = 1, 0, (IIF(MainInvoice = 1, 1.0, -1.0)))), 1.0))) * SumNet, " + iDocSumDigits.ToString() + ") AS CorrectedSumNet ";
 					break;
-				case SupportedDatabases.Mssql:
-				case SupportedDatabases.MssqlCe:
-				case SupportedDatabases.MysqlOdbc:
-				case SupportedDatabases.QuickBooksOdbc:
-				case SupportedDatabases.Odbc:
+				case SupportedDatabases.MicrosoftSqlServer:
+				case SupportedDatabases.MySqlOdbc:
+				case SupportedDatabases.MySql:
+				case SupportedDatabases.SqlServerExpress:
+				case SupportedDatabases.MariaDB:
 					SqlStmt += "Round(CASE When IdDocType = 35 Then -1.0 ELSE (CASE WHEN IdDocSpecification IN (3010, 3011) THEN (CASE WHEN IncludedInvoice = 1 THEN 0 ELSE (CASE WHEN MainInvoice = 1 THEN 1.0 ELSE -1.0 END) END) ELSE 1.0 END) END * SumNet, " + iDocSumDigits.ToString() + ") AS CorrectedSumNet ";
 					break;
 			}
@@ -167,17 +167,17 @@ namespace ZenlaVik.Tables {
 					// additional rebate is applied last.
 					SqlStmt += "SUM(((IIF(IIF(T.DocsShowRebatInPiecePrice IS NULL, 0, T.DocsShowRebatInPiecePrice) = 1 , (D.Quantity * Round(D.PiecePrice, " + iDocSumDigits.ToString() + ")), (D.Quantity * Round(((D.PiecePrice * (100 + D.PlusMinusPercent) / 100) * (100 + D.PlusMinusPercent2) / 100), " + iDocSumDigits.ToString() + ")))) * (IIF(D.PosType = 'G', -1 , 1 ))) * ((100 + T.AdditionalRebat) / 100)) AS SumNet ";
 					break;
-				case SupportedDatabases.Mssql:
-				case SupportedDatabases.QuickBooksOdbc:
+				case SupportedDatabases.MicrosoftSqlServer:
+				case SupportedDatabases.SqlServerExpress:
 					// When DocsShowRebatInPiecePrice holds a value other than 0 or 1, the CASE
 					// yields NULL and SUM skips that line.
 					SqlStmt += "SUM(((CASE ISNull(T.DocsShowRebatInPiecePrice, 0) WHEN 1 THEN (D.Quantity * Round(D .PiecePrice, " +
 					iDocSumDigits.ToString() + ")) WHEN 0 THEN (D.Quantity * Round(((D.PiecePrice * (100 + D.PlusMinusPercent) / 100) * (100 + D.PlusMinusPercent2) / 100), " +
 						iDocSumDigits.ToString() + ")) END) * (CASE D.PosType WHEN 'G' THEN - 1 ELSE 1 END)) * ((100 + T.AdditionalRebat) / 100)) AS SumNet ";
 					break;
-				case SupportedDatabases.MysqlOdbc:
-				case SupportedDatabases.MssqlCe:
-				case SupportedDatabases.Odbc:
+				case SupportedDatabases.MySql:
+				case SupportedDatabases.MySqlOdbc:
+				case SupportedDatabases.MariaDB:
 					SqlStmt += "SUM(((CASE IFNull(T.DocsShowRebatInPiecePrice, 0) WHEN 1 THEN (D.Quantity * Round(D .PiecePrice, " + iDocSumDigits.ToString() + ")) WHEN 0 THEN (D.Quantity * Round(((D.PiecePrice * (100 + D.PlusMinusPercent) / 100) * (100 + D.PlusMinusPercent2) / 100), "
 						+ iDocSumDigits.ToString() + ")) END) * (CASE D.PosType WHEN 'G' THEN - 1 ELSE 1 END)) * ((100 + T.AdditionalRebat) / 100)) AS SumNet ";
 					break;
@@ -220,7 +220,7 @@ namespace ZenlaVik.Tables {
 					SqlFieldList = "(SELECT " + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + " + ', ' + ";
 					SqlFieldList += SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType) + " From tblEmployees AS EM WHERE EM.ID=E.ID) AS FullName";
 					break;
-				case SupportedDatabases.MysqlOdbc:
+				case SupportedDatabases.MySql:
 					SqlFieldList = "(SELECT CONCAT(" + SQLSearchHelper.ISNULLCondition("Surname", false, mDatabaseType) + ",', '," + SQLSearchHelper.ISNULLCondition("Forename", false, mDatabaseType);
 					SqlFieldList += ") From tblEmployees AS EM WHERE EM.ID=E.ID) AS FullName";
 					break;
@@ -234,7 +234,7 @@ namespace ZenlaVik.Tables {
 					SqlStmt2 = "SELECT E.*, " + SqlFieldList + " FROM (SELECT IdClerk AS ID, SumNet FROM (Select IdClerk, " +
 					"SUM(IIF(IdDocType = 35, SumPos_Final * -1, SumPos_Final)) AS SumNet FROM (" + SqlStmt + ") AS C GROUP BY IdClerk) AS D) AS E ORDER BY SumNet DESC";
 					break;
-				case SupportedDatabases.MysqlOdbc:
+				case SupportedDatabases.MySql:
 					SqlStmt2 = "SELECT E.*, " + SqlFieldList + " FROM (SELECT IdClerk AS ID, SumNet FROM (Select IdClerk, " +
 					"SUM(CASE WHEN IdDocType = 35 THEN SumPos_Final * -1 ELSE SumPos_Final END) AS SumNet FROM (" + SqlStmt + ") AS C GROUP BY IdClerk) AS D) AS E ORDER BY SumNet DESC";
 					break;
@@ -260,8 +260,8 @@ namespace ZenlaVik.Tables {
 					SqlStmt2 = "SELECT E.*, " + SqlFieldList + " FROM (SELECT IdRepresentative AS ID, SumNet FROM (Select IdRepresentative, " +
 					"SUM(IIF(IdDocType = 35, SumPos_Final * -1, SumPos_Final)) AS SumNet FROM (" + SqlStmt + ") AS C GROUP BY IdRepresentative) AS D) AS E ORDER BY SumNet DESC";
 					break;
-				case SupportedDatabases.MysqlOdbc:
-				case SupportedDatabases.Odbc:
+				case SupportedDatabases.MySql:
+				case SupportedDatabases.MariaDB:
 					SqlFieldList += " CAST(IFNull(E.ID, 0) AS unsigned)) AS FullName";
 					SqlStmt2 = "SELECT E.*, " + SqlFieldList + " FROM (SELECT IdRepresentative AS ID, SumNet FROM (Select IdRepresentative, " +
 					"SUM(CASE WHEN IdDocType = 35 THEN SumPos_Final * -1 ELSE SumPos_Final END) AS SumNet FROM (" + SqlStmt + ") AS C GROUP BY IdRepresentative) AS D) AS E ORDER BY SumNet DESC";
@@ -298,7 +298,7 @@ namespace ZenlaVik.Tables {
 
 					// Handle associated manufactoring orders
 					// Get list of ManufactoringOrder-IDs
-					if (HasManufacturingOrders(IdDoc.ToString(), IdCompany.ToString(), enuExHandling.Throw)) {
+					if (HasManufacturingOrders(IdDoc.ToString(), IdCompany.ToString(), enuExHandling.ThrowException)) {
 						string strManufactoringOrders = "";
 						strSQL = "SELECT DISTINCT IdDoc From tblDocs WHERE SourceIdDoc = " + IdDoc.ToString() + " AND IdDocType = " + cDocTypeOrderManufacturing + " AND SourceIdCompany = " + IdCompany.ToString() + " AND IdCompany = " + IdCompany.ToString();
 						DataSet dsManufactoringOrders = new DataSet();

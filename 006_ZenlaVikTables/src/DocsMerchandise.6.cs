@@ -44,7 +44,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception exc)
                 {
-                    this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Ignore);
+                    this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.IgnoreException);
                     mReturn = 0.00;
                 }
 
@@ -77,7 +77,7 @@ namespace ZenlaVik.Tables
                         {
                             myDocsMerchandise.IdCompany = myDataRow["IdCompany"];
                             myDocsMerchandise.IdDocType = myDataRow["IdDocType"];
-                            myDocsMerchandise.Read(myDataRow["IdDoc"].ToString(), ExHandler.enuExHandling.Throw);
+                            myDocsMerchandise.Read(myDataRow["IdDoc"].ToString(), ExHandler.enuExHandling.ThrowException);
                             // The stored GrossAmountForFinalInvoice is added, not a freshly
                             // computed sum. ConvertTo sets this value when it links a part
                             // invoice. Any error makes the total 0.
@@ -89,7 +89,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception exc)
                 {
-                    this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Ignore);
+                    this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.IgnoreException);
                     mReturn = 0.00;
                 }
 
@@ -479,7 +479,7 @@ namespace ZenlaVik.Tables
             myAdress = new Adress(Connection, Transaction);
             // The address is read before Add, so an unknown id throws before any document is
             // created.
-            myAdress.Read(idAdress, ExHandler.enuExHandling.Throw);
+            myAdress.Read(idAdress, ExHandler.enuExHandling.ThrowException);
 
             // Add a document
             this.Add();
@@ -552,7 +552,7 @@ namespace ZenlaVik.Tables
                 // Sourcedokument drucken
                 // -------------------------
                 if (!this.PrintoutOk)
-                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.cMsgDocPrintedFirst);
+                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DocumentMustBePrintedFirst);
 
                 // Sind dort schon die Specifikation enthalten?
                 this.CommandClear();
@@ -560,10 +560,10 @@ namespace ZenlaVik.Tables
                 // Das Fremddokument aufmachen
                 myDocsMerchandise = new DocsMerchandise(this.Connection, Convert.ToInt32(IdCompany), mCDIDT);
                 myDocsMerchandise.AppPath = this.AppPath;
-                myDocsMerchandise.Read(targetIdDoc.ToString(), ExHandler.enuExHandling.Throw);
+                myDocsMerchandise.Read(targetIdDoc.ToString(), ExHandler.enuExHandling.ThrowException);
 
                 if (myDocsMerchandise.PrintoutOk || myDocsMerchandise.CompletelyProcessed)
-                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.cMsgDocPrintedCantProcessFurther);
+                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DocumentPrintedCannotProcessFurther);
 
                 // Transaktion am Foreign-Dokument setzen
                 if (this.Transaction == null)
@@ -577,7 +577,7 @@ namespace ZenlaVik.Tables
                 myDocsMerchandise.Transaction = this.Transaction;
 
                 // Positionen kopieren
-                myTable = Details.Query("", "", ExHandler.enuExHandling.Throw);
+                myTable = Details.Query("", "", ExHandler.enuExHandling.ThrowException);
                 // Appended lines are numbered after the target's existing last line, so a target
                 // whose last line is 7 gets new lines 8, 9 and so on.
                 mLineCounter = myDocsMerchandise.Details.LastLine + 1;
@@ -621,7 +621,7 @@ namespace ZenlaVik.Tables
                 if (iStartedHere)
                     this.Transaction.Rollback();
 
-                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Throw);
+                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -668,11 +668,11 @@ namespace ZenlaVik.Tables
             try
             {
                 // The id must be an integer of at least 1; otherwise this throws.
-                DataHandler.CheckValue(IdDoc, DataTypes.enuPeldaTix.Int, "1", "", ExHandler.enuExHandling.Throw, "ID");
+                DataHandler.CheckValue(IdDoc, DataTypes.enuPeldaTix.TypeInt32, "1", "", ExHandler.enuExHandling.ThrowException, "ID");
             }
             catch (Exception exc)
             {
-                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Throw);
+                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -810,7 +810,7 @@ namespace ZenlaVik.Tables
                 myDocsMerchandise.Update();
 
                 // Details kopieren
-                myTable = Details.Query("", "", ExHandler.enuExHandling.Throw);
+                myTable = Details.Query("", "", ExHandler.enuExHandling.ThrowException);
                 // Lines are renumbered from 1 in source order, whatever the source line numbers
                 // were.
                 mLineCounter = 1;
@@ -860,7 +860,7 @@ namespace ZenlaVik.Tables
                         // assemblies with the source.
                         myDocsMerchandise.Details.AssemblyVersion = myOrigAssembliesHeader.FreeId;
 
-                        if (myOrigAssembliesHeader.Read(AssemblyVersionId, ExHandler.enuExHandling.ShowNewNo))
+                        if (myOrigAssembliesHeader.Read(AssemblyVersionId, ExHandler.enuExHandling.ShowErrorMessage))
                         {
                             myNewAssembliesHeader.Add();
                             myNewAssembliesHeader.ParamString = myOrigAssembliesHeader.ParamString; // Copy the header fields ...
@@ -868,7 +868,7 @@ namespace ZenlaVik.Tables
                             myNewAssembliesHeader.Update();
 
                             // Retrieve all assembledArticles of the original version and add them to the copy of the version
-                            dtAssembly = myOrigAssembliesHeader.Assembly.Query("", ExHandler.enuExHandling.ShowNewNo);
+                            dtAssembly = myOrigAssembliesHeader.Assembly.Query("", ExHandler.enuExHandling.ShowErrorMessage);
                             for (i = 0; i < dtAssembly.Rows.Count; i++)
                             {
                                 // Add an article and fill with the art-id of the original assemly
@@ -896,7 +896,7 @@ namespace ZenlaVik.Tables
                         myDocsMerchandise.Details.SpecificationGuid = newSpecificationGuid;
 
                         // Reading all specifcations of a detail item and writing it to the new item
-                        DataTable myOrigSpecifications= myOrigSpecification.Query(SpecificationGuid, "", ExHandler.enuExHandling.ShowNewNo);
+                        DataTable myOrigSpecifications= myOrigSpecification.Query(SpecificationGuid, "", ExHandler.enuExHandling.ShowErrorMessage);
 
                         for (i = 0; i < myOrigSpecifications.Rows.Count; i++)
                         {
@@ -1012,7 +1012,7 @@ namespace ZenlaVik.Tables
                 if (iStartedHere)
                     this.Transaction.Rollback();
 
-                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Throw);
+                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -1109,11 +1109,11 @@ namespace ZenlaVik.Tables
 
                 // Felder, die in MySQL NOT NULL sein wollen aber nur eine "" enthalten, mit Leerstring
                 //  belegen.
-                if (this.mDatabaseType == DataHandler.SupportedDatabases.MySQL)
+                if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     for (miCounter = 0; miCounter < myCalculations.FieldArray.Length; miCounter++)
                     {
-                        if (myCalculations.FieldArray[miCounter].TypeCode == DataTypes.enuPeldaTix.Date)
+                        if (myCalculations.FieldArray[miCounter].TypeCode == DataTypes.enuPeldaTix.TypeDate)
                         {
                             if (DataHandler.CString(myCalculations.FieldArray[miCounter].Val) == "")
                                 myCalculations.FieldArray[miCounter].Val = " ";
@@ -1128,7 +1128,7 @@ namespace ZenlaVik.Tables
                 mPosTypes[1] = 'T';
                 mPosTypes[2] = 'H';
 
-                myTable = Details.Query("", mPosTypes, ExHandler.enuExHandling.Throw);
+                myTable = Details.Query("", mPosTypes, ExHandler.enuExHandling.ThrowException);
 
                 mLastLine = 1;
                 mLastIndent = 1;
@@ -1219,7 +1219,7 @@ namespace ZenlaVik.Tables
                 if (iStartedHere)
                     this.Transaction.Rollback();
 
-                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.Throw);
+                this._clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {

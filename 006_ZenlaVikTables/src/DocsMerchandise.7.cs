@@ -88,7 +88,7 @@ namespace ZenlaVik.Tables
 				tmpDoc.Update();
 
 				// Copy existing Doc details...
-				dt = Details.Query("", "", ExHandler.enuExHandling.Rethrow);
+				dt = Details.Query("", "", ExHandler.enuExHandling.ThrowException);
 				// Lines are renumbered from 1 in query order. For example, source lines 1, 3, 7
 				// become 1, 2, 3.
 				int linje = 1;
@@ -241,7 +241,7 @@ namespace ZenlaVik.Tables
 				{
 					Transaction.Rollback();
 				}
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -334,7 +334,7 @@ namespace ZenlaVik.Tables
 
 				if ((int)IdDocType == cDocTypeEMailIn)
 				{
-					DataTable dt = FileAttachments.Query(Tablename, "ID", IdCompany + "|" + IdDocType + "|" + IdDoc, ExHandler.enuExHandling.Rethrow);
+					DataTable dt = FileAttachments.Query(Tablename, "ID", IdCompany + "|" + IdDocType + "|" + IdDoc, ExHandler.enuExHandling.ThrowException);
 
 					// Attachments are looked up first by the combined "IdCompany|IdDocType|IdDoc"
 					// key. Only if none are found is the lookup repeated with the separate key
@@ -342,7 +342,7 @@ namespace ZenlaVik.Tables
 					int iCountRemaining = dt.Rows.Count;
 					if (iCountRemaining == 0)
 					{
-						dt = FileAttachments.Query(Tablename, "IdDoc|IdDocType|IdCompany", IdDoc + "|" + IdDocType + "|" + IdCompany, ExHandler.enuExHandling.Rethrow);
+						dt = FileAttachments.Query(Tablename, "IdDoc|IdDocType|IdCompany", IdDoc + "|" + IdDocType + "|" + IdCompany, ExHandler.enuExHandling.ThrowException);
 					}
 					foreach (DataRow dr_file in dt.Rows)
 					{
@@ -393,7 +393,7 @@ namespace ZenlaVik.Tables
 				{
 					Transaction.Rollback();
 				}
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.Rethrow);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ThrowException);
 				return false;
 			}
 			finally
@@ -449,16 +449,16 @@ namespace ZenlaVik.Tables
 				string s = ""; // for performance, always qtery on idCompany..
 				switch (this.mDatabaseType)
 				{
-					case DataHandler.SupportedDatabases.Access:
-					case DataHandler.SupportedDatabases.AccessX:
-					case DataHandler.SupportedDatabases.VistaDB:
+					case DataHandler.SupportedDatabases.MSAccess:
+					case DataHandler.SupportedDatabases.MSAccess2007:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
 						// Finds the newest document of the target type for the same address that
 						// is neither printed nor completely processed. Filtering on IdCompany
 						// first keeps the query fast.
 						s = "SELECT TOP 1 D.IdDoc FROM " + Tablename + " D INNER JOIN tblDocs_Recipients R ON (D.IdCompany=R.IdCompany AND D.IdDocType=R.IdDocType AND D.IdDoc=R.IdDoc) " + "WHERE D.IdCompany=" + IdCompany + " AND D.IdDocType=" + idTargetDocType + " AND R.IdAdress='" + Convert.ToString(IdAdress).Replace("'", "''") + "' AND D.PrintOutOk=0 AND D.CompletelyProcessed=0 ORDER BY D.IdDoc DESC";
 						break;
-					case DataHandler.SupportedDatabases.Mysql:
-					case DataHandler.SupportedDatabases.MySQLCon:
+					case DataHandler.SupportedDatabases.MySql:
+					case DataHandler.SupportedDatabases.MariaDB:
 						// MySQL also treats backslash as an escape character in strings, so
 						// backslashes are doubled before quotes.
 						s = "SELECT D.IdDoc FROM " + Tablename + " D INNER JOIN tblDocs_Recipients R ON (D.IdCompany=R.IdCompany AND D.IdDocType=R.IdDocType AND D.IdDoc=R.IdDoc) " + "WHERE D.IdCompany=" + IdCompany + " AND D.IdDocType=" + idTargetDocType + " AND R.IdAdress='" + Convert.ToString(IdAdress).Replace("\\", "\\\\").Replace("'", "''") + "' AND D.PrintOutOk=0 AND D.CompletelyProcessed=0 ORDER BY D.IdDoc DESC LIMIT 1";
@@ -475,7 +475,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception e)
 			{
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowMessage);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);
 				return 0;
 			}
 			finally
@@ -548,7 +548,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception e)
 			{
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowMessage);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			return dt;
 		}
@@ -727,7 +727,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception e)
 			{
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowMessage);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			return dt;
 		}
@@ -744,7 +744,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception e)
 			{
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowMessage);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 
@@ -760,7 +760,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception e)
 			{
-				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowMessage);
+				_clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 

@@ -277,7 +277,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception oEx)
             {
-                _clsExHandler.HandleException(oEx, ZallaFen.ExHandler.enuExHandling.ExCritical);
+                _clsExHandler.HandleException(oEx, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             return functionReturnValue;
         }
@@ -297,7 +297,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception oEx)
             {
-                _clsExHandler.HandleException(oEx, ZallaFen.ExHandler.enuExHandling.ExCritical);
+                _clsExHandler.HandleException(oEx, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             return functionReturnValue;
         }
@@ -314,16 +314,16 @@ namespace ZenlaVik.Tables
             long numericIdDoc;
             string sqlIdDoc = Int64.TryParse(idDoc, out numericIdDoc) ? numericIdDoc.ToString() : "NULL";
             switch (this.mDatabaseType) {
-                case DataHandler.SupportedDatabases.Sql:
-                case DataHandler.SupportedDatabases.SqlOdbc:
-                case DataHandler.SupportedDatabases.Access32:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // SQL Server, its ODBC variant and Access limit the result with TOP 1 here.
                     // MySQL gets LIMIT 1 at the end instead, so the two prefixes must stay in step
                     // with the check further down.
                     strQuery = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                     break;
                 case DataHandler.SupportedDatabases.MySql:
-                case DataHandler.SupportedDatabases.MySqlOdbc:
+                case DataHandler.SupportedDatabases.MariaDB:
                     strQuery = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                     break;
             }
@@ -356,7 +356,7 @@ namespace ZenlaVik.Tables
                     break;
             }
             // LIMIT has to come after ORDER BY, so it is appended last.
-            if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql || this.mDatabaseType == DataHandler.SupportedDatabases.MySqlOdbc) {
+            if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql || this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB) {
                 strQuery += " LIMIT 1";
             }
             return strQuery;
@@ -372,13 +372,13 @@ namespace ZenlaVik.Tables
             string strQuery = "";
             switch (this.mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.Sql:
-                case DataHandler.SupportedDatabases.SqlOdbc:
-                case DataHandler.SupportedDatabases.Access32:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
+                case DataHandler.SupportedDatabases.MSAccess:
                     strQuery = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                     break;
                 case DataHandler.SupportedDatabases.MySql:
-                case DataHandler.SupportedDatabases.MySqlOdbc:
+                case DataHandler.SupportedDatabases.MariaDB:
                     strQuery = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                     break;
             }
@@ -408,7 +408,7 @@ namespace ZenlaVik.Tables
                     strQuery = strQuery + " AND DocDate=" + DataHandler.CSqlDateTime(docDate, this.mDatabaseType);
                     break;
             }
-            if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql || this.mDatabaseType == DataHandler.SupportedDatabases.MySqlOdbc)
+            if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql || this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
             {
                 strQuery += " LIMIT 1";
             }
@@ -430,7 +430,7 @@ namespace ZenlaVik.Tables
                 oReader = Command.ExecuteReader();
                 // For MySQL, the command is run a second time if the first call gave no reader.
                 // For other databases, a null reader fails at Read and is passed to the handler.
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MySqlOdbc) {
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB) {
                     if (oReader == null) {
                         oReader = Command.ExecuteReader();
                     }
@@ -462,7 +462,7 @@ namespace ZenlaVik.Tables
             {
                 Command.CommandText = SqlPrevious;
                 oReader = Command.ExecuteReader();
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MySqlOdbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     if (oReader == null)
                     {
@@ -499,7 +499,7 @@ namespace ZenlaVik.Tables
 
                 Command.CommandText = SqlLocate;
                 oRead = Command.ExecuteReader();
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MySqlOdbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     if (oRead == null)
                     {
@@ -520,13 +520,13 @@ namespace ZenlaVik.Tables
                     oRead.Close();
                     // If no recipient row is found, a new one is added. The same applies to the
                     // service order below.
-                    if (!Recipients.Read("1", ZallaFen.ExHandler.enuExHandling.ExRecover))
+                    if (!Recipients.Read("1", ZallaFen.ExHandler.enuExHandling.IgnoreException))
                         Recipients.Add();
 
                     // Only service orders and their templates carry a service-order record.
                     if ((int)IdDocType == cDocTypeOrderService || (int)IdDocType == cDocTypeTemplateOrderService)
                     {
-                        if (!ServiceOrder.Read(IdDoc.ToString(), ZallaFen.ExHandler.enuExHandling.ExRecover))
+                        if (!ServiceOrder.Read(IdDoc.ToString(), ZallaFen.ExHandler.enuExHandling.IgnoreException))
                             ServiceOrder.Add();
                     }
 
@@ -540,11 +540,11 @@ namespace ZenlaVik.Tables
                     // that no row was found.
                     if (Direction == ZallaFen.TableHandler.enuMoveDirections.None)
                     {
-                        _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RowNotFound, miIdCompany + "/" + IdDoc);
+                        _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, miIdCompany + "/" + IdDoc);
                     }
                     else
                     {
-                        _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoRowFound);
+                        _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.NoMoreRecords);
                     }
                 }
                 return false;

@@ -39,7 +39,7 @@ namespace ZenlaVik.Tables
                 // the exception is thrown there is nothing to undo.
                 if (usePrintException && PrintoutOk == false)
                 {
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.PD_PrintNotAllowedForDocument,
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DocumentMustBePrintedFirst,
                         "", "");
                 }
                 // Clears the shared command at the start, because the voucher DELETE and UPDATE
@@ -66,7 +66,7 @@ namespace ZenlaVik.Tables
                             // Only detail rows of kinds A, M and R are read. R rows are expanded
                             // through their specification below; the others are booked on the
                             // article itself.
-                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.Loud);
+                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);
                             // Both handlers are built with the current Transaction, which may
                             // still be null. If a transaction is started below, they are
                             // re-pointed to it.
@@ -114,7 +114,7 @@ namespace ZenlaVik.Tables
                                         if (specificationId != "")
                                         {
                                             var dtPos = Specification_Positions
-                                                .Query(specificationId, "", ExHandler.enuExHandling.Loud);
+                                                .Query(specificationId, "", ExHandler.enuExHandling.ShowErrorMessage);
                                             foreach (DataRow rowPos in dtPos.Rows)
                                             {
                                                 // For example, a row quantity of 2 and a position
@@ -168,7 +168,7 @@ namespace ZenlaVik.Tables
                                         if (row["IdArticle"].ToString() != "" &&
                                             row["IdArticle"].ToString() != "999999" &&
                                             Articles.Read(row["IdArticle"].ToString(),
-                                                ExHandler.enuExHandling.Loud)
+                                                ExHandler.enuExHandling.ShowErrorMessage)
                                         )
                                         {
                                             // Articles that do not keep stock get neither a stock
@@ -550,7 +550,7 @@ namespace ZenlaVik.Tables
                         // when updateStock is false and movements are still missing.
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
                         {
-                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.Loud);
+                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);
                             var clsArticles_Stock = new Articles_Stock(_conDb, Transaction);
                             var clsArticles_Movements = new Articles_Movements(_conDb, Transaction);
                             if (dt.Rows.Count > 0)
@@ -582,7 +582,7 @@ namespace ZenlaVik.Tables
                                         if (!string.IsNullOrEmpty(specificationId))
                                         {
                                             var dtPos = Specification_Positions
-                                                .Query(specificationId, "", ExHandler.enuExHandling.Loud);
+                                                .Query(specificationId, "", ExHandler.enuExHandling.ShowErrorMessage);
                                             foreach (DataRow rowPos in dtPos.Rows)
                                             {
                                                 var currentQty = quantity * DataHandler.CFloat(rowPos["Quantity"]);
@@ -624,7 +624,7 @@ namespace ZenlaVik.Tables
                                         //don't change stock if it is the unknown article
                                         if (row["IdArticle"].ToString() != "" &&
                                             row["IdArticle"].ToString() != "999999" &&
-                                            Articles.Read(row["IdArticle"].ToString(), ExHandler.enuExHandling.Loud)
+                                            Articles.Read(row["IdArticle"].ToString(), ExHandler.enuExHandling.ShowErrorMessage)
                                         )
                                         {
                                             //if stock is disabled, just do the movements
@@ -743,7 +743,7 @@ namespace ZenlaVik.Tables
                     case ClsArticles.cDocTypeOperatingCost:
                         //update stock (managed by triggers)
                         //insert entries into Macs_HoursRecords
-                        DataTable dtOHdetail = Details.Query("", "M", ExHandler.enuExHandling.Loud);
+                        DataTable dtOHdetail = Details.Query("", "M", ExHandler.enuExHandling.ShowErrorMessage);
                         Employees_WorkingTimes clsEmployeesWT = null;
                         foreach (DataRow row in dtOHdetail.Rows)
                         {
@@ -949,7 +949,7 @@ namespace ZenlaVik.Tables
                     case ClsArticles.cDocTypeDeliveryNote:
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
                         {
-                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.Loud);
+                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);
                             var clsArticles_Stock = new Articles_Stock(_conDb, Transaction);
                             var clsArticles_Movements = new Articles_Movements(_conDb, Transaction);
                             if (dt.Rows.Count > 0)
@@ -979,7 +979,7 @@ namespace ZenlaVik.Tables
                                         if (specificationId != "")
                                         {
                                             var dtPos = Specification_Positions
-                                                .Query(specificationId, "", ExHandler.enuExHandling.Loud);
+                                                .Query(specificationId, "", ExHandler.enuExHandling.ShowErrorMessage);
                                             foreach (DataRow rowPos in dtPos.Rows)
                                             {
                                                 var currentQty = quantity * DataHandler.CFloat(rowPos["Quantity"]);
@@ -1018,7 +1018,7 @@ namespace ZenlaVik.Tables
                                         if (row["IdArticle"].ToString() != "" &&
                                             row["IdArticle"].ToString() != "999999" &&
                                             Articles.Read(row["IdArticle"].ToString(),
-                                                ExHandler.enuExHandling.Loud)
+                                                ExHandler.enuExHandling.ShowErrorMessage)
                                         )
                                         {
                                             if (DataHandler.CBoolean(Articles.MustHaveStock))
@@ -1138,7 +1138,7 @@ namespace ZenlaVik.Tables
                     case ClsArticles.cDocTypeSales:
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
                         {
-                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.Loud);
+                            var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);
                             var clsArticles_Movements = new Articles_Movements(_conDb, Transaction);
                             var clsArticles_Stock = new Articles_Stock(_conDb, Transaction);
                             if (dt.Rows.Count > 0)
@@ -1168,7 +1168,7 @@ namespace ZenlaVik.Tables
                                         if (!string.IsNullOrEmpty(specificationId))
                                         {
                                             var dtPos = Specification_Positions
-                                                .Query(specificationId, "", ExHandler.enuExHandling.Loud);
+                                                .Query(specificationId, "", ExHandler.enuExHandling.ShowErrorMessage);
                                             foreach (DataRow rowPos in dtPos.Rows)
                                             {
                                                 var currentQty = quantity * DataHandler.CFloat(rowPos["Quantity"]);
@@ -1209,7 +1209,7 @@ namespace ZenlaVik.Tables
                                         if (row["IdArticle"].ToString() != "" &&
                                             row["IdArticle"].ToString() != "999999" &&
                                             Articles.Read(row["IdArticle"].ToString(),
-                                                ExHandler.enuExHandling.Loud)
+                                                ExHandler.enuExHandling.ShowErrorMessage)
                                         )
                                         {
                                             //if stock is disabled, just do the movements
@@ -1521,7 +1521,7 @@ namespace ZenlaVik.Tables
                 }
                 // The exception is reported after the rollback, so the transaction is already
                 // finished when the handler runs.
-                _clsExHandler.HandleException(e, ExHandler.enuExHandling.Loud);    
+                _clsExHandler.HandleException(e, ExHandler.enuExHandling.ShowErrorMessage);    
             }
             finally
             {

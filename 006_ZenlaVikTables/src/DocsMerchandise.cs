@@ -222,7 +222,7 @@ namespace ZenlaVik.Tables
             {
 
                 i = FieldIndex("DocDate");
-                _arrFields[i].TypeCode = enuPeldaTix.DateTime;
+                _arrFields[i].TypeCode = enuPeldaTix.TypeDateTime;
             }
 
         }
@@ -571,10 +571,10 @@ namespace ZenlaVik.Tables
                 if (!mbIsNothing)
                 {
                     string strDocID = this.FileAttachments.GenerateDocID(DataHandler.CInt(this.IdDoc), DataHandler.CInt(this.IdDocType), DataHandler.CInt(this.IdCompany));
-                    dt = FileAttachments.Query(this.Tablename, "IdDoc|IdDocType|IdCompany", strDocID, ExHandler.enuExHandling.NoExceptionNotFound);
+                    dt = FileAttachments.Query(this.Tablename, "IdDoc|IdDocType|IdCompany", strDocID, ExHandler.enuExHandling.IgnoreException);
                     if (dt == null)
                     {
-                        dt = FileAttachments.Query(this.Tablename, "IdDoc|IdDocType|IdCompany", strDocID, ExHandler.enuExHandling.NoExceptionNotFound);
+                        dt = FileAttachments.Query(this.Tablename, "IdDoc|IdDocType|IdCompany", strDocID, ExHandler.enuExHandling.IgnoreException);
                     }
                 }
                 return dt;
@@ -914,7 +914,7 @@ namespace ZenlaVik.Tables
                         // A failed read raises no error. The id is therefore compared again below,
                         // so a stale employee from an earlier read is never returned for this
                         // clerk.
-                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.NoExceptionEverything);
+                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing)
                     {
@@ -936,7 +936,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.NoExceptionEverything);
+                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing)
                     {
@@ -958,7 +958,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.NoExceptionEverything);
+                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing)
                     {
@@ -980,7 +980,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.NoExceptionEverything);
+                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing)
                     {
@@ -1004,7 +1004,7 @@ namespace ZenlaVik.Tables
                 {
                     if (this.Employees.IsNothing || this.Employees.ID.ToString() != IdClerk.ToString())
                     {
-                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.NoExceptionEverything);
+                        this.Employees.Read(IdClerk.ToString(), ExHandler.enuExHandling.IgnoreException);
                     }
                     if (!this.Employees.IsNothing)
                     {
@@ -1298,7 +1298,7 @@ namespace ZenlaVik.Tables
                     string strDocPath; 
                     // The folder configured in DocsIds for this company and document type comes
                     // first. Without an entry, "{AppPath}\Docs\" is used.
-                    if (this.DocsIds.Read(IdCompany, IdDocType, ExHandler.enuExHandling.NoExceptionEverything))
+                    if (this.DocsIds.Read(IdCompany, IdDocType, ExHandler.enuExHandling.IgnoreException))
                     {
                         strDocPath = this.DocsIds.DocPath.ToString();
                     }
@@ -1415,7 +1415,7 @@ namespace ZenlaVik.Tables
 			{
 				if (this.HasFixDateOfDelivery)
 				{
-					return DataHandler.FormatValue(DeliveryDate, enuPeldaTix.Date);
+					return DataHandler.FormatValue(DeliveryDate, enuPeldaTix.TypeDate);
 				}
 				else
 				{

@@ -160,7 +160,7 @@ namespace ZenlaVik.Tables
             catch (Exception ex)
             {
 
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.CustomAfterFormShow);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 
             }
             finally

@@ -54,9 +54,9 @@ namespace ZenlaVik.Tables
 			iIdx = FieldIndex("PiecePrice");
 			_arrFields[iIdx].FormatString = "0.0000";
 			iIdx = FieldIndex("DeviantDeliveryDate");
-			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.Date;
+			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.TypeDate;
 			iIdx = FieldIndex("Workday");
-			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.Date;
+			_arrFields[iIdx].TypeCode = DataTypes.enuPeldaTix.TypeDate;
 		}
 		#region Eigenschaften
 
@@ -168,7 +168,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.Never);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 					return 0;
 				}
 				finally
@@ -502,7 +502,7 @@ namespace ZenlaVik.Tables
 				// Some engines can return the data even after reporting an error during the first
 				// fill, so a second Fill runs only when the DataSet is still empty. If both fills
 				// yield no table, ds.Tables[0] throws and the handler returns null.
-				if (mDatabaseType == DataHandler.SupportedDatabases.PervasiveOleDb || mDatabaseType == DataHandler.SupportedDatabases.SDSqleDb) {
+				if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB) {
 					// Bei eDb kommt leider oft eine Fehlermeldung (COM: method Properties is not supported (-20001)), aber
 					// in ds befinden sich trotzdem die Daten
 					if (ds.Tables.Count == 0) {
@@ -575,11 +575,11 @@ namespace ZenlaVik.Tables
 		{
 			try
 			{
-				DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.ShortInt, "1", "", ExHandler.enuExHandling.UserOnly);
+				DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt16, "1", "", ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			catch (Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.UserOnly);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 
@@ -598,7 +598,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.UserOnly);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			finally
 			{
@@ -621,7 +621,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.UserOnly);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			finally
 			{
@@ -645,7 +645,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.UserOnly);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 			finally
 			{
@@ -665,17 +665,17 @@ namespace ZenlaVik.Tables
 				// sent and the command fails into the exception handler.
 				switch (mDatabaseType)
 				{
-					case DataHandler.SupportedDatabases.SqlOleDb:
-					case DataHandler.SupportedDatabases.ZenOleDb:
-					case DataHandler.SupportedDatabases.SDSqlClient:
+					case DataHandler.SupportedDatabases.MsSqlOledb:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+					case DataHandler.SupportedDatabases.MsSqlNativeClient:
 						sSql = "SELECT TOP 1 * " +
 							   "FROM " + Tablename + " " +
 							   "WHERE IdCompany=" + miIdCompany + " " +
 							   "AND IdDocType=" + miIdDocType + " " +
 							   "AND IdDoc=" + miIdDoc;
 						break;
-					case DataHandler.SupportedDatabases.PervasiveOleDb:
-					case DataHandler.SupportedDatabases.SDSqleDb:
+					case DataHandler.SupportedDatabases.MySql:
+					case DataHandler.SupportedDatabases.MariaDB:
 						sSql = "SELECT * " +
 							   "FROM " + Tablename + " " +
 							   "WHERE IdCompany=" + miIdCompany + " " +
@@ -712,7 +712,7 @@ namespace ZenlaVik.Tables
 				}
 				// These engines get LIMIT 1 at the end instead of TOP 1 after SELECT. It must come
 				// after ORDER BY, so it is appended only once the direction clause is built.
-				if (mDatabaseType == DataHandler.SupportedDatabases.PervasiveOleDb || mDatabaseType == DataHandler.SupportedDatabases.SDSqleDb)
+				if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
 				{
 					sSql += " LIMIT 1";
 				}
@@ -730,7 +730,7 @@ namespace ZenlaVik.Tables
 					// every other direction reports that there are no more records.
 					if (Direction == TableHandler.enuMoveDirections.FindFirst)
 					{
-						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordForCriteria_Arg1, Line);
+						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, Line);
 					}
 					else
 					{

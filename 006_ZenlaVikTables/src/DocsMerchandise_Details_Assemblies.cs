@@ -230,7 +230,7 @@ namespace ZenlaVik.Tables
       {
         // Any failure, including one in a nested part, is logged and yields 0, so callers cannot
         // tell an error from an empty assembly.
-        _clsExHandler.HandleException(ex, enuExHandling.IgnoreButLogDev);
+        _clsExHandler.HandleException(ex, enuExHandling.LogException);
         return 0;
       }
 
@@ -264,7 +264,7 @@ namespace ZenlaVik.Tables
         }
         catch (Exception ex)
         {
-          _clsExHandler.HandleException(ex, enuExHandling.IgnoreButLogDev);
+          _clsExHandler.HandleException(ex, enuExHandling.LogException);
           return 0;
         }
 
@@ -307,7 +307,7 @@ namespace ZenlaVik.Tables
       }
       catch (Exception ex)
       {
-        _clsExHandler.HandleException(ex, enuExHandling.IgnoreButLogDev);
+        _clsExHandler.HandleException(ex, enuExHandling.LogException);
         return 0;
       }
       finally
@@ -340,7 +340,7 @@ namespace ZenlaVik.Tables
       }
       catch (Exception ex)
       {
-        _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+        _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
       }
       finally
       {
@@ -372,7 +372,7 @@ namespace ZenlaVik.Tables
       }
       catch (Exception ex)
       {
-        _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+        _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
       }
       finally
       {
@@ -421,7 +421,7 @@ namespace ZenlaVik.Tables
       // its own parts.
       if (ArticleId.ToString() == IdArticle.ToString())
       {
-        _clsExHandler.ThrowException(enuMsgNoPs.ProductPartList);
+        _clsExHandler.ThrowException(enuMsgNoPs.AssemblyCannotContainItself);
       }
 
       base.Update();

@@ -568,7 +568,7 @@ namespace ZenlaVik.Tables
 
 					// When the article cannot be read, this returns 0 and raises no error.
 					// Surcharge and IdPurchaseSurcharge follow the same rule.
-					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.ExNone))
+					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						baseValue = DataHandler.CDouble(this.Articles.PurchasePrice);
 					}
@@ -645,7 +645,7 @@ namespace ZenlaVik.Tables
 					}
 					catch (Exception ex)
 					{
-						_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+						_clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 						return 0;
 					}
 				}
@@ -669,7 +669,7 @@ namespace ZenlaVik.Tables
 					}
 					catch (Exception ex)
 					{
-						_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+						_clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 						return 0;
 					}
 				}
@@ -684,7 +684,7 @@ namespace ZenlaVik.Tables
 				{
 					double result = 0;
 
-					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.ExNone))
+					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						result = DataHandler.CDouble(this.Articles.SurchargeIncludingAssemblies);
 					}
@@ -702,7 +702,7 @@ namespace ZenlaVik.Tables
 				{
 					int result = 0;
 
-					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.ExNone))
+					if (this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.IgnoreException))
 					{
 						result = DataHandler.CInt(this.Articles.IdPurchaseSurcharge);
 					}
@@ -729,10 +729,10 @@ namespace ZenlaVik.Tables
 						return 0;
 					
 					// Every failed lookup gives 0, so no surcharge is charged.
-					if (!this.Constants.Read("ARTSURCHARGE", Convert.ToInt32(this.IdPurchaseSurcharge), ExHandler.enuExHandling.ExNone))
+					if (!this.Constants.Read("ARTSURCHARGE", Convert.ToInt32(this.IdPurchaseSurcharge), ExHandler.enuExHandling.IgnoreException))
 						return 0;
 					
-					if (!this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.ExNone))
+					if (!this.Articles.Read(this.IdArticle.ToString(), ExHandler.enuExHandling.IgnoreException))
 						return 0;
 					
 					// Purchase price is passed twice and quantity 1 is fixed. The last argument is
@@ -766,7 +766,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception	ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 					return 0;
 				}
 				finally
@@ -859,7 +859,7 @@ namespace ZenlaVik.Tables
 				{
 					int line = 1;
 
-					DataTable dtAssembly = this.Assembly.Query("", ExHandler.enuExHandling.ExMessage);
+					DataTable dtAssembly = this.Assembly.Query("", ExHandler.enuExHandling.ShowErrorMessage);
 
 					for (int index = 0; index < dtAssembly.Rows.Count; index++)
 					{
@@ -872,7 +872,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception	ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExWarning);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				}
 
 				return dt;
@@ -891,7 +891,7 @@ namespace ZenlaVik.Tables
 
 					// An article that cannot be read adds no row and stops its branch. ExMessage
 					// shows the error to the user.
-					if (clsArticles.Read(sIdArticle, ExHandler.enuExHandling.ExMessage))
+					if (clsArticles.Read(sIdArticle, ExHandler.enuExHandling.ShowErrorMessage))
 					{
 						if (clsArticles.HasAssembly)
 						{
@@ -917,7 +917,7 @@ namespace ZenlaVik.Tables
 
 							}
 
-							DataTable dtArticleAssembly = clsArticles.Assembly.Query("", ExHandler.enuExHandling.ExMessage);
+							DataTable dtArticleAssembly = clsArticles.Assembly.Query("", ExHandler.enuExHandling.ShowErrorMessage);
 
 							for (int index = 0; index < dtArticleAssembly.Rows.Count; index++)
 							{
@@ -950,7 +950,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception	ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExMessage);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				}
 			}
 
@@ -976,7 +976,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+					this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 					return 0;
 				}
 			}
@@ -1038,7 +1038,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 
 					return 0;    
 				}
@@ -1076,7 +1076,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExLog);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
 					return 0;
 				}
 			}
@@ -1112,7 +1112,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExMessage);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				}
 				finally 
 				{
@@ -1185,7 +1185,7 @@ namespace ZenlaVik.Tables
 						this.Transaction.Rollback();
 					}
 
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExMessage);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 					return false;
 				}
 				finally 
@@ -1215,7 +1215,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExMessage);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				}
 				finally 
 				{
@@ -1250,7 +1250,7 @@ namespace ZenlaVik.Tables
 				}
 				catch (Exception	ex)
 				{
-					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ExMessage);
+					_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				}
 				finally 
 				{

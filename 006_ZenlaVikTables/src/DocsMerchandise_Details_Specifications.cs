@@ -312,7 +312,7 @@ namespace ZenlaVik.Tables
             {
                 // Line must be an integer from 1 to 999. CatchAndReturn is passed here, so onEx
                 // only applies if CheckValue itself throws.
-                CheckValue(id, enuPeldaTix.eInteger, (int)1, (int)999, enuExHandling.CatchAndReturn, "Line");
+                CheckValue(id, enuPeldaTix.TypeInt32, (int)1, (int)999, enuExHandling.IgnoreException, "Line");
                 return true;
             }
             catch (Exception exc)
@@ -364,7 +364,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, enuExHandling.CatchAndReturn);
+                _clsExHandler.HandleException(exc, enuExHandling.IgnoreException);
             }
             finally
             {
@@ -397,7 +397,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, enuExHandling.CatchAndReturn);
+                _clsExHandler.HandleException(exc, enuExHandling.IgnoreException);
             }
             finally
             {
@@ -426,7 +426,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, enuExHandling.CatchAndReturn);
+                _clsExHandler.HandleException(exc, enuExHandling.IgnoreException);
             }
             finally
             {
@@ -507,14 +507,14 @@ namespace ZenlaVik.Tables
                 // and the command fails.
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.MsSql:
-                    case DataHandler.SupportedDatabases.MsSqlCE:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                     case DataHandler.SupportedDatabases.MsSqlNativeClient:
                         sCmd = "SELECT TOP 1 * FROM " + Tablename + " WHERE " +
                                 "SpecificationGuid='" + SqlText(SpecificationGuid) + "' AND Line=" + SqlLine(sLine);
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.SQLite:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sCmd = "SELECT * FROM " + Tablename + " WHERE " +
                                 "SpecificationGuid='" + SqlText(SpecificationGuid) + "' AND Line=" + SqlLine(sLine) + " LIMIT 1";
                         break;
@@ -532,7 +532,7 @@ namespace ZenlaVik.Tables
                 {
                     // Throws so that "not found" goes through the same onEx handling as a real
                     // error.
-                    _clsExHandler.ThrowException(enuMsgNoPs.NoRecordRead, SpecificationGuid + " - " + sLine);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, SpecificationGuid + " - " + sLine);
                     return false;
                 }
             }

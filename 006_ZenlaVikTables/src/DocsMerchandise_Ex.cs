@@ -275,7 +275,7 @@ namespace ZenlaVik.Tables
             {
                 // Any error is only logged, and 0 is returned, so callers cannot tell a failure
                 // apart from an empty document.
-                _clsExHandler.HandleException(e, ExHandler.enuExHandling.LogOnly);
+                _clsExHandler.HandleException(e, ExHandler.enuExHandling.LogException);
                 return 0;
             }
 
@@ -364,7 +364,7 @@ namespace ZenlaVik.Tables
             }
             catch(Exception e)
             {
-                _clsExHandler.HandleException(e, ExHandler.enuExHandling.LogOnly);
+                _clsExHandler.HandleException(e, ExHandler.enuExHandling.LogException);
                 return 0;
             }
         }

@@ -92,7 +92,7 @@ namespace ZenlaVik.Tables
             // (the % wildcard). A partial invoice can be linked only once per source.
             if (mclsRelations.Exists(mclsRelations.SourceTable.ToString(), mclsRelations.SourceField.ToString(),
                 mclsRelations.SourceId.ToString(), mclsRelations.TargetTable.ToString(), 
-				mclsRelations.TargetField.ToString(), idCompany + "|" + idDocType + "|" + idDoc + "|%", enuExHandling.Ignore))
+				mclsRelations.TargetField.ToString(), idCompany + "|" + idDocType + "|" + idDoc + "|%", enuExHandling.IgnoreException))
 			{
 				throw new Exception("PartInvoice " + idCompany + "/" + idDoc  + " already linked !");
 			}
@@ -130,7 +130,7 @@ namespace ZenlaVik.Tables
                 if (miIdDocType == 30)
                 {
                     // Sorting by TargetId is a string sort: "1|30|10" comes before "1|30|9".
-                    dtLinks = mclsRelations.Query("tblDocs", "ID", SourceId, "", "", "", enuExHandling.CatchAndLog, " ORDER BY TargetId ASC");
+                    dtLinks = mclsRelations.Query("tblDocs", "ID", SourceId, "", "", "", enuExHandling.LogException, " ORDER BY TargetId ASC");
                     if (dtLinks != null)
                     {
                         bSourceIdDocTypeSearch = true;
@@ -263,7 +263,7 @@ namespace ZenlaVik.Tables
             int[] iVATArray;
             try
             {
-                if (clsDoc.Read(dr["IdDoc"].ToString(), dr["IdDocType"].ToString(), dr["IdCompany"].ToString(), enuExHandling.Ignore))
+                if (clsDoc.Read(dr["IdDoc"].ToString(), dr["IdDocType"].ToString(), dr["IdCompany"].ToString(), enuExHandling.IgnoreException))
                 {
                     // Index 0 is the net sum and index 2 is the VAT sum.
                     dSums = clsDoc.Sums(3);

@@ -44,9 +44,9 @@ namespace ZenlaVik.Tables
             // time.
             this.Init("tblDocs_Recurrences");
             int dTIndex= this.FieldIndex("PlanedDate");
-            this._arrFields[dTIndex].TypeCode = enuPeldaTix.enuPeldaTixhortDate;
+            this._arrFields[dTIndex].TypeCode = enuPeldaTix.TypeDate;
             dTIndex = this.FieldIndex("GeneratedOn");
-            this._arrFields[dTIndex].TypeCode = enuPeldaTix.enuSDTypeCodeDateTime;
+            this._arrFields[dTIndex].TypeCode = enuPeldaTix.TypeDateTime;
         }
 
         #region Fields
@@ -216,7 +216,7 @@ namespace ZenlaVik.Tables
             {
                 // Under DefaultRethrow the assignment below runs only if the handler returns
                 // instead of rethrowing.
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 dt =DataHandler.CDate("00:00:00");   
             }
             finally
@@ -243,7 +243,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 iCount = 0;
             }
             finally
@@ -270,7 +270,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 iCount = 0;
             }
             finally
@@ -312,7 +312,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 iCount = 0;
             }
             finally
@@ -339,7 +339,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 iCount = 0;
             }
             finally
@@ -378,7 +378,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DefaultRethrow);
+                _clsExHandler.HandleException(ex, enuExHandling.ThrowException);
                 return 0;
             }
             finally
@@ -409,7 +409,7 @@ namespace ZenlaVik.Tables
                 adapter.Fill(dataset);
                 // For MySQL and SQLite a second Fill runs when the first one produced no table,
                 // before Tables[0] is read.
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySqlDatabase || mDatabaseType == DataHandler.SupportedDatabases.SqlLiteFile)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.SQLite)
                 {
                     if (dataset.Tables.Count == 0)
                     {
@@ -437,11 +437,11 @@ namespace ZenlaVik.Tables
                     // from the row yet.
                     strSQL = "IIF(" + DataHandler.IsNullCondition("RecurrenceIdDoc", "0", mDatabaseType) + " = 0,'',(SELECT DocText FROM tblDocs_Types AS T WHERE T.ID=R.RecurrenceIdDocType)) AS DocText";
                     break;
-                case ZallaFen.DataHandler.SupportedDatabases.MsSql:
-                case ZallaFen.DataHandler.SupportedDatabases.ODBC:
+                case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case ZallaFen.DataHandler.SupportedDatabases.Odbc:
                 case ZallaFen.DataHandler.SupportedDatabases.Oracle:
-                case ZallaFen.DataHandler.SupportedDatabases.MySqlDatabase:
-                case ZallaFen.DataHandler.SupportedDatabases.SqlLiteFile:
+                case ZallaFen.DataHandler.SupportedDatabases.MySql:
+                case ZallaFen.DataHandler.SupportedDatabases.SQLite:
                     strSQL = "CASE WHEN " + DataHandler.IsNullCondition("RecurrenceIdDoc", "0", mDatabaseType) + " = 0 THEN '' ELSE (SELECT DocText FROM tblDocs_Types AS T WHERE T.ID=R.RecurrenceIdDocType) END AS DocText";
                     break;
             }
@@ -474,7 +474,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, enuExHandling.ErrorPopUp);
+                this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -492,7 +492,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, enuExHandling.ErrorPopUp);
+                this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {

@@ -359,13 +359,13 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                DataHandler.CheckValue(IdCompany, enuPeldaTix.enuSDTypeCodeInteger, "1", "", enuExHandling.ErrorPopUp);
-                DataHandler.CheckValue(IdCompany, enuPeldaTix.enuSDTypeCodeMoney, "1", "", enuExHandling.ErrorPopUp);
-                DataHandler.CheckValue(IdCompany, enuPeldaTix.enuSDTypeCodeVarChar, "1", "", enuExHandling.ErrorPopUp);
+                DataHandler.CheckValue(IdCompany, enuPeldaTix.TypeInt32, "1", "", enuExHandling.ShowErrorMessage);
+                DataHandler.CheckValue(IdCompany, enuPeldaTix.TypeCurrency, "1", "", enuExHandling.ShowErrorMessage);
+                DataHandler.CheckValue(IdCompany, enuPeldaTix.TypeString, "1", "", enuExHandling.ShowErrorMessage);
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, enuExHandling.ErrorPopUp);
+                this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -378,7 +378,7 @@ namespace ZenlaVik.Tables
             string _Country = "";
             try
             {
-                if (this.Countries.Read(IdCountry.ToString(), enuExHandling.Rethrow))
+                if (this.Countries.Read(IdCountry.ToString(), enuExHandling.ThrowException))
                 {
                     _Country = this.Countries.Country.ToString();
                 }
@@ -400,7 +400,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, enuExHandling.ErrorPopUp);
+                this._clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -431,15 +431,15 @@ namespace ZenlaVik.Tables
                 switch (this.mDatabaseType)
                 {
                     case ZallaFen.DataHandler.SupportedDatabases.AccessOdbc:
-                    case ZallaFen.DataHandler.SupportedDatabases.MsSql:
-                    case ZallaFen.DataHandler.SupportedDatabases.ODBC:
+                    case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress:
                         SSQL = "SELECT TOP 1 * FROM " + this.Tablename +
                             " WHERE IdCompany=" + this.miIdCompany +
                             " AND IdDocType=" + this.miIdDocType +
                             " AND IdDoc=" + this.miIdDoc;
                         break;
-                    case ZallaFen.DataHandler.SupportedDatabases.MySqlDatabase:
-                    case ZallaFen.DataHandler.SupportedDatabases.SqlLiteFile:
+                    case ZallaFen.DataHandler.SupportedDatabases.MySql:
+                    case ZallaFen.DataHandler.SupportedDatabases.MariaDB:
                         SSQL = "SELECT * FROM " + this.Tablename +
                             " WHERE IdCompany=" + this.miIdCompany +
                             " AND IdDocType=" + this.miIdDocType +
@@ -473,7 +473,7 @@ namespace ZenlaVik.Tables
                         SSQL = SSQL + " AND Line=" + SqlLine(Line);
                         break;
                 }
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySqlDatabase|| mDatabaseType == DataHandler.SupportedDatabases.SqlLiteFile)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql|| mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     SSQL += " LIMIT 1";
                 }
@@ -492,11 +492,11 @@ namespace ZenlaVik.Tables
                     // line. All other directions report that no further record exists.
                     if (Direction == enuMoveDirections.MoveTo)
                     {
-                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.enuTableReadError101, Line);
+                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, Line);
                     }
                     else
                     {
-                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.enuTableMoveNoRecordExit104);
+                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoMoreRecords);
                     }
                     return false;
                 }
@@ -534,7 +534,7 @@ namespace ZenlaVik.Tables
             // Increments the shipment counter of one recipient line and stores the shipment date.
             // The row is chosen by SqlWhere, which stamps the document ids, plus the line.
             // Exceptions are not caught here.
-            Command.CommandText = "UPDATE " + Tablename + " SET NoOfShipments=NoOfShipments + 1,LastDateOfShipment=" + DataHandler.CSqlVal(lastDateOfShipment,DataTypes.enuPeldaTix.enuSDTypeCodeDateTime,mDatabaseType) +
+            Command.CommandText = "UPDATE " + Tablename + " SET NoOfShipments=NoOfShipments + 1,LastDateOfShipment=" + DataHandler.CSqlVal(lastDateOfShipment,DataTypes.enuPeldaTix.TypeDateTime,mDatabaseType) +
                 SqlWhere + " AND Line=" + SqlLine(line);
             Command.ExecuteNonQuery();
         }

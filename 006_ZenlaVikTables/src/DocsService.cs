@@ -48,7 +48,7 @@ namespace ZenlaVik.Tables
             _arrFields[i].PrimaryKey = true;
 
             i = FieldIndex("TermTime");
-            _arrFields[i].TypeCode = DataTypes.enuPeldaTix.Time;
+            _arrFields[i].TypeCode = DataTypes.enuPeldaTix.TypeTime;
         }
 
         public Constants Constants
@@ -121,7 +121,7 @@ namespace ZenlaVik.Tables
                 // spares a query on repeated access.
                 if (this.Employees.IsNothing || this.Employees.ID.ToString() != this.IdEmployee.ToString())
                 {
-                    this.Employees.Read(this.IdEmployee.ToString(), ExHandler.enuExHandling.ReturnEx);
+                    this.Employees.Read(this.IdEmployee.ToString(), ExHandler.enuExHandling.IgnoreException);
                 }
                 
                 // The read uses ReturnEx, so a failed read is detected by checking the id again,
@@ -141,7 +141,7 @@ namespace ZenlaVik.Tables
             {
                 // Returns an empty string when no accounting constant can be read for
                 // IdAccounting.
-                if (this.Constants.Read(this.Constants.TypeAccounting, DataHandler.CInt(this.FieldValGet("IdAccounting")), ExHandler.enuExHandling.ReturnEx))
+                if (this.Constants.Read(this.Constants.TypeAccounting, DataHandler.CInt(this.FieldValGet("IdAccounting")), ExHandler.enuExHandling.IgnoreException))
                 {
                     return this.Constants.Lettering.ToString();
                 }
@@ -237,7 +237,7 @@ namespace ZenlaVik.Tables
             {
                 // Returns an empty string when no service constant can be read for
                 // IdKindOfService.
-                if (this.Constants.Read(this.Constants.TypeService, DataHandler.CInt(this.FieldValGet("IdKindOfService")), ExHandler.enuExHandling.ReturnEx))
+                if (this.Constants.Read(this.Constants.TypeService, DataHandler.CInt(this.FieldValGet("IdKindOfService")), ExHandler.enuExHandling.IgnoreException))
                 {
                     return this.Constants.Lettering.ToString();
                 }
@@ -301,13 +301,13 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.Integer, "1", "", ExHandler.enuExHandling.ThrowEx);
-                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.NEInteger, "1", "", ExHandler.enuExHandling.ThrowEx);
-                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.DocType, "1", "", ExHandler.enuExHandling.ThrowEx);
+                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt32, "1", "", ExHandler.enuExHandling.ThrowException);
+                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt32, "1", "", ExHandler.enuExHandling.ThrowException);
+                DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt32, "1", "", ExHandler.enuExHandling.ThrowException);
             }
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ExHandler.enuExHandling.ThrowEx);
+                _clsExHandler.HandleException(e, ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -337,15 +337,15 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.MSSql:
-                    case DataHandler.SupportedDatabases.MySqlNative:
-                    case DataHandler.SupportedDatabases.SQLite:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.SqlServerExpress:
+                    case DataHandler.SupportedDatabases.SqlAzure:
                         sSQL = "SELECT TOP 1 * FROM " + Tablename +
                                             " WHERE IdCompany=" + this.miIdCompany +
                                             " AND IdDocType=" + this.miIdDocType;
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.Npgsql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSQL = "SELECT * FROM " + Tablename +
                                             " WHERE IdCompany=" + this.miIdCompany +
                                             " AND IdDocType=" + this.miIdDocType;
@@ -390,7 +390,7 @@ namespace ZenlaVik.Tables
 
                 // LIMIT 1 is appended only after ORDER BY because that clause must come last. The
                 // other engines are limited by TOP 1 in the SELECT.
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.Npgsql)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     sSQL = sSQL + " LIMIT 1";
                 }
@@ -411,7 +411,7 @@ namespace ZenlaVik.Tables
                     // document id that was not found. Navigation reports a plain not-found.
                     if (Direction == enuMoveDirections.MoveTo)
                     {
-                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFoundValue, this.miIdCompany + "-" + IdDoc);
+                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, this.miIdCompany + "-" + IdDoc);
                     }
                     else
                     {

@@ -64,7 +64,7 @@ namespace ZenlaVik.Tables
             catch (Exception e)
             {
                 // If the handler does not rethrow, null is returned.
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
 
             return dtX;
@@ -104,7 +104,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
 
             return dtX;
@@ -121,7 +121,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -136,7 +136,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
         
@@ -150,7 +150,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -164,7 +164,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception e)
             {
-                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowExOnly);
+                _clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
         }
 
@@ -192,16 +192,16 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case ZallaFen.DataHandler.SupportedDatabases.MSSql:
-                    case ZallaFen.DataHandler.SupportedDatabases.MySqlNative:
-                    case ZallaFen.DataHandler.SupportedDatabases.SQLite:
+                    case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlAzure:
                         // Only the first matching row is used, even if several types share the
                         // same text.
                         sSQL = "SELECT TOP 1 * FROM " + Tablename +
                             " WHERE DocText='" + SqlText(DocText) + "'";
                         break;
                     case ZallaFen.DataHandler.SupportedDatabases.MySql:
-                    case ZallaFen.DataHandler.SupportedDatabases.Npgsql:
+                    case ZallaFen.DataHandler.SupportedDatabases.MariaDB:
                         sSQL = "SELECT * FROM " + Tablename +
                             " WHERE DocText='" + SqlText(DocText) + "' LIMIT 1";
                         break;
@@ -221,7 +221,7 @@ namespace ZenlaVik.Tables
                 {
                     // Nothing found raises RecordNotFoundValue with the searched text. onEx then
                     // decides whether it propagates, and otherwise false is returned.
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFoundValue, DocText);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, DocText);
 
                     return false;
                 }
@@ -254,7 +254,7 @@ namespace ZenlaVik.Tables
             {
                 // The id is checked as a document type before it goes into the query. A failed
                 // check throws into the catch, so onEx applies and the result stays false.
-                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.DocType, 0, "", ZallaFen.ExHandler.enuExHandling.ThrowEx);
+                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.TypeInt32, 0, "", ZallaFen.ExHandler.enuExHandling.ThrowException);
 
                 Command.CommandText = "SELECT COUNT(*) FROM " + Tablename + " WHERE ID=" + idDocType;
 
@@ -264,7 +264,7 @@ namespace ZenlaVik.Tables
                 // false unless the handler rethrows.
                 if (iNum == 0)
                 {
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFoundValue, idDocType, Tablename);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, idDocType, Tablename);
                 }
                 else
                 {

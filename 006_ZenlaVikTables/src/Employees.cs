@@ -54,9 +54,9 @@ namespace ZenlaVik.Tables
 
             // DateTimePicker
             int i;
-            i = FieldIndex("Birthday"); _arrFields[i].TypeCode = enuPeldaTix.DateTime;
-            i = FieldIndex("DateOfEntrance"); _arrFields[i].TypeCode = enuPeldaTix.DateTime;
-            i = FieldIndex("DateOfDischarge"); _arrFields[i].TypeCode = enuPeldaTix.DateTime;
+            i = FieldIndex("Birthday"); _arrFields[i].TypeCode = enuPeldaTix.TypeDateTime;
+            i = FieldIndex("DateOfEntrance"); _arrFields[i].TypeCode = enuPeldaTix.TypeDateTime;
+            i = FieldIndex("DateOfDischarge"); _arrFields[i].TypeCode = enuPeldaTix.TypeDateTime;
 
 
 
@@ -192,9 +192,9 @@ namespace ZenlaVik.Tables
             {
                 this.CheckId(id, enuExHandling.ThrowException);
 
-                if (Exists(id, enuExHandling.Nothing))
+                if (Exists(id, enuExHandling.IgnoreException))
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.CannotAddIdAlreadyExists, id);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
 
@@ -218,7 +218,7 @@ namespace ZenlaVik.Tables
             try
             {
                 // 07.04.2010
-                DataHandler.CheckValue(id, enuPeldaTix.String, 1, 15, enuExHandling.ThrowException, "ID");
+                DataHandler.CheckValue(id, enuPeldaTix.TypeString, 1, 15, enuExHandling.ThrowException, "ID");
                 return true;
             }
             catch (Exception ex)
@@ -378,7 +378,7 @@ namespace ZenlaVik.Tables
 
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -461,7 +461,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
 
             return dt;
@@ -487,9 +487,9 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                     case DataHandler.SupportedDatabases.Excel:
-                    case DataHandler.SupportedDatabases.SqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSQL = "SELECT TOP 1 * FROM " +
                             Tablename + " WHERE Shortcut='" + SqlText(shortcut) + "'";
                         break;
@@ -512,7 +512,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.NoMatchingData, shortcut);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, shortcut);
                     return false;
                 }
 
@@ -552,9 +552,9 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                     case DataHandler.SupportedDatabases.Excel:
-                    case DataHandler.SupportedDatabases.SqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSQL = "SELECT TOP 1 * FROM " +
                             Tablename + " WHERE IdOutlook='" + SqlText(idOutlook) + "'";
                         break;
@@ -606,9 +606,9 @@ namespace ZenlaVik.Tables
             // 07.04.2010 Prüfung Id
             this.CheckId(ID, enuExHandling.ThrowException);
 
-            if (EditMode == enuEditModes.EditModeAdd && Exists(ID.ToString(), enuExHandling.Nothing))
+            if (EditMode == enuEditModes.EditModeAdd && Exists(ID.ToString(), enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(enuMsgNoPs.CannotAddIdAlreadyExists, ID);
+                _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, ID);
             }
             base.Update();
         }
@@ -737,8 +737,8 @@ namespace ZenlaVik.Tables
                     sSQL += " WHERE IdEmployee='" + SqlText(idEmployee) + "'";
                     sqlLink = " AND";
                 }
-                sSQL += sqlLink + " (Workday >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType) +
-                     " AND Workday <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.Date, mDatabaseType) + ")";
+                sSQL += sqlLink + " (Workday >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType) +
+                     " AND Workday <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
 
                 Command.CommandText = sSQL;
                 int Anzahl = DataHandler.CInt(Command.ExecuteScalar());
@@ -751,7 +751,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return rc;
             }
         }

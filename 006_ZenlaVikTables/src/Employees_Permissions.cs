@@ -137,7 +137,7 @@ namespace ZenlaVik.Tables
                 string sSQL;
 
                 sSQL = "DELETE FROM " + Tablename;
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSQL = sSQL + " WHERE IdEmployee=\"" + (idEmployee ?? "").Replace("\"", "\"\"") + "\" AND Category LIKE '" + SqlText(category) + "'";
           
@@ -265,8 +265,8 @@ namespace ZenlaVik.Tables
             try
             {
                 string sSql = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.Access 
-                    || mDatabaseType == DataHandler.SupportedDatabases.SqlServer 
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess 
+                    || mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer 
                     || mDatabaseType == DataHandler.SupportedDatabases.Excel)
                 {
                     sSql = "SELECT IdAuto,IdEmployee,Category,[ID],[Check] FROM " + Tablename + 
@@ -298,7 +298,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -356,7 +356,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.NoMatchingData);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }

@@ -60,7 +60,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                if (Read2(idEmployee, parameter, enuExHandling.Nothing) == true)
+                if (Read2(idEmployee, parameter, enuExHandling.IgnoreException) == true)
                 {
                     Edit();
                 }
@@ -91,7 +91,7 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                if (Read2(idEmployee, parameter, enuExHandling.Nothing) == true)
+                if (Read2(idEmployee, parameter, enuExHandling.IgnoreException) == true)
                 {
                     return DataHandler.CString(Content);
                 }
@@ -104,7 +104,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.ShowMessage);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return defVal;
             }
         }
@@ -140,7 +140,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.NoMatchingData);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }

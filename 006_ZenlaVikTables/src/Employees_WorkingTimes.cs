@@ -30,9 +30,9 @@ namespace ZenlaVik.Tables
 			this.Init ("tblEmployees_WorkingTimes");
             int iIdx;
             iIdx = this.FieldIndex("BeginningTime");
-            _arrFields[iIdx].TypeCode = enuPeldaTix.sdType_129hm;
+            _arrFields[iIdx].TypeCode = enuPeldaTix.TypeTime;
             iIdx = FieldIndex("EndingTime");
-            _arrFields[iIdx].TypeCode = enuPeldaTix.sdType_129hm;
+            _arrFields[iIdx].TypeCode = enuPeldaTix.TypeTime;
 
 		}
         #endregion
@@ -171,7 +171,7 @@ namespace ZenlaVik.Tables
             String sID = "";
             if (bUseAttachments)
             {
-                if (this.mDatabaseType == DataHandler.SupportedDatabases.mysql)
+                if (this.mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     // SourceId is stored as text, so IdAuto is cast to text on every engine for
                     // the comparison.
@@ -182,7 +182,7 @@ namespace ZenlaVik.Tables
                         "SourceId=" + sID + ")" +
                         "=0 THEN 0 ELSE 1 END AS signed integer) AS AttachmentCount";
                 }
-                else if (this.mDatabaseType == DataHandler.SupportedDatabases.oledb)
+                else if (this.mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sID = "CStr(T.IdAuto)";
                     sSqlA = ",IIF((SELECT COUNT(IdAuto) FROM tblFileAttachments WHERE " +
@@ -208,8 +208,8 @@ namespace ZenlaVik.Tables
 
             // MySQL and MariaDB need CONCAT and an escaped Grouping column; the other engines use
             // "+" for strings and a plain Grouping.
-            if ((this.mDatabaseType == DataHandler.SupportedDatabases.mysql) ||
-                (this.mDatabaseType == DataHandler.SupportedDatabases.mariadb))
+            if ((this.mDatabaseType == DataHandler.SupportedDatabases.MySql) ||
+                (this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB))
             {
                 // Employees are the outer side of the join, so an employee without working times
                 // still gives one row with null T columns. LoanSum is hours times hourly cost, for

@@ -117,12 +117,12 @@ namespace ZenlaVik.Tables
                 sSql = "SELECT ID, Description, ";
                 // Builds the label "ID - Description" and shows only "ID - " when Description is
                 // null; each engine needs its own string and null functions.
-                if (this.mDatabaseType == DataHandler.SupportedDatabases.oledb)
+                if (this.mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSql = sSql + "ID + ' - ' + IIF(Description IS NULL, '', Description) AS Lettering";
                 }
-                else if ((this.mDatabaseType == DataHandler.SupportedDatabases.mssql) ||
-					(this.mDatabaseType == DataHandler.SupportedDatabases.netsmart))
+                else if ((this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer) ||
+					(this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress))
                 {
                     sSql = sSql + "ID + ' - ' + ISNULL(Description, '') AS Lettering";
                 }
@@ -168,16 +168,16 @@ namespace ZenlaVik.Tables
                 // into the handler.
                 switch (this.mDatabaseType)
                 {
-                    case (ZallaFen.DataHandler.SupportedDatabases.mssql):
-                    case (ZallaFen.DataHandler.SupportedDatabases.oledb):
-                    case (ZallaFen.DataHandler.SupportedDatabases.netsmart):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MSAccess):
+                    case (ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress):
 
                         sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE ID='" +
                             SqlValue.Text(sID, this.mDatabaseType) + "' AND " + DataHandler.EscapeSqlField("Grouping", this.mDatabaseType) +
 							" = '" + SqlValue.Text(Grouping, this.mDatabaseType) + "' AND ErrorType ='" + SqlValue.Text(ErrorType, this.mDatabaseType) + "'";
                         break;
-                    case (ZallaFen.DataHandler.SupportedDatabases.mysql):
-                    case (ZallaFen.DataHandler.SupportedDatabases.mariadb):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MySql):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MariaDB):
 
                         sSql = "SELECT * FROM " + Tablename + " WHERE ID='" + 
                             SqlValue.Text(sID, this.mDatabaseType) + "' AND " + DataHandler.EscapeSqlField("Grouping", this.mDatabaseType) +
@@ -197,7 +197,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.rcNotFound, sID);
+                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, sID);
                     return false;
                 }
             }

@@ -106,12 +106,12 @@ namespace ZenlaVik.Tables
 
                 sSql = "SELECT ID, Description, ";
                 // The label falls back to "ID - " when Description is null.
-                if (this.mDatabaseType == DataHandler.SupportedDatabases.oledb)
+                if (this.mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sSql = sSql + "ID + ' - ' + IIF(Description IS NULL, '', Description) AS Lettering";
                 }
-				else if ((this.mDatabaseType == DataHandler.SupportedDatabases.mssql) ||
-					(this.mDatabaseType == DataHandler.SupportedDatabases.netsmart))
+				else if ((this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer) ||
+					(this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress))
 				{
 					sSql = sSql + "ID + ' - ' + ISNULL(Description, '') AS Lettering";
 				}
@@ -168,17 +168,17 @@ namespace ZenlaVik.Tables
                 sSql = "";
                 switch (this.mDatabaseType)
                 {
-                    case (ZallaFen.DataHandler.SupportedDatabases.mssql):
-                    case (ZallaFen.DataHandler.SupportedDatabases.oledb):
-                    case (ZallaFen.DataHandler.SupportedDatabases.netsmart):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MSAccess):
+                    case (ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress):
 
                         // Filters on IdObjectMainGroup and IdObjectSubGroup rather than ID. Other
                         // engines leave the SQL empty, and the handler deals with the failure.
                         sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdObjectMainGroup='" +
                             SqlValue.Text(MainGroup, this.mDatabaseType) + "' AND IdObjectSubGroup = '" + SqlValue.Text(SubGroup, this.mDatabaseType) + "'";
                         break;
-                    case (ZallaFen.DataHandler.SupportedDatabases.mysql):
-                    case (ZallaFen.DataHandler.SupportedDatabases.mariadb):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MySql):
+                    case (ZallaFen.DataHandler.SupportedDatabases.MariaDB):
 
                         sSql = "SELECT * FROM " + Tablename + " WHERE IdObjectMainGroup='" +
                             SqlValue.Text(MainGroup, this.mDatabaseType) + "' AND IdObjectSubGroup = '" + SqlValue.Text(SubGroup, this.mDatabaseType) + "' LIMIT 1";
@@ -195,7 +195,7 @@ namespace ZenlaVik.Tables
                 else
                 {
                     // The not-found message names both keys, for example "A - 3".
-                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.rcNotFound, MainGroup + " - " + SubGroup);
+                    _clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, MainGroup + " - " + SubGroup);
                     return false;
                 }
             }

@@ -30,7 +30,7 @@ namespace ZenlaVik.Tables
 
             //DateCreated
             int iIndex = FieldIndex("DateCreated");
-            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.SDDate;
+            _arrFields[iIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
         }
 
         #region Public Interfaces
@@ -288,7 +288,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.All);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -326,7 +326,7 @@ namespace ZenlaVik.Tables
         {
             string sSelect = "SELECT ";
 
-            if (mDatabaseType == DataHandler.SupportedDatabases.MSSqlServer || mDatabaseType == DataHandler.SupportedDatabases.MSSqlServerExpress)
+            if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress)
                 sSelect += " TOP (100) PERCENT ";
 
             // E.Shortcut comes from the LEFT JOIN on tblEmployees, so it is null when UserCreated
@@ -345,7 +345,7 @@ namespace ZenlaVik.Tables
             switch (mDatabaseType)
             {
                 case DataHandler.SupportedDatabases.MySql:
-                case DataHandler.SupportedDatabases.MySqlDAAB:
+                case DataHandler.SupportedDatabases.MariaDB:
                     sSelect += "CONCAT(E.Surname,' ',E.Forename) AS Employee, (SELECT C.Lettering FROM tblConstants AS C WHERE C." + DataHandler.EscapeSqlField("Grouping", mDatabaseType) + " ='DMSSTATE' AND C.Nr=A.IdState) AS StateDescription, ";
                     break;
                 default:
@@ -360,17 +360,17 @@ namespace ZenlaVik.Tables
             // RIGHT 3 gives "pdf".
             switch (mDatabaseType)
             {
-                case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
+                case DataHandler.SupportedDatabases.MSAccess:
                     // This form only examines the last five characters of the trimmed name, so it
                     // is written for extensions of up to four characters.
                     sSelect += "RIGHT(RIGHT(RTRIM(Filename), 5 - INSTR(RIGHT(RTRIM(Filename),5),'.')), LEN(RIGHT(RTRIM(Filename), 5 - INSTR(RIGHT(Rtrim(Filename),5),'.'))) - INSTR(RIGHT(RTRIM(Filename), 5 - INSTR(RIGHT(RTRIM(Filename),5),'.')), '.')) AS Extension ";
                     break;
                 case DataHandler.SupportedDatabases.MySql:
-                case DataHandler.SupportedDatabases.MySqlDAAB:
+                case DataHandler.SupportedDatabases.MariaDB:
                     sSelect += "RIGHT(RTRIM(Filename), INSTR(REVERSE(RTRIM(Filename)), '.') - 1) AS Extension ";
                     break;
-                case DataHandler.SupportedDatabases.MSSqlServer:
-                case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                case DataHandler.SupportedDatabases.SqlServerExpress:
                     sSelect += "RIGHT(RTRIM(Filename), CHARINDEX('.', REVERSE(RTRIM(Filename))) - 1) AS Extension ";
                     break;
             }
@@ -417,7 +417,7 @@ namespace ZenlaVik.Tables
             {
                 // ThrowSingle handling is used here. If the handler returns instead of throwing,
                 // the count is reported as 0.
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowSingle);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                 iCount = 0;
             }
             finally
@@ -444,7 +444,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.All);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.All);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -502,9 +502,9 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.FindFirst:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 // SQL Server and ODBC limit to one row with TOP 1, while MySql
                                 // uses LIMIT 1 at the end. Both branches of each direction must
                                 // keep the same comparison and order.
@@ -514,7 +514,7 @@ namespace ZenlaVik.Tables
                                        + " ORDER BY IdAuto DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                       + " WHERE IdAuto <= " + idAuto
                                       + " AND " + where
@@ -526,16 +526,16 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.FindNext:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                        + " WHERE IdAuto >= " + idAuto
                                        + " AND " + where
                                        + " ORDER BY IdAuto ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                       + " WHERE IdAuto >= " + idAuto
                                       + " AND " + where
@@ -547,15 +547,15 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveFirst:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                           + " WHERE " + where
                                           + " ORDER BY IdAuto ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                          + " WHERE " + where
                                          + " ORDER BY IdAuto ASC LIMIT 1";
@@ -565,16 +565,16 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MovePrevious:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                       + " WHERE IdAuto < " + idAuto
                                       + " AND " + where
                                       + " ORDER BY IdAuto DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                       + " WHERE IdAuto < " + idAuto
                                       + " AND " + where
@@ -585,16 +585,16 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveNext:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                       + " WHERE IdAuto > " + idAuto
                                       + " AND " + where
                                       + " ORDER BY IdAuto ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                       + " WHERE IdAuto > " + idAuto
                                       + " AND " + where
@@ -605,15 +605,15 @@ namespace ZenlaVik.Tables
                     case TableHandler.enuMoveDirections.MoveLast:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                           + " WHERE " + where
                                           + " ORDER BY IdAuto DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                        + " WHERE " + where
                                        + " ORDER BY IdAuto DESC LIMIT 1";
@@ -624,15 +624,15 @@ namespace ZenlaVik.Tables
                     default:
                         switch (mDatabaseType)
                         {
-                            case DataHandler.SupportedDatabases.ODBCwithSQLDriver:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
-                            case DataHandler.SupportedDatabases.MSSqlServerExpress:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlServerExpress:
                                 strSQL = "SELECT TOP 1 * FROM " + Tablename
                                        + " WHERE IdAuto=" + idAuto
                                        + " AND " + where;
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
-                            case DataHandler.SupportedDatabases.MySqlDAAB:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 strSQL = "SELECT * FROM " + Tablename
                                        + " WHERE IdAuto=" + idAuto
                                        + " AND " + where
@@ -662,7 +662,7 @@ namespace ZenlaVik.Tables
                     // reports the id and table. The method returns false only if the handler does
                     // not rethrow.
                     if (iDirection == TableHandler.enuMoveDirections.ActualPosition)
-                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordIDisplayed, idAuto, Tablename);
+                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, idAuto, Tablename);
                     else
                         _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordDisplayed);
 
@@ -705,7 +705,7 @@ namespace ZenlaVik.Tables
         /// </summary>
         private static string EscapeSql(string value, DataHandler.SupportedDatabases databaseType)
         {
-            if (value != null && (databaseType == DataHandler.SupportedDatabases.MySql || databaseType == DataHandler.SupportedDatabases.MySqlDAAB))
+            if (value != null && (databaseType == DataHandler.SupportedDatabases.MySql || databaseType == DataHandler.SupportedDatabases.MariaDB))
                 value = value.Replace("\\", "\\\\");
 
             return EscapeSql(value);

@@ -223,7 +223,7 @@ namespace ZenlaVik.Tables
                 this.Command.CommandText = sSql;
 
                 dtrReader = this.Command.ExecuteReader();
-                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mysql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mariadb))
+                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MySql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MariaDB))
                 {
                     // MySql provider does not handle disconnected datatable ;-(
                     if (dtrReader == null)
@@ -239,7 +239,7 @@ namespace ZenlaVik.Tables
                     // same connection.
                     dtrReader.Close();
                     //Load users from database
-                    if (!(this.Users.ReadIdShop(this.IdAuto.ToString(), ZallaFen.ExHandler.enuExHandling.DisplayErrorAndReturn)))
+                    if (!(this.Users.ReadIdShop(this.IdAuto.ToString(), ZallaFen.ExHandler.enuExHandling.ShowErrorMessage)))
                     {
                         this.Users.Add();
                     }
@@ -248,7 +248,7 @@ namespace ZenlaVik.Tables
 
                 else
                 {
-                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.rcNotFound, idAutoShop);
+                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, idAutoShop);
                     return false;
                 }
             }
@@ -285,7 +285,7 @@ namespace ZenlaVik.Tables
                 this.Command.CommandText = sSql;
 
                 dtrReader = this.Command.ExecuteReader();
-                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mysql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mariadb))
+                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MySql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MariaDB))
                 {
                     // MySql provider does not handle disconnected datatable ;-(
                     if (dtrReader == null)
@@ -302,7 +302,7 @@ namespace ZenlaVik.Tables
 
                     // A failed user read is shown but not thrown, and a blank user record is
                     // created instead.
-                    if (!(this.Users.ReadIdShop(this.IdAuto.ToString(), ZallaFen.ExHandler.enuExHandling.DisplayErrorAndReturn)))
+                    if (!(this.Users.ReadIdShop(this.IdAuto.ToString(), ZallaFen.ExHandler.enuExHandling.ShowErrorMessage)))
                     {
                         this.Users.Add();
                     }
@@ -312,7 +312,7 @@ namespace ZenlaVik.Tables
 
                 else
                 {
-                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.rcNotFound, idAdress);
+                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, idAdress);
                     return false;
                 }
             }

@@ -115,7 +115,7 @@ namespace ZenlaVik.Tables
                 this.Command.CommandText = sSql;
 
                 dtrReader = this.Command.ExecuteReader();
-                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mysql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.mariadb))
+                if ((this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MySql) || (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MariaDB))
                 {
                     // MySql provider does not handle disconnected datatable ;-(
                     if (dtrReader == null)
@@ -133,7 +133,7 @@ namespace ZenlaVik.Tables
                 {
                     // The not-found case goes through the handler, so OnEx decides whether it
                     // throws or only reports.
-                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.rcNoDataFound);
+                    _clsExHandler.ThrowException (ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }

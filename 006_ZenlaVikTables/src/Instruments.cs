@@ -321,11 +321,11 @@ namespace ZenlaVik.Tables
                 CheckId(id, enuExHandling.ThrowException);
 
                 // Throw exception when key allready exists.
-                if (Exists(id, enuExHandling.ReturnFalse))
+                if (Exists(id, enuExHandling.IgnoreException))
                 {
                     // Stops before base.Add so no half-made record is left behind when the key is
                     // taken.
-                    _clsExHandler.ThrowException(enuMsgNoPs.S_102, id);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
 
@@ -345,7 +345,7 @@ namespace ZenlaVik.Tables
             {
                 // The inner call always throws, so every rule break ends in the catch, where onEx
                 // decides what the caller gets.
-                DataHandler.CheckValue(id, enuPeldaTix.string40, 1, 15, enuExHandling.ThrowException, "ID");
+                DataHandler.CheckValue(id, enuPeldaTix.TypeString, 1, 15, enuExHandling.ThrowException, "ID");
                 return true;
             }
             catch (Exception ex)
@@ -402,9 +402,9 @@ namespace ZenlaVik.Tables
             CheckPermission("MENU_A3");
 
             // Check whether there are attachments to be deleted.
-            if (Attachments.Exists(Tablename, "", ID.ToString(), enuExHandling.ReturnFalse))
+            if (Attachments.Exists(Tablename, "", ID.ToString(), enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(enuMsgNoPs.S_106, Attachments.Tablename);
+                _clsExHandler.ThrowException(enuMsgNoPs.CantDeleteItem, Attachments.Tablename);
             }
 
             // Runs only when the permission check passed and no attachments were found.
@@ -427,9 +427,9 @@ namespace ZenlaVik.Tables
             CheckId(ID, enuExHandling.ThrowException);
 
             // Check for uniqueness
-            if ((EditMode == enuEditModes.EditModeAdd) && Exists(ID.ToString(), enuExHandling.ReturnFalse))
+            if ((EditMode == enuEditModes.EditModeAdd) && Exists(ID.ToString(), enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(enuMsgNoPs.S_102, ID);
+                _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, ID);
             }
             // Runs only when the ID passed both checks.
             base.Update();
@@ -448,7 +448,7 @@ namespace ZenlaVik.Tables
                 string sSQL = "SELECT ";
                 // Access gives the raw date difference in days, while the other branch counts
                 // whole day boundaries; both are then multiplied by 24 to give hours.
-                if (mDatabaseType == SupportedDatabases.MsAccess)
+                if (mDatabaseType == SupportedDatabases.MSAccess)
                 {
                     sSQL += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
@@ -471,7 +471,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return 0;
             }
         }
@@ -493,7 +493,7 @@ namespace ZenlaVik.Tables
             {
                 // IdInstrument
                 sSQL = "SELECT ";
-                if (mDatabaseType == SupportedDatabases.MsAccess)
+                if (mDatabaseType == SupportedDatabases.MSAccess)
                 {
                     sSQL += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
@@ -514,10 +514,10 @@ namespace ZenlaVik.Tables
                     sSQL += " WHERE ";
                 }
                 // date
-                sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType);
-                sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.Date, mDatabaseType) + ")";
-                sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType);
-                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.Date, mDatabaseType) + "))";
+                sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
+                sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + "))";
                 Command.CommandText = sSQL;
                 double time_h = 24 * DataHandler.CDouble(Command.ExecuteScalar());
 
@@ -525,7 +525,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return 0;
             }
         }
@@ -542,8 +542,8 @@ namespace ZenlaVik.Tables
                 sSQL += "IdInstrument='" + ID.ToString().Replace("'", "''") + "' AND ";
                 // Built with the DateTime type so the time of day is part of the comparison,
                 // unlike the period checks, which use Date.
-                sSQL += "(DateOfBookingStart < " + DataHandler.CSqlVal(System.DateTime.Now, enuPeldaTix.DateTime, mDatabaseType);
-                sSQL += " AND DateOfBookingEnd > " + DataHandler.CSqlVal(System.DateTime.Now, enuPeldaTix.DateTime, mDatabaseType) + ")";
+                sSQL += "(DateOfBookingStart < " + DataHandler.CSqlVal(System.DateTime.Now, enuPeldaTix.TypeDateTime, mDatabaseType);
+                sSQL += " AND DateOfBookingEnd > " + DataHandler.CSqlVal(System.DateTime.Now, enuPeldaTix.TypeDateTime, mDatabaseType) + ")";
                 Command.CommandText = sSQL;
                 if (DataHandler.CInt(Command.ExecuteScalar()) == 0)
                 {
@@ -553,7 +553,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 // On error the result stays false, so a failed query reports the instrument as not
                 // free.
                 return bResult;
@@ -580,10 +580,10 @@ namespace ZenlaVik.Tables
                 {
                     sSQL += "IdInstrument='" + idInstrument.Replace("'", "''") + "' AND ";
                 }
-                sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType);
-                sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.Date, mDatabaseType) + ")";
-                sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType);
-                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.Date, mDatabaseType) + "))";
+                sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
+                sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + "))";
                 Command.CommandText = sSQL;
                 if (DataHandler.CInt(Command.ExecuteScalar()) == 0)
                 {
@@ -593,7 +593,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 // On error the result stays false, so the instrument is reported as not free.
                 return bResult;
             }
@@ -616,7 +616,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return 0;
             }
         }

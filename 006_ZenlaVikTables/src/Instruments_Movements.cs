@@ -66,10 +66,10 @@ namespace ZenlaVik.Tables
             j = FieldIndex("DateOfBookingStart");
             // Full DateTime is needed because IsInstrumentFree() compares against the current
             // time.
-            _arrFields[j].TypeCode = enuPeldaTix.DateTime;
+            _arrFields[j].TypeCode = enuPeldaTix.TypeDateTime;
 
             j = FieldIndex("DateOfBookingEnd");
-            _arrFields[j].TypeCode = enuPeldaTix.DateTime;
+            _arrFields[j].TypeCode = enuPeldaTix.TypeDateTime;
 
         }
         #endregion

@@ -61,7 +61,7 @@ namespace ZenlaVik.Tables
             // Date fields
             j = FieldIndex("DateOfBooking");
             // Date only, so any time of day is dropped when the value is stored.
-            _arrFields[j].TypeCode = enuPeldaTix.Date;
+            _arrFields[j].TypeCode = enuPeldaTix.TypeDate;
 
         }
         #endregion
@@ -225,7 +225,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                    _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 }
                 // Runs on both the normal path and the error path.
                 CommandClear();

@@ -53,9 +53,9 @@ namespace ZenlaVik.Tables
                 // Change type from standard type since not supported in all databases
                 int j = FieldIndex("LoginTime");
                 // DateTime is set explicitly here, replacing the type read from the table.
-                _arrFields[j].TypeCode = enuPeldaTix.DateTime;
+                _arrFields[j].TypeCode = enuPeldaTix.TypeDateTime;
                 j = FieldIndex("LogoutTime");
-                _arrFields[j].TypeCode = enuPeldaTix.DateTime;
+                _arrFields[j].TypeCode = enuPeldaTix.TypeDateTime;
             }
             catch (Exception ex)
             {
@@ -138,7 +138,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                    _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                     return 0;
                 }
                 finally
@@ -288,7 +288,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return false;
             }
             finally
@@ -318,7 +318,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.DisplayMessagebox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return false;
             }
             finally
@@ -361,8 +361,8 @@ namespace ZenlaVik.Tables
                 clsda.Fill(clsDs);
                 // For these two database types, if the first fill leaves the DataSet empty, it is
                 // filled one more time.
-                if (mDatabaseType == SupportedDatabases.MsSqlServer ||
-                    mDatabaseType == SupportedDatabases.OleDbConnection)
+                if (mDatabaseType == SupportedDatabases.MicrosoftSqlServer ||
+                    mDatabaseType == SupportedDatabases.OleDb)
                 {
                     if (clsDs.Tables.Count == 0)
                     {

@@ -143,7 +143,7 @@ namespace ZenlaVik.Tables
             {
                 // Errors are ignored and null is returned, so callers must check for null before
                 // using the table.
-                _clsExHandler.HandleException(ex, enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             finally
             {
@@ -189,7 +189,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 // Any database error also ends as 0, so a zero result never proves that a price is
                 // stored.
                 retVal = 0;

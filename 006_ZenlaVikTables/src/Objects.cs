@@ -609,7 +609,7 @@ namespace ZenlaVik.Tables
             get
             {
                 // An unknown or unreadable country gives an empty text and shows no error.
-                if (this.Countries.Read(LocationIdCountry.ToString(), enuExHandling.None))
+                if (this.Countries.Read(LocationIdCountry.ToString(), enuExHandling.IgnoreException))
                 {
                     return this.Countries.Country.ToString();
                 }
@@ -675,7 +675,7 @@ namespace ZenlaVik.Tables
                     Id = DocsIds.GetNextId(miIdCompany, miIdDocType);
                     // Exists is called with no exception handling, so a missing id simply returns
                     // false and ends the loop.
-                    while (Exists(Id, enuExHandling.None))
+                    while (Exists(Id, enuExHandling.IgnoreException))
                         Id++;
 
                     // IdDoc must be set before SqlInsert is read, because the insert text is built
@@ -767,7 +767,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.Alert);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -783,11 +783,11 @@ namespace ZenlaVik.Tables
         {
             try
             {
-                DataHandler.CheckValue(IdDoc, enuPeldaTix.TypeInt32, "1", "", enuExHandling.Alert, "ID");
+                DataHandler.CheckValue(IdDoc, enuPeldaTix.TypeInt32, "1", "", enuExHandling.ShowErrorMessage, "ID");
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.Alert);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -842,7 +842,7 @@ namespace ZenlaVik.Tables
             catch (Exception ex)
             {
                 if (definedTransaction) Transaction.Rollback();
-                _clsExHandler.HandleException(ex, enuExHandling.Alert);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
                 return false;
             }
             finally
@@ -891,7 +891,7 @@ namespace ZenlaVik.Tables
 
                 // A count of zero is turned into an exception, so the OnEx handling decides
                 // whether "not found" is shown; exists stays false either way.
-                if (records == 0) _clsExHandler.ThrowException(enuMsgNoPs.DataNotFoundOfEx, idDoc, Tablename);
+                if (records == 0) _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, idDoc, Tablename);
                 exists = true;
             }
             catch (Exception ex)
@@ -915,7 +915,7 @@ namespace ZenlaVik.Tables
                 // The address is read again only when a different one is needed, so repeated field
                 // reads share one query.
                 if (mclsAdress.IsNothing || mclsAdress.ID.ToString() != IdAdress.ToString())
-                    mclsAdress.Read(IdAdress.ToString(), enuExHandling.None);
+                    mclsAdress.Read(IdAdress.ToString(), enuExHandling.IgnoreException);
 
                 if (mclsAdress.IsNothing == false)
                 {
@@ -931,7 +931,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return "";
             }
         }
@@ -955,14 +955,14 @@ namespace ZenlaVik.Tables
                 switch (mDatabaseType)
                 {
                     case SupportedDatabases.MSSQL2000:
-                    case SupportedDatabases.MSSQL2005:
-                    case SupportedDatabases.Advantage:
+                    case SupportedDatabases.MicrosoftSqlServer:
+                    case SupportedDatabases.SqlServerExpress:
                         // These servers limit rows with TOP; MySQL and SQLite get LIMIT 1 appended
                         // after ORDER BY below.
                         command = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                         break;
                     case SupportedDatabases.MySql:
-                    case SupportedDatabases.SQLite:
+                    case SupportedDatabases.MariaDB:
                         command = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + miIdCompany + " AND IdDocType=" + miIdDocType;
                         break;
                 }
@@ -995,7 +995,7 @@ namespace ZenlaVik.Tables
                         command = command + " AND IdDoc=" + SqlId(idDoc);
                         break;
                 }
-                if (mDatabaseType == SupportedDatabases.MySql || mDatabaseType == SupportedDatabases.SQLite)
+                if (mDatabaseType == SupportedDatabases.MySql || mDatabaseType == SupportedDatabases.MariaDB)
                 {
                     command = command + " LIMIT 1";
                 }
@@ -1017,7 +1017,7 @@ namespace ZenlaVik.Tables
                     // Only an exact lookup reports "not found"; a move with nothing beyond the
                     // current row reports that there are no more records.
                     if (Direction == enuMoveDirections.MoveTo)
-                        _clsExHandler.ThrowException(enuMsgNoPs.DataNotFoundOfEx, miIdCompany + "/" + IdDoc);
+                        _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, miIdCompany + "/" + IdDoc);
                     else
                         _clsExHandler.ThrowException(enuMsgNoPs.NoMoreRecords);
                     return false;
@@ -1074,14 +1074,14 @@ namespace ZenlaVik.Tables
                 switch (mDatabaseType)
                 {
                     case SupportedDatabases.MSSQL2000:
-                    case SupportedDatabases.MSSQL2005:
-                    case SupportedDatabases.Advantage:
+                    case SupportedDatabases.MicrosoftSqlServer:
+                    case SupportedDatabases.SqlServerExpress:
                         // Only the first object of this type using the address is returned; which
                         // one is not fixed by any order.
                         command = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdCompany=" + SqlId(idCompany) + " AND IdDocType=" + miIdDocType + " AND IdAdress=" + SqlId(idAdress);
                         break;
                     case SupportedDatabases.MySql:
-                    case SupportedDatabases.SQLite:
+                    case SupportedDatabases.MariaDB:
                         command = "SELECT * FROM " + Tablename + " WHERE IdCompany=" + SqlId(idCompany) + " AND IdDocType=" + miIdDocType +  " AND IdAdress=" + SqlId(idAdress) + " LIMIT 1";
                         break;
                 }
@@ -1098,7 +1098,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.DataNotFoundOfEx);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
@@ -1129,7 +1129,7 @@ namespace ZenlaVik.Tables
             {
                 // The address is read first with an alert, so a missing address is reported before
                 // any write starts.
-                this.Adress.Read(DataHandler.CString(IdAdress), enuExHandling.Alert);
+                this.Adress.Read(DataHandler.CString(IdAdress), enuExHandling.ShowErrorMessage);
 
                 // A transaction is opened only if the caller gave none; only then is it committed,
                 // rolled back and cleared here, so a caller's transaction stays theirs.
@@ -1165,7 +1165,7 @@ namespace ZenlaVik.Tables
                 // edit mode or data to see a failure.
                 if (definedTransaction)
                     Transaction.Rollback();
-                _clsExHandler.HandleException(ex, enuExHandling.Alert);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {

@@ -409,7 +409,7 @@ namespace ZenlaVik.Tables
 		{
 			try
 			{
-				DataHandler.CheckValue(IdCompany, enuPeldaTix.Integer, "1", "", enuExHandling.ThrowException);
+				DataHandler.CheckValue(IdCompany, enuPeldaTix.TypeInt32, "1", "", enuExHandling.ThrowException);
 			}
 			catch(Exception ex)
 			{
@@ -647,16 +647,16 @@ namespace ZenlaVik.Tables
 				switch (mDatabaseType)
 				{
 					case DataHandler.SupportedDatabases.MSAccess:
-					case DataHandler.SupportedDatabases.SQLServer:
-					case DataHandler.SupportedDatabases.MSSqlServerCE:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
 
 						sSqlCmd = "SELECT TOP 1 * FROM " + Tablename + 
 							" WHERE IdCompany=" + miIdCompany + 
 							" AND IdDocType=" + miIdDocType +
 							" AND IdDoc=" + miIdDoc;
 						break;
-					case DataHandler.SupportedDatabases.PostgreSQL:
-					case DataHandler.SupportedDatabases.MySQL:
+					case DataHandler.SupportedDatabases.MariaDB:
+					case DataHandler.SupportedDatabases.MySql:
 						sSqlCmd = "SELECT * FROM " + Tablename +
 							" WHERE IdCompany=" + miIdCompany + 
 							" AND IdDocType=" + miIdDocType +
@@ -688,7 +688,7 @@ namespace ZenlaVik.Tables
 						sSqlCmd += " AND Line=" + SqlInt(Line);
 						break;
 				}
-				if (mDatabaseType == DataHandler.SupportedDatabases.PostgreSQL || mDatabaseType == DataHandler.SupportedDatabases.MySQL) 
+				if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB || mDatabaseType == DataHandler.SupportedDatabases.MySql) 
 					sSqlCmd += " LIMIT 1";
 				Command.CommandText = sSqlCmd;
 				rdrData = Command.ExecuteReader();
@@ -701,13 +701,13 @@ namespace ZenlaVik.Tables
 				{
 					if (Direction == enuMoveDirections.FindFirst)
 					{
-						_clsExHandler.ThrowException(enuMsgNoPs._101NoObjectFound, Line);
+						_clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, Line);
 					}
 					else
 					{
 						// Unlike the history class, the line value is not passed into this
 						// message.
-						_clsExHandler.ThrowException(enuMsgNoPs._104NoObjectFoundAfterAction);
+						_clsExHandler.ThrowException(enuMsgNoPs.NoMoreRecords);
 					}
 					bRetVal = false;
 				}

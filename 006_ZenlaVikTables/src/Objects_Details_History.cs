@@ -379,7 +379,7 @@ namespace ZenlaVik.Tables
 		{
 			try
 			{
-				DataHandler.CheckValue(IdCompany, enuPeldaTix.Integer, "1", "", enuExHandling.ThrowException);
+				DataHandler.CheckValue(IdCompany, enuPeldaTix.TypeInt32, "1", "", enuExHandling.ThrowException);
 			}
 			catch(Exception ex)
 			{
@@ -466,8 +466,8 @@ namespace ZenlaVik.Tables
 				switch (mDatabaseType)
 				{
 					case DataHandler.SupportedDatabases.MSAccess:
-					case DataHandler.SupportedDatabases.SQLServer:
-					case DataHandler.SupportedDatabases.MSSqlServerCE:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
 
 						// These databases limit the result with TOP; PostgreSQL and MySQL get
 						// LIMIT appended after ORDER BY further down, because LIMIT must come
@@ -478,8 +478,8 @@ namespace ZenlaVik.Tables
 							" AND IdDoc=" + miIdDoc + 
 							" AND Line=" + miLine;
 						break;
-					case DataHandler.SupportedDatabases.PostgreSQL:
-					case DataHandler.SupportedDatabases.MySQL:
+					case DataHandler.SupportedDatabases.MariaDB:
+					case DataHandler.SupportedDatabases.MySql:
 						sSqlCmd = "SELECT * FROM " + Tablename +
 							" WHERE IdCompany=" + miIdCompany + 
 							" AND IdDocType=" + miIdDocType +
@@ -517,7 +517,7 @@ namespace ZenlaVik.Tables
 				}
 				// For any database not listed above the command text starts empty and the
 				// statement is not valid.
-				if (mDatabaseType == DataHandler.SupportedDatabases.PostgreSQL || mDatabaseType == DataHandler.SupportedDatabases.MySQL) 
+				if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB || mDatabaseType == DataHandler.SupportedDatabases.MySql) 
 					sSqlCmd += " LIMIT 1";
 				Command.CommandText = sSqlCmd;
 				rdrData = Command.ExecuteReader();
@@ -532,11 +532,11 @@ namespace ZenlaVik.Tables
 					// move directions use different message numbers.
 					if (Direction == enuMoveDirections.FindFirst)
 					{
-						_clsExHandler.ThrowException(enuMsgNoPs._101NoObjectFound, dateOfReport);
+						_clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound, dateOfReport);
 					}
 					else
 					{
-						_clsExHandler.ThrowException(enuMsgNoPs._104NoObjectFoundAfterAction, dateOfReport);
+						_clsExHandler.ThrowException(enuMsgNoPs.NoMoreRecords, dateOfReport);
 					}
 					bRetVal = false;
 				}

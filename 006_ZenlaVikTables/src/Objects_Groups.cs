@@ -63,7 +63,7 @@ namespace ZenlaVik.Tables
             }
             catch(Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -112,11 +112,11 @@ namespace ZenlaVik.Tables
                 // becomes '' so the result is "ID - " rather than null.
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         SQL             += "ID + ' - ' + IIF(Lettering IS NULL, '', Lettering) AS " + conncatField;
                         break;
-                    case DataHandler.SupportedDatabases.SqlServer:
-                    case DataHandler.SupportedDatabases.SqlServerCE:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                         SQL             += "ID + ' - ' + ISNULL(Lettering, '') AS " + conncatField;
                         break;
                     default:
@@ -132,7 +132,7 @@ namespace ZenlaVik.Tables
             }
             catch (System.Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return null;
             }
         }
@@ -163,7 +163,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -190,7 +190,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -218,7 +218,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -242,7 +242,7 @@ namespace ZenlaVik.Tables
             }
             catch (System.Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 

@@ -53,9 +53,9 @@ namespace ZenlaVik.Tables
 
 			if (id != "")
 			{
-				CheckId(id, ExHandler.enuExHandling.ThowProgEx);
-				if (Exists(id, ExHandler.enuExHandling.Silent)) {
-					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Warn_Generic_IdExists, ID);
+				CheckId(id, ExHandler.enuExHandling.ThrowException);
+				if (Exists(id, ExHandler.enuExHandling.IgnoreException)) {
+					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, ID);
 				}
 			}
 			base.Add();
@@ -73,10 +73,10 @@ namespace ZenlaVik.Tables
 				// The ID must be 1 to 15 characters. Returns false only when onEx does not
 				// rethrow.
 				DataHandler.CheckValue(	id, 
-				                       DataTypes.enuPeldaTix.sdtSDNoSpAllUpper, 
+				                       DataTypes.enuPeldaTix.TypeUcaseString, 
 				                       1, 
 				                       15, 
-				                       ExHandler.enuExHandling.ThowProgEx, 
+				                       ExHandler.enuExHandling.ThrowException, 
 				                       "ID");
 				return true;
 			}
@@ -129,7 +129,7 @@ namespace ZenlaVik.Tables
 
 				// Reads the details of the current list. Details sets IdPriceList from this
 				// object's ID, and clsSource.Details uses the new ID.
-				dt			= Details.Query("", ExHandler.enuExHandling.ThowProgEx);
+				dt			= Details.Query("", ExHandler.enuExHandling.ThrowException);
 				int			line	= 1;
 				foreach (DataRow row in dt.Rows)
 				{
@@ -167,7 +167,7 @@ namespace ZenlaVik.Tables
 				}
 				// The error is rethrown after rollback, so the return of newID is reached only on
 				// success.
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThowProgEx);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -238,7 +238,7 @@ namespace ZenlaVik.Tables
 				}
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 	
@@ -251,7 +251,7 @@ namespace ZenlaVik.Tables
 				}
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace ZenlaVik.Tables
 				}
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				return 0;
 			} 
 			finally
@@ -360,7 +360,7 @@ namespace ZenlaVik.Tables
 			}
 			catch(Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowMsg);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 				return 0;
 			} 
 			finally
@@ -378,11 +378,11 @@ namespace ZenlaVik.Tables
 		public override void Update()
 		{
 			// IDs are checked on every save, and duplicates are checked only when adding.
-			CheckId(ID, ExHandler.enuExHandling.ThowProgEx);
+			CheckId(ID, ExHandler.enuExHandling.ThrowException);
 			if (EditMode == TableHandler.enuEditModes.EditModeAdd)
 			{
-				if (Exists(ID.ToString(), ExHandler.enuExHandling.Silent)) {
-					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Warn_Generic_IdExists, ID);
+				if (Exists(ID.ToString(), ExHandler.enuExHandling.IgnoreException)) {
+					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, ID);
 				}
 			}
 			base.Update();

@@ -61,7 +61,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (System.Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThowProgEx);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{
@@ -96,17 +96,17 @@ namespace ZenlaVik.Tables
 					Sql			= "SELECT *, ";
 					switch (mDatabaseType)
 					{
-						case DataHandler.SupportedDatabases.Access:
+						case DataHandler.SupportedDatabases.MSAccess:
 							Sql			+= "IIF(IIF(IdArticle IS NULL, '', IdArticle) <> '',(Select DescriptionLine1 From tblArticles WHERE ID=IdArticle),(SELECT Description FROM tblRebatGroups WHERE Type = 'S' AND Groupname = IdSalesRebatGroup)) AS Description, ";
 							Sql			+= "IIF(KindOfRebat=0, 'Rabattsatz', IIF(KindOfRebat=1, 'Nettopreis', 'EK + Aufschlag')) AS RebatKind ";
 							break;
-						case DataHandler.SupportedDatabases.SqlServer:
-						case DataHandler.SupportedDatabases.SqlServerCE:
+						case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+						case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
 							Sql			+= "CASE WHEN ISNULL(IdArticle, '') <> '' THEN (Select DescriptionLine1 From tblArticles WHERE ID=IdArticle) ELSE (SELECT Description FROM tblRebatGroups WHERE Type = 'S' AND Groupname = IdSalesRebatGroup) END AS Description, ";
 							Sql			+= "CASE KindOfRebat WHEN 0 THEN 'Rabattsatz' WHEN 1 THEN 'Nettopreis' ELSE 'EK + Aufschlag' END AS RebatKind ";
 							break;
 						case DataHandler.SupportedDatabases.MySql:
-						case DataHandler.SupportedDatabases.SQLite:
+						case DataHandler.SupportedDatabases.MariaDB:
 							Sql         += "CASE WHEN IFNULL(IdArticle, '') <> '' THEN (Select DescriptionLine1 From tblArticles WHERE ID=IdArticle) ELSE (SELECT Description FROM tblRebatGroups WHERE Type = 'S' AND Groupname = IdSalesRebatGroup) END AS Description, ";
 							Sql			+= "CASE KindOfRebat WHEN 0 THEN 'Rabattsatz' WHEN 1 THEN 'Nettopreis' ELSE 'EK + Aufschlag' END AS RebatKind ";
 							break;

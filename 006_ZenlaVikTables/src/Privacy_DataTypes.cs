@@ -127,7 +127,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return iCount;
             }
             finally { CommandClear(); }
@@ -158,7 +158,7 @@ namespace ZenlaVik.Tables
             try
             {
                 string sID = "";
-                DataTable dtData = this.Query(DataHandler.CInt(IDAutoPrivacy), "", ExHandler.enuExHandling.Show);
+                DataTable dtData = this.Query(DataHandler.CInt(IDAutoPrivacy), "", ExHandler.enuExHandling.ShowErrorMessage);
                 // If Query fails it returns null, and the null access here is then handled by the
                 // catch.
                 for (int iRow = 0; iRow < dtData.Rows.Count; iRow++)
@@ -173,7 +173,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Show);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally { CommandClear(); }
         }

@@ -30,7 +30,7 @@ namespace ZenlaVik.Tables
             iX = FieldIndex("WorkingDate");
             // WorkingDate is marked as DateTime after Init so its values are handled as dates and
             // not by the type taken from the schema.
-            _arrFields[iX].TypeCode = enuPeldaTix.DateTime;
+            _arrFields[iX].TypeCode = enuPeldaTix.TypeDateTime;
         }
 
         #region Objekte
@@ -145,7 +145,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return iCount;
             }
             finally { CommandClear(); }
@@ -165,7 +165,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Show);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally { CommandClear(); }
         }
@@ -183,7 +183,7 @@ namespace ZenlaVik.Tables
             try
             {
                 strSQL = WorkingTimes.SqlSelect;
-                DataTable dtTmp = this.Relations.Query("tblPrivacy_Documentation", "IdAuto", DataHandler.CString(this.IdAuto),"","","", ExHandler.enuExHandling.Throw);
+                DataTable dtTmp = this.Relations.Query("tblPrivacy_Documentation", "IdAuto", DataHandler.CString(this.IdAuto),"","","", ExHandler.enuExHandling.ThrowException);
                 string strIn = SDTableHelper.SqlInString(dtTmp, "");
 
                 if (!string.IsNullOrEmpty(strIn)){ strSQL = strSQL + " WHERE IdAuto " + strIn; }

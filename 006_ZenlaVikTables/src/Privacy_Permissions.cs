@@ -198,7 +198,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
                 return iCount;
             }
             finally { CommandClear(); }
@@ -246,7 +246,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Show);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally { CommandClear(); }
         }
@@ -357,7 +357,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Show);
+                this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return;
             }
             finally { CommandClear(); }

@@ -122,7 +122,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (System.Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 				return				iCount;
 			}
 			finally
@@ -143,7 +143,7 @@ namespace ZenlaVik.Tables
 			}
 			catch (System.Exception ex)
 			{
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThowProgEx);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
 			}
 			finally
 			{

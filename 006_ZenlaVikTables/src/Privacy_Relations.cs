@@ -136,11 +136,11 @@ namespace ZenlaVik.Tables
             // change properties of fields
 
             int pFieldIndex = FieldIndex("StartDate");
-            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.clsSDDate;
+            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
             pFieldIndex = FieldIndex("EndDate");
-            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.clsSDDate;
+            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
             pFieldIndex = FieldIndex("LastUpdated");
-            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.clsSDDateTime;
+            _arrFields[pFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDateTime;
 
         }
         #endregion Init
@@ -291,9 +291,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.FindFirst:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 								sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + pKeyname + " <= " + sVal + sFilter + " ORDER BY " + pKeyname + " DESC";
 								break;
 							case DataHandler.SupportedDatabases.MySql:
@@ -309,9 +309,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.FindNext:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 								sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + pKeyname + " >= " + sVal + sFilter + " ORDER BY " + pKeyname + " ASC";
 								break;
 							case DataHandler.SupportedDatabases.MySql:
@@ -325,9 +325,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.MoveFirst:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 
 								sql = "SELECT TOP 1 * FROM " + Tablename;
 								if (!string.IsNullOrEmpty(sFilter))
@@ -347,9 +347,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.MovePrevious:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 								sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + pKeyname + " < " + sVal + sFilter + " ORDER BY " + pKeyname + " DESC";
 								break;
 							case DataHandler.SupportedDatabases.MySql:
@@ -362,9 +362,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.MoveNext:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 								sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + pKeyname + " > " + sVal + sFilter + " ORDER BY " + pKeyname + " ASC";
 								break;
 							case DataHandler.SupportedDatabases.MySql:
@@ -377,9 +377,9 @@ namespace ZenlaVik.Tables
 					case TableHandler.enuMoveDirections.MoveLast:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 
 								sql = "SELECT TOP 1 * FROM " + Tablename;
 								if (!string.IsNullOrEmpty(sFilter))
@@ -400,9 +400,9 @@ namespace ZenlaVik.Tables
 					default:
 						switch (mDatabaseType)
 						{
-							case DataHandler.SupportedDatabases.Access:
-							case DataHandler.SupportedDatabases.SqlServer:
-                            case DataHandler.SupportedDatabases.Azure:
+							case DataHandler.SupportedDatabases.MSAccess:
+							case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                            case DataHandler.SupportedDatabases.SqlAzure:
 								sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + pKeyname + "=" + sVal + sFilter;
 								break;
 							case DataHandler.SupportedDatabases.MySql:
@@ -433,12 +433,12 @@ namespace ZenlaVik.Tables
 					if (Direction == TableHandler.enuMoveDirections.FindFirst)
 					{ //SEQUENCE_EX101 
 						//"Record not found. ID="+sID+" in table "+ _Tablename +" not found. Class=" + this.ToString();
-						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX101, sIdAuto, this.Tablename);
+						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sIdAuto, this.Tablename);
 					}
 					else
 					{ //SEQUENCE_EX104 
 						//"Beginning or end of file reached. Class=" + this.ToString();
-						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX104);
+						_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoMoreRecords);
 					}
 					return false;
 				}
@@ -480,9 +480,9 @@ namespace ZenlaVik.Tables
 			// empty ID.
 			if (id != "")
 
-				if (base.Exists(id, ExHandler.enuExHandling.Trap))
+				if (base.Exists(id, ExHandler.enuExHandling.IgnoreException))
 				{ //SEQUENCE_EX102 
-					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX102, id);
+					_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, id);
 				}
 			base.Add();
 			ID = id;
@@ -552,7 +552,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 				// Errors are handled with Ignore and reported only through the false return value.
-				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+				_clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 				return false;
 			}
 			finally
@@ -573,24 +573,24 @@ namespace ZenlaVik.Tables
 		{
 			CheckPermission("MENU_A3");
 
-            if (Attachments.Exists(Tablename, "", IdAuto.ToString(), ExHandler.enuExHandling.Trap))
+            if (Attachments.Exists(Tablename, "", IdAuto.ToString(), ExHandler.enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX106, Attachments.Tablename);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.CantDeleteItem, Attachments.Tablename);
             }
 
             if (DataTypesRecords.Count(DataHandler.CInt(IdAuto)) > 0)
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX106, DataTypesRecords.Tablename);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.CantDeleteItem, DataTypesRecords.Tablename);
             }
 
             if (Documentation.Count(DataHandler.CInt(IdAuto)) > 0)
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX106, Documentation.Tablename);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.CantDeleteItem, Documentation.Tablename);
             }
 
             if (Recipients.Count(DataHandler.CInt(IdAuto)) > 0)
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.DbEx_EX106, Recipients.Tablename);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.CantDeleteItem, Recipients.Tablename);
             }
 
 			return base.Delete(Dialog);
@@ -645,7 +645,7 @@ namespace ZenlaVik.Tables
                 System.Data.DataTable dtRowsDependency;
 
                 // Recipients
-                dtRowsDependency = Recipients.Query(DataHandler.CInt(IdAuto), ExHandler.enuExHandling.Ignore);
+                dtRowsDependency = Recipients.Query(DataHandler.CInt(IdAuto), ExHandler.enuExHandling.IgnoreException);
 				for (int i = 0; i < dtRowsDependency.Rows.Count; i++)
 				{
 					cls.Recipients.Add();
@@ -657,7 +657,7 @@ namespace ZenlaVik.Tables
 				}
 
                 // DataTypesRecords
-                dtRowsDependency = DataTypesRecords.Query(DataHandler.CInt(IdAuto), "", ExHandler.enuExHandling.Ignore);
+                dtRowsDependency = DataTypesRecords.Query(DataHandler.CInt(IdAuto), "", ExHandler.enuExHandling.IgnoreException);
 				for (int i = 0; i < dtRowsDependency.Rows.Count; i++)
 				{
                     cls.DataTypesRecords.Add();
@@ -676,7 +676,7 @@ namespace ZenlaVik.Tables
                         "tblConstants",
                         "IdAuto",
                         "",
-                        ExHandler.enuExHandling.Ignore);
+                        ExHandler.enuExHandling.IgnoreException);
 
                     // add the relation table for Constants
                     for (int iX = 0; iX < dtRows_PrivacyDataType_Relations.Rows.Count; iX++)
@@ -704,7 +704,7 @@ namespace ZenlaVik.Tables
                     Transaction.Rollback();
                 }
                 NewId = 0;
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
             }
             finally
             {

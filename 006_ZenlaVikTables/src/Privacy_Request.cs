@@ -27,13 +27,13 @@ namespace ZenlaVik.Tables
             // change properties of fields
 
 			int pFieldIndex = FieldIndex("RequestDate");
-			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.clsSDDate;
+			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.TypeDate;
 			pFieldIndex = FieldIndex("EndDate");
-			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.clsSDDate;
+			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.TypeDate;
 			pFieldIndex = FieldIndex("RequestAnsweredDate");
-			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.clsSDDate;
+			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.TypeDate;
 			pFieldIndex = FieldIndex("LastUpdated");
-			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.clsSDDateTime;
+			_arrFields[pFieldIndex].TypeCode= DataTypes.enuPeldaTix.TypeDateTime;
 
 		}
         #endregion Init
@@ -134,7 +134,7 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // Access has no CASE or IsNull with a default value, so nested IIF
                         // replaces null with '' before the empty-text test. The joins are wrapped
                         // in brackets because Access needs that when joining more than two tables.
@@ -143,15 +143,15 @@ namespace ZenlaVik.Tables
                             "FROM ((tblPrivacy_Request AS R LEFT JOIN tblEmployees AS E ON R.IdEmployee = E.ID) " +
                             "LEFT JOIN tblAdress AS A ON R.IdAdress = A.ID) LEFT JOIN tblAdress_Contacts AS C ON R.IdContact = C.IdAuto";
                         break;
-                    case DataHandler.SupportedDatabases.SqlServer:
-                    case DataHandler.SupportedDatabases.Azure:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.SqlAzure:
                         sqlSelect = "SELECT R.*, E.Shortcut, E.Forename, E.Surname, (E.Surname + ' ' + E.Forename) AS Employee, A.CompanyName1, A.CompanyName2, C.Forename AS Contact_Forename, C.Surname AS Contact_Surname, (C.Surname + ' ' + C.Forename) AS Contact, " +
                         "CASE WHEN IsNull(R.ContactDescription,'')='' THEN (C.Surname + ' ' + C.Forename) ELSE R.ContactDescription END AS ContactDescriptionText " +
                         "FROM ((tblPrivacy_Request AS R LEFT JOIN tblEmployees AS E ON R.IdEmployee = E.ID) " +
                         "LEFT JOIN tblAdress AS A ON R.IdAdress = A.ID) LEFT JOIN tblAdress_Contacts AS C ON R.IdContact = C.IdAuto";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.SQLite:
+                    case DataHandler.SupportedDatabases.MySqlOdbc:
                     case DataHandler.SupportedDatabases.MariaDB:
                         // Uses CONCAT instead of + for joining text. With CONCAT, a missing
                         // contact or employee gives NULL for the joined name in MySql and MariaDB.

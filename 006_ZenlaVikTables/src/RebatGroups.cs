@@ -174,7 +174,7 @@ namespace ZenlaVik.Tables
                 }
                 // These database types join strings with +, the others with CONCAT. Any database
                 // type added later lands in the CONCAT branch.
-                if (mDatabaseType == DataHandler.SupportedDatabases.MsSql2000 || mDatabaseType == DataHandler.SupportedDatabases.MsAccess || mDatabaseType == DataHandler.SupportedDatabases.MsSql2008)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSSQL2000 || mDatabaseType == DataHandler.SupportedDatabases.MSAccess || mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer)
                 {
                     sql += "Groupname + ' (' + Description + ')' AS " + sDisplayMember + " FROM " + this.Tablename;
                 }
@@ -200,7 +200,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 // On failure the error is shown and null is returned; callers get no table.
                 return null;
             }
@@ -241,7 +241,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
         public void FillComboBox(string Type, ComboBox ctlX)
@@ -261,7 +261,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -309,7 +309,7 @@ namespace ZenlaVik.Tables
                     // change its key; only new records may set them freely.
                     if ((EditMode != TableHandler.enuEditModes.EditModeAdd) && new_ID != msIdOld)
                     {
-                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.M105);
+                        _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.KeyNoChange);
                     }
                     Command.CommandText = sql;
                     Command.ExecuteNonQuery();
@@ -320,7 +320,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {

@@ -142,7 +142,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -163,7 +163,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {

@@ -302,10 +302,10 @@ namespace ZenlaVik.Tables
             // A null ID skips validation here; it is checked again in Update.
             if (id != null)
             {
-                CheckId(id, ExHandler.enuExHandling.Stop);
-                if (this.Exists(id, ExHandler.enuExHandling.None))
+                CheckId(id, ExHandler.enuExHandling.ThrowException);
+                if (this.Exists(id, ExHandler.enuExHandling.IgnoreException))
                 {
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.M102, ID);
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, ID);
                 }
             }
             // The ID is assigned after base.Add so that the new record carries it.
@@ -318,7 +318,7 @@ namespace ZenlaVik.Tables
             try
             {
                 // The ID must be a string of 1 to 15 characters.
-                DataHandler.CheckValue(id, ZallaFen.DataTypes.enuPeldaTix.String, 1, 15, ZallaFen.ExHandler.enuExHandling.Stop, "ID");
+                DataHandler.CheckValue(id, ZallaFen.DataTypes.enuPeldaTix.TypeString, 1, 15, ZallaFen.ExHandler.enuExHandling.ThrowException, "ID");
                 return true;
             }
             catch (Exception ex)
@@ -348,7 +348,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -359,9 +359,9 @@ namespace ZenlaVik.Tables
         {
             this.CheckPermission("MENU_A3");
             // A room with attached files cannot be deleted; the attachments must be removed first.
-            if (this.Attachments.Exists(this.Tablename, "", ID.ToString(), ExHandler.enuExHandling.None))
+            if (this.Attachments.Exists(this.Tablename, "", ID.ToString(), ExHandler.enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.M106, this.Attachments.Tablename);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.CantDeleteItem, this.Attachments.Tablename);
             }
             return base.Delete(dialog);
         }
@@ -374,10 +374,10 @@ namespace ZenlaVik.Tables
         public override void Update()
         {
             // The ID is checked on every save; a duplicate ID is looked up only for new records.
-            CheckId(ID, ExHandler.enuExHandling.Stop);
-            if (this.EditMode == TableHandler.enuEditModes.EditModeAdd && this.Exists(ID.ToString(), ExHandler.enuExHandling.None))
+            CheckId(ID, ExHandler.enuExHandling.ThrowException);
+            if (this.EditMode == TableHandler.enuEditModes.EditModeAdd && this.Exists(ID.ToString(), ExHandler.enuExHandling.IgnoreException))
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.M102, ID);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, ID);
             }
             base.Update();
         }
@@ -395,7 +395,7 @@ namespace ZenlaVik.Tables
                 // In Access, subtracting two dates gives days as a fraction, e.g. 6 hours give
                 // 0.25. DATEDIFF(day) counts only day boundaries crossed, so a booking from 22:00
                 // to 02:00 the next day counts as 1 day (24 h) there but as 4 h in Access.
-                if (mDatabaseType == DataHandler.SupportedDatabases.MsAccess)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sql += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
@@ -416,7 +416,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 // On failure the error is shown and 0 is returned, the same as no bookings.
                 return 0;
             }
@@ -444,7 +444,7 @@ namespace ZenlaVik.Tables
             try
             {
                 string sql = "SELECT ";
-                if (mDatabaseType == DataHandler.SupportedDatabases.MsAccess)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sql += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
@@ -465,10 +465,10 @@ namespace ZenlaVik.Tables
                 // inclusive. A booking that starts before and ends after the period matches
                 // neither condition and is not counted. Counted bookings are summed in full, not
                 // cut at the period bounds.
-                sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType)
-                 + " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType) + ")"
-                + " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType)
-                + " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType)
+                sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
+                 + " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType) + ")"
+                + " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
+                + " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
                  + "))";
 
                 Command.CommandText = sql;
@@ -477,7 +477,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return 0;
             }
         }
@@ -497,8 +497,8 @@ namespace ZenlaVik.Tables
                 sql += "IdRoom='" + SqlText(ID.ToString()) + "' AND ";
                 // A room is busy when a booking started before now and ends after now. A booking
                 // that starts or ends exactly at this moment does not count.
-                sql += "(DateOfBookingStart < " + DataHandler.CSqlVal(System.DateTime.Now, DataTypes.enuPeldaTix.DateTime, mDatabaseType);
-                sql += " AND DateOfBookingEnd > " + DataHandler.CSqlVal(System.DateTime.Now, DataTypes.enuPeldaTix.DateTime, mDatabaseType) + ")";
+                sql += "(DateOfBookingStart < " + DataHandler.CSqlVal(System.DateTime.Now, DataTypes.enuPeldaTix.TypeDateTime, mDatabaseType);
+                sql += " AND DateOfBookingEnd > " + DataHandler.CSqlVal(System.DateTime.Now, DataTypes.enuPeldaTix.TypeDateTime, mDatabaseType) + ")";
 
                 Command.CommandText = sql;
                 iCount = DataHandler.CInt(Command.ExecuteScalar());
@@ -510,7 +510,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return IsAvailable;
             }
         }
@@ -551,10 +551,10 @@ namespace ZenlaVik.Tables
                 }
                 // Same overlap rule as TotalTimeFromMovement_h: only bookings with start or end
                 // inside the period count. A booking that encloses the whole period is not found.
-                sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType);
-                sql += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType) + ")";
-                sql += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType);
-                sql += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.DateTimeMs, mDatabaseType);
+                sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
+                sql += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType) + ")";
+                sql += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
+                sql += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
                 sql += "))";
 
                 Command.CommandText = sql;
@@ -567,7 +567,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 // On error false is returned, so the period is treated as taken.
                 return IsAvailable;
             }
@@ -595,7 +595,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.FaultMsgBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 // On failure the error is shown and 0 is returned, the same as no bookings.
                 return 0;
             }

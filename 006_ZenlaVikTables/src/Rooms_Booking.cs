@@ -48,9 +48,9 @@ namespace ZenlaVik.Tables
             iX = FieldIndex("DateOfBookingStart");
             // Both booking dates are handled as date and time values, so their time of day is kept
             // and the period queries in Rooms can compare them.
-            _arrFields[iX].TypeCode = DataTypes.enuPeldaTix.DateTime;
+            _arrFields[iX].TypeCode = DataTypes.enuPeldaTix.TypeDateTime;
             iX = FieldIndex("DateOfBookingEnd");
-            _arrFields[iX].TypeCode = DataTypes.enuPeldaTix.DateTime;
+            _arrFields[iX].TypeCode = DataTypes.enuPeldaTix.TypeDateTime;
         }
 
         #endregion //Constructors

@@ -201,14 +201,14 @@ namespace ZenlaVik.Tables
             if (id != "")
             {
                 // Checks for new ID/PK
-                this.CheckId(id, ZallaFen.ExHandler.enuExHandling.Stop);
+                this.CheckId(id, ZallaFen.ExHandler.enuExHandling.ThrowException);
 
                 // Ist Primarykey der Tabelle schon vorhanden?
-                if (this.Exists(id, ZallaFen.ExHandler.enuExHandling.DoNotHandle))
+                if (this.Exists(id, ZallaFen.ExHandler.enuExHandling.IgnoreException))
                 {
                     // The duplicate check runs before base.Add so that a taken key stops the add
                     // before any fields are cleared.
-                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.msg102, id);
+                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
 
@@ -234,9 +234,9 @@ namespace ZenlaVik.Tables
                 // The ID must be a string of 1 to 50 characters, which matches the char(50)
                 // column. Errors inside the check always stop here, and the caller's onEx decides
                 // what happens next.
-                ZallaFen.DataHandler.CheckValue(id, enuPeldaTix.STRING_TYPE, // <- Pass by Value
+                ZallaFen.DataHandler.CheckValue(id, enuPeldaTix.TypeString, // <- Pass by Value
                     1, 50,
-                    ZallaFen.ExHandler.enuExHandling.Stop, "ID");
+                    ZallaFen.ExHandler.enuExHandling.ThrowException, "ID");
                 return true;
             }
             catch (Exception ex)
@@ -277,7 +277,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -382,7 +382,7 @@ namespace ZenlaVik.Tables
             catch(Exception ex)
             {
                 if (bCommit) Transaction.Rollback();
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
                 return false;
             }
 
@@ -453,7 +453,7 @@ namespace ZenlaVik.Tables
             {
                 // Resume means a failed fill leaves the control as it is and does not stop the
                 // caller.
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Resume);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.IgnoreException);
                 return;
             }
         }

@@ -221,14 +221,14 @@ namespace ZenlaVik.Tables
             if (id != "")
             {
                 // Checks for new ID/PK
-                this.CheckId(id, ZallaFen.ExHandler.enuExHandling.Stop);
+                this.CheckId(id, ZallaFen.ExHandler.enuExHandling.ThrowException);
 
                 // Ist Primarykey der Tabelle schon vorhanden?
-                if (this.Exists(id, ZallaFen.ExHandler.enuExHandling.DoNotHandle))
+                if (this.Exists(id, ZallaFen.ExHandler.enuExHandling.IgnoreException))
                 {
                     // The duplicate check covers the pair msIdBook plus id, through the Exists
                     // override.
-                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.msg102, id);
+                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
 
@@ -253,9 +253,9 @@ namespace ZenlaVik.Tables
             {
                 // GroupNumber must be a string of 1 to 30 characters, which matches its char(30)
                 // column.
-                ZallaFen.DataHandler.CheckValue(id, enuPeldaTix.STRING_TYPE, // <- Pass by Value
+                ZallaFen.DataHandler.CheckValue(id, enuPeldaTix.TypeString, // <- Pass by Value
                     1, 30,
-                    ZallaFen.ExHandler.enuExHandling.Stop, "GroupNumber");
+                    ZallaFen.ExHandler.enuExHandling.ThrowException, "GroupNumber");
                 return true;
             }
             catch (Exception ex)
@@ -292,7 +292,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -385,7 +385,7 @@ namespace ZenlaVik.Tables
             catch(Exception ex)
             {
                 if (bCommit) Transaction.Rollback();
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
                 return false;
             }
 
@@ -414,7 +414,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Resume);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.IgnoreException);
                 return 0;
             }
             finally
@@ -514,7 +514,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Resume);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.IgnoreException);
                 return;
             }
         }
@@ -581,7 +581,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.Stop);
+                _clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -627,13 +627,13 @@ namespace ZenlaVik.Tables
                 // by onEx.
                 switch (mDatabaseType)
                 {
-                    case ZallaFen.DataHandler.SupportedDatabases.MSSQL:
-                    case ZallaFen.DataHandler.SupportedDatabases.MSSQLNative:
-                    case ZallaFen.DataHandler.SupportedDatabases.Interbase:
+                    case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case ZallaFen.DataHandler.SupportedDatabases.MsSqlNativeClient:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress:
                         sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdBook='" + SqlValue(sIdBook) + "' AND GroupNumber = '" + SqlValue(sIdGroup) + "'";
                         break;
-                    case ZallaFen.DataHandler.SupportedDatabases.Firebird:
-                    case ZallaFen.DataHandler.SupportedDatabases.MySQL:
+                    case ZallaFen.DataHandler.SupportedDatabases.MariaDB:
+                    case ZallaFen.DataHandler.SupportedDatabases.MySql:
                         sSql = "SELECT * FROM " + Tablename + " WHERE IdBook='" + SqlValue(sIdBook) + "' AND GroupNumber = '" + SqlValue(sIdGroup) + "' LIMIT 1";
                         break;
                 }
@@ -654,7 +654,7 @@ namespace ZenlaVik.Tables
                 {
                     // No row means message msg101 with "book - group". onEx then decides whether
                     // this stops the caller or only returns false.
-                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.msg101, sIdBook + " - " + sIdGroup);
+                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, sIdBook + " - " + sIdGroup);
                 }
 
                 return false;
@@ -698,13 +698,13 @@ namespace ZenlaVik.Tables
                 // first row the database returns.
                 switch (mDatabaseType)
                 {
-                    case ZallaFen.DataHandler.SupportedDatabases.MSSQL:
-                    case ZallaFen.DataHandler.SupportedDatabases.MSSQLNative:
-                    case ZallaFen.DataHandler.SupportedDatabases.Interbase:
+                    case ZallaFen.DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case ZallaFen.DataHandler.SupportedDatabases.MsSqlNativeClient:
+                    case ZallaFen.DataHandler.SupportedDatabases.SqlServerExpress:
                         sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdBook='" + SqlValue(this.msIdBook) + "' AND PosNr = '" + SqlValue(sPosNr) + "'";
                         break;
-                    case ZallaFen.DataHandler.SupportedDatabases.Firebird:
-                    case ZallaFen.DataHandler.SupportedDatabases.MySQL:
+                    case ZallaFen.DataHandler.SupportedDatabases.MariaDB:
+                    case ZallaFen.DataHandler.SupportedDatabases.MySql:
                         sSql = "SELECT * FROM " + Tablename + " WHERE IdBook='" + SqlValue(this.msIdBook) + "' AND PosNr = '" + SqlValue(sPosNr) + "' LIMIT 1";
                         break;
                 }
@@ -723,7 +723,7 @@ namespace ZenlaVik.Tables
                 {
                     // The book used by later calls is not changed here, because the read used
                     // msIdBook.
-                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.msg101, this.msIdBook + " - " + sPosNr);
+                    this._clsExHandler.ThrowException(ZallaFen.ExHandler.enuMsgNoPs.RecordNotFound, this.msIdBook + " - " + sPosNr);
                 }
 
                 return false;

@@ -398,7 +398,7 @@ namespace ZenlaVik.Tables
                 }
                 catch (Exception exc)
                 {
-                    _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowExceptionBack);
+                    _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
                 }
                 finally
                 {
@@ -426,9 +426,9 @@ namespace ZenlaVik.Tables
             // CheckId and must not exist yet in the current scope, or the add is refused.
             if (id != "")
             {
-                CheckId(id, ExHandler.enuExHandling.ThrowExceptionBack);
-                if (Exists(id, ExHandler.enuExHandling.None))
-                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecAlreadyExists, id);
+                CheckId(id, ExHandler.enuExHandling.ThrowException);
+                if (Exists(id, ExHandler.enuExHandling.IgnoreException))
+                    _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, id);
             }
 
             base.Add();
@@ -443,7 +443,7 @@ namespace ZenlaVik.Tables
                 // PositionNumber must be a string of 1 to 30 characters. Depending on onEx, a
                 // failure either throws or returns false.
                 DataHandler.CheckValue(
-                    id, DataTypes.enuPeldaTix.SDtc_String, 1, 30, ExHandler.enuExHandling.ThrowExceptionBack,
+                    id, DataTypes.enuPeldaTix.TypeString, 1, 30, ExHandler.enuExHandling.ThrowException,
                     "PositionNumber");
                 return true;
             }
@@ -477,7 +477,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowExceptionBack);
+                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -524,7 +524,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowExceptionBack);
+                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -586,7 +586,7 @@ namespace ZenlaVik.Tables
             catch (Exception exc)
             {
                 if (flgLocalTransaction) Transaction.Rollback();
-                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowExceptionBack);
+                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ThrowException);
                 return false;
             }
             finally
@@ -668,9 +668,9 @@ namespace ZenlaVik.Tables
                 string strSql = "";
                 // The row-limit syntax depends on the database type. Any other type leaves the SQL
                 // empty, so the command fails and onEx decides what happens.
-                if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer ||
-                    mDatabaseType == DataHandler.SupportedDatabases.OleDb ||
-                    mDatabaseType == DataHandler.SupportedDatabases.Odbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     strSql = "SELECT TOP 1 * FROM " + Tablename +
                              " WHERE IdBook='" + SqlText(sIdBook) + "'" +
@@ -679,7 +679,7 @@ namespace ZenlaVik.Tables
                              " AND PositionNumber='" + SqlText(sPositionNumber) + "'";
                 }
                 else if (mDatabaseType == DataHandler.SupportedDatabases.MySql ||
-                         mDatabaseType == DataHandler.SupportedDatabases.Native)
+                         mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     strSql = "SELECT * FROM " + Tablename +
                              " WHERE IdBook='" + SqlText(sIdBook) + "'" +
@@ -702,7 +702,7 @@ namespace ZenlaVik.Tables
                 }
                 // A missing row is raised as an exception so that onEx alone decides whether the
                 // caller sees an error or just false.
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordFound, sIdBook + " - " + sIdGroup +
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sIdBook + " - " + sIdGroup +
                     " - " + sIdSubGroup);
                 return false;
             }
@@ -738,9 +738,9 @@ namespace ZenlaVik.Tables
             try
             {
                 string sqlstatement = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer ||
-                    mDatabaseType == DataHandler.SupportedDatabases.OleDb ||
-                    mDatabaseType == DataHandler.SupportedDatabases.Odbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sqlstatement = "SELECT TOP 1 * FROM " + Tablename +
                                    " WHERE IdBook='" + SqlText(sIdBook) + "'" +
@@ -749,7 +749,7 @@ namespace ZenlaVik.Tables
                                    " AND PosNr='" + SqlText(sPosNr) + "'";
                 }
                 else if (mDatabaseType == DataHandler.SupportedDatabases.MySql ||
-                         mDatabaseType == DataHandler.SupportedDatabases.Native)
+                         mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     sqlstatement = "SELECT * FROM " + Tablename +
                                    " WHERE IdBook='" + SqlText(sIdBook) + "'" +
@@ -768,7 +768,7 @@ namespace ZenlaVik.Tables
                     msIdSubGroup = sIdSubGroup;
                     return true;
                 }
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordFound,
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound,
                     sIdBook + " - " + sIdGroup + " - " + sIdSubGroup);
                 return false;
             }
@@ -799,16 +799,16 @@ namespace ZenlaVik.Tables
             try
             {
                 string sqlstatement = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer ||
-                    mDatabaseType == DataHandler.SupportedDatabases.OleDb ||
-                    mDatabaseType == DataHandler.SupportedDatabases.Odbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sqlstatement = "SELECT TOP 1 * FROM " + Tablename +
                                    " WHERE IdBook='" + SqlText(sIdBook) + "'" +
                                    " AND PosNr='" + SqlText(sPosNr) + "'";
                 }
                 else if (mDatabaseType == DataHandler.SupportedDatabases.MySql ||
-                         mDatabaseType == DataHandler.SupportedDatabases.Native)
+                         mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     sqlstatement = "SELECT * FROM " + Tablename +
                                    " WHERE IdBook='" + SqlText(sIdBook) + "'" +
@@ -827,7 +827,7 @@ namespace ZenlaVik.Tables
                     msIdSubGroup = iReader["SubGroupNumber"].ToString();
                     return true;
                 }
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordFound,
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound,
                     sIdBook + " - " + sPosNr);
                 return false;
             }
@@ -857,14 +857,14 @@ namespace ZenlaVik.Tables
             try
             {
                 string sqlstatement = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.SqlServer ||
-                    mDatabaseType == DataHandler.SupportedDatabases.OleDb ||
-                    mDatabaseType == DataHandler.SupportedDatabases.Odbc)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress ||
+                    mDatabaseType == DataHandler.SupportedDatabases.SqlAzure)
                 {
                     sqlstatement = "SELECT TOP 1 * FROM " + Tablename + " WHERE PosNr='" + SqlText(sPosNr) + "'";
                 }
                 else if (mDatabaseType == DataHandler.SupportedDatabases.MySql ||
-                         mDatabaseType == DataHandler.SupportedDatabases.Native)
+                         mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     sqlstatement = "SELECT * FROM " + Tablename + " WHERE PosNr='" + SqlText(sPosNr) + "' LIMIT 1";
                 }
@@ -879,7 +879,7 @@ namespace ZenlaVik.Tables
                     msIdSubGroup = iReader["SubGroupNumber"].ToString();
                     return true;
                 }
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoRecordFound, sPosNr);
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sPosNr);
                 return false;
             }
             catch (Exception exc)

@@ -158,7 +158,7 @@ namespace ZenlaVik.Tables
 			{
 				// A line number must be an integer from 1 to 999. Any failure is reported through
 				// onEx and gives false.
-				DataHandler.CheckValue(id, DataTypes.enuPeldaTix.Int, 1, 999, ExHandler.enuExHandling.ThrowException , "Line");
+				DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeInt32, 1, 999, ExHandler.enuExHandling.ThrowException , "Line");
 				return true;
 			}
 			catch(Exception ex)
@@ -247,7 +247,7 @@ namespace ZenlaVik.Tables
 			catch(Exception ex)
 			{
 				// Errors cancel the fill without rethrowing, so the control may stay unchanged.
-				_clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.CancelOperation  );				
+				_clsExHandler.HandleException(ex, ZallaFen.ExHandler.enuExHandling.IgnoreException  );				
 			}
 		}
 
@@ -334,9 +334,9 @@ namespace ZenlaVik.Tables
 				// sqlstr empty.
 				switch(mDatabaseType)
 				{
-                    case DataHandler.SupportedDatabases.MsSql:
-                    case DataHandler.SupportedDatabases.MsSqlCe:
-					case DataHandler.SupportedDatabases.Lite:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
+					case DataHandler.SupportedDatabases.SqlServerExpress:
 						sqlstr = "SELECT TOP 1 * FROM " + Tablename
 							+ " WHERE IdBook='"+SqlText(sIdBook)
 							+"' AND GroupNumber = '"+SqlText(sIdGroup)
@@ -344,7 +344,7 @@ namespace ZenlaVik.Tables
 							+"' AND PositionNumber='"+SqlText(sPositionNumber)+"' AND Line="+SqlNumber(sLine);
 						break;
 					case DataHandler.SupportedDatabases.MySql:
-					case DataHandler.SupportedDatabases.ODBC:
+					case DataHandler.SupportedDatabases.MariaDB:
 						sqlstr = "SELECT * FROM " + Tablename
 							+ " WHERE IdBook='"+SqlText(sIdBook)
 							+"' AND GroupNumber = '"+SqlText(sIdGroup)
@@ -369,7 +369,7 @@ namespace ZenlaVik.Tables
 				}
 				// A missing row is raised as msg101 with the key parts and then handled according
 				// to onEx. The caller gets false unless onEx rethrows.
-				_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.msg101, sIdBook + " - " + sIdGroup + " - " + sIdSubGroup + " - " + sPositionNumber);
+				_clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sIdBook + " - " + sIdGroup + " - " + sIdSubGroup + " - " + sPositionNumber);
 				return false;
 			}
 			catch(Exception ex)

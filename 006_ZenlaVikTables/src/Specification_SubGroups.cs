@@ -209,10 +209,10 @@ namespace ZenlaVik.Tables
             {
                 // The return value is ignored; CheckValue reports through a message box, so an
                 // invalid id still reaches the Exists check.
-                CheckId(id, enuExHandling.MsgBox);
-                if (Exists(id, enuExHandling.Throw))
+                CheckId(id, enuExHandling.ShowErrorMessage);
+                if (Exists(id, enuExHandling.ThrowException))
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.PrimaryKeyExists, id);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
             
@@ -231,7 +231,7 @@ namespace ZenlaVik.Tables
             bool bReturn = false;
             try
             {
-                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.Char, 1, 30, enuExHandling.MsgBox, "SubGroupNumber");
+                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 30, enuExHandling.ShowErrorMessage, "SubGroupNumber");
                 bReturn = true;
                 return bReturn;
             }
@@ -263,7 +263,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.MsgBox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -356,7 +356,7 @@ namespace ZenlaVik.Tables
 				{
 					Transaction.Rollback();
 				}
-				_clsExHandler.HandleException(ex,enuExHandling.MsgBox);
+				_clsExHandler.HandleException(ex,enuExHandling.ShowErrorMessage);
 				return false;
 			}
 			finally
@@ -394,7 +394,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.MsgBox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {
@@ -426,13 +426,13 @@ namespace ZenlaVik.Tables
                 // For any other database type the command text stays empty.
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access: 
-                    case DataHandler.SupportedDatabases.MsSql:
+                    case DataHandler.SupportedDatabases.MSAccess: 
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     case DataHandler.SupportedDatabases.MsSqlOledb:
                         sSQL = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdBook='" + SqlText(sIdBook) + "' AND GroupNumber = '" + SqlText(sIdGroup) + "' AND SubGroupNumber = '" + SqlText(sIdSubGroup) + "'"; 
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.MySQL_MySqlData:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSQL = "SELECT * FROM " + Tablename + " WHERE IdBook='" + SqlText(sIdBook) + "' AND GroupNumber = '" + SqlText(sIdGroup) + "' AND SubGroupNumber = '" + SqlText(sIdSubGroup) + "' LIMIT 1"; 
                         break;
                 }
@@ -488,13 +488,13 @@ namespace ZenlaVik.Tables
                 sSQL = "";
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
-                    case DataHandler.SupportedDatabases.MsSql:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     case DataHandler.SupportedDatabases.MsSqlOledb:
                         sSQL = "SELECT TOP 1 * FROM " + Tablename + " WHERE IdBook='" + SqlText(sIdBook) + "' AND GroupNumber = '" + SqlText(sIdGroup) + "' AND PosNr = '" + SqlText(sPosNr) + "'";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
-                    case DataHandler.SupportedDatabases.MySQL_MySqlData:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSQL = "SELECT * FROM " + Tablename + " WHERE IdBook='" + SqlText(sIdBook) + "' AND GroupNumber = '" + SqlText(sIdGroup) + "' AND PosNr = '" + SqlText(sPosNr) + "' LIMIT 1";
                         break;
                 }
@@ -538,7 +538,7 @@ namespace ZenlaVik.Tables
             if (value == null) return "";
             // MySQL also treats the backslash as an escape character, so it is doubled before the
             // quotes are; for example "a\'b" becomes "a\\''b".
-            if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MySQL_MySqlData)
+            if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 value = value.Replace("\\", "\\\\");
             // Quotes are doubled for every database; a null value becomes an empty literal.
             return value.Replace("'", "''");
@@ -595,7 +595,7 @@ namespace ZenlaVik.Tables
 			catch (Exception ex)
 			{
 				// Errors are ignored, so on failure the control is left as it was.
-				_clsExHandler.HandleException(ex, enuExHandling.IgnoreAll);
+				_clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
 			}
 		}
 

@@ -19,8 +19,8 @@ namespace ZenlaVik.Tables
             {
                 return null;
             }
-            if ((databaseType == ZallaFen.DataHandler.SupportedDatabases.mysql) ||
-                (databaseType == ZallaFen.DataHandler.SupportedDatabases.mariadb))
+            if ((databaseType == ZallaFen.DataHandler.SupportedDatabases.MySql) ||
+                (databaseType == ZallaFen.DataHandler.SupportedDatabases.MariaDB))
             {
                 // MySQL and MariaDB treat backslash as an escape character inside string literals,
                 // so it is doubled before quotes are doubled.

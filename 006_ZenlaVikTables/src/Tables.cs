@@ -168,7 +168,7 @@ public class Calculations_Details : TableHandlerDb
       }
       catch (Exception ex)
       {
-        this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.MsgBoxDisplay);
+        this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
         functionReturnValue = 0;
       }
       finally
@@ -466,7 +466,7 @@ public class Calculations_Details : TableHandlerDb
     try
     {
       // Only IdCompany is checked here; DocType and IdDoc are accepted without any validation.
-      DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.LONG, "1", "", ExHandler.enuExHandling.ThrowException);
+      DataHandler.CheckValue(IdCompany, DataTypes.enuPeldaTix.TypeInt64, "1", "", ExHandler.enuExHandling.ThrowException);
     }
     catch (Exception ex)
     {
@@ -552,17 +552,17 @@ public class Calculations_Details : TableHandlerDb
       // For any other database type strSql starts empty, and the query cannot work.
       switch (this.mDatabaseType)
       {
-        case DataHandler.SupportedDatabases.Sql:
-        case DataHandler.SupportedDatabases.Sql2005:
-        case DataHandler.SupportedDatabases.SqlCompact:
+        case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+        case DataHandler.SupportedDatabases.SqlServerExpress:
+        case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
           strSql = "SELECT TOP 1 * FROM " + 
             this.Tablename + " WHERE IdCompany=" + 
             this.miIdCompany + " AND IdDocType=" + 
             this.miIdDocType + " AND IdDoc=" + 
             this.miIdDoc;
           break;
-        case DataHandler.SupportedDatabases.OleDb:
-        case DataHandler.SupportedDatabases.Odbc:
+        case DataHandler.SupportedDatabases.MySql:
+        case DataHandler.SupportedDatabases.MariaDB:
           strSql = "SELECT * FROM " + 
             this.Tablename + " WHERE IdCompany=" + 
             this.miIdCompany + " AND IdDocType=" + 
@@ -604,8 +604,8 @@ public class Calculations_Details : TableHandlerDb
           break;
       }
 
-      if (this.mDatabaseType == DataHandler.SupportedDatabases.Odbc ||
-        this.mDatabaseType == DataHandler.SupportedDatabases.OleDb )
+      if (this.mDatabaseType == DataHandler.SupportedDatabases.MariaDB ||
+        this.mDatabaseType == DataHandler.SupportedDatabases.MySql )
       {
         strSql += " LIMIT 1";
       }
@@ -625,11 +625,11 @@ public class Calculations_Details : TableHandlerDb
         // the line it searched for with message 101; all other directions use message 104.
         if (Direction == TableHandler.enuMoveDirections.FindFirst) 
         {
-          this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Number101, Line);
+          this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, Line);
         } 
         else 
         {
-          this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Number104);
+          this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoMoreRecords);
         }
         
         functionReturnValue = false;
@@ -696,7 +696,7 @@ public class Cars : TableHandlerDb
     int intIdx = this.FieldIndex("ID");
     this._arrFields[intIdx].PrimaryKey = true;
     intIdx = this.FieldIndex("DateOfPurchase");
-    this._arrFields[intIdx].TypeCode = DataTypes.enuPeldaTix.DATE;
+    this._arrFields[intIdx].TypeCode = DataTypes.enuPeldaTix.TypeDate;
   }
 
 
@@ -938,9 +938,9 @@ public class Cars : TableHandlerDb
       
       // DontHandle lets an error raised inside Exists reach the caller instead of being treated as
       // "does not exist".
-      if ( this.Exists(id, ExHandler.enuExHandling.DontHandle) )
+      if ( this.Exists(id, ExHandler.enuExHandling.IgnoreException) )
       {
-        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Number102, id);
+        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordAlreadyExists, id);
       }
     }
 
@@ -973,7 +973,7 @@ public class Cars : TableHandlerDb
     try
     {
       // The ID must be character data with a length of 1 to 15.
-      DataHandler.CheckValue(id, DataTypes.enuPeldaTix.CHAR, 1, 15, ExHandler.enuExHandling.ThrowException, "ID");
+      DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 15, ExHandler.enuExHandling.ThrowException, "ID");
       return true;
     }
     catch (Exception ex)
@@ -1063,7 +1063,7 @@ public class Cars : TableHandlerDb
     }
     catch (Exception ex)
     {
-      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
     }
   }
 
@@ -1089,7 +1089,7 @@ public class Cars : TableHandlerDb
     }
     catch (Exception ex)
     {
-      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
       return 0;
     }
   }
@@ -1114,7 +1114,7 @@ public class Cars : TableHandlerDb
     }
     catch (Exception ex)
     {
-      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
       return 0;
     }
   }
@@ -1357,7 +1357,7 @@ public class CashBox : TableHandlerDb
     {
       // Errors are handled silently and the method returns 0, so callers cannot tell a failed
       // query from a table with no active registers.
-      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
     }
     finally
     {
@@ -1390,7 +1390,7 @@ public class CashBox : TableHandlerDb
       if (intI == 0)
       {
         // Fehlermeldung ausgeben
-        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.Number101, sIPAdress, this.Tablename);
+        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sIPAdress, this.Tablename);
       }
       
       functionReturnValue = true;
@@ -1422,8 +1422,8 @@ public class CashBox : TableHandlerDb
       // SQL Server takes TOP 1, every other database type gets LIMIT 1 appended. SqlCompact falls
       // into the LIMIT branch here, unlike in Calculations_Details.Locate, where it is grouped
       // with the TOP 1 databases.
-      if (this.mDatabaseType == DataHandler.SupportedDatabases.Sql2005 || 
-        this.mDatabaseType == DataHandler.SupportedDatabases.Sql)
+      if (this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress || 
+        this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer)
       {
         strSql = "SELECT TOP 1 * FROM " + 
           this.Tablename + " WHERE IPAdress='" + 
@@ -1503,7 +1503,7 @@ public class CashBox : TableHandlerDb
     }
     catch (Exception ex)
     {
-      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.Silent);
+      this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
     }
   }
 }

@@ -123,7 +123,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.IgnoreAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
         }
 
@@ -138,11 +138,11 @@ namespace ZenlaVik.Tables
         {
             if (id != "")
             {
-                CheckId(id, enuExHandling.MsgBox);
+                CheckId(id, enuExHandling.ShowErrorMessage);
                 // Calls the base Exists directly, because this class has no keyed override.
-                if (base.Exists(id, enuExHandling.Throw))
+                if (base.Exists(id, enuExHandling.ThrowException))
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.PrimaryKeyExists, id);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }
             }
 
@@ -160,7 +160,7 @@ namespace ZenlaVik.Tables
             bool bReturn = false;
             try
             {
-                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.Char, 1, 15, enuExHandling.MsgBox, "ID");
+                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 15, enuExHandling.ShowErrorMessage, "ID");
                 bReturn = true;
                 return bReturn;
             }
@@ -190,7 +190,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.MsgBox);
+                _clsExHandler.HandleException(ex, enuExHandling.ShowErrorMessage);
             }
             finally
             {

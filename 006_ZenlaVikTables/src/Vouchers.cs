@@ -38,7 +38,7 @@ namespace ZenlaVik.Tables
 
             int iAllIndex;
             iAllIndex = FieldIndex("DateOfPayment");
-            _arrFields[iAllIndex].TypeCode = enuPeldaTix.stcMsDate;
+            _arrFields[iAllIndex].TypeCode = enuPeldaTix.TypeDateTimeMs;
         }
         #endregion
 
@@ -247,8 +247,8 @@ namespace ZenlaVik.Tables
                 // Each payment is converted to its net amount using its own VAT1 rate. Example: a
                 // payment of 119 with VAT1 = 19 gives 100 * 119 / 119 = 100.
                 sSql = "SELECT SUM(100 * AmountOfPayment / (100 + VAT1)) FROM tblVouchers WHERE " +
-                    "DateOfPayment >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.stcDate, mDatabaseType) +
-                    " AND DateOfPayment <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.stcDate, mDatabaseType);
+                    "DateOfPayment >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType) +
+                    " AND DateOfPayment <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType);
 
                 // An empty idCompany sums across all companies. A non-numeric one becomes
                 // "IdCompany=NULL", which matches no row.
@@ -289,7 +289,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -317,8 +317,8 @@ namespace ZenlaVik.Tables
                 // This uses stcMsDate, the same type code Init assigns to DateOfPayment, while
                 // SalesFromPayments formats its dates with stcDate.
                 sSql = "SELECT SUM(AmountOfPayment) FROM tblVouchers WHERE " +
-                    "DateOfPayment > " + DataHandler.CSqlVal(datFrom, enuPeldaTix.stcMsDate, mDatabaseType) +
-                    " AND DateOfPayment <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.stcMsDate, mDatabaseType) +
+                    "DateOfPayment > " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDateTimeMs, mDatabaseType) +
+                    " AND DateOfPayment <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDateTimeMs, mDatabaseType) +
                     " AND IdCompany=" + SqlNumber(idCompany);
 
                 if (onlyCashType)
@@ -349,7 +349,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
                 return 0;
             }
         }
@@ -409,16 +409,16 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT BQ2.* ";
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // IdAuto1 marks one row of the group. Overdue notices are counted only on
                         // that row.
                         sSql += ", IIF(IdAuto = IdAuto1, NoOfOverdueNotices, 0) AS CorrectedNoOfOverdueNotices," +                       // multiple payments or invoice with reserve
                             "IIF(IdAuto <> IdAuto1 OR RecordCount = 1, PaymentDifference, 0) AS CorrectedPaymentDifference," +
                             "IIF(IdAuto = MaxIdAuto OR RecordCount = 1, OverdueDays, 0) AS CorrectedOverdueDays";                        // combine multiple payments
                         break;
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.MSSQL_Old:
-                    case DataHandler.SupportedDatabases.MYSQL:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSSQL2000:
+                    case DataHandler.SupportedDatabases.MySql:
                         sSql += ", CASE WHEN IdAuto = IdAuto1 THEN NoOfOverdueNotices ELSE 0 END AS CorrectedNoOfOverdueNotices," +                       // multiple payments or invoice with reserve
                             "CASE WHEN IdAuto <> IdAuto1 OR RecordCount = 1 THEN PaymentDifference ELSE 0 END AS CorrectedPaymentDifference," +
                             "CASE WHEN IdAuto = MaxIdAuto OR RecordCount = 1 THEN OverdueDays ELSE 0 END AS CorrectedOverdueDays";                        // combine multiple payments
@@ -430,20 +430,20 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // Dividing by 1 when PaymentDays is 0 avoids a division by zero. Example:
                         // 10 overdue days with 30 allowed gives 33.33 percent.
                         sSql += ", CDbl(DaysForPayment - PaymentDays) / IIF(PaymentDays > 0, CDbl(PaymentDays), CDbl(1)) * 100 AS OverdueDaysPercentage," +
                         "(SELECT TOP 1 IdAuto FROM tblVouchers AS BT Where BT.IdAdress = BQ.IdAdress AND BT.IdDoc = BQ.IdDoc " +
                             "AND BT.IdDocType = BQ.IdDocType) AS IdAuto1,"; 
                         break;
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.MSSQL_Old:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSSQL2000:
                         sSql += ", Convert(float, (DaysForPayment - PaymentDays)) / CASE WHEN PaymentDays > 0 THEN Convert(float, PaymentDays) ELSE Convert(float, 1) END * 100 AS OverdueDaysPercentage," +
                         "(SELECT TOP(1) IdAuto FROM tblVouchers AS BT Where BT.IdAdress = BQ.IdAdress AND BT.IdDoc = BQ.IdDoc " +
                             "AND BT.IdDocType = BQ.IdDocType) AS IdAuto1,"; 
                         break;
-                    case DataHandler.SupportedDatabases.MYSQL:
+                    case DataHandler.SupportedDatabases.MySql:
                         sSql += ", CAST((DaysForPayment - PaymentDays) AS Decimal) / CASE WHEN PaymentDays > 0 THEN CAST(PaymentDays AS Decimal) ELSE CAST(1 AS Decimal) END * 100 AS OverdueDaysPercentage," +
                          "(SELECT IdAuto FROM tblVouchers AS BT Where BT.IdAdress = BQ.IdAdress AND BT.IdDoc = BQ.IdDoc " +
                              "AND BT.IdDocType = BQ.IdDocType LIMIT 1) AS IdAuto1,"; 
@@ -467,34 +467,34 @@ namespace ZenlaVik.Tables
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         // Missing deductions count as 0, so a NULL deduction does not turn the
                         // whole difference into NULL. The difference is the gross amount minus
                         // what was paid after deductions.
                         sSql += "V.GrossAmount - (V.AmountOfPayment - IIF(V.DeductionRetention IS NULL, 0, V.DeductionRetention) - IIF(V.DeductionGeneral IS NULL, 0, V.DeductionGeneral) - IIF(V.DeductionDiscount IS NULL, 0, V.DeductionDiscount)) AS PaymentDifference";
                         break;
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.MSSQL_Old:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSSQL2000:
                         sSql += "V.GrossAmount - (V.AmountOfPayment - ISNULL(V.DeductionRetention,0) - ISNULL(V.DeductionGeneral,0) - ISNULL(V.DeductionDiscount,0)) AS PaymentDifference";
                         break;
-                    case DataHandler.SupportedDatabases.MYSQL:
+                    case DataHandler.SupportedDatabases.MySql:
                         sSql += "V.GrossAmount - (V.AmountOfPayment - IFNULL(V.DeductionRetention,0) - IFNULL(V.DeductionGeneral,0) - IFNULL(V.DeductionDiscount,0)) AS PaymentDifference";
                         break;
                 }
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access: 
+                    case DataHandler.SupportedDatabases.MSAccess: 
                         // An unpaid voucher is measured up to today.
                         sSql +=", DATEDIFF('d', DateOfVoucher, IIF(DateOfPayment IS NULL, DATE(), DateOfPayment)) AS DaysForPayment, " +
                         "IIF(DateForPayment > DATE() AND DateOfPayment IS NULL, 0, 1) AS CanCount";
                         break;
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.MSSQL_Old:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSSQL2000:
                         sSql += ", DATEDIFF(DAY, DateOfVoucher, Isnull(DateOfPayment, GETDATE())) AS DaysForPayment, " +
                         "CASE WHEN DateForPayment > GETDATE() AND DateOfPayment IS NULL THEN 0 ELSE 1 END AS CanCount";
                         break;
-                    case DataHandler.SupportedDatabases.MYSQL:
+                    case DataHandler.SupportedDatabases.MySql:
                         sSql += ", DATEDIFF(Ifnull(DateOfPayment, CURDATE()), DateOfVoucher) AS DaysForPayment, " +
                         "CASE WHEN DateForPayment > CURDATE() AND DateOfPayment IS NULL THEN 0 ELSE 1 END AS CanCount";
                        break;
@@ -502,8 +502,8 @@ namespace ZenlaVik.Tables
                 }
 
                 sSql += " FROM tblVouchers AS V LEFT OUTER JOIN tblDocs_Types AS T ON V.IdDocType = T.ID " +
-                        "WHERE V.IdAdress='" + SqlText(sIdAdress) + "' AND V.DateOfVoucher >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.stcDate, mDatabaseType) +
-                        " AND V.DateOfVoucher <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.stcDate, mDatabaseType);
+                        "WHERE V.IdAdress='" + SqlText(sIdAdress) + "' AND V.DateOfVoucher >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType) +
+                        " AND V.DateOfVoucher <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType);
 
                 // The derived tables need the aliases BQ and BQ2, because the select list and the
                 // correlated subqueries refer to them.
@@ -518,7 +518,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
             return dtPaymentEthics;
@@ -568,7 +568,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
         }
@@ -589,7 +589,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
             return dtDocTypes;
@@ -607,7 +607,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
         }
@@ -623,7 +623,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
         }
@@ -671,7 +671,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
             return dtCashBookDocTypes;
         }
@@ -688,7 +688,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, enuExHandling.SuppressAll);
+                _clsExHandler.HandleException(ex, enuExHandling.IgnoreException);
             }
 
         }
@@ -739,17 +739,17 @@ namespace ZenlaVik.Tables
                 string sSql = "";
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.Access:
-                    case DataHandler.SupportedDatabases.MSSQL:
-                    case DataHandler.SupportedDatabases.MSSQL_Old:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+                    case DataHandler.SupportedDatabases.MSSQL2000:
                         // The row limit syntax depends on the database. Access and SQL Server use
                         // TOP, while MySQL and ODBC use LIMIT. For any other database type the SQL
                         // stays empty.
                         sSql = "SELECT TOP 1 * FROM " + this.Tablename +
                             " WHERE IdCompany=" + idCompany + " AND IdDocType=" + idDocType + " AND IdDoc='" + SqlText(sIdDoc) + "'";
                         break;
-                    case DataHandler.SupportedDatabases.MYSQL:
-                    case DataHandler.SupportedDatabases.ODBC:
+                    case DataHandler.SupportedDatabases.MySql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSql = "SELECT * FROM " + this.Tablename +
                             " WHERE IdCompany=" + idCompany + " AND IdDocType=" + idDocType + " AND IdDoc='" + SqlText(sIdDoc) + "' LIMIT 1";
                         break;
@@ -769,7 +769,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.RcdAllreadyExists);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists);
                     return false;
                 }
             }

@@ -34,9 +34,9 @@ namespace ZenlaVik.Tables
             // dates.
             Init("tblVouchersCB_Protocoll");
             int iFieldIndex = FieldIndex("DocDate");
-            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.DATE;
+            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
             iFieldIndex = FieldIndex("DateOfBooking");
-            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.DATE;
+            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
         }
         /// <summary>
         /// Vouchers is created on first use. On each later access it is given this handler's
@@ -246,12 +246,12 @@ namespace ZenlaVik.Tables
                 switch (this.mDatabaseType)
                 {
                     case DataHandler.SupportedDatabases.MSAccess2007:
-                    case DataHandler.SupportedDatabases.MSAccess2010:
-                    case DataHandler.SupportedDatabases.MSSqlServer:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSql = "SELECT TOP 1 * FROM " + this.Tablename +" WHERE IdCompany="+IdCompany.ToString()+" ORDER BY IdAuto ASC";
                         break;
-                    case DataHandler.SupportedDatabases.MySQL:
-                    case DataHandler.SupportedDatabases.PostgreSQL:
+                    case DataHandler.SupportedDatabases.MySql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSql = "SELECT * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " ORDER BY IdAuto ASC LIMIT 1";
                         break;
                 }
@@ -283,12 +283,12 @@ namespace ZenlaVik.Tables
                     switch (this.mDatabaseType)
                     {
                         case DataHandler.SupportedDatabases.MSAccess2007:
-                        case DataHandler.SupportedDatabases.MSAccess2010:
-                        case DataHandler.SupportedDatabases.MSSqlServer:
+                        case DataHandler.SupportedDatabases.MSAccess:
+                        case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             sSql = "SELECT TOP 1 * FROM " + this.Tablename + " WHERE IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC";
                             break;
-                        case DataHandler.SupportedDatabases.MySQL:
-                        case DataHandler.SupportedDatabases.PostgreSQL:
+                        case DataHandler.SupportedDatabases.MySql:
+                        case DataHandler.SupportedDatabases.MariaDB:
                             sSql = "SELECT * FROM " + this.Tablename + " WHERE IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                             break;
                     }
@@ -308,7 +308,7 @@ namespace ZenlaVik.Tables
                     {
                         // The not-found error is raised inside the try, so the catch below handles
                         // it with iOnEx just like a database error.
-                        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NotFoundDB);
+                        this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
                         return false;
                     }
                 }
@@ -343,12 +343,12 @@ namespace ZenlaVik.Tables
                 switch (this.mDatabaseType)
                 {
                     case DataHandler.SupportedDatabases.MSAccess2007:
-                    case DataHandler.SupportedDatabases.MSAccess2010:
-                    case DataHandler.SupportedDatabases.MSSqlServer:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSql = "SELECT TOP 1 * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " AND IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC";
                         break;
-                    case DataHandler.SupportedDatabases.MySQL:
-                    case DataHandler.SupportedDatabases.PostgreSQL:
+                    case DataHandler.SupportedDatabases.MySql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSql = "SELECT * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " AND IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                         break;
                 }
@@ -365,7 +365,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NotFoundDB);
+                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }
@@ -403,12 +403,12 @@ namespace ZenlaVik.Tables
                 switch (this.mDatabaseType)
                 {
                     case DataHandler.SupportedDatabases.MSAccess2007:
-                    case DataHandler.SupportedDatabases.MSAccess2010:
-                    case DataHandler.SupportedDatabases.MSSqlServer:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSql = "SELECT TOP 1 * FROM " + this.Tablename +" WHERE IdCompany=" + IdCompany.ToString() + " AND IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC";
                         break;
-                    case DataHandler.SupportedDatabases.MySQL:
-                    case DataHandler.SupportedDatabases.PostgreSQL:
+                    case DataHandler.SupportedDatabases.MySql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSql = "SELECT * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " AND IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                         break;
                 }
@@ -435,12 +435,12 @@ namespace ZenlaVik.Tables
                     switch (this.mDatabaseType)
                     {
                         case DataHandler.SupportedDatabases.MSAccess2007:
-                        case DataHandler.SupportedDatabases.MSAccess2010:
-                        case DataHandler.SupportedDatabases.MSSqlServer:
+                        case DataHandler.SupportedDatabases.MSAccess:
+                        case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             sSql = "SELECT TOP 1 * FROM " + this.Tablename +" WHERE IdCompany=" + IdCompany.ToString() + " ORDER BY IdAuto DESC";
                             break;
-                        case DataHandler.SupportedDatabases.MySQL:
-                        case DataHandler.SupportedDatabases.PostgreSQL:
+                        case DataHandler.SupportedDatabases.MySql:
+                        case DataHandler.SupportedDatabases.MariaDB:
                             sSql = "SELECT * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                             break;
                     }
@@ -467,12 +467,12 @@ namespace ZenlaVik.Tables
                         switch (this.mDatabaseType)
                         {
                             case DataHandler.SupportedDatabases.MSAccess2007:
-                            case DataHandler.SupportedDatabases.MSAccess2010:
-                            case DataHandler.SupportedDatabases.MSSqlServer:
+                            case DataHandler.SupportedDatabases.MSAccess:
+                            case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                                 sSql = "SELECT TOP 1 * FROM " + this.Tablename + " WHERE IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC";
                                 break;
-                            case DataHandler.SupportedDatabases.MySQL:
-                            case DataHandler.SupportedDatabases.PostgreSQL:
+                            case DataHandler.SupportedDatabases.MySql:
+                            case DataHandler.SupportedDatabases.MariaDB:
                                 sSql = "SELECT * FROM " + this.Tablename + " WHERE IDCashBox=" + IdCashBox.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                                 break;
                         }
@@ -490,7 +490,7 @@ namespace ZenlaVik.Tables
                         }
                         else
                         {
-                            this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NotFoundDB);
+                            this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
                             return false;
                         }
                     }
@@ -542,12 +542,12 @@ namespace ZenlaVik.Tables
                 switch (this.mDatabaseType)
                 {
                     case DataHandler.SupportedDatabases.MSAccess2007:
-                    case DataHandler.SupportedDatabases.MSAccess2010:
-                    case DataHandler.SupportedDatabases.MSSqlServer:
+                    case DataHandler.SupportedDatabases.MSAccess:
+                    case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                         sSql = "SELECT TOP 1 * FROM " + this.Tablename +" WHERE IdCompany=" + IdCompany.ToString() + " AND IdDoc=" + IdDoc.ToString() + " AND IdDocType=" + IdDocType.ToString() + " ORDER BY IdAuto DESC";
                         break;
-                    case DataHandler.SupportedDatabases.MySQL:
-                    case DataHandler.SupportedDatabases.PostgreSQL:
+                    case DataHandler.SupportedDatabases.MySql:
+                    case DataHandler.SupportedDatabases.MariaDB:
                         sSql = "SELECT * FROM " + this.Tablename + " WHERE IdCompany=" + IdCompany.ToString() + " AND IdDoc=" + IdDoc.ToString() + " AND IdDocType=" + IdDocType.ToString() + " ORDER BY IdAuto DESC LIMIT 1";
                         break;
                 }
@@ -565,7 +565,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NotFoundDB);
+                    this._clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }

@@ -35,7 +35,7 @@ namespace ZenlaVik.Tables
         {
             Init("tblVouchersCashBook");
             int iFieldIndex = FieldIndex("DateOfCashBook");
-            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.DATE;
+            _arrFields[iFieldIndex].TypeCode = DataTypes.enuPeldaTix.TypeDate;
         }
         public System.Object IdAuto
         {
@@ -79,7 +79,7 @@ namespace ZenlaVik.Tables
             {
                 // With ThrowBack the handler passes the exception on, so the return below only
                 // runs if the handler returns normally.
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowBack);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                 return 0;
             }
             finally
@@ -111,7 +111,7 @@ namespace ZenlaVik.Tables
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowBack);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                 return 0;
             }
             finally

@@ -173,7 +173,7 @@ namespace ZenlaVik.Tables
 			{
 				// An unknown or missing terms id gives an empty string, because read errors are
 				// ignored.
-				if (this.Constants.Read(this.Constants.TypeDeliveryTerms, Convert.ToInt32(IdTermsOfDelivery), enuExHandling.Ignore))
+				if (this.Constants.Read(this.Constants.TypeDeliveryTerms, Convert.ToInt32(IdTermsOfDelivery), enuExHandling.IgnoreException))
 					return this.Constants.Lettering.ToString();
 				return "";
 			}
@@ -184,7 +184,7 @@ namespace ZenlaVik.Tables
 		{
 			get
 			{
-				if (this.Constants.Read(this.Constants.TypePaymentTerms, Convert.ToInt32(IdTermsOfPayment), enuExHandling.Ignore))
+				if (this.Constants.Read(this.Constants.TypePaymentTerms, Convert.ToInt32(IdTermsOfPayment), enuExHandling.IgnoreException))
 					return this.Constants.Lettering.ToString();
 				return "";
 			}
@@ -195,7 +195,7 @@ namespace ZenlaVik.Tables
 		{
 			get
 			{
-				if (this.Constants.Read(this.Constants.TypePaymentTerms, Convert.ToInt32(IdTermsOfPaymentInvoice), enuExHandling.Ignore))
+				if (this.Constants.Read(this.Constants.TypePaymentTerms, Convert.ToInt32(IdTermsOfPaymentInvoice), enuExHandling.IgnoreException))
 					return this.Constants.Lettering.ToString();
 				return "";
 			}
@@ -592,7 +592,7 @@ namespace ZenlaVik.Tables
 			get
 			{
 				// IdCountry.ToString() throws if IdCountry is null.
-				if (this.Countries.Read(this.IdCountry.ToString(), enuExHandling.Ignore))
+				if (this.Countries.Read(this.IdCountry.ToString(), enuExHandling.IgnoreException))
 					return this.Countries.Country.ToString();
 				return "";
 			}
@@ -603,7 +603,7 @@ namespace ZenlaVik.Tables
 		{
 			get
 			{
-				if (this.Countries.Read(this.IdCountry.ToString(), enuExHandling.Ignore))
+				if (this.Countries.Read(this.IdCountry.ToString(), enuExHandling.IgnoreException))
 					return this.Countries.Shortcut.ToString();
 				return "";
 			}
@@ -624,14 +624,14 @@ namespace ZenlaVik.Tables
 			// LastUpdated is switched to Timestamp type. The coordinates are switched to doubles
 			// shown with nine decimals.
 			i = FieldIndex("LastUpdated");
-			_arrFields[i].TypeCode = enuPeldaTix.Timestamp;
+			_arrFields[i].TypeCode = enuPeldaTix.TypeDateTimeMs;
 
 			i = FieldIndex("Longitude");
-			_arrFields[i].TypeCode = enuPeldaTix.Double;
+			_arrFields[i].TypeCode = enuPeldaTix.TypeDouble;
 			_arrFields[i].FormatString = "0.000000000";
 
 			i = FieldIndex("Latitude");
-			_arrFields[i].TypeCode = enuPeldaTix.Double;
+			_arrFields[i].TypeCode = enuPeldaTix.TypeDouble;
 			_arrFields[i].FormatString = "0.000000000";
 		}
 
@@ -653,9 +653,9 @@ namespace ZenlaVik.Tables
 
 			//ID Prüfen
 			if (id != null) {
-				CheckId(id, enuExHandling.Throw);
-				if (Exists(id, enuExHandling.Ignore)) {
-					_clsExHandler.ThrowException(enuMsgNoPs.Double, ID);
+				CheckId(id, enuExHandling.ThrowException);
+				if (Exists(id, enuExHandling.IgnoreException)) {
+					_clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, ID);
 				}
 			}
 
@@ -678,7 +678,7 @@ namespace ZenlaVik.Tables
 		{
 
 			try {
-				CheckValue(id, enuPeldaTix.Integer, 1, 15, enuExHandling.Throw, "ID");
+				CheckValue(id, enuPeldaTix.TypeInt32, 1, 15, enuExHandling.ThrowException, "ID");
 				return true;
 			} catch (Exception oExc) {
 				_clsExHandler.HandleException(oExc, onEx);
@@ -716,7 +716,7 @@ namespace ZenlaVik.Tables
 				clsAdr.Update();
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.Throw);
+				_clsExHandler.HandleException(oExc, enuExHandling.ThrowException);
 			} finally {
 				CommandClear();
 			}
@@ -745,8 +745,8 @@ namespace ZenlaVik.Tables
 				}
 
 				//Prüfen ob Relations
-				if (Relations.Exists(this.Tablename, "", this.ID.ToString(), "", "", "", enuExHandling.Ignore)) {
-					_clsExHandler.ThrowException(enuMsgNoPs.CantDeletedBecauseChildren, Relations.Tablename);
+				if (Relations.Exists(this.Tablename, "", this.ID.ToString(), "", "", "", enuExHandling.IgnoreException)) {
+					_clsExHandler.ThrowException(enuMsgNoPs.CantDeleteItem, Relations.Tablename);
 				}
 
 				//Spezialdialog
@@ -786,7 +786,7 @@ namespace ZenlaVik.Tables
 					Transaction.Rollback();
 				}
 
-				_clsExHandler.HandleException(oExc, enuExHandling.Throw);
+				_clsExHandler.HandleException(oExc, enuExHandling.ThrowException);
 				return false;
 
 			} finally {
@@ -832,9 +832,9 @@ namespace ZenlaVik.Tables
 		public override void Update()
 		{
 
-			CheckId(ID, enuExHandling.Throw);
-			if (EditMode == enuEditModes.EditModeAdd && Exists(ID.ToString(), enuExHandling.Ignore)) {
-				_clsExHandler.ThrowException(enuMsgNoPs.Double, ID);
+			CheckId(ID, enuExHandling.ThrowException);
+			if (EditMode == enuEditModes.EditModeAdd && Exists(ID.ToString(), enuExHandling.IgnoreException)) {
+				_clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, ID);
 			}
 
 			//Wenn etwas verändert wurde, dann ist der Datensatz noch nicht im Finanzbuchhaltungsprogramm verbucht (in der nächsten Zeile wird der Wert abgeändert!!!)
@@ -860,7 +860,7 @@ namespace ZenlaVik.Tables
 				return ret;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0;
 			}
 
@@ -894,7 +894,7 @@ namespace ZenlaVik.Tables
 
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0;
 			}
 
@@ -957,8 +957,8 @@ namespace ZenlaVik.Tables
 			try {
 
 				strSQLKey = "SELECT SUM(" + cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " +
-				CSqlVal(datFrom, enuPeldaTix.DateTime, this.mDatabaseType) + " AND DateOfMovement <= " +
-				CSqlVal(datTo, enuPeldaTix.DateTime, this.mDatabaseType) + " AND IsPurchase=" + CSqlVal(purchase, enuPeldaTix.Bool, this.mDatabaseType);
+				CSqlVal(datFrom, enuPeldaTix.TypeDateTime, this.mDatabaseType) + " AND DateOfMovement <= " +
+				CSqlVal(datTo, enuPeldaTix.TypeDateTime, this.mDatabaseType) + " AND IsPurchase=" + CSqlVal(purchase, enuPeldaTix.TypeBoolean, this.mDatabaseType);
 
 				if (idAdress != null)
 					strSQLKey += " AND IdAdress='" + EscapeSqlText(idAdress, mDatabaseType) + "'";
@@ -970,7 +970,7 @@ namespace ZenlaVik.Tables
 				return sumItems;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -986,8 +986,8 @@ namespace ZenlaVik.Tables
 
 				// The end date is widened to the end of the day here, unlike the overload above.
 				strSQLKey = "SELECT SUM(" + cSumNetFormulaSimple + ") AS SumNet FROM tblArticles_Movements WHERE DateOfMovement >= " +
-				CSqlVal(datFrom, enuPeldaTix.DateTime, this.mDatabaseType) + " AND DateOfMovement <= " +
-				CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.DateTime, this.mDatabaseType) + " AND IsPurchase=" + CSqlVal(purchase, enuPeldaTix.Bool, this.mDatabaseType);
+				CSqlVal(datFrom, enuPeldaTix.TypeDateTime, this.mDatabaseType) + " AND DateOfMovement <= " +
+				CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDateTime, this.mDatabaseType) + " AND IsPurchase=" + CSqlVal(purchase, enuPeldaTix.TypeBoolean, this.mDatabaseType);
 
 				if (idAdress != null)
 					strSQLKey += " AND IdAdress='" + EscapeSqlText(idAdress, mDatabaseType) + "'";
@@ -1001,7 +1001,7 @@ namespace ZenlaVik.Tables
 				return sumItems;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -1026,7 +1026,7 @@ namespace ZenlaVik.Tables
 			try {
 			return SumsFromPayments(idAdress, idCompany, sSQLIdClerk, datFrom, datTo, purchase)[0];
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -1051,7 +1051,7 @@ namespace ZenlaVik.Tables
 			try {
 				return SumsFromPayments(idAdress, idCompany, sSQLIdClerk, datFrom, datTo, purchase)[1];
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -1085,17 +1085,17 @@ namespace ZenlaVik.Tables
 
 				string strSQLVATSum = "";
 				switch (mDatabaseType) {
-					case DataHandler.SupportedDatabases.Jet4x:
+					case DataHandler.SupportedDatabases.MSAccess:
 						// When the full gross amount was paid, the stored VAT is used. For a
 						// partial payment, VAT is taken out of the paid amount. Example: 119 paid
 						// at VAT1 = 19 gives 119 - 100*119/119 = 19.
 						strSQLVATSum = "IIf(GrossAmount = AmountOfPayment, (GrossAmount - NetAmount), AmountOfPayment - (100 * AmountOfPayment / (100 + VAT1)))";
 						break;
-					case DataHandler.SupportedDatabases.MSSql:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
 					case DataHandler.SupportedDatabases.Odbc:
-					case DataHandler.SupportedDatabases.MySql8:
-					case DataHandler.SupportedDatabases.MariaDB1011:
-					case DataHandler.SupportedDatabases.PgSql73:
+					case DataHandler.SupportedDatabases.MySql:
+					case DataHandler.SupportedDatabases.MariaDB:
+					case DataHandler.SupportedDatabases.PostgreSQL:
 						strSQLVATSum = "CASE WHEN GrossAmount = AmountOfPayment THEN (GrossAmount - NetAmount) ELSE AmountOfPayment - (100 * AmountOfPayment / (100 + VAT1)) END";
 						break;
 				}
@@ -1103,8 +1103,8 @@ namespace ZenlaVik.Tables
 				// The net amount is the payment with VAT taken out: 100*payment/(100+VAT1).
 				string strSQLSum = "SELECT SUM(100 * AmountOfPayment / (100 + VAT1)) AS NetSum, SUM(" + strSQLVATSum + ") AS VATSum " +
 									 "FROM tblVouchers " +
-									 "WHERE DateOfPayment >= " + CSqlVal(datFrom, enuPeldaTix.DateTime, mDatabaseType) +
-									 " AND DateOfPayment <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.Date, mDatabaseType) +
+									 "WHERE DateOfPayment >= " + CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) +
+									 " AND DateOfPayment <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDate, mDatabaseType) +
 									 " AND IdAdress='" + EscapeSqlText(idAdress, mDatabaseType) + "'";
 				
 				if (!string.IsNullOrEmpty(idCompany)) {
@@ -1150,7 +1150,7 @@ namespace ZenlaVik.Tables
 				return SumValue;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			} finally {
 
@@ -1248,7 +1248,7 @@ namespace ZenlaVik.Tables
 				return SumValue;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			} finally {
 
@@ -1288,7 +1288,7 @@ namespace ZenlaVik.Tables
 			try {
 				return SumsFromDocs(idAdress, idCompany, datFrom, datTo, docType, sourceIdDocType, useRemainingQuantity, sSQLRepresentative, sSQLIdClerk)[0];
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -1319,7 +1319,7 @@ namespace ZenlaVik.Tables
 			try {
 				return SumsFromDocs(idAdress, idCompany, datFrom, datTo, docType, sourceIdDocType, useRemainingQuantity, sSQLRepresentative, sSQLIdClerk)[1];
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return 0f;
 			}
 
@@ -1375,12 +1375,12 @@ namespace ZenlaVik.Tables
 				strSQLT = " AND D.PosType IN ('A','M','G','R')";
 				// The document date is used when it is set, and the delivery date otherwise. datTo
 				// is widened to the end of its day so that the whole last day is included.
-				strSQLDate = " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " >= " + CSqlVal(datFrom, enuPeldaTix.Date, mDatabaseType) + " AND " + 
-										   DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.Date, mDatabaseType);
+				strSQLDate = " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " >= " + CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType) + " AND " + 
+										   DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDate, mDatabaseType);
 				strSQLT = strSQLT + strSQLDate;
 				
 				//Prepare SQL for VAT
-				if (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.Jet4x) {
+				if (this.mDatabaseType == ZallaFen.DataHandler.SupportedDatabases.MSAccess) {
 					// The VAT country is the recipient's country when the document has no delivery
 					// address, and the delivery country when it has one. That country's VAT1..VAT5
 					// is then picked by D.IdVAT; any other IdVAT adds 0 % VAT.
@@ -1407,36 +1407,36 @@ namespace ZenlaVik.Tables
 					// Unlike the full-quantity branch, the net and VAT sums here are not
 					// multiplied by -1 for G positions. Only quantity and purchase value get that
 					// sign, below.
-					if (mDatabaseType == DataHandler.SupportedDatabases.Jet4x)
+					if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
 					{
-						sSQLSum = sSQLSum + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + cPosPriceSimpleFormulaR + "," + cPosPriceFormulaR + ")";
-						sSQLSumDelivery = sSQLSumDelivery + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + cPosPriceSimpleFormulaR + sSQLVATPercent + "," + cPosPriceFormulaR + sSQLVATPercent + ")";
+						sSQLSum = sSQLSum + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + cPosPriceSimpleFormulaR + "," + cPosPriceFormulaR + ")";
+						sSQLSumDelivery = sSQLSumDelivery + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + cPosPriceSimpleFormulaR + sSQLVATPercent + "," + cPosPriceFormulaR + sSQLVATPercent + ")";
 					} else {
 						// Which position formula is used depends on DocsShowRebatInPiecePrice. A
 						// NULL flag matches neither WHEN, so that row adds nothing to the net and
 						// VAT sums.
-						sSQLSum = sSQLSum + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaR + ") WHEN " + CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceFormulaR + ") END)";
-						sSQLSumDelivery = sSQLSumDelivery + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaR + sSQLVATPercent + ") WHEN " + CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceFormulaR + sSQLVATPercent + ") END)";
+						sSQLSum = sSQLSum + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaR + ") WHEN " + CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceFormulaR + ") END)";
+						sSQLSumDelivery = sSQLSumDelivery + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaR + sSQLVATPercent + ") WHEN " + CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceFormulaR + sSQLVATPercent + ") END)";
 					}
 				} else {
 
 					sSQLSumPurchase = sSQLSumPurchase + "D.Quantity * Round(D.PurchasePriceMisc,4) / D.PriceUnit";
 					sSQLSumQuantity = sSQLSumQuantity + "D.Quantity";
-					if (mDatabaseType == DataHandler.SupportedDatabases.Jet4x) {
-						sSQLSum = sSQLSum + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + cPosPriceSimpleFormulaD + "," + cPosPriceFormulaD + ")"; //Calculate
+					if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess) {
+						sSQLSum = sSQLSum + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + cPosPriceSimpleFormulaD + "," + cPosPriceFormulaD + ")"; //Calculate
 						sSQLSum = sSQLSum + " * IIF(D.PosType='G',-1,1)"; //Calculate
-						sSQLSumDelivery = sSQLSumDelivery + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + "," + cPosPriceSimpleFormulaD + sSQLVATPercent + "," + cPosPriceFormulaD + sSQLVATPercent + ")"; //Calculate
+						sSQLSumDelivery = sSQLSumDelivery + "IIF(T.DocsShowRebatInPiecePrice=" + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + "," + cPosPriceSimpleFormulaD + sSQLVATPercent + "," + cPosPriceFormulaD + sSQLVATPercent + ")"; //Calculate
 						sSQLSumDelivery = sSQLSumDelivery + " * IIF(D.PosType='G',-1,1)"; //Calculate
 					} else {
-						sSQLSum = sSQLSum + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaD + ") WHEN " + CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceFormulaD + ") END)"; //Calculate
+						sSQLSum = sSQLSum + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaD + ") WHEN " + CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceFormulaD + ") END)"; //Calculate
 						sSQLSum = sSQLSum + " * (CASE D.PosType WHEN 'G' THEN -1 ELSE 1 END)"; //Calculate
-						sSQLSumDelivery = sSQLSumDelivery + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaD + sSQLVATPercent + ") WHEN " + CSqlVal(false, enuPeldaTix.Bool, mDatabaseType) + " THEN (" + cPosPriceFormulaD + sSQLVATPercent + ") END)"; //Calculate
+						sSQLSumDelivery = sSQLSumDelivery + "(CASE T.DocsShowRebatInPiecePrice WHEN " + CSqlVal(true, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceSimpleFormulaD + sSQLVATPercent + ") WHEN " + CSqlVal(false, enuPeldaTix.TypeBoolean, mDatabaseType) + " THEN (" + cPosPriceFormulaD + sSQLVATPercent + ") END)"; //Calculate
 						sSQLSumDelivery = sSQLSumDelivery + " * (CASE D.PosType WHEN 'G' THEN -1 ELSE 1 END)"; //Calculate
 					}
 				}
 				// The G sign for quantity and purchase value is added after both branches, so it
 				// applies whether or not remaining quantity is used.
-				if (mDatabaseType == DataHandler.SupportedDatabases.Jet4x) {
+				if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess) {
 					sSQLSumPurchase = sSQLSumPurchase + " * IIF(D.PosType='G',-1,1)"; //Calculate
 					sSQLSumQuantity = sSQLSumQuantity + " * IIF(D.PosType='G',-1,1)"; //Calculate
 				} else {
@@ -1548,7 +1548,7 @@ namespace ZenlaVik.Tables
 				return SumValue;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			} finally {
 
@@ -1575,7 +1575,7 @@ namespace ZenlaVik.Tables
 				string strSQL = "";
 				// MSSql and Jet use TOP 1; all other databases use LIMIT 1. If several rows match,
 				// which one is read is not defined.
-				if (mDatabaseType == DataHandler.SupportedDatabases.MSSql || mDatabaseType == DataHandler.SupportedDatabases.Jet4x) {
+				if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.MSAccess) {
 					//Select Top 1
 					strSQL = "SELECT TOP 1 * FROM tblAdress WHERE IdOutlook='" + EscapeSqlText(idOutlook, mDatabaseType) + "'";
 				} else {
@@ -1615,7 +1615,7 @@ namespace ZenlaVik.Tables
 
 				//Lesen
 				string strSQL = "";
-				if (mDatabaseType == DataHandler.SupportedDatabases.MSSql || mDatabaseType == DataHandler.SupportedDatabases.Jet4x) {
+				if (mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer || mDatabaseType == DataHandler.SupportedDatabases.MSAccess) {
 					//Select Top 1
 					strSQL = "SELECT TOP 1 * FROM tblAdress WHERE EDIContactID='" + EscapeSqlText(idEDI, mDatabaseType) + "'";
 				} else {
@@ -1692,7 +1692,7 @@ namespace ZenlaVik.Tables
 				return datResult;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			}
 
@@ -1716,12 +1716,12 @@ namespace ZenlaVik.Tables
 				// names that end with it. Jet does not rank names that end with it separately.
 				// MySQL and MariaDB get no ORDER BY.
 				switch (mDatabaseType) {
-					case DataHandler.SupportedDatabases.Jet4x:
+					case DataHandler.SupportedDatabases.MSAccess:
 						strSQL = strSQL + " ORDER BY IIF(A.CompanyName1 = '" + sNameLike + "',0,(IIF(A.CompanyName1 LIKE '" + sNameLike + "%',1,2)))";
 						break;
-					case DataHandler.SupportedDatabases.MSSql:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
 					case DataHandler.SupportedDatabases.Odbc:
-					case DataHandler.SupportedDatabases.PgSql73:
+					case DataHandler.SupportedDatabases.PostgreSQL:
 						strSQL = strSQL + " ORDER BY CASE WHEN A.CompanyName1 = '" + sNameLike + "' THEN 0 WHEN A.CompanyName1 LIKE '" + sNameLike + "%' THEN 1 WHEN A.CompanyName1 LIKE '%" + sNameLike + "' THEN 3 ELSE 2 END";
 						break;
 				}
@@ -1736,7 +1736,7 @@ namespace ZenlaVik.Tables
 				return datResult;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			}
 
@@ -1775,7 +1775,7 @@ namespace ZenlaVik.Tables
 				return datResult;
 
 			} catch (Exception oExc) {
-				_clsExHandler.HandleException(oExc, enuExHandling.DebugMsgBox);
+				_clsExHandler.HandleException(oExc, enuExHandling.ShowErrorMessage);
 				return null;
 			}
 
@@ -1799,7 +1799,7 @@ namespace ZenlaVik.Tables
 		{
 			//Backslashes verdoppeln (MySQL/MariaDB)
 			string escaped = EscapeSqlText(value);
-			if (escaped != null && (databaseType == DataHandler.SupportedDatabases.MySql8 || databaseType == DataHandler.SupportedDatabases.MariaDB1011))
+			if (escaped != null && (databaseType == DataHandler.SupportedDatabases.MySql || databaseType == DataHandler.SupportedDatabases.MariaDB))
 				escaped = escaped.Replace("\\", "\\\\");
 			return escaped;
 		}

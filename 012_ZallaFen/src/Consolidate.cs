@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Collections.Generic;
 using Microsoft.Win32;
-using RoutinesWin32;
+using static ZallaFen.RoutinesWin32;
 
 
 namespace ZallaFen {

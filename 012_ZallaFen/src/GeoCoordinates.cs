@@ -3,19 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using DevExpress.XtraEditors;
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Base.ViewInfo;
-using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using SDApp;
-using SDBase;
-using SDControls;
-using SDLibraryZZF.General;
-using SDLibraryZZF.WebServices;
-using SDTreeList;
-using SDWebServices;
 
 namespace ZallaFen
 {

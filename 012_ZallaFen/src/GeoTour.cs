@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using AnsiFileHandler;
-using SDLibraryZZF.General;
+using static ZallaFen.AnsiFileHandler;
 
 namespace ZallaFen
 {

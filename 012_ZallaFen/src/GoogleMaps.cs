@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Text;
 using System.Xml;
-using SDLibraryZZF.General;
-using SDWebServices;
 
 namespace ZallaFen
 {

@@ -134,14 +134,14 @@ namespace ZallaFen
 					//try office driver 12 first, if file does not end with mdb
 					if(boolXLSX)
 					{
-						if (!this.GetAccessConnection(true, ExHandler.enuExHandling.No))
+						if (!this.GetAccessConnection(true, ExHandler.enuExHandling.IgnoreException))
 						{
 							this.GetAccessConnection(false, ExHandler.enuExHandling.IgnoreException);
 						}					
 					}
 					else
 					{
-						if (!this.GetAccessConnection(false, ExHandler.enuExHandling.No))
+						if (!this.GetAccessConnection(false, ExHandler.enuExHandling.IgnoreException))
 						{
 							this.GetAccessConnection(true, ExHandler.enuExHandling.IgnoreException);
 						}					
@@ -150,7 +150,7 @@ namespace ZallaFen
 				}
 				catch (Exception ex)
 				{
-					this.mclsExHandler.HandleException(ex, ExHandler.enuExHandling.None);
+					this.mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 					return mconAccess;
 				}
 			}

@@ -121,7 +121,7 @@ namespace ZallaFen
 				case "MySqlDate":
 					if (!string.IsNullOrEmpty(sValue))
 					{
-						sValue = DataHandler.FormatValue(sValue, DataTypes.enuPeldaTix.sdMYSQLDate);
+						sValue = DataHandler.FormatValue(sValue, DataTypes.enuPeldaTix.TypeDate);
 					}
 					break;
 				case "MySqlTime":

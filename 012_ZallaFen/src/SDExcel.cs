@@ -207,14 +207,14 @@ namespace ZallaFen
 					//check if office driver 12 is present, if file version number is 12
 					if(boolXLSX)
 					{
-						if (!this.GetExcelConnection(true, ExHandler.enuExHandling.No))
+						if (!this.GetExcelConnection(true, ExHandler.enuExHandling.IgnoreException))
 						{
 							this.GetExcelConnection(false, ExHandler.enuExHandling.IgnoreException);
 						}					
 					}
 					else
 					{
-						if (!this.GetExcelConnection(false, ExHandler.enuExHandling.No))
+						if (!this.GetExcelConnection(false, ExHandler.enuExHandling.IgnoreException))
 						{
 							this.GetExcelConnection(true, ExHandler.enuExHandling.IgnoreException);
 						}					
@@ -223,7 +223,7 @@ namespace ZallaFen
 				}
 				catch (Exception ex)
 				{
-					this.mclsExHandler.HandleException(ex, ExHandler.enuExHandling.None);
+					this.mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 					return mconExcel;
 				}
 			}

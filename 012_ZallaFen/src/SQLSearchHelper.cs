@@ -115,7 +115,7 @@ namespace ZallaFen
 
 				switch(DataBaseType)
 				{
-					case DataHandler.SupportedDatabases.JET:
+					case DataHandler.SupportedDatabases.MSAccess:
 						if(bConvert2Char == false)
 						{
 							strCondition = "IIF(" + TableField + " Is NULL," + strSpace + "," + TableField + " + " + strSpace + ")";
@@ -125,9 +125,9 @@ namespace ZallaFen
 							strCondition = "IIF(" + TableField + " Is NULL," + strSpace + ", CStr( " + TableField + ") + " + strSpace + ")";
 						}
 						break;
-					case DataHandler.SupportedDatabases.MSSQL:
-					case DataHandler.SupportedDatabases.CE:
-					case DataHandler.SupportedDatabases.FBSQL:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServer:
+					case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
+					case DataHandler.SupportedDatabases.SqlServerExpress:
 						if(bConvert2Char == false)
 						{
 							strCondition = "ISNULL(" + TableField + " + " + strSpace + ", " + strSpace + ")";
@@ -138,10 +138,10 @@ namespace ZallaFen
 								strSpace + ", " + strSpace + ")";
 						}
 						break;
-					case DataHandler.SupportedDatabases.MySQL:
+					case DataHandler.SupportedDatabases.MySql:
 						strCondition = "CONCAT(IFNULL(" + TableField + ", " + strSpace + "), " + strSpace + ")";
 						break;
-					case DataHandler.SupportedDatabases.NLite:
+					case DataHandler.SupportedDatabases.SqlAzure:
 						strCondition = "CASE " + TableField + " WHEN " + TableField + " IS NULL THEN " + 
 							strSpace + " ELSE " + TableField + " + " + strSpace + " END";
 						break;

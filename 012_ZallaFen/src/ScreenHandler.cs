@@ -1620,7 +1620,7 @@ namespace ZallaFen
                             // against the type that CInt2SDType derives from the code.
                             if (cmbtlX.TypeCode != 0)
                             {
-                                DataHandler.CheckValue(cmbtlX.SelectedValue, DataHandler.CInt2SDType(cmbtlX.TypeCode), "", "", ExHandler.enuExHandling.Insert, cmbtlX.DataField);
+                                DataHandler.CheckValue(cmbtlX.SelectedValue, DataHandler.CInt2SDType(cmbtlX.TypeCode), "", "", ExHandler.enuExHandling.ThrowException, cmbtlX.DataField);
                             }
                             break;
                         }
@@ -1629,7 +1629,7 @@ namespace ZallaFen
                             Controls.IO.SDTextBox txtX = ctlX as Controls.IO.SDTextBox;
                             if (txtX.TypeCode != 0)
                             {
-                                DataHandler.CheckValue(ctlX.Text, DataHandler.CInt2SDType(txtX.TypeCode), "", "", ExHandler.enuExHandling.Insert, txtX.DataField);
+                                DataHandler.CheckValue(ctlX.Text, DataHandler.CInt2SDType(txtX.TypeCode), "", "", ExHandler.enuExHandling.ThrowException, txtX.DataField);
                             }
                             break;
                         }
@@ -1638,7 +1638,7 @@ namespace ZallaFen
                             Controls.IO.SDCalcEdit clcX = ctlX as Controls.IO.SDCalcEdit;
                             if (clcX.TypeCode != 0)
                             {
-                                DataHandler.CheckValue(clcX.Text, DataHandler.CInt2SDType(clcX.TypeCode), "", "", ExHandler.enuExHandling.Insert, clcX.DataField);
+                                DataHandler.CheckValue(clcX.Text, DataHandler.CInt2SDType(clcX.TypeCode), "", "", ExHandler.enuExHandling.ThrowException, clcX.DataField);
                             }
                             break;
                         }
@@ -1647,7 +1647,7 @@ namespace ZallaFen
                             Controls.IO.SDMultiLineTextBox mltxtX = ctlX as Controls.IO.SDMultiLineTextBox;
                             if (mltxtX.TypeCode != 0)
                             {
-                                DataHandler.CheckValue(ctlX.Text, DataHandler.CInt2SDType(mltxtX.TypeCode), "", "", ExHandler.enuExHandling.Insert, mltxtX.DataField);
+                                DataHandler.CheckValue(ctlX.Text, DataHandler.CInt2SDType(mltxtX.TypeCode), "", "", ExHandler.enuExHandling.ThrowException, mltxtX.DataField);
                             }
                             break;
                         }
@@ -2271,7 +2271,7 @@ namespace ZallaFen
             catch (Exception ex)
             {
                 // Menu font errors are reported as a simple message and do not stop the caller.
-                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -2294,7 +2294,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -2417,7 +2417,7 @@ namespace ZallaFen
                 // shows which assignment failed.
                 ItemNotNotFoundException e = new ItemNotNotFoundException(
                     "AssignImageToContextMenuStrip - GetImageFromList", ex);
-                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -2769,7 +2769,7 @@ namespace ZallaFen
             {
                 ItemNotNotFoundException e = new ItemNotNotFoundException(
                     "AssignImageToButton - GetCorrectImage", ex);
-                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -2790,7 +2790,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -2815,7 +2815,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(ex, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -3023,7 +3023,7 @@ namespace ZallaFen
             {
                 ItemNotNotFoundException e = new ItemNotNotFoundException(
                     "AssignImageToBar - GetImageIndexFromList", ex);
-                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.SimpleOutput);
+                ExHandlerFunctions.HandleException(e, nameof(ScreenHandler), ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
         #endregion

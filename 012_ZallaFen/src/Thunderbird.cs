@@ -1,4 +1,3 @@
-using SDBase;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -38,7 +38,7 @@ namespace
 
         private BorderStyle mBorderStyle = BorderStyle.FixedSingle;
 
-        private DataHandler.SupportedDatabases mDatabaseType = DataHandler.SupportedDatabases.SqlServer;
+        private DataHandler.SupportedDatabases mDatabaseType = DataHandler.SupportedDatabases.MicrosoftSqlServer;
 
         #region public methods
 
@@ -111,7 +111,7 @@ namespace
                     {
                         // A Boolean field allows only "=" and offers a fixed Ja/Nein list in
                         // cmbContent.
-                        case (int)enuPeldaTix.SDTypeBoolean:
+                        case (int)enuPeldaTix.TypeBoolean:
                             cmbCompare.Properties.Items.Add(Comparetext(enuComparators.Equal));
                             this.txtContent.Visible = false;
                             this.cmbContent.Visible = true;
@@ -123,11 +123,11 @@ namespace
                             // user changes it.
                             cmbContent.SelectedIndex = 1;
                             break;
-                        case (int)enuPeldaTix.SDTypeSqlDate:
-                        case (int)enuPeldaTix.SDTypeDate:
-                        case (int)enuPeldaTix.SDTypeSqlDateTime:
-                        case (int)enuPeldaTix.SDTypeSqlSmallDateTime:
-                        case (int)enuPeldaTix.SDTypeDateTime:
+                        case (int)enuPeldaTix.TypeSqlDate:
+                        case (int)enuPeldaTix.TypeDate:
+                        case (int)enuPeldaTix.TypeSqlDateTime:
+                        case (int)enuPeldaTix.TypeSqlSmallDateTime:
+                        case (int)enuPeldaTix.TypeDateTime:
                             // cmbContent is hidden here, so the check below is always true and
                             // date fields always offer Von-Bis.
                             this.cmbContent2.Visible = false;
@@ -141,14 +141,14 @@ namespace
                                 cmbCompare.Properties.Items.Add(Comparetext(enuComparators.IsBetween));
                             break;
 
-                        case (int)enuPeldaTix.SDTypeDouble:
-                        case (int)enuPeldaTix.SDTypeInt16:
-                        case (int)enuPeldaTix.SDTypeInt32:
-                        case (int)enuPeldaTix.SDTypeInt64:
-                        case (int)enuPeldaTix.SDTypeMoney:
-                        case (int)enuPeldaTix.SDTypeSqlInteger:
-                        case (int)enuPeldaTix.SDTypeSqlNumeric:
-                        case (int)enuPeldaTix.SDTypeSqlSmallInt:
+                        case (int)enuPeldaTix.TypeDouble:
+                        case (int)enuPeldaTix.TypeInt16:
+                        case (int)enuPeldaTix.TypeInt32:
+                        case (int)enuPeldaTix.TypeInt64:
+                        case (int)enuPeldaTix.TypeCurrency:
+                        case (int)enuPeldaTix.TypeSqlInteger:
+                        case (int)enuPeldaTix.TypeSqlNumeric:
+                        case (int)enuPeldaTix.TypeSqlSmallInt:
 
                             // A numeric field with a list of possible values shows the
                             // multi-select combo and allows only Contains and ContainsNot.
@@ -742,21 +742,21 @@ namespace
 
                         switch (TypeCode)
 			            {
-                            case enuPeldaTix.SDTypeDouble:
-                            case enuPeldaTix.SDTypeInt16:
-                            case enuPeldaTix.SDTypeInt32:
-                            case enuPeldaTix.SDTypeInt64:
-                            case enuPeldaTix.SDTypeMoney:
-                            case enuPeldaTix.SDTypeSqlInteger:
-                            case enuPeldaTix.SDTypeSqlNumeric:
-                            case enuPeldaTix.SDTypeSqlSmallInt:
+                            case enuPeldaTix.TypeDouble:
+                            case enuPeldaTix.TypeInt16:
+                            case enuPeldaTix.TypeInt32:
+                            case enuPeldaTix.TypeInt64:
+                            case enuPeldaTix.TypeCurrency:
+                            case enuPeldaTix.TypeSqlInteger:
+                            case enuPeldaTix.TypeSqlNumeric:
+                            case enuPeldaTix.TypeSqlSmallInt:
                                 Trenn = "0";
                                 break;
-                            case enuPeldaTix.SDTypeSqlDate:
-                            case enuPeldaTix.SDTypeDate:
-                            case enuPeldaTix.SDTypeSqlDateTime:
-                            case enuPeldaTix.SDTypeSqlSmallDateTime:
-                            case enuPeldaTix.SDTypeDateTime:
+                            case enuPeldaTix.TypeSqlDate:
+                            case enuPeldaTix.TypeDate:
+                            case enuPeldaTix.TypeSqlDateTime:
+                            case enuPeldaTix.TypeSqlSmallDateTime:
+                            case enuPeldaTix.TypeDateTime:
                                 Trenn = "NULL";
                                 break;
                             default:
@@ -832,10 +832,10 @@ namespace
                         case enuComparators.IsBetween:
                             myWhere += " BETWEEN " + DataHandler.CSqlVal(Text,
                                 DataHandler.CInt2SDType(item.TypeCode), this.DatabaseType);
-                            if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDate ||
-                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDate ||
-                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDateTime ||
-                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDateTime)
+                            if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDate ||
+                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDate ||
+                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDateTime ||
+                                DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDateTime)
                             {
                                 // For dates, the upper bound is moved to the end of that day, so
                                 // BETWEEN includes the whole last day. For example, a "to" date at
@@ -1119,8 +1119,8 @@ namespace
                     cmbContent2.DataSource = null;
                     // Both the converted code and the raw code are compared, so either form of the
                     // Boolean type code is accepted.
-                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeBoolean ||
-                        item.TypeCode == (int)enuPeldaTix.SDTypeBoolean)
+                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeBoolean ||
+                        item.TypeCode == (int)enuPeldaTix.TypeBoolean)
                     {
                         cmbContent.DataSource = item.PossibleValues;
                         cmbContent.TypeCode = item.TypeCode;
@@ -1130,10 +1130,10 @@ namespace
                         cmbContent2.DataSource = item.PossibleValues;
                         cmbContent2.TypeCode = item.TypeCode;
                     }
-                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDate ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDate ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDateTime ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDateTime)
+                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDate ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDate ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDateTime ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDateTime)
                     {
                         IsDateField = true;
                     }
@@ -1188,10 +1188,10 @@ namespace
 
                 if (item != null)
                 {
-                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDate ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDate ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeSqlDateTime ||
-                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.SDTypeDateTime)
+                    if (DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDate ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDate ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeSqlDateTime ||
+                        DataHandler.CInt2SDType(item.TypeCode) == enuPeldaTix.TypeDateTime)
                     {
                         IsDateField = true;
                     }

@@ -380,7 +380,7 @@ namespace ZallaFen
 			}
 			catch(Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 			}
 		}
 
@@ -422,7 +422,7 @@ namespace ZallaFen
 			}
 			catch(Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 			}
 		}
 
@@ -524,7 +524,7 @@ namespace ZallaFen
 			}
 			catch (Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 			}
 
 		}
@@ -783,7 +783,7 @@ namespace ZallaFen
 			}
 			catch (Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.MessageBox);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 
@@ -800,7 +800,7 @@ namespace ZallaFen
 			}
 			catch (Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.MessageBox);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
 			}
 		}
 
@@ -973,7 +973,7 @@ namespace ZallaFen
 			}
 			catch (Exception ex)
 			{
-				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.Ignore);
+				mclsExHandler.HandleException(ex, ExHandler.enuExHandling.IgnoreException);
 			}
 
 		}

@@ -34,11 +34,11 @@ namespace MelroLix
 			{
 				switch (handling)
 				{
-					case ExHandler.enuExHandling.Throw:
+					case ExHandler.enuExHandling.ThrowException:
 						// Only the message travels on; the original exception type and stack trace
 						// are not kept.
 						throw new System.Exception(ex.Message);
-					case ExHandler.enuExHandling.Show:
+					case ExHandler.enuExHandling.ShowErrorMessage:
 					case ExHandler.enuExHandling.ShowWhenOK:
 						if (mbAdvancedMessages)
 						{
@@ -49,7 +49,7 @@ namespace MelroLix
 							ExHandlerFunctions.ShowException(ex, title, ExHandler.enuMessageLevel.Simple);
 						}
 						break;
-					case ExHandler.enuExHandling.Supress:
+					case ExHandler.enuExHandling.IgnoreException:
 						break;
 				}
 				// This clears the local parameter only; the caller's reference is unchanged.

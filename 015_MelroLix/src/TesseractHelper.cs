@@ -204,7 +204,7 @@ namespace MelroLix
 					_initError = ex.Message;
 					// Handling mode Throw rethrows, so construction or a language change ends in
 					// an exception here and bResult stays false.
-					AssemblyInfoHelper.HandleException(ex, ExHandler.enuExHandling.Throw, GetMessageCaption, true);
+					AssemblyInfoHelper.HandleException(ex, ExHandler.enuExHandling.ThrowException, GetMessageCaption, true);
 				}
 			}
 			else {
@@ -369,7 +369,7 @@ namespace MelroLix
 								{
 									// NoHandling is passed, so a load failure is handled only as
 									// that mode allows and the page is skipped.
-									Pix pix = LoadFromStream(images[i], ExHandler.enuExHandling.NoHandling);
+									Pix pix = LoadFromStream(images[i], ExHandler.enuExHandling.IgnoreException);
 									if (pix != null)
 									{
 										using (Page imagePage = _engine.Process(pix, i.ToString()))

@@ -108,10 +108,10 @@ namespace SDTextAnalyzerApp
 								{
 									logFileHandler.WriteLine("Datenbankverbindung hergestellt (" + conn.Database + ") ...");
 									FileAttachments attachments = new FileAttachments(conn);
-									DataTable dt = attachments.Query(sSourceTable, "", sSourceId, ExHandler.enuExHandling.Log);
+									DataTable dt = attachments.Query(sSourceTable, "", sSourceId, ExHandler.enuExHandling.LogException);
 									for (int i = 0; i < dt.Rows.Count; i++)
 									{
-										if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.Ignore))
+										if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.IgnoreException))
 										{
 											// Several records can share the SourceId, so only
 											// those whose stored file name matches the analysed
@@ -145,10 +145,10 @@ namespace SDTextAnalyzerApp
 						{
 							logFileHandler.WriteLine("Datenbankverbindung hergestellt (" + conn.Database + ") ...");
 							FileAttachments attachments = new FileAttachments(conn);
-							DataTable dt = attachments.Query(sSourceTable, "", sSourceId, ExHandler.enuExHandling.Log);
+							DataTable dt = attachments.Query(sSourceTable, "", sSourceId, ExHandler.enuExHandling.LogException);
 							for (int i = 0; i < dt.Rows.Count; i++)
 							{
-								if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.Ignore))
+								if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.IgnoreException))
 								{
 									sFilePath = Routines.AddSlashToPath(DataHandler.CString(attachments.FilePath), true) + DataHandler.CString(attachments.FileName);
 									// The file is first looked for under its stored FileName. If
@@ -195,14 +195,14 @@ namespace SDTextAnalyzerApp
 							{
 								logFileHandler.WriteLine("Datenbankverbindung hergestellt (" + conn.Database + ") ...");
 								FileAttachments attachments = new FileAttachments(conn);
-								DataTable dt = attachments.Query("", "", "", ExHandler.enuExHandling.Log);
+								DataTable dt = attachments.Query("", "", "", ExHandler.enuExHandling.LogException);
 								int iRows = dt.Rows.Count;
 								int iRow = 0;
 								ProgressForm progressForm = new ProgressForm("Erkenne fehlende Texte ...", "", iRows, 9f);
 								progressForm.Show();
 								for (int i = 0; i < iRows; i++)
 								{
-									if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.Ignore))
+									if (attachments.Read(dt.Rows[i]["IdAuto"].ToString(), ExHandler.enuExHandling.IgnoreException))
 									{
 										// Only attachments whose Details are still empty are
 										// recognised, so repeated batch runs skip records that
@@ -337,7 +337,7 @@ namespace SDTextAnalyzerApp
 			bool bProgram64Bit = (RoutinesWin32.OSInfo.Bits == 64);
 			IDbConnection conn = null;
 			IniFileHandler ini = new IniFileHandler();
-			DataHandler.SupportedDatabases database = DataHandler.SupportedDatabases.MSAccessDatabase;
+			DataHandler.SupportedDatabases database = DataHandler.SupportedDatabases.MSAccess;
 			try
 			{
 				// Used only when the ini has no DbConnect entry: the default Access file is
@@ -367,7 +367,7 @@ namespace SDTextAnalyzerApp
 					// database as MS SQL. A DatabaseType entry in the ini still overrides this.
 					if (sConnectionString.ToUpper().IndexOf("SQLOLEDB") != -1)
 					{
-						database = DataHandler.SupportedDatabases.MSSqlDatabase;
+						database = DataHandler.SupportedDatabases.MicrosoftSqlServer;
 						connType = SDDBConnection.DBConnectionType.ConnectionTypeOLEDB;
 					}
 				}
@@ -397,7 +397,7 @@ namespace SDTextAnalyzerApp
 				else
 				{
 					string sExceptionUserMessage = "Datenbank kann nicht geöffnet werden!";
-					if (bProgram64Bit && database == DataHandler.SupportedDatabases.MSAccessDatabase)
+					if (bProgram64Bit && database == DataHandler.SupportedDatabases.MSAccess)
 					{
 						sExceptionUserMessage = "Access " + sExceptionUserMessage + Environment.NewLine;
 						sExceptionUserMessage += "Installieren Sie bitte den ACE Treiber für 64 Bit Systeme.";

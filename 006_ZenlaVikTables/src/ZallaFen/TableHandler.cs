@@ -149,7 +149,7 @@ namespace ZallaFen
 
         protected bool _bCanChangePrimaryKey = false;
 
-        public DataHandler.SupportedDatabases mDatabaseType = DataHandler.SupportedDatabases.SQLServer;
+        public DataHandler.SupportedDatabases mDatabaseType = DataHandler.SupportedDatabases.MicrosoftSqlServer;
 
         #endregion
 
@@ -488,7 +488,7 @@ namespace ZallaFen
             }
             catch (Exception exc)
             {
-                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.Data);
+                _clsExHandler.HandleException(exc, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 
@@ -1056,7 +1056,7 @@ namespace ZallaFen
                 {
                     if (!_arrFields[i].ReadOnly && _arrFields[i].Val != null && !Convert.IsDBNull(_arrFields[i].Val))
                     {
-                        if (mDatabaseType == DataHandler.SupportedDatabases.MySQL)
+                        if (mDatabaseType == DataHandler.SupportedDatabases.MySql)
                         {
                             sbSql.Append(string.Format("`{0}`,", _arrFields[i].Fieldname));
                         }
@@ -1134,7 +1134,7 @@ namespace ZallaFen
                         {
                             sbSet.Append(string.Format("{0}=", _arrFields[i].Fieldname));
                         }
-                        else if (mDatabaseType == DataHandler.SupportedDatabases.MySQL)
+                        else if (mDatabaseType == DataHandler.SupportedDatabases.MySql)
                         {
                             sbSet.Append(string.Format("`{0}`=", _arrFields[i].Fieldname));
                         }

@@ -66,7 +66,7 @@ namespace ZallaFen
 
                 if (_conDb.State == ConnectionState.Closed)
                 {
-                    if (_clsExHandler.DlgQuestion(ExHandler.enuMsgNoPs.QuestAskReconnectToDatabase, "", "", false) == DialogResult.Yes)
+                    if (_clsExHandler.DlgQuestion(ExHandler.enuMsgNoPs.AskReconnectToDatabase, "", "", false) == DialogResult.Yes)
                     {
                         _conDb.Open();
                     }
@@ -85,7 +85,7 @@ namespace ZallaFen
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogEx);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
                     return null;
                 }
             }
@@ -146,7 +146,7 @@ namespace ZallaFen
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogEx);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
                     return null;
                 }
             }
@@ -217,7 +217,7 @@ namespace ZallaFen
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                     return 0;
                 }
                 finally
@@ -253,7 +253,7 @@ namespace ZallaFen
                 }
                 catch (Exception ex)
                 {
-                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                    _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                     return -1;
                 }
                 finally
@@ -307,7 +307,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return 0;
             }
             finally
@@ -342,17 +342,17 @@ namespace ZallaFen
 
                 switch (this._arrFields[PrimaryKeyIndex].TypeCode)
                 {
-                    case DataTypes.enuPeldaTix.EIGL_LNG:
-                    case DataTypes.enuPeldaTix.EIGL_WORD:
-                    case DataTypes.enuPeldaTix.EIGL_SMALLINT:
-                    case DataTypes.enuPeldaTix.EIGL_TINTYINT:
+                    case DataTypes.enuPeldaTix.TypeInt32:
+                    case DataTypes.enuPeldaTix.TypeWord:
+                    case DataTypes.enuPeldaTix.TypeInt16:
+                    case DataTypes.enuPeldaTix.TypeByte:
                         id = NextFreeId(int.MaxValue);
                         break;
-                    case DataTypes.enuPeldaTix.SDTYPE_STRING:
+                    case DataTypes.enuPeldaTix.TypeString:
                         id = MaxNumericId();
                         break;
-                    case DataTypes.enuPeldaTix.EIGL_FLOAT:
-                    case DataTypes.enuPeldaTix.EIGL_SINGLE:
+                    case DataTypes.enuPeldaTix.TypeDouble:
+                    case DataTypes.enuPeldaTix.TypeSingle:
                     default:
                         break;
                 }
@@ -365,12 +365,12 @@ namespace ZallaFen
             int id = iStartvalue;
             try
             {
-                for (; this.Exists(id.ToString(), ExHandler.enuExHandling.None); id++) { }
+                for (; this.Exists(id.ToString(), ExHandler.enuExHandling.IgnoreException); id++) { }
                 return id;
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return 0;
             }
         }
@@ -390,7 +390,7 @@ namespace ZallaFen
 
                 switch (mDatabaseType)
                 {
-                    case DataHandler.SupportedDatabases.OleDB:
+                    case DataHandler.SupportedDatabases.MSAccess:
                         sSql = "SELECT MAX(" + sPrimaryKey + ") AS MaxNumeric FROM " + Tablename + " WHERE Isnumeric(" + sPrimaryKey + ") = -1";
                         break;
                     case DataHandler.SupportedDatabases.MySql:
@@ -406,10 +406,10 @@ namespace ZallaFen
                 {
                     switch (this._arrFields[PrimaryKeyIndex].TypeCode)
                     {
-                        case DataTypes.enuPeldaTix.EIGL_LNG:
-                        case DataTypes.enuPeldaTix.EIGL_WORD:
-                        case DataTypes.enuPeldaTix.EIGL_SMALLINT:
-                        case DataTypes.enuPeldaTix.EIGL_TINTYINT:
+                        case DataTypes.enuPeldaTix.TypeInt32:
+                        case DataTypes.enuPeldaTix.TypeWord:
+                        case DataTypes.enuPeldaTix.TypeInt16:
+                        case DataTypes.enuPeldaTix.TypeByte:
                             sSql += " AND " + sPrimaryKey + " <> " + Convert.ToInt64(sExcludedId);
                             break;
                         default:
@@ -433,7 +433,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                 return -1;
             }
             finally
@@ -480,7 +480,7 @@ namespace ZallaFen
         {
             if (msUserId != "" && msMenuId != "" && !this.Permissions.IsAllowed(msUserId, category, msMenuId))
             {
-                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.ExPermissionDenied, "", "");
+                _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.PermissionDenied, "", "");
             }
         }
 
@@ -512,7 +512,7 @@ namespace ZallaFen
         {
             if (mCmd != null)
             {
-                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.Postgres)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql || mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
                 {
                     mCmd.CommandText = "";
                     mCmd.Transaction = null;
@@ -535,7 +535,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.LogException);
                 return 0;
             }
             finally
@@ -633,7 +633,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                 return false;
             }
             finally
@@ -652,7 +652,7 @@ namespace ZallaFen
                 Command.CommandText = sSql;
                 int iCount = Convert.ToInt32(Command.ExecuteScalar());
                 if (iCount == 0)
-                { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.ExRecordNotFoundByKey, ID, Tablename); }
+                { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, ID, Tablename); }
 
                 return true;
             }
@@ -697,13 +697,13 @@ namespace ZallaFen
 
                 if (Convert.IsDBNull(obj))
                 {
-                    if (field.TypeCode == DataTypes.enuPeldaTix.EIGL_BYTE ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_LNG ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_WORD ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_SMALLINT ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_INTEGER ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_DWORD ||
-                        field.TypeCode == DataTypes.enuPeldaTix.EIGL_DECIMAL)
+                    if (field.TypeCode == DataTypes.enuPeldaTix.TypeByte ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeInt32 ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeWord ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeInt16 ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeInt32 ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeInt64 ||
+                        field.TypeCode == DataTypes.enuPeldaTix.TypeDecimal)
                     {
                         field.Val = 0;
                     }
@@ -745,10 +745,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sPrimaryKey + " <= " + sKeyValue + " ORDER BY " + sPrimaryKey + " DESC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " WHERE " + sPrimaryKey + " <= " + sKeyValue + " ORDER BY " + sPrimaryKey + " DESC LIMIT 1";
                                 break;
@@ -759,10 +759,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sPrimaryKey + " >= " + sKeyValue + " ORDER BY " + sPrimaryKey + " ASC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " WHERE " + sPrimaryKey + " >= " + sKeyValue + " ORDER BY " + sPrimaryKey + " ASC LIMIT 1";
                                 break;
@@ -773,10 +773,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " ORDER BY " + sPrimaryKey + " ASC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " ORDER BY " + sPrimaryKey + " ASC LIMIT 1";
                                 break;
@@ -787,10 +787,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sPrimaryKey + " < " + sKeyValue + " ORDER BY " + sPrimaryKey + " DESC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " WHERE " + sPrimaryKey + " < " + sKeyValue + " ORDER BY " + sPrimaryKey + " DESC LIMIT 1";
                                 break;
@@ -801,10 +801,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sPrimaryKey + " > " + sKeyValue + " ORDER BY " + sPrimaryKey + " ASC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " WHERE " + sPrimaryKey + " > " + sKeyValue + " ORDER BY " + sPrimaryKey + " ASC LIMIT 1";
                                 break;
@@ -815,10 +815,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " ORDER BY " + sPrimaryKey + " DESC";
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " ORDER BY " + sPrimaryKey + " DESC LIMIT 1";
                                 break;
@@ -829,10 +829,10 @@ namespace ZallaFen
                         {
                             case DataHandler.SupportedDatabases.MicrosoftSqlServerCompact:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
-                            case DataHandler.SupportedDatabases.OleDB:
+                            case DataHandler.SupportedDatabases.MSAccess:
                                 sSql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sPrimaryKey + "=" + sKeyValue;
                                 break;
-                            case DataHandler.SupportedDatabases.Postgres:
+                            case DataHandler.SupportedDatabases.MariaDB:
                             case DataHandler.SupportedDatabases.MySql:
                                 sSql = "SELECT * FROM " + Tablename + " WHERE " + sPrimaryKey + "=" + sKeyValue + " LIMIT 1";
                                 break;
@@ -854,9 +854,9 @@ namespace ZallaFen
                 else
                 {
                     if (iDirection == enuMoveDirections.MoveTo)
-                    { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.ExRecordNotFoundByKey, sVal, Tablename); }
+                    { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.RecordNotFound, sVal, Tablename); }
                     else
-                    { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.ExReachedEndOfTable); }
+                    { _clsExHandler.ThrowException(ExHandler.enuMsgNoPs.NoMoreRecords); }
 
                     return false;
                 }
@@ -926,7 +926,7 @@ namespace ZallaFen
                         else
                         {
                             System.Exception ex = new System.Exception("SQL Injection Attack in Statement:" + Environment.NewLine + sql);
-                            _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                            _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
                         }
                     }
                     else
@@ -939,7 +939,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {
@@ -1002,7 +1002,7 @@ namespace ZallaFen
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowEx);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ThrowException);
             }
             finally
             {

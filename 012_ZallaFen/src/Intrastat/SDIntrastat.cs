@@ -397,7 +397,7 @@ namespace ZallaFen.Intrastat
             }
             catch (Exception ex)
             {
-                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.DisplayErrorMessageBox);
+                _clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
             }
         }
 

@@ -135,7 +135,7 @@ namespace ZallaFen.Controls
             // 
             // cmbContent2
             // 
-            this.cmbContent2.DataBaseType = DataHandler.SupportedDatabases.SqlServer;
+            this.cmbContent2.DataBaseType = DataHandler.SupportedDatabases.MicrosoftSqlServer;
             this.cmbContent2.DataField = "";
             this.cmbContent2.DataSource = null;
             this.cmbContent2.DisplayMember = "Caption";
