@@ -223,7 +223,7 @@ namespace ZallaFen
 							{
 								// The last data element is taken as the rate, which matches the
 								// writer's "TAX+7+VAT+++:::rate" form.
-								this.clsEdiDocument.Tax = EdiFileHandler.Convert2Double(sElements[sElements.Length - 1]);
+								this.clsEdiDocument.Tax = EdiFileHandler.Convert2Double(sElements[sElements.Length - 1].Replace(":", ""));
 							}
 							break;
 						case "CUX":
@@ -1985,13 +1985,13 @@ namespace ZallaFen
 				}
 				// The UNT segment count is every segment from UNH through UNT itself. Split on the
 				// terminator yields the UNA, UNB and all message segments plus one empty trailing
-				// element, so "+1" adds UNT and the extra elements cover UNA/UNB and the trailing
-				// empty piece. Example: with UNA, UNB and 10 message segments the split gives 13
-				// elements and the count written is 14.
+				// element, so "-2" drops UNA, UNB and the trailing empty piece and adds UNT itself.
+				// Example: with UNA, UNB and 10 message segments the split gives 13 elements and
+				// the count written is 11.
 				int iFieldCount = sRet.Split(new char[]
 				{
 					'\''
-				}).Length + 1;
+				}).Length - 2;
 				sRet = sRet + "UNT+" + iFieldCount.ToString() + "+" + this.sMessageReferenceNumber + "'";
 				sRet = sRet + "UNZ+1+" + this.sReferenceNumber + "'";
 				return sRet;

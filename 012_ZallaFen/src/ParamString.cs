@@ -25,7 +25,7 @@ namespace ZallaFen
         public string ParamDelimiter
         {
             get { return msDelimiter; }
-            set { Parse(); msDelimiter = string.IsNullOrEmpty(value) ? "|" : value; }
+            set { msDelimiter = string.IsNullOrEmpty(value) ? "|" : value; }
         }
 
         private void Parse()

@@ -159,7 +159,7 @@ namespace ZallaFen
                 {
                     // Splitting on both CR and LF turns "\r\n" into an empty item between the two
                     // characters; the empty check below skips those items.
-                    string[] lstLines = _fileContent.Split(Environment.NewLine.ToCharArray());
+                    string[] lstLines = _fileContent.Split(new char[] { '\r', '\n' });
                     for (int i = 0; i < lstLines.Length; i++)
                     {
                         // no line should be empty

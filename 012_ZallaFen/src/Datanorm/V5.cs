@@ -174,6 +174,7 @@ namespace ZallaFen.Datanorm
                 {
                     case "0": werte = enuTextkennzeichen.Kurztext1_Kurztext2; break;
                     case "1": werte = enuTextkennzeichen.Langtext_Kurztext2; break;
+                    case "2": werte = enuTextkennzeichen.Kurztext1_Dimensionstext; break;
                     case "3": werte = enuTextkennzeichen.Langtext_Dimensionstext; break;
                     case "4": werte = enuTextkennzeichen.Kurztext1_Kurztext2_Langtext; break;
                     case "5": werte = enuTextkennzeichen.Kurztext1_Kurztext2_Dimensionstext; break;
