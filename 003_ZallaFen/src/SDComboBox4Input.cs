@@ -8,7 +8,7 @@ using DevExpress.XtraEditors.Repository;
 
 namespace ZallaFen
 {
-    class SDComboBox4Input : ComboBoxEdit//業種入力のため
+    public class SDComboBox4Input : ComboBoxEdit//業種入力のため
     {
         #region MyClass
         #endregion
@@ -603,7 +603,7 @@ namespace ZallaFen
     /// <summary>
     /// A list entry pairing the text shown to the user with the value returned for it.
     /// </summary>
-    internal class SDComboBoxItem4Input
+    public class SDComboBoxItem4Input
     {
         #region fields
 

@@ -9,7 +9,7 @@ using System.Data.SqlClient;
 
 namespace ZallaFen
 {
-    class SDMultiLineTextBox4Input : DevExpress.XtraEditors.MemoEdit
+    public class SDMultiLineTextBox4Input : DevExpress.XtraEditors.MemoEdit
     {
         private int miTypeCode;
         private string msDataField = "";

@@ -78,6 +78,13 @@ namespace ZallaFen
                 get { return mForm != null && Form.ActiveForm == mForm; }
             }
 
+            /// <summary>True when the window of the handle is the active form of this program.</summary>
+            public static bool IsForegroundWindow(IntPtr handle)
+            {
+                Form form = Form.ActiveForm;
+                return form != null && form.Handle == handle;
+            }
+
             /// <summary>Brings the window to the front and activates it.</summary>
             public void Activate()
             {

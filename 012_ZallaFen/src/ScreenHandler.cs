@@ -25,9 +25,7 @@ using DevExpress.XtraEditors.Mask;
 
 using SDImages;
 
-using RoutinesWin32;
-using DevExpress.XtraBars.Docking;
-using DevExpress.XtraVerticalGrid.Rows;
+using static ZallaFen.RoutinesWin32;
 
 namespace ZallaFen
 {
@@ -861,6 +859,98 @@ namespace ZallaFen
         public static void SetupControl(Control ctlX, IniFileHandler clsIniFileHandler, ImageList ImageList16, ImageList ImageList32, bool mbUseAccessibility)
         {
             SetupControl(ctlX, clsIniFileHandler.GetValue("CurrencySymbol1", "").ToString(), clsIniFileHandler.GetValue("CurrencySymbol2", "").ToString(), DataHandler.CBoolean(clsIniFileHandler.GetValue("UseBlackColorAsDefaultDisabledFont", false)), "", ImageList16, ImageList32, mbUseAccessibility);
+        }
+
+        /// <summary>
+        /// setzt die Control Grafik auf das jeweilige Control
+        /// </summary>
+        /// <param name="ctlX">Control welches eventuell erweitert wird; Container werden durchlaufen</param>
+        /// <param name="sCurrencySymbol1">Währungssymbol 1, ersetzt an Labels den Text "CurrencySymbol1"</param>
+        /// <param name="sCurrencySymbol2">Währungssymbol 2, ersetzt an Labels den Text "CurrencySymbol2"</param>
+        /// <param name="bUseBlackColorAsDefaultDisabledFont">gesperrte Eingabefelder schreiben schwarz statt grau</param>
+        /// <param name="sFontName">Schrift, welche gesetzt wird ("" = unverändert)</param>
+        /// <param name="ImageList16"></param>
+        /// <param name="ImageList32"></param>
+        /// <param name="mbUseAccessibility">wird nicht mehr Verwendet</param>
+        public static void SetupControl(Control ctlX, string sCurrencySymbol1, string sCurrencySymbol2, bool bUseBlackColorAsDefaultDisabledFont, string sFontName, ImageList ImageList16, ImageList ImageList32, bool mbUseAccessibility)
+        {
+            try
+            {
+                // The font is set once for the whole tree, the rest per leaf.
+                if (!string.IsNullOrEmpty(sFontName))
+                {
+                    AssignFontToControl(ctlX, sFontName, true);
+                }
+                SetupControlGraphics(ctlX, sCurrencySymbol1, sCurrencySymbol2, bUseBlackColorAsDefaultDisabledFont, ImageList16, ImageList32);
+            }
+            catch
+            {
+                // ignored
+            }
+        }
+
+        private static void SetupControlGraphics(Control ctlX, string sCurrencySymbol1, string sCurrencySymbol2, bool bUseBlackColorAsDefaultDisabledFont, ImageList ImageList16, ImageList ImageList32)
+        {
+            if (IsContainerControl(ctlX))
+            {
+                foreach (Control oCtlX in ctlX.Controls)
+                {
+                    SetupControlGraphics(oCtlX, sCurrencySymbol1, sCurrencySymbol2, bUseBlackColorAsDefaultDisabledFont, ImageList16, ImageList32);
+                }
+                return;
+            }
+
+            switch (ctlX.GetType().Name)
+            {
+                case "SimpleButton":
+                    AssignImageToButton((SimpleButton)ctlX, ImageList16, ImageList32);
+                    break;
+                case "Label":
+                case "LabelControl":
+                    // A label that holds the placeholder shows the currency of the installation.
+                    if (ctlX.Text == "CurrencySymbol1" && !string.IsNullOrEmpty(sCurrencySymbol1))
+                    {
+                        ctlX.Text = sCurrencySymbol1;
+                    }
+                    else if (ctlX.Text == "CurrencySymbol2" && !string.IsNullOrEmpty(sCurrencySymbol2))
+                    {
+                        ctlX.Text = sCurrencySymbol2;
+                    }
+                    break;
+                case "SDTextBox":
+                case "SDCalcEdit":
+                    if (bUseBlackColorAsDefaultDisabledFont)
+                    {
+                        TextEdit txtX = (TextEdit)ctlX;
+                        txtX.Properties.AppearanceDisabled.ForeColor = Color.Black;
+                        txtX.Properties.AppearanceDisabled.Options.UseForeColor = true;
+                    }
+                    break;
+                case "SDMultiLineTextBox":
+                    if (bUseBlackColorAsDefaultDisabledFont)
+                    {
+                        Controls.IO.SDMultiLineTextBox mltxtX = (Controls.IO.SDMultiLineTextBox)ctlX;
+                        mltxtX.Properties.AppearanceDisabled.ForeColor = Color.Black;
+                        mltxtX.Properties.AppearanceDisabled.Options.UseForeColor = true;
+                    }
+                    break;
+                case "SDComboBox":
+                    if (bUseBlackColorAsDefaultDisabledFont)
+                    {
+                        Controls.IO.SDComboBox cmbX = (Controls.IO.SDComboBox)ctlX;
+                        cmbX.Properties.AppearanceDisabled.ForeColor = Color.Black;
+                        cmbX.Properties.AppearanceDisabled.Options.UseForeColor = true;
+                    }
+                    break;
+                case "SDDateTimePicker":
+                    if (bUseBlackColorAsDefaultDisabledFont)
+                    {
+                        Controls.SDDateTimePicker dttmX = (Controls.SDDateTimePicker)ctlX;
+                        dttmX.Properties.AppearanceDisabled.ForeColor = Color.Black;
+                        dttmX.Properties.AppearanceDisabled.Options.UseForeColor = true;
+                    }
+                    break;
+            }
         }
 
         /// <summary>

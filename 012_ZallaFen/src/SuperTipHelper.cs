@@ -1,5 +1,4 @@
 using DevExpress.Utils;
-using SDBase;
 using System.Drawing;
 
 namespace ZallaFen

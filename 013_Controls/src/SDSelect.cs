@@ -9,7 +9,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Mask;
 using DevExpress.XtraEditors.Controls;
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using DevExpress.Utils;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;

@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections;
 
-using ZallaFen.SDGlobalSettings;
 
 namespace ZallaFen.Controls
 {
