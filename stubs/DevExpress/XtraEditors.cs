@@ -107,6 +107,35 @@ namespace DevExpress.XtraEditors
     public class SimpleButton : Button
     {
         public SuperToolTip SuperTip { get; set; }
+
+        /// <summary>
+        /// As a click on Windows does, a button that causes validation first validates the control
+        /// the focus leaves; while that control refuses, the click (and its DialogResult) is dropped.
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            Control active = InnermostActiveControl();
+            if (CausesValidation && active != null && active != this && CanSelect)
+            {
+                // Taking the focus validates the control left; a refusal keeps the focus there.
+                Select();
+                if (InnermostActiveControl() != this)
+                {
+                    return;
+                }
+            }
+            base.OnClick(e);
+        }
+
+        private Control InnermostActiveControl()
+        {
+            Control active = FindForm();
+            while (active is ContainerControl && ((ContainerControl)active).ActiveControl != null)
+            {
+                active = ((ContainerControl)active).ActiveControl;
+            }
+            return active is Form ? null : active;
+        }
     }
 
     public class DropDownButton : Button
@@ -404,6 +433,7 @@ namespace DevExpress.XtraEditors
     {
         private readonly RepositoryItemLookUpEdit mProperties = new RepositoryItemLookUpEdit();
         private bool mbBinding;
+        private string msShownText = "";
 
         public LookUpEdit()
         {
@@ -441,15 +471,23 @@ namespace DevExpress.XtraEditors
             return row[fieldName];
         }
 
+        /// <summary>Choosing a row changes the text shown, so TextChanged follows the selection.</summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             if (Focused) IsModified = true;
             base.OnSelectedIndexChanged(e);
+            if (Text != msShownText) OnTextChanged(EventArgs.Empty);
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (Text == msShownText) return;
+            msShownText = Text;
+            base.OnTextChanged(e);
         }
 
         private void Properties_Changed(object sender, EventArgs e)
         {
-            Enabled = Enabled && mProperties.Enabled;
             if (mbBinding) return;
             mbBinding = true;
             try
