@@ -208,6 +208,15 @@ namespace ZallaFen.Tests
                 cmb.DataBaseType = DataHandler.SupportedDatabases.MicrosoftSqlServer;
                 Assert.Equal("Code IN ('A\\1','O''C')", cmb.GetSqlString);
                 Assert.Equal("ISNULL(Code,'') IN ('A\\1','O''C')", cmb.SqlString(true));
+
+                Form form = ShowHost(cmb);
+                cmb.ShowPopup();
+                CheckedListBoxControl list = (CheckedListBoxControl)cmb.PopupWindow.Controls[0].Controls[0];
+                Assert.True(list.HotTrackItems);
+                Assert.Equal(CheckState.Checked, list.GetItemCheckState(2));
+                list.SetItemChecked(1, true);
+                Assert.Equal(" IN ('A\\1','B','O''C')", cmb.SqlInString(false));
+                form.Close();
             });
         }
 
@@ -343,8 +352,9 @@ namespace ZallaFen.Tests
                 SDTextBox txt = new SDTextBox { Name = "txtCity", DataField = "City" };
                 SDCheckBox chk = new SDCheckBox { Name = "chkActive", DataField = "Active" };
                 SDMultiLineTextBox memo = new SDMultiLineTextBox { Name = "txtNotes", DataField = "Notes" };
+                SimpleButton ok = new SimpleButton { Name = "btnOk", Size = new Size(24, 24) };
                 XtraForm form = new XtraForm { Name = "frmAddress", Size = new Size(500, 400), StartPosition = FormStartPosition.Manual, Location = new Point(40, 30) };
-                foreach (Control c in new Control[] { cmb, lst, txt, chk, memo }) { c.Top = form.Controls.Count * 70; form.Controls.Add(c); }
+                foreach (Control c in new Control[] { cmb, lst, txt, chk, memo, ok }) { c.Top = form.Controls.Count * 70; form.Controls.Add(c); }
                 form.Show();
 
                 ScreenHandler.ListControlFill(cmb, Table(), "Name", "ID");
@@ -378,6 +388,9 @@ namespace ZallaFen.Tests
                 ini.Read(Path.Combine(dir, "app.ini"), IniFileHandler.enuExHandling.Ignore);
                 IniFileHandler screens = new IniFileHandler();
                 screens.Read(Path.Combine(dir, "screens.ini"), IniFileHandler.enuExHandling.Ignore);
+                ImageList images = SDImages.ImageLoader.GetImageList16;
+                ScreenHandler.SetupControl(form, ini, images, images);
+                Assert.NotNull(ok.Image);
                 form.Bounds = new Rectangle(60, 50, 420, 310);
                 ScreenHandler.SetIniFormValues(form, ini, screens, "AB");
                 form.Close();

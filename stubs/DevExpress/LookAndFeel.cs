@@ -129,11 +129,6 @@ namespace DevExpress.Skins
             Color color;
             return mColors.TryGetValue(name, out color) ? color : Color.Empty;
         }
-
-        public void SetColor(string name, Color color)
-        {
-            mColors[name] = color;
-        }
     }
 
     /// <summary>The elements and colours one skin gives one group of controls.</summary>
@@ -232,14 +227,10 @@ namespace DevExpress.Skins
 
         public static SkinManager Default { get { return msDefault; } }
 
-        public static bool AllowFormSkins { get; private set; }
-
+        /// <summary>Forms draw their borders themselves here, so there is nothing to switch on.</summary>
         public static void EnableFormSkins()
         {
-            AllowFormSkins = true;
         }
-
-        public IList<Assembly> RegisteredAssemblies { get { return mAssemblies; } }
 
         public void RegisterAssembly(Assembly assembly)
         {

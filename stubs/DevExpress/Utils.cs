@@ -15,8 +15,6 @@ namespace DevExpress.Utils
 
     public enum Trimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
 
-    public enum HorzAlignment { Default, Near, Center, Far }
-
     /// <summary>Format type and format string of an editor's display or edit text.</summary>
     public class FormatInfo
     {
@@ -47,12 +45,10 @@ namespace DevExpress.Utils
     public class TextOptions
     {
         public Trimming Trimming { get; set; }
-        public HorzAlignment HAlignment { get; set; }
 
         public void Assign(TextOptions source)
         {
             Trimming = source.Trimming;
-            HAlignment = source.HAlignment;
         }
     }
 
@@ -181,10 +177,6 @@ namespace DevExpress.Utils
         public Icon Icon { get; set; }
     }
 
-    public class ToolTipSeparatorItem : BaseToolTipItem
-    {
-    }
-
     public class ToolTipItemCollection : IEnumerable
     {
         private readonly List<BaseToolTipItem> mItems = new List<BaseToolTipItem>();
@@ -203,13 +195,6 @@ namespace DevExpress.Utils
         {
             ToolTipTitleItem item = new ToolTipTitleItem();
             item.Text = text;
-            mItems.Add(item);
-            return item;
-        }
-
-        public ToolTipSeparatorItem AddSeparator()
-        {
-            ToolTipSeparatorItem item = new ToolTipSeparatorItem();
             mItems.Add(item);
             return item;
         }

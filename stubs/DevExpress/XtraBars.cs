@@ -25,10 +25,6 @@ namespace DevExpress.XtraBars
         public AppearanceObject AppearanceDisabled { get { return mAppearanceDisabled; } }
     }
 
-    public class BarButtonItem : BarItem
-    {
-    }
-
     public class BarManagerItems : IEnumerable
     {
         private readonly List<BarItem> mItems = new List<BarItem>();

@@ -70,9 +70,6 @@ namespace DevExpress.XtraEditors.Repository
             }
         }
 
-        /// <summary>True between BeginUpdate and EndUpdate.</summary>
-        public bool IsLockUpdate { get { return miUpdates > 0; } }
-
         public void BeginUpdate()
         {
             miUpdates++;
@@ -193,47 +190,9 @@ namespace DevExpress.XtraEditors.Repository
             return mItems.Add(item);
         }
 
-        public void AddRange(object[] items)
-        {
-            foreach (object item in items) mItems.Add(item);
-        }
-
-        public void Insert(int index, object item)
-        {
-            mItems.Insert(index, item);
-        }
-
-        public void Remove(object item)
-        {
-            mItems.Remove(item);
-        }
-
-        public void RemoveAt(int index)
-        {
-            mItems.RemoveAt(index);
-        }
-
-        public int IndexOf(object item)
-        {
-            return mItems.IndexOf(item);
-        }
-
-        public bool Contains(object item)
-        {
-            return mItems.Contains(item);
-        }
-
         public void Clear()
         {
             mItems.Clear();
-        }
-
-        public void BeginUpdate()
-        {
-        }
-
-        public void EndUpdate()
-        {
         }
 
         public IEnumerator GetEnumerator()
@@ -459,11 +418,6 @@ namespace DevExpress.XtraEditors.Repository
     {
     }
 
-    public class RepositoryItemTrackBar : RepositoryItem
-    {
-        public int Minimum { get; set; }
-        public int Maximum { get; set; }
-    }
 }
 
 namespace DevExpress.XtraEditors.Mask

@@ -575,16 +575,6 @@ namespace DevExpress.XtraEditors
             mProperties.Items.EndUpdate();
         }
 
-        public void CheckAll()
-        {
-            mProperties.Items.BeginUpdate();
-            for (int i = 0; i < mProperties.Items.Count; i++)
-            {
-                if (mProperties.Items[i].Enabled) mProperties.Items[i].CheckState = CheckState.Checked;
-            }
-            mProperties.Items.EndUpdate();
-        }
-
         /// <summary>Opens the checked list below the editor and raises Popup.</summary>
         public void ShowPopup()
         {

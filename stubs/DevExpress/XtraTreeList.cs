@@ -42,11 +42,6 @@ namespace DevExpress.XtraTreeList.Columns
             return column;
         }
 
-        public int IndexOf(TreeListColumn column)
-        {
-            return mColumns.IndexOf(column);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return mColumns.GetEnumerator();
@@ -72,7 +67,6 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeList TreeList { get { return mTreeList; } }
         public TreeListNode ParentNode { get; private set; }
         public TreeListNodes Nodes { get { return mNodes; } }
-        public object Tag { get; set; }
 
         /// <summary>The value in a column, by field name (null where unset).</summary>
         public object this[string fieldName]
@@ -91,10 +85,6 @@ namespace DevExpress.XtraTreeList.Nodes
             set { this[column.FieldName] = value; }
         }
 
-        public object GetValue(string fieldName)
-        {
-            return this[fieldName];
-        }
     }
 
     public class TreeListNodes : IEnumerable
@@ -107,11 +97,6 @@ namespace DevExpress.XtraTreeList.Nodes
         internal void Add(TreeListNode node)
         {
             mNodes.Add(node);
-        }
-
-        internal void Clear()
-        {
-            mNodes.Clear();
         }
 
         public IEnumerator GetEnumerator()
@@ -236,12 +221,6 @@ namespace DevExpress.XtraTreeList
             (parentNode == null ? mNodes : parentNode.Nodes).Add(node);
             RefreshView();
             return node;
-        }
-
-        public void ClearNodes()
-        {
-            mNodes.Clear();
-            RefreshView();
         }
 
         /// <summary>The first node, depth first, that the test accepts; null if none.</summary>
