@@ -8,7 +8,7 @@ using DevExpress.XtraEditors.Repository;
 
 namespace ZallaFen
 {
-    class SDComboBox4Input : ComboBoxEdit//業種入力のため
+    public class SDComboBox4Input : ComboBoxEdit//業種入力のため
     {
         #region MyClass
         #endregion
@@ -539,7 +539,7 @@ namespace ZallaFen
                                         // SelectedValue relies on when it reads
                                         // dx.Rows[SelectedIndex]. If a row were ever skipped here,
                                         // later items would point at the wrong row.
-                                        this.Properties.Items.Add(new SDComboBoxItem4Input(dx.Rows[i][this.msDisplayMember].ToString(), DataHandler.CString(dx.Rows[i][this.msValueMember])));
+                                        this.Properties.Items.Add(new Controls.SDComboBoxItem(dx.Rows[i][this.msDisplayMember].ToString(), DataHandler.CString(dx.Rows[i][this.msValueMember])));
                                     }
                                     else
                                     {
@@ -603,7 +603,7 @@ namespace ZallaFen
     /// <summary>
     /// A list entry pairing the text shown to the user with the value returned for it.
     /// </summary>
-    internal class SDComboBoxItem4Input
+    public class SDComboBoxItem4Input
     {
         #region fields
 
