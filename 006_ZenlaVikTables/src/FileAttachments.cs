@@ -767,7 +767,7 @@ namespace ZenlaVik.Tables
                             + sort;
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 return mdstable.Tables[0];
@@ -808,7 +808,7 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT * FROM (" + SqlSelect + ") AS V WHERE Extension = '" + EscapeSql(fileExtension, mDatabaseType) + "'";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 return mdstable.Tables[0];
@@ -846,7 +846,7 @@ namespace ZenlaVik.Tables
                     sSql += " AND MONTH(DateCreated) = " + Month.ToString();
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 return mdstable.Tables[0];
@@ -915,7 +915,7 @@ namespace ZenlaVik.Tables
                 sSql += where;
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 return mdstable.Tables[0];
@@ -943,7 +943,7 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT DISTINCT Extension FROM (" + SqlSelect + ") AS V";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -980,7 +980,7 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT DISTINCT YEAR(DateCreated) AS YearCreated FROM (" + SqlSelect + ") AS V";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -1013,7 +1013,7 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT DISTINCT SourceTable FROM " + Tablename;
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -1049,7 +1049,7 @@ namespace ZenlaVik.Tables
                 string sSql = "SELECT DISTINCT LockID FROM " + Tablename;
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 dtBoUsedLockGuids = mdstable.Tables[0].Copy();
@@ -1127,7 +1127,7 @@ namespace ZenlaVik.Tables
                 sSql += " ORDER BY " + sFreeField + " ASC";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -1168,7 +1168,7 @@ namespace ZenlaVik.Tables
                 sSql += " ORDER BY FreeField3 ASC";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -1209,7 +1209,7 @@ namespace ZenlaVik.Tables
                 sSql += " ORDER BY FreeField4 ASC";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";
@@ -1250,7 +1250,7 @@ namespace ZenlaVik.Tables
                 sSql += " ORDER BY FreeField5 ASC";
 
                 var mdstable = new DataSet();
-                IDataAdapter mydataadapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+                IDataAdapter mydataadapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
                 mydataadapter.Fill(mdstable);
 
                 string sValue = "";

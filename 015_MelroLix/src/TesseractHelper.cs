@@ -5,7 +5,6 @@ using Tesseract;
 using System.Drawing;
 using System.IO;
 using ZallaFen;
-using AlneZo;
 
 
 namespace MelroLix

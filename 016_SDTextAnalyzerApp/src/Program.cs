@@ -12,6 +12,7 @@ using ZallaFen.Encryption;
 using SDTextAnalyzerApp.Properties;
 using DevExpress.LookAndFeel;
 using ZenlaVik.Tables;
+using Application = System.Windows.Forms.Application;
 
 namespace SDTextAnalyzerApp
 {
@@ -81,13 +82,13 @@ namespace SDTextAnalyzerApp
 							{
 								// Im Verzeichnis der Bilddatei als TextDatei speichern
 								string sFileExtension = Routines.FileExtension(sFilePath);
-								if (!sFileExtension.StartsWith("."))
+								if (!sFileExtension.StartsWith(".") && sFileExtension != "")
 								{
 									sFileExtension = "." + sFileExtension;
 								}
 								// Puts _result.txt in place of the extension, e.g. C:\scan\a.tif
 								// becomes C:\scan\a_result.txt. FileExtension may or may not
-								// return the dot, so a dot is added first to keep the length
+								// return the dot, so a dot is added first to a non-empty one to keep the length
 								// right.
 								sResultPath = StringUtilities.Truncate(sFilePath, sFilePath.Length - sFileExtension.Length) + "_result.txt";
 							}

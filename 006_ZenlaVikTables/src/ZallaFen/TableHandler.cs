@@ -77,7 +77,9 @@ namespace ZallaFen
             MoveNext = 3,
             MoveLast = 4,
             FindFirst = 5,
-            FindNext = 6
+            FindNext = 6,
+            ActualPosition = 7,
+            None = 8
         }
 
         /// <summary>
