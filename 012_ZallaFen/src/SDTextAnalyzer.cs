@@ -141,6 +141,17 @@ namespace ZallaFen
             List<Image> images = new List<Image>(pages);
             if (helper.GenerateReadablePDF(target, Routines.FileName(filePath, true), images, ExHandler.enuExHandling.ThrowException))
                 Log("Durchsuchbare PDF-Datei geschrieben: " + target);
+            // The wait form that GenerateReadablePDF showed closes on its own thread at its next
+            // timer tick: wait for it, so that the program never ends while that thread still draws.
+            for (int i = 0; i < 40 && OpenWaitForms() > 0; i++) System.Threading.Thread.Sleep(50);
+        }
+
+        private static int OpenWaitForms()
+        {
+            int n = 0;
+            foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                if (form is WaitForm) n++;
+            return n;
         }
 
         /// <summary>The pages of an image file; a TIFF may hold several.</summary>
