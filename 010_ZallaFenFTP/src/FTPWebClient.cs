@@ -51,7 +51,7 @@ namespace ZallaFen.FTP
             _Username = user;
             _Password = password;
             _Port = port;
-            _FtpPath = path;
+            _FtpPath = path + ":" + port;
             InitWebClient();
         }
 
@@ -60,7 +60,7 @@ namespace ZallaFen.FTP
             _Username = ftpParams.Username;
             _Password = ftpParams.Password;
             _Port = ftpParams.Port;
-            _FtpPath = ftpParams.HostName;
+            _FtpPath = ftpParams.HostName + (ftpParams.Port > 0 ? ":" + ftpParams.Port : "");
             InitWebClient();
         }
 
@@ -170,10 +170,10 @@ namespace ZallaFen.FTP
                 if (_WebClient != null)
                 {
                     FtpWebRequest request = GetRequest("ftp://" + _FtpPath + "/" + CorrectServerPath(oldPath));
-                    // RenameTo below is assigned the full ftp URL of the new name.
+                    // RenameTo below is the new name's server path; the server reads it from the old file's folder.
                     request.Method = "RENAME";
                     request.Credentials = GetCredentials();
-                    request.RenameTo = "ftp://" + _FtpPath + "/" + CorrectServerPath(newPath);
+                    request.RenameTo = CorrectServerPath(newPath);
 
                     using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
                     {
@@ -383,7 +383,7 @@ namespace ZallaFen.FTP
 
                         // Splitting on both CR and LF leaves empty entries between CRLF pairs;
                         // these are skipped along with names ending in "." such as "." and "..".
-                        foreach (string aux in list.Split(Environment.NewLine.ToCharArray()))
+                        foreach (string aux in list.Split(new[] { '\r', '\n' }))
                         {
                             if (!aux.EndsWith(".") && !String.IsNullOrEmpty(aux))
                                 lstRet.Add(aux);

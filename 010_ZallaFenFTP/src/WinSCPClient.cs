@@ -17,7 +17,7 @@ namespace ZallaFen.FTP
         string _Password = "";
         string _FtpPath = "";
         string _TLSFingerprint = "";
-        int _Port = -1;
+        int _Port = 0;
 
         WinSCP.Protocol protocol = WinSCP.Protocol.Ftp;
         SessionOptions options;

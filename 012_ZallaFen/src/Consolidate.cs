@@ -282,7 +282,7 @@ namespace ZallaFen {
                 sContent = "<xml>" + Environment.NewLine + "<cmd>pmcall</cmd>" + Environment.NewLine;
 
                 sContent += "<param3>" + TelephoneNumber + "</param3>" + Environment.NewLine; // Telefonnummer
-                
+                sContent += "</xml>";
                 WriteFile(sContent, sFile); // Content auf die Platte
 
                 // Prozess ausführen

@@ -21,6 +21,9 @@ namespace ZallaFen
         private DataTable _dtCurrencyNames = null;
         private Encoding _enc = System.Text.Encoding.UTF8;
 
+        /// <summary>The address of the ECB's daily rates (a setting: tests point it at this machine).</summary>
+        public static string Url = "https://www.ecb.europa.eu/stats/eurofxref/eurofxref-daily.xml";
+
         public EZBCurrencies()
         {
             // Init must run before FillList, because FillList reads the document that Init loads.
@@ -487,7 +490,7 @@ namespace ZallaFen
         /// <returns></returns>
         private string GetURL()
         {
-            string sRueckgabe = "https://www.ecb.europa.eu/stats/eurofxref/eurofxref-daily.xml";
+            string sRueckgabe = Url;
 
             return sRueckgabe;
         }

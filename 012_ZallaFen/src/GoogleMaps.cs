@@ -17,6 +17,9 @@ namespace ZallaFen
         /// </summary>
         public static string ApiKey = ZallaFen.Encryption.AESEncryption.DecryptText(@"<ENCRYPTED_API_KEY>", "<DECRYPTION_PASSPHRASE>");
 
+        /// <summary>The geocoder's address (a setting: tests point it at this machine).</summary>
+        public static string GeocodeUrl = "https://maps.google.com/maps/api/geocode/xml";
+
 
         private XmlDocument _doc = null;
         private Encoding _enc = Encoding.UTF8;
@@ -36,7 +39,7 @@ namespace ZallaFen
         {
             // The location goes in as ParseLocation produced it. language=de asks for
             // German-language results.
-            string sUrl = @"https://maps.google.com/maps/api/geocode/xml?address=" + _sLocation + "&language=de&sensor=false&key="+ApiKey;
+            string sUrl = GeocodeUrl + "?address=" + _sLocation + "&language=de&sensor=false&key="+ApiKey;
 
             RoutinesWin32.PrepareWebClientForSSL();
 

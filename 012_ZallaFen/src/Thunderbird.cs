@@ -135,7 +135,7 @@ namespace ZallaFen
                 // example cc='' when CC is empty.
                 strArgs += " -compose " + sMarkForDouble + "to='" + EscapeArgumentValue(To) + "',cc='" + EscapeArgumentValue(CC) + "',bcc='" + EscapeArgumentValue(BCC) +
                           "',subject='" + EscapeArgumentValue(Subject) + "'," + sFormat + ",body='" + EscapeArgumentValue(Body) +
-                          "',attachment='" + EscapeArgumentValue(attachments) + "'";
+                          "',attachment='" + EscapeArgumentValue(attachments) + "'" + sMarkForDouble;
 
                 // bei den Attachments kann auch noch "file:///" verwendet werden, bei Bedarf...
 

@@ -1,0 +1,125 @@
+// Stand-in for an SMTP mail server (Gmail, Outlook.com or GMX in SmtpMailMessage), which is not
+// reachable here: a sink on 127.0.0.1 that takes every mail (no authentication, no TLS) and keeps
+// its envelope and text.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace ZallaFen.Stubs
+{
+    public sealed class SmtpSink : IDisposable
+    {
+        /// <summary>One mail as received: sender and recipients of the envelope, and the text after DATA.</summary>
+        public sealed class Mail
+        {
+            public string From = "";
+            public List<string> Recipients = new List<string>();
+            public string Data = "";
+        }
+
+        readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly List<Mail> _mails = new List<Mail>();
+
+        public SmtpSink()
+        {
+            _listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public int Port
+        {
+            get { return ((IPEndPoint)_listener.LocalEndpoint).Port; }
+        }
+
+        public List<Mail> Mails
+        {
+            get { lock (_mails) return new List<Mail>(_mails); }
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+        }
+
+        void Serve()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = _listener.AcceptTcpClient(); }
+                catch (Exception) { return; }
+                using (client)
+                {
+                    try { Talk(client.GetStream()); }
+                    catch (IOException) { }
+                }
+            }
+        }
+
+        static string Address(string line)
+        {
+            string a = line.Substring(line.IndexOf(':') + 1).Trim();
+            int lt = a.IndexOf('<'), gt = a.IndexOf('>');
+            return lt >= 0 && gt > lt ? a.Substring(lt + 1, gt - lt - 1) : a;
+        }
+
+        void Talk(NetworkStream stream)
+        {
+            StreamReader reader = new StreamReader(stream, new UTF8Encoding(false));
+            StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false)) { NewLine = "\r\n", AutoFlush = true };
+            writer.WriteLine("220 127.0.0.1 SMTP sink");
+            Mail mail = null;
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                string verb = line.Length >= 4 ? line.Substring(0, 4).ToUpperInvariant() : line.ToUpperInvariant();
+                switch (verb)
+                {
+                    case "EHLO":
+                    case "HELO":
+                        writer.WriteLine("250 127.0.0.1");
+                        break;
+                    case "MAIL":
+                        mail = new Mail { From = Address(line) };
+                        writer.WriteLine("250 OK");
+                        break;
+                    case "RCPT":
+                        if (mail == null) { writer.WriteLine("503 MAIL first"); break; }
+                        mail.Recipients.Add(Address(line));
+                        writer.WriteLine("250 OK");
+                        break;
+                    case "DATA":
+                        if (mail == null || mail.Recipients.Count == 0) { writer.WriteLine("503 RCPT first"); break; }
+                        writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
+                        StringBuilder data = new StringBuilder();
+                        while ((line = reader.ReadLine()) != null && line != ".")
+                        {
+                            data.Append(line.StartsWith("..") ? line.Substring(1) : line).Append("\r\n");
+                        }
+                        mail.Data = data.ToString();
+                        lock (_mails) _mails.Add(mail);
+                        mail = null;
+                        writer.WriteLine("250 OK");
+                        break;
+                    case "RSET":
+                        mail = null;
+                        writer.WriteLine("250 OK");
+                        break;
+                    case "NOOP":
+                        writer.WriteLine("250 OK");
+                        break;
+                    case "QUIT":
+                        writer.WriteLine("221 Bye");
+                        return;
+                    default:
+                        writer.WriteLine("502 Command not implemented");
+                        break;
+                }
+            }
+        }
+    }
+}
