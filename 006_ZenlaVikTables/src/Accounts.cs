@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using ZallaFen;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 using ZallaFen.DBConnection;
 
 namespace ZenlaVik.Tables
@@ -71,7 +71,7 @@ namespace ZenlaVik.Tables
 				strSql = "SELECT * FROM " + this.Tablename + " WHERE IsCashAccount=" + 
 					DataHandler.CSqlBool(true, this.mDatabaseType) + 
 					" ORDER BY ID ASC";
-				IDataAdapter adapter =  LanleFen.GetAdapter(_conDb, Transaction, strSql);
+				IDataAdapter adapter =  SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
 				DataSet dataSet = new DataSet("CashAccounts");
 				adapter.Fill(dataSet);
 
@@ -88,7 +88,7 @@ namespace ZenlaVik.Tables
 		/// Loads the first row past sIdAccount with the given VAT rate and cash flag; false when
 		/// none matches or on a handled exception.
 		/// </summary>
-		public bool ReadNextAccount(string sIdAccount, double dblVat, bool bIsCashAccount, enuExHandling onEx)
+		public bool ReadNextAccount(string sIdAccount, double dblVat, bool bIsCashAccount, enuExHandling onEx = enuExHandling.IgnoreException)
 		{
 			IDataReader myDataReader = null;
 			string strQuery;
@@ -151,7 +151,7 @@ namespace ZenlaVik.Tables
 		/// Loads the first cash account, by ID, for the given VAT rate, falling back to the first
 		/// cash account at all.
 		/// </summary>
-		public bool ReadCashAccount(double dblVat, enuExHandling onEx)
+		public bool ReadCashAccount(double dblVat, enuExHandling onEx = enuExHandling.IgnoreException)
 		{
 			IDataReader myDataReader = null;
 			string strQuery;
@@ -281,7 +281,7 @@ namespace ZenlaVik.Tables
 				}
 
 				DataSet dataSet = new DataSet(this.Tablename);
-				IDataAdapter MyDataAdapter =  LanleFen.GetAdapter(_conDb, Transaction, strSql);
+				IDataAdapter MyDataAdapter =  SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
 				MyDataAdapter.Fill(dataSet);
 
 				return dataSet.Tables[0];
@@ -315,7 +315,7 @@ namespace ZenlaVik.Tables
 				sSql += " ORDER BY ID ASC";
 
 				DataSet dsTemp = new DataSet(this.Tablename);
-				IDataAdapter MyDataAdapter =  LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter MyDataAdapter =  SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				MyDataAdapter.Fill(dsTemp);
 
 				// Copied so the table stays usable after the DataSet is disposed.

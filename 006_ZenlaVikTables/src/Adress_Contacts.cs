@@ -406,10 +406,10 @@ namespace ZenlaVik.Tables
 
                 if (!string.IsNullOrEmpty(export))
                 {
-                    sWhere += " AND Export=" + ZallaFen.DataHandler.CSqlBool(export, mDatabaseType);
+                    sWhere += " AND Export=" + ZallaFen.DataHandler.CSqlBool(ZallaFen.DataHandler.CBoolean(export), mDatabaseType);
                 }
 				this.Command.CommandText = sql + sWhere + " " + sort;
-				IDataAdapter dbAdapter= LanleFen.GetAdapter(this._conDb,(sql + sWhere + " " + sort));
+				IDataAdapter dbAdapter= SDDBConnection.GetAdapter(this._conDb,(sql + sWhere + " " + sort));
 				
 				DataSet dSet = new DataSet(this.Tablename);
 				dbAdapter.Fill( dSet );
@@ -508,7 +508,7 @@ namespace ZenlaVik.Tables
 				
 
 				this.Command.CommandText = sql;
-				IDataAdapter dbAdapter= LanleFen.GetAdapter(this._conDb,(sql + sWhere));
+				IDataAdapter dbAdapter= SDDBConnection.GetAdapter(this._conDb,(sql + sWhere));
 				
 				DataSet dSet = new DataSet(this.Tablename);
 				dbAdapter.Fill( dSet );

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Globalization;
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 using System.Windows.Forms;
 using SupportedDatabases = ZallaFen.DataHandler.SupportedDatabases;

@@ -2,9 +2,9 @@ using System;
 using System.Data;
 using System.Globalization;
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 
 namespace ZenlaVik.Tables
 {
@@ -404,8 +404,8 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet myDataSet = new DataSet();
-                IDataAdapter conDbAdapter = LanleFen.GetAdapter(_conDb, sqltemp);
-                LanleFen.SetAdapterTimeout(conDbAdapter, 120);
+                IDataAdapter conDbAdapter = SDDBConnection.GetAdapter(_conDb, sqltemp);
+                SDDBConnection.SetAdapterTimeout(conDbAdapter, 120);
                 conDbAdapter.Fill(myDataSet);
                 dtResult = myDataSet.Tables[0].Copy();
                 myDataSet.Dispose();
@@ -467,7 +467,7 @@ namespace ZenlaVik.Tables
                 sqltemp = sqltemp + sqlPartSelect;
                 sqltemp = sqltemp + "P.DescriptionLine1, P.DescriptionLine2, (SELECT CompanyName1 From tblDocs_Recipients AS R WHERE R.IdDoc=D.IdDoc AND R.IdCompany=D.IdCompany AND R.IdDocType=D.IdDocType) AS CompanyName1,(SELECT DocText FROM tblDocs_Types WHERE ID=D.IdDocType) AS DocText,(P.Quantity - " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + ")  * -1.00 AS Quantity FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=15 AND P.IdArticle='" + EscapeSqlText(sID) + "' AND P.Quantity > " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + " AND D.CompletelyProcessed=0" + sqlPartWhere;
                 DataSet dsdt1 = new DataSet();
-                IDataAdapter sqlAdapter = LanleFen.GetAdapter(_conDb, sqltemp);
+                IDataAdapter sqlAdapter = SDDBConnection.GetAdapter(_conDb, sqltemp);
                 sqlAdapter.Fill(dsdt1);
                 dt1 = dsdt1.Tables[0].Copy();
                 dsdt1.Dispose();
@@ -477,7 +477,7 @@ namespace ZenlaVik.Tables
                 sqltemp = "SELECT D.IdCompany, D.IdDocType, D.IdDoc, D.DocDate, D.DeliveryDate, 'Zugang aus Bestellung' AS Description, P.PosNr, P.Line, ";
                 sqltemp = sqltemp + sqlPartSelect;
                 sqltemp = sqltemp + "P.DescriptionLine1, P.DescriptionLine2, (SELECT CompanyName1 From tblDocs_Recipients AS R WHERE R.IdDoc=D.IdDoc AND R.IdCompany=D.IdCompany AND R.IdDocType=D.IdDocType) AS CompanyName1,(SELECT DocText FROM tblDocs_Types WHERE ID=D.IdDocType) AS DocText,P.Quantity - " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + " AS Quantity FROM tblDocs_Details P INNER JOIN tblDocs D ON D.IdCompany=P.IdCompany AND D.IdDocType=P.IdDocType AND D.IdDoc=P.IdDoc WHERE P.IdDocType=50 AND P.IdArticle='" + EscapeSqlText(sID) + "' AND P.Quantity > " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + " AND D.CompletelyProcessed=0" + sqlPartWhere;
-                sqlAdapter = LanleFen.GetAdapter(_conDb, sqltemp);
+                sqlAdapter = SDDBConnection.GetAdapter(_conDb, sqltemp);
                 dsdt1 = new DataSet();
                 sqlAdapter.Fill(dsdt1);
                 dt2 = dsdt1.Tables[0].Copy();
@@ -493,7 +493,7 @@ namespace ZenlaVik.Tables
                 sqlManuOrders = sqlManuOrders + "A.DescriptionLine1, A.DescriptionLine2, (SELECT CompanyName1 From tblDocs_Recipients AS R WHERE R.IdDoc=D.IdDoc AND R.IdCompany=D.IdCompany AND R.IdDocType=D.IdDocType) AS CompanyName1,(SELECT DocText FROM tblDocs_Types WHERE ID=D.IdDocType) AS DocText,D.QuantityProduction AS Quantity FROM tblDocs D INNER JOIN tblArticles A ON D.IdArticleProduction = A.ID WHERE D.IdDocType=21 AND D.IdArticleProduction='" + EscapeSqlText(sID) + "' AND D.CompletelyProcessed=0" + sqlPartWhere;
 
                 dsdt1 = new DataSet();
-                sqlAdapter = LanleFen.GetAdapter(_conDb, sqlManuOrders);
+                sqlAdapter = SDDBConnection.GetAdapter(_conDb, sqlManuOrders);
                 sqlAdapter.Fill(dsdt1);
                 DataTable dt3 = dsdt1.Tables[0].Copy();
                 dsdt1.Dispose();
@@ -507,7 +507,7 @@ namespace ZenlaVik.Tables
                 sqlManuOrders = sqlManuOrders + sqlPartSelect;
                 sqlManuOrders = sqlManuOrders + "P.DescriptionLine1, P.DescriptionLine2, (SELECT CompanyName1 From tblDocs_Recipients AS R WHERE R.IdDoc=D.IdDoc AND R.IdCompany=D.IdCompany AND R.IdDocType=D.IdDocType) AS CompanyName1,(SELECT DocText FROM tblDocs_Types WHERE ID=D.IdDocType) AS DocText,((P.Quantity - " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + ") * D.QuantityProduction) * -1.00 AS Quantity FROM tblDocs AS D INNER JOIN tblDocs_Details AS P ON D.IdDoc = P.IdDoc AND D.IdDocType = P.IdDocType AND D.IdCompany = P.IdCompany WHERE P.IdDocType=21 AND P.IdArticle='" + EscapeSqlText(sID) + "' AND P.Quantity > " + DataHandler.IsNullCondition("P.QuantityDelivered", "0", mDatabaseType) + " AND D.CompletelyProcessed=0" + sqlPartWhere;
                 dsdt1 = new DataSet();
-                sqlAdapter = LanleFen.GetAdapter(_conDb, sqlManuOrders);
+                sqlAdapter = SDDBConnection.GetAdapter(_conDb, sqlManuOrders);
                 sqlAdapter.Fill(dsdt1);
                 DataTable dt4 = dsdt1.Tables[0].Copy();
                 dsdt1.Dispose();
@@ -1064,7 +1064,7 @@ namespace ZenlaVik.Tables
                         break;
                 }
                 DataSet dsp = new DataSet(Tablename);
-                IDataAdapter sqlAdapter = LanleFen.GetAdapter(_conDb, Transaction, sql);
+                IDataAdapter sqlAdapter = SDDBConnection.GetAdapter(_conDb, Transaction, sql);
                 sqlAdapter.Fill(dsp);
                 dt = dsp.Tables[0].Copy();
                 dsp.Dispose();
@@ -1310,7 +1310,7 @@ namespace ZenlaVik.Tables
                     sql = sql + " ORDER BY ID DESC";
                 }
                 DataSet myDataSet = new DataSet(Tablename);
-                IDataAdapter conDbAdapter = LanleFen.GetAdapter(_conDb, Transaction, sql);
+                IDataAdapter conDbAdapter = SDDBConnection.GetAdapter(_conDb, Transaction, sql);
                 conDbAdapter.Fill(myDataSet);
                 DataTable dt = myDataSet.Tables[0];
                 return dt;
@@ -1386,7 +1386,7 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet ds = new DataSet(Tablename);
-                IDataAdapter conDbAdapter = LanleFen.GetAdapter(_conDb, Transaction, sql);
+                IDataAdapter conDbAdapter = SDDBConnection.GetAdapter(_conDb, Transaction, sql);
                 conDbAdapter.Fill(ds);
                 DataTable dt = new DataTable("Records");
 

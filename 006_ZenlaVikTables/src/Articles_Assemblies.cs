@@ -154,7 +154,7 @@ namespace ZenlaVik.Tables
 					sSql += " AND MerchandiseArticle=0";
 				}
 				Command.CommandText = sSql;
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 
@@ -231,7 +231,7 @@ namespace ZenlaVik.Tables
 					sSql += " AND MerchandiseArticle=0";
 				}
 				Command.CommandText = sSql;
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 				foreach (DataRow row in dst.Tables[0].Rows)
@@ -294,7 +294,7 @@ namespace ZenlaVik.Tables
 					sSql += " AND MerchandiseArticle=0";
 				}
 				Command.CommandText = sSql;
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 
@@ -351,7 +351,7 @@ namespace ZenlaVik.Tables
 					+ "' AND PosType='A'";
 
 				Command.CommandText = sSql;
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 
@@ -440,7 +440,7 @@ namespace ZenlaVik.Tables
 					sSql += " AND MerchandiseArticle=0";
 				}
 				Command.CommandText = sSql;
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 				foreach (DataRow row in dst.Tables[0].Rows)
@@ -498,7 +498,7 @@ namespace ZenlaVik.Tables
 						+ " FROM tblArticles_Assemblies WHERE IdArticle='"
 						+ SqlText(msIdArticle) + "' AND PosType='A' ORDER BY Line ASC";
 					Command.CommandText = sSql;
-					IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+					IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 					DataSet dst = new DataSet();
 					da.Fill(dst);
 					foreach (DataRow row in dst.Tables[0].Rows)
@@ -558,7 +558,7 @@ namespace ZenlaVik.Tables
 					sSql = "SELECT D.ArticleId, D.Pieces, D.Quantity, A.MerchandiseArticle, A.PurchaseMeasure FROM (tblArticles_Assemblies AS D LEFT JOIN tblArticles AS A ON D.ArticleId = A.ID) LEFT JOIN tblArticles_Types AS T ON A.ArticleType = T.ID WHERE ((D.IdArticle='" + SqlText(msIdArticle) + "') AND (D.PosType='A')";
 
 				}
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				using (DataSet dst = new DataSet())
 				{
 					da.Fill(dst);
@@ -657,7 +657,7 @@ namespace ZenlaVik.Tables
 
 
 		/// <exclude/>
-		public DataTable Query(string line, ExHandler.enuExHandling OnEx)
+		public DataTable Query(string line, ExHandler.enuExHandling OnEx = ExHandler.enuExHandling.IgnoreException)
 		{
 			IDataAdapter dta;
 			DataSet dst;
@@ -676,7 +676,7 @@ namespace ZenlaVik.Tables
 					sSql += " AND S.Line=" + DataHandler.CSqlVal(DataHandler.CDouble(line), DataTypes.enuPeldaTix.TypeDouble, mDatabaseType);
 				}
 				sSql += " ORDER BY S.Line ASC";
-				dta = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb,Transaction, sSql);
+				dta = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb,Transaction, sSql);
 				dst = new DataSet(Tablename);
 				dta.Fill(dst);
 				dtb = dst.Tables[0];

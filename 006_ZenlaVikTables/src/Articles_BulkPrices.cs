@@ -216,7 +216,7 @@ namespace ZenlaVik.Tables
 				sSql += " ORDER BY IdAdress";
 				Command.CommandText = sSql;
 	
-				IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+				IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				DataSet dst = new DataSet();
 				da.Fill(dst);
 				// If the strict query finds nothing, the looser query is run instead. Its rows
@@ -227,7 +227,7 @@ namespace ZenlaVik.Tables
 					//sonst ohne Obergrenze und Gültigkeitszeitraum abfragen
 					sSql = sBaseSql + " ORDER BY IdAdress";
 					dst.Dispose();
-					da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+					da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 					dst = new DataSet();
 	
 					da.Fill(dst);
@@ -549,7 +549,7 @@ namespace ZenlaVik.Tables
 				// for display.
 				sSql += " ORDER BY B.IdAdress, B.UseForSale, B.QuantityFrom ASC";
 			
-				dta = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb,Transaction, sSql);
+				dta = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb,Transaction, sSql);
 				dst = new DataSet(Tablename);
 				dta.Fill(dst);
 	

@@ -100,7 +100,7 @@ namespace ZenlaVik.Tables
         /// Loads the measure row for one ID and Measure into the field array. It uses the Command
         /// property, which must be set up before the call.
         /// </summary>
-        public bool Read2(string sID, string sMeasure, ExHandler.enuExHandling onEx)
+        public bool Read2(string sID, string sMeasure, ExHandler.enuExHandling onEx = ExHandler.enuExHandling.IgnoreException)
         {
             IDataReader drReader = null;
             string cmdText;

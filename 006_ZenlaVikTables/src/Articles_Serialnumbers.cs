@@ -421,7 +421,7 @@ namespace ZenlaVik.Tables{
 				}
 				sql += " ORDER BY Serialnumber ASC";
 				
-				System.Data.IDataAdapter adapter = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sql);
+				System.Data.IDataAdapter adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sql);
 				System.Data.DataSet ds = new System.Data.DataSet (Tablename);
 				
 				adapter.Fill(ds);
@@ -463,7 +463,7 @@ namespace ZenlaVik.Tables{
 				}
 				sql += " ORDER BY IdArticle, Serialnumber ASC";
 				
-				System.Data.IDataAdapter adapter = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sql);
+				System.Data.IDataAdapter adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sql);
 				System.Data.DataSet ds = new System.Data.DataSet (Tablename);
 				
 				adapter.Fill(ds);

@@ -206,7 +206,7 @@ namespace ZenlaVik.Tables {
 		}
 	}//Delete
 
-	public bool Read(int IdCompany, string IdArticle, object IdStockRoom, ZallaFen.ExHandler.enuExHandling iOnEx) {
+	public bool Read(int IdCompany, string IdArticle, object IdStockRoom, ZallaFen.ExHandler.enuExHandling iOnEx = ZallaFen.ExHandler.enuExHandling.IgnoreException) {
 			
 		System.Data.IDataReader dataReader = null;
 		try {
@@ -323,7 +323,7 @@ namespace ZenlaVik.Tables {
 			}
 			
 			System.Data.DataSet dataSet = new System.Data.DataSet();
-			System.Data.IDataAdapter dataAdapter = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sSql);
+			System.Data.IDataAdapter dataAdapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 			dataAdapter.Fill(dataSet);
 			// The table is copied so it can still be used after the DataSet is disposed.
 			System.Data.DataTable dataTable = dataSet.Tables[0].Copy();

@@ -174,7 +174,7 @@ namespace ZenlaVik.Tables {
 			}
 			sql += " ORDER BY IdAdress ASC";
 				
-			System.Data.IDataAdapter adapter = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sql);
+			System.Data.IDataAdapter adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sql);
 			System.Data.DataSet ds = new System.Data.DataSet (Tablename);
 				
 			adapter.Fill(ds);

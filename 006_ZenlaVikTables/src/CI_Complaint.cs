@@ -133,7 +133,7 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet ds = new DataSet(Tablename);
-                IDataAdapter da = LanleFen.GetAdapter(_conDb, Transaction, strSQL);
+                IDataAdapter da = SDDBConnection.GetAdapter(_conDb, Transaction, strSQL);
                 da.Fill(ds);
                 // Returns the first table of the filled set. On an error null is returned, so
                 // callers must check for it.
@@ -367,7 +367,7 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet ds = new DataSet(Tablename);
-                IDataAdapter da = LanleFen.GetAdapter(_conDb, Transaction, strSQL);
+                IDataAdapter da = SDDBConnection.GetAdapter(_conDb, Transaction, strSQL);
                 da.Fill(ds);
                 return ds.Tables[0];
             }

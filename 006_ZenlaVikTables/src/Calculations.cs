@@ -7,13 +7,12 @@ namespace ZenlaVik.Tables
     using System.Data;
     using System.Windows.Forms;
 
-    using SDHelpers;
 
     using ZallaFen;
     using ZallaFen.DBConnection;
-    using ZallaFen.DataTypes;
-    using ZallaFen.ExHandler;
-    using ZallaFen.TableHandler;
+    using static ZallaFen.DataTypes;
+    using static ZallaFen.ExHandler;
+    using static ZallaFen.TableHandler;
 
     using DevExpress.XtraGrid;
     using DevExpress.XtraGrid.Views.BandedGrid;

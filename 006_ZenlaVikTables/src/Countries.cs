@@ -104,7 +104,7 @@ namespace ZenlaVik.Tables
             // rather than the display name.
             string strSql = "SELECT * FROM " + Tablename + " ORDER BY Nr ASC";
             DataSet ds = new DataSet(Tablename);
-            IDataAdapter daAdapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
+            IDataAdapter daAdapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
             daAdapter.Fill(ds);
             // Display text is Country and the stored value is Nr, so a selection returns the
             // number, not the shortcode.
@@ -123,7 +123,7 @@ namespace ZenlaVik.Tables
          {
             string strSql = "SELECT * FROM " + Tablename + " ORDER BY Nr ASC";
             DataSet ds = new DataSet(Tablename);
-            IDataAdapter daAdapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
+            IDataAdapter daAdapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
             daAdapter.Fill(ds);
             // Same query as FillListControl, but the value member is Shortcut, so a selection
             // returns the country shortcode.
@@ -171,7 +171,7 @@ namespace ZenlaVik.Tables
             }
 
             DataSet ds = new DataSet(Tablename);
-            IDataAdapter daAdapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
+            IDataAdapter daAdapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, strSql);
             daAdapter.Fill(ds);
             // The table is copied before the DataSet is disposed so the caller gets a table that
             // no longer belongs to the set.

@@ -267,7 +267,7 @@ namespace ZenlaVik.Tables
             CommandClear();
          }
       }
-      public bool Read(Object IdCompany, Object IdDocType, ExHandler.enuExHandling OnEx)
+      public bool Read(Object IdCompany, Object IdDocType, ExHandler.enuExHandling OnEx = ExHandler.enuExHandling.IgnoreException)
       {
          IDataReader drRead = null;
          bool bFound = false;

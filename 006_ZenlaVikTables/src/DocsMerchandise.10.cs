@@ -2,7 +2,7 @@ using System;
 using ZallaFen;
 using ZallaFen.DBConnection;
 using System.Data;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 
 namespace ZenlaVik.Tables
 {
@@ -16,7 +16,7 @@ namespace ZenlaVik.Tables
 			Command.Parameters.Add(p);
 		}
 
-		private void FillMovementFromDataRow(ref Articles_Movements clsMovements, DataRow drDoc, DataRow drArticle, float fQuantity, int iIsPurchase)
+		private void FillMovementFromDataRow(ref Articles_Movements clsMovements, DataRow drDoc, DataRow drArticle, float fQuantity, int iIsPurchase = 0)
 		{
 			clsMovements.IdCompany = drDoc["IdCompany"];
 			clsMovements.IdAdress = IdAdress;
@@ -63,7 +63,7 @@ namespace ZenlaVik.Tables
 					_bSentFromGoods = true;
 
 				DataSet _dsMovements = new DataSet();
-				var adapter = LanleFen.GetAdapter(_conDb,Transaction, _sql);
+				var adapter = SDDBConnection.GetAdapter(_conDb,Transaction, _sql);
 				adapter.Fill(_dsMovements);
 				DataTable _tblMovements = _dsMovements.Tables[0].Copy();
 				_dsMovements.Dispose();
@@ -295,7 +295,7 @@ namespace ZenlaVik.Tables
 						sql = "SELECT IdArticle,Quantity,IdStockRoom FROM tblArticles_Movements WHERE IdCompany=" + IdCompany + 
 							" AND IdDocType=" + IdDocType + 
 							" AND IdDoc=" + IdDoc;
-						var adapter = LanleFen.GetAdapter(_conDb, Transaction, sql);
+						var adapter = SDDBConnection.GetAdapter(_conDb, Transaction, sql);
 
 						adapter.Fill(_dsMovements);
 						Articles_Stock _clsStock = new Articles_Stock(_conDb, Transaction);
@@ -690,7 +690,7 @@ namespace ZenlaVik.Tables
 			return _iRetVal;
 		}
 
-		public bool HasDeliveryNotes(string IdDoc, string IdCompany, ExHandler.enuExHandling OnEx)
+		public bool HasDeliveryNotes(string IdDoc, string IdCompany, ExHandler.enuExHandling OnEx = ExHandler.enuExHandling.IgnoreException)
 		{
 			try
 			{

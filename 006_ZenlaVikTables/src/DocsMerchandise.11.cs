@@ -840,7 +840,7 @@ namespace ZenlaVik.Tables
                 }
             }
         }
-        public override bool Read(string id, ExHandler.enuExHandling onEx)
+        public override bool Read(string id, ExHandler.enuExHandling onEx = ExHandler.enuExHandling.IgnoreException)
         {
             return Locate(id, ZallaFen.TableHandler.enuMoveDirections.MoveTo, onEx);
         }

@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using ZallaFen;
 using ZallaFen.DBConnection;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
+using static ZallaFen.DataHandler;
 
 namespace ZenlaVik.Tables
 {

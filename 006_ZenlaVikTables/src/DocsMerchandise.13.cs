@@ -2,16 +2,11 @@ using System;
 using System.Data;
 using ZallaFen;
 using ZallaFen.DBConnection;
-using SDBase.Enumerations;
 using System.Windows.Forms;
-using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
-using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraEditors.Controls;
-using SDApps.Helpers;
-using ZenlaVik.SDResources;
 
 namespace ZenlaVik.Tables
 {

@@ -620,6 +620,27 @@ namespace ZenlaVik.Tables {
 			return dSums;
 		}
 
+		/// <summary>How Sums works out the totals.</summary>
+		public enum enuSumsMethod {
+			/// <summary>Every line with its full quantity, rounded to DocSumsDigits.</summary>
+			General = 0,
+		}
+
+		/// <summary>The index of a total in the array that Sums returns.</summary>
+		public enum enuDocSum {
+			/// <summary>Net, without VAT.</summary>
+			Ex = 0,
+			/// <summary>Gross, with VAT.</summary>
+			Incl = 1,
+			/// <summary>The VAT.</summary>
+			Tax = 2,
+		}
+
+		/// <summary>The totals net, gross and VAT (indexed by enuDocSum) by the given method.</summary>
+		public double[] Sums(enuSumsMethod method) {
+			return Sums(miDocSumsDigits);
+		}
+
 		public double SumNetRemaining {
 			get {
 				// Unlike SumNet, this result is not rounded.

@@ -7,7 +7,7 @@ namespace ZenlaVik.Tables
     /// <summary>
     /// Class for documents view
     /// </summary>
-    public class DocsMerchandise : TableHandlerDb
+    public partial class DocsMerchandise : TableHandlerDb
     {
         /// <summary>
         /// Gets the docs extended query.

@@ -7,7 +7,6 @@ using SDExHandler = ZallaFen.ExHandler;
 using SDExHandling = ZallaFen.ExHandler.enuExHandling;
 using SDDataHandler = ZallaFen.DataHandler;
 using SDRoutines = ZallaFen.Routines;
-using SDFunctions = ZallaFen.Functions;
 using SDTable = ZallaFen.TableHandler;
 
 namespace ZenlaVik.Tables

@@ -3,7 +3,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using ZallaFen;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
+using static ZallaFen.DataHandler;
 using ZallaFen.DBConnection;
 using ZenlaVik.Tables;
 
@@ -302,7 +303,7 @@ namespace ZenlaVik.Tables {
 						string strManufactoringOrders = "";
 						strSQL = "SELECT DISTINCT IdDoc From tblDocs WHERE SourceIdDoc = " + IdDoc.ToString() + " AND IdDocType = " + cDocTypeOrderManufacturing + " AND SourceIdCompany = " + IdCompany.ToString() + " AND IdCompany = " + IdCompany.ToString();
 						DataSet dsManufactoringOrders = new DataSet();
-						IDataAdapter daManufactoringOrders = LanleFen.GetAdapter(_conDb, strSQL);
+						IDataAdapter daManufactoringOrders = SDDBConnection.GetAdapter(_conDb, strSQL);
 						daManufactoringOrders.Fill(dsManufactoringOrders);
 						for (int iCounter = 0; iCounter < dsManufactoringOrders.Tables[0].Rows.Count; iCounter++) {
 							// Put all order-ids into array
@@ -344,7 +345,7 @@ namespace ZenlaVik.Tables {
 					strSQL += " WHERE D.IdCompany=" + miIdCompany + " AND D.IdDocType=" + miIdDocType + " AND D.IdDoc=" + IdDoc.ToString() + " AND (D.PosType IN ('A', 'M', 'G')) AND (T.ArticleType = 1)";
 					strSQL += " ORDER BY D.Line DESC";
 					DataSet dsHoursExpected = new DataSet();
-					IDataAdapter daHoursExpected = LanleFen.GetAdapter(_conDb, strSQL);
+					IDataAdapter daHoursExpected = SDDBConnection.GetAdapter(_conDb, strSQL);
 					daHoursExpected.Fill(dsHoursExpected);
 					for (int iCounter = 0; iCounter < dsHoursExpected.Tables[0].Rows.Count; iCounter++) {
 						string strMeasure = dsHoursExpected.Tables[0].Rows[iCounter]["Measure"].ToString();
@@ -366,6 +367,27 @@ namespace ZenlaVik.Tables {
 				}
 			}
 		} //Workingtime expected in hours
+
+		/// <summary>
+		/// True when the measure (unit) is one of the given time units: case, blanks and a
+		/// trailing dot do not count, so "Std.", "STD" and "std" are all hours.
+		/// </summary>
+		private static bool IsMeasureOf(string measure, params string[] units) {
+			string m = (measure ?? "").Trim().TrimEnd('.').Trim().ToLowerInvariant();
+			return m != "" && Array.IndexOf(units, m) >= 0;
+		}
+
+		private static bool IsMeasureMinutes(string measure) {
+			return IsMeasureOf(measure, "min", "minute", "minuten", "minutes");
+		}
+
+		private static bool IsMeasureHours(string measure) {
+			return IsMeasureOf(measure, "h", "std", "stde", "stunde", "stunden", "hr", "hrs", "hour", "hours", "hur");
+		}
+
+		private static bool IsMeasureDays(string measure) {
+			return IsMeasureOf(measure, "d", "tg", "tag", "tage", "day", "days");
+		}
 		public double PurchasePriceArticleIndeed {
 			get {
 				try {

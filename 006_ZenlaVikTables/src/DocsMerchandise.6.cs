@@ -2,11 +2,9 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
-using ZallaFen.ExHandler;
-using ZenlaVik.Database;
-using ZenlaVik.Forms;
+using static ZallaFen.ExHandler;
 using System.Windows.Forms;
 
 namespace ZenlaVik.Tables

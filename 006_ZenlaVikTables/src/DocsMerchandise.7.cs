@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 using ZallaFen;
 using ZallaFen.Controls.IO;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 using ZenlaVik.Tables;
 
 namespace ZenlaVik.Tables
@@ -406,13 +406,13 @@ namespace ZenlaVik.Tables
 			}
 		}
 
-		public bool Exists(object IdDoc, ExHandler.enuExHandling OnEx)
+		public bool Exists(object IdDoc, ExHandler.enuExHandling OnEx = ExHandler.enuExHandling.IgnoreException)
 		{
 			// Uses this handler's own company and document type.
 			return Exists2(miIdCompany, miIdDocType, IdDoc, OnEx);
 		}
 
-		public bool Exists2(int idCompany, int idDocType, object idDoc, ExHandler.enuExHandling OnEx)
+		public bool Exists2(int idCompany, int idDocType, object idDoc, ExHandler.enuExHandling OnEx = ExHandler.enuExHandling.IgnoreException)
 		{
 			bool b = false;
 			try

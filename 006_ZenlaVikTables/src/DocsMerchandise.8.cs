@@ -3,16 +3,7 @@ using System.Data;
 using ZallaFen;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using ZallaFen.InfoHandler;
-using SDHelpers;
-using ZallaFen.Dbconnection;
-using SDControls;
-using SDTreeList;
-using ZallaFen.Localization;
-using ZallaFen.Localization.Ressources;
-using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraEditors;
-using SDDateTimePicker;
 using DevExpress.XtraGrid;
 using System.Diagnostics;
 

@@ -55,11 +55,11 @@ namespace ZenlaVik.Tables
                     // no source, and no delivery note exists for that source. Otherwise the
                     // delivery note has already moved the goods and the stock would be reduced
                     // twice.
-                    case ClsArticles.cDocTypeInvoice:
+                    case cDocTypeInvoice:
                         //check for a bookings on source documents
                         //a delivery note should not be booked if order exists
-                        if (SourceIdDocType != cDocTypeDeliveryNote &&
-                            (SourceIdDocType == cDocTypeOrder || SourceIdDocType == 0) &&
+                        if (DataHandler.CInt(SourceIdDocType) != cDocTypeDeliveryNote &&
+                            (DataHandler.CInt(SourceIdDocType) == cDocTypeOrder || DataHandler.CInt(SourceIdDocType) == 0) &&
                             !HasDeliveryNotes(SourceIdDoc.ToString(), IdCompany.ToString()) &&
                             (StockUpdated == false || updateStock == false && MovementsUpdated == false))
                         {
@@ -545,7 +545,7 @@ namespace ZenlaVik.Tables
                     // A credit note posts the same kinds of bookings as an invoice with the
                     // opposite sign. There is no check on the source document or on delivery
                     // notes.
-                    case ClsArticles.cDocTypeCreditNote:
+                    case cDocTypeCreditNote:
                         // && binds tighter than ||. Stock is booked when it is not yet updated, or
                         // when updateStock is false and movements are still missing.
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
@@ -740,7 +740,7 @@ namespace ZenlaVik.Tables
                     // Credit advices and operating costs share this path. They write working-time
                     // records instead of stock, since the stock here is managed by triggers.
                     case cDocTypeCreditAdvice:
-                    case ClsArticles.cDocTypeOperatingCost:
+                    case cDocTypeOperatingCost:
                         //update stock (managed by triggers)
                         //insert entries into Macs_HoursRecords
                         DataTable dtOHdetail = Details.Query("", "M", ExHandler.enuExHandling.ShowErrorMessage);
@@ -851,7 +851,7 @@ namespace ZenlaVik.Tables
                                     clsVouchers.Remark = sVouchersText;
 
                                     //If cash sale: finally accounting the cash on accountrange BookingKey2
-                                    if (Convert.ToInt32(IdDocSpecification) == ClsArticles.cDocSpecCashSale)
+                                    if (Convert.ToInt32(IdDocSpecification) == cDocSpecCashSale)
                                     {
                                         clsVouchers.DateOfPayment = clsVouchers.DateOfVoucher;
                                         clsVouchers.AmountOfPayment = clsVouchers.GrossAmount;
@@ -906,7 +906,7 @@ namespace ZenlaVik.Tables
                                 clsVouchers.Remark = sVouchersText;
 
                                 //If cash sale: finally accounting the cash on accountrange BookingKey2
-                                if (Convert.ToInt32(IdDocSpecification) == ClsArticles.cDocSpecCashSale)
+                                if (Convert.ToInt32(IdDocSpecification) == cDocSpecCashSale)
                                 {
                                     clsVouchers.DateOfPayment = clsVouchers.DateOfVoucher;
                                     clsVouchers.AmountOfPayment = clsVouchers.GrossAmount;
@@ -927,8 +927,8 @@ namespace ZenlaVik.Tables
                         } //end smart vouchers
 
                         //Update field GrossAmountForFinalInvoice for partial and deposit vouchers
-                        if (DataHandler.CInt(IdDocSpecification) == ClsArticles.cDocSpecIncvoicePart ||
-                            DataHandler.CInt(IdDocSpecification) == ClsArticles.cDocSpecIncvoiceDeposit)
+                        if (DataHandler.CInt(IdDocSpecification) == cDocSpecIncvoicePart ||
+                            DataHandler.CInt(IdDocSpecification) == cDocSpecIncvoiceDeposit)
                         {
                             var amount = SumInclVAT();
                             Command.CommandText = "UPDATE tblDocs SET GrossAmountForFinalInvoice = " +
@@ -946,7 +946,7 @@ namespace ZenlaVik.Tables
                         break;
                     // A delivery note reduces stock like an invoice. Because a delivery note
                     // exists, an invoice based on the same order will not book stock again.
-                    case ClsArticles.cDocTypeDeliveryNote:
+                    case cDocTypeDeliveryNote:
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
                         {
                             var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);
@@ -1132,10 +1132,10 @@ namespace ZenlaVik.Tables
                         }
                         break;
                     // Orders book neither stock nor vouchers.
-                    case ClsArticles.cDocTypeOrder:
+                    case cDocTypeOrder:
                         break;
                     // Sales documents add stock back, as refunds do, and can create vouchers.
-                    case ClsArticles.cDocTypeSales:
+                    case cDocTypeSales:
                         if (StockUpdated == false || updateStock == false && MovementsUpdated == false)
                         {
                             var dt = Details.Query("", new[] { 'A', 'M', 'R' }, ExHandler.enuExHandling.ShowErrorMessage);

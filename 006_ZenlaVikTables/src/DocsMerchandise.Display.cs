@@ -1,15 +1,11 @@
 using System;
 using System.Data;
 
-using DevExpress.XtraGrid.Export;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid;
 
 using ZallaFen;
-using SDInterfaces;
-using SDHelpers;
-using SDHtmlHelpers;
 
 namespace ZenlaVik.Tables
 {

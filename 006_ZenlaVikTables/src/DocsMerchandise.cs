@@ -3,12 +3,8 @@ using System.Data;
 using System.Windows.Forms;
 
 using ZallaFen;
-using ZallaFen.SQLServerHandler;
-using ZallaFen.AccessHandler;
-using ZallaFen.DataTypes;
-using ZallaFen.SQLBuilder;
+using static ZallaFen.DataTypes;
 using ZenlaVik.Tables;
-using ZallaFen.Admin;
 
 namespace ZenlaVik.Tables 
 {
@@ -43,6 +39,15 @@ namespace ZenlaVik.Tables
         public const int cDocTypeTemplateOrder = 85;
         public const int cDocTypeTemplateOrderService = 86;
         public const int cDocTypeTemplateInvoice = 87;
+        /// <summary>
+        /// Types that Process books and no other part names: a credit note (stock back in, Credit
+        /// vouchers), operating costs (working hours, like a credit advice) and a sales document
+        /// (a refund at the cash box). No number of tblDocs_Types is known for them, so they take
+        /// numbers above the types above.
+        /// </summary>
+        public const int cDocTypeCreditNote = 101;
+        public const int cDocTypeOperatingCost = 102;
+        public const int cDocTypeSales = 103;
         public int miIdCompany;
         public int miIdDocType;
         public int miLine;

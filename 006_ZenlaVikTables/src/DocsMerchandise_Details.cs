@@ -497,7 +497,7 @@ namespace ZenlaVik.Tables
 				}
 				sSql += " ORDER BY Line ASC";
 				DataSet ds = new DataSet();
-				System.Data.IDataAdapter adapter = DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
+				System.Data.IDataAdapter adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
 				adapter.Fill(ds);
 				// Some engines can return the data even after reporting an error during the first
 				// fill, so a second Fill runs only when the DataSet is still empty. If both fills

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using ZallaFen;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 using ZallaFen.DBConnection;
 
 namespace ZenlaVik.Tables
@@ -384,7 +384,7 @@ namespace ZenlaVik.Tables
     /// <summary>
     /// Queries for records matching input parameter
     /// </summary>
-    public DataTable Query(string line, enuExHandling OnEx)
+    public DataTable Query(string line, enuExHandling OnEx = enuExHandling.IgnoreException)
     {
       try
       {

@@ -1056,11 +1056,11 @@ namespace ZenlaVik.Tables
 				try
 				{
 					query = "SELECT SUM(Quantity) FROM tblArticles_Movements WHERE DateOfMovement >= "
-						+ DataHandler.CSqlVal(datFrom, DataTypes.CSqlDate, mDatabaseType) 
+						+ DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDate, mDatabaseType) 
 						+ " AND DateOfMovement <= "
-						+ DataHandler.CSqlVal(datTo, DataTypes.CSqlDate, mDatabaseType) 
+						+ DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDate, mDatabaseType) 
 						+ " AND IdArticle='" + Convert.ToString(this.IdArticle).Replace("'", "''") + "' AND IsPurchase="
-						+ DataHandler.CSqlVal(purchase, DataTypes.CSqlBoolean, mDatabaseType)
+						+ DataHandler.CSqlVal(purchase, DataTypes.enuPeldaTix.TypeBoolean, mDatabaseType)
 						+ " AND (Remark IS NULL OR Remark <> 'INVENTORY')";
 
 					// An empty idCompany means all companies. Any other value is turned into an

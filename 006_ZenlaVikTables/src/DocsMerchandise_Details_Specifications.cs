@@ -2,11 +2,11 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using ZallaFen.TableHandler;
+using static ZallaFen.TableHandler;
 using ZallaFen.DBConnection;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using static ZallaFen.DataHandler;
 
 namespace ZenlaVik.Tables

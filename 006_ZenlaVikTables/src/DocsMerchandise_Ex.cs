@@ -2,7 +2,6 @@ namespace ZenlaVik.Tables
 {
     using System;
     using System.Data;
-    using SDBase;
     
     using ZallaFen;
     // Helper Classes

@@ -1,10 +1,10 @@
 using System;
 using System.Data;
-using ZallaFen.TableHandler;
+using static ZallaFen.TableHandler;
 using ZallaFen.DBConnection;
 using static ZallaFen.DataHandler;
-using ZallaFen.DataTypes;
-using ZallaFen.ExHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
 
 namespace ZenlaVik.Tables
 {

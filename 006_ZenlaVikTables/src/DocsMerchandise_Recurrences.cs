@@ -6,9 +6,9 @@ namespace ZenlaVik.Tables
     using System.Windows.Forms;
     using ZallaFen;
     using ZallaFen.DBConnection;
-    using ZallaFen.ExHandler;
-    using ZallaFen.DataTypes;
-    using ZallaFen.TableHandler;
+    using static ZallaFen.ExHandler;
+    using static ZallaFen.DataTypes;
+    using static ZallaFen.TableHandler;
     using System.Collections.Generic;
 
     /// <summary>
@@ -404,7 +404,7 @@ namespace ZenlaVik.Tables
             {
                 sSql = GetQuery(iIdDoc, iIdDocType, iIdCompany, bOnlyOpen);
                 DataSet dataset = new DataSet();
-                IDataAdapter adapter = DBConnection.SDDBConnection.GetAdapter(_conDb,Transaction, sSql);
+                IDataAdapter adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb,Transaction, sSql);
 
                 adapter.Fill(dataset);
                 // For MySQL and SQLite a second Fill runs when the first one produced no table,

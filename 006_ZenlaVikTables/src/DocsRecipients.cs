@@ -5,9 +5,9 @@ namespace ZenlaVik.Tables
     using System.Data.SqlTypes;
     using System.Windows.Forms;
     using ZallaFen.DBConnection;
-    using ZallaFen.ExHandler;
-    using ZallaFen.TableHandler;
-    using ZallaFen.DataTypes;
+    using static ZallaFen.ExHandler;
+    using static ZallaFen.TableHandler;
+    using static ZallaFen.DataTypes;
     using System.Text;
     using System.Globalization;
     using ZallaFen;

@@ -52,7 +52,7 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet ds = new DataSet(Tablename);
-                IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, this.Transaction, qry);
+                IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, this.Transaction, qry);
                 da.Fill(ds);
 
                 // The table is copied so it stays usable after the data set is disposed.
@@ -94,7 +94,7 @@ namespace ZenlaVik.Tables
                 }
 
                 DataSet ds = new DataSet(Tablename);
-                IDataAdapter da = ZallaFen.DBConnection.LanleFen.GetAdapter(_conDb, this.Transaction, qry);
+                IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, this.Transaction, qry);
                 da.Fill(ds);
 
                 dtX = ds.Tables[0].Copy();
@@ -254,7 +254,7 @@ namespace ZenlaVik.Tables
             {
                 // The id is checked as a document type before it goes into the query. A failed
                 // check throws into the catch, so onEx applies and the result stays false.
-                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.TypeInt32, 0, "", ZallaFen.ExHandler.enuExHandling.ThrowException);
+                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.TypeInt32, "0", "", ZallaFen.ExHandler.enuExHandling.ThrowException);
 
                 Command.CommandText = "SELECT COUNT(*) FROM " + Tablename + " WHERE ID=" + idDocType;
 

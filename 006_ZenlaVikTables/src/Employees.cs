@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using ZallaFen;
-using ZallaFen.DataTypes;
-using ZallaFen.ExHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
 using ZallaFen.DBConnection;
 
 namespace ZenlaVik.Tables

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 
 namespace ZenlaVik.Tables
 {

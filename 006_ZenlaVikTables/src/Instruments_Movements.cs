@@ -2,10 +2,10 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using ZallaFen.DataHandler;
-using ZallaFen.DataTypes;
-using ZallaFen.ExHandler;
-using ZallaFen.TableHandler;
+using static ZallaFen.DataHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
+using static ZallaFen.TableHandler;
 
 namespace ZenlaVik.Tables
 {

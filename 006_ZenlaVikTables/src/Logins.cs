@@ -2,11 +2,11 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using ZallaFen.DataTypes;
-using ZallaFen.ExHandler;
-using ZallaFen.TableHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
+using static ZallaFen.TableHandler;
 using ZallaFen.DBConnection;
-using ZallaFen.DataHandler;
+using static ZallaFen.DataHandler;
 
 namespace ZenlaVik.Tables
 {
@@ -194,7 +194,7 @@ namespace ZenlaVik.Tables
                 string sSQL = "DELETE FROM " + Tablename;
                 if (loginTimeLessThan != null)
                 {
-                    sSQL = "DELETE FROM " + Tablename + " WHERE LoginTime <" + DataHandler.CSqlDateTime(loginTimeLessThan, mDatabaseType);
+                    sSQL = "DELETE FROM " + Tablename + " WHERE LoginTime <" + DataHandler.CSqlDateTime(DataHandler.CDate(loginTimeLessThan), mDatabaseType);
                 }
                 Command.CommandText = sSQL;
                 Command.ExecuteNonQuery();

@@ -2,10 +2,9 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using ZallaFen.DataHandler;
-using ZallaFen.DataTypes;
-using ZallaFen.ExHandler;
-using ZallaFen.DataSets;
+using static ZallaFen.DataHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
 
 namespace ZenlaVik.Tables
 {
@@ -134,7 +133,7 @@ namespace ZenlaVik.Tables
             {
                 // The material number is an int, so it is concatenated as digits only.
                 string strSQL = "SELECT * From " + this.Tablename + " Where Materialnumber=" + Materialnumber.ToString();
-                IDataAdapter da = DBConnection.SDDBConnection.GetAdapter(this._conDb, this.Transaction, strSQL);
+                IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(this._conDb, this.Transaction, strSQL);
                 DataSet ds = new DataSet(this.Tablename);
                 da.Fill(ds);
                 Table = ds.Tables[0];

@@ -3,10 +3,10 @@ using System.Data;
 
 using ZallaFen.DBConnection;
 using ZallaFen;
-using ZallaFen.DataHandler;
-using ZallaFen.ExHandler;
-using ZallaFen.TableHandler;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataHandler;
+using static ZallaFen.ExHandler;
+using static ZallaFen.TableHandler;
+using static ZallaFen.DataTypes;
 
 namespace ZenlaVik.Tables
 {

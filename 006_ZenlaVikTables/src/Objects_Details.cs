@@ -4,9 +4,9 @@ using System.Data.Odbc;
 using System.Globalization;
 
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
-using ZallaFen.ExHandler;
+using static ZallaFen.ExHandler;
 
 namespace ZenlaVik.Tables
 {

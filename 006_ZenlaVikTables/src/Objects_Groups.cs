@@ -5,7 +5,6 @@ using ZallaFen;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;
 using ZallaFen.DBConnection;
-using ZallaFen.DevExpress.Controls;
 using DevExpress.XtraEditors;
 
 namespace ZenlaVik.Tables

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 // SD
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 using ZallaFen.Controls.IO;
 

@@ -3,7 +3,7 @@ using System.Data;
 using System.Windows.Forms;
 // SD
 using ZallaFen;
-using ZallaFen.DataTypes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 
-using ZallaFen.DataTypes;
-using ZallaFen.TableAttributes;
+using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 
-using S3_Data.Tools;
 
 namespace ZenlaVik.Tables
 {

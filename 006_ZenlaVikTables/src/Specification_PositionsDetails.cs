@@ -239,7 +239,7 @@ namespace ZenlaVik.Tables
 					if(sIdSubGroup!=null && sIdSubGroup!="") sqlStr = sqlStr + " AND PositionNumber='"+SqlText(sPositionNumber)+"'";
 
 				DataSet ds = new DataSet(Tablename);
-				IDataAdapter Adapter = DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sqlStr);
+				IDataAdapter Adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sqlStr);
 				Adapter.Fill (ds);
 				// The list shows DescriptionLine1 and uses the ID column as the item value.
 				ScreenHandler.ListControlFill(ctlX, ds.Tables[0], "DescriptionLine1", "ID", useItemsAdd, emptyItem);
@@ -280,7 +280,7 @@ namespace ZenlaVik.Tables
 					if(sIdSubGroup!=null && sIdSubGroup!="") sqlstr = sqlstr+" AND PositionNumber='"+SqlText(sPositionNumber)+"'";
 
 				DataSet ds = new DataSet(Tablename);
-				IDataAdapter Adapter = DBConnection.LanleFen.GetAdapter(_conDb, Transaction, sqlstr);
+				IDataAdapter Adapter = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sqlstr);
 				Adapter.Fill (ds);
 				return ds.Tables[0];
 			}

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.ComponentModel;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.BandedGrid;
 
 using ZallaFen;

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using ZallaFen;
 using ZallaFen.DBConnection;
-using ZallaFen.SDResource;
-using ZallaFen.ErrorHandler;
 
 namespace ZenlaVik.Tables
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Data;
 using ZallaFen;
-using SDReportTools;
-using ZallaFen.ErrorHandler;
-using ZallaFen.SDResource;
 using DevExpress.XtraGrid.Views.BandedGrid;
 
 namespace ZenlaVik.Tables

@@ -4,8 +4,9 @@ using System.Data;
 using System.Globalization;
  
 using ZallaFen;
-using ZallaFen.ExHandler;
-using ZallaFen.DataTypes;
+using static ZallaFen.ExHandler;
+using static ZallaFen.DataTypes;
+using static ZallaFen.DataHandler;
 using ZallaFen.DBConnection;
 
 namespace ZenlaVik.Tables

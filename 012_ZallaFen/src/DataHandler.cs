@@ -357,6 +357,31 @@ namespace ZallaFen
             }
         }
 
+        /// <summary>
+        /// Checks that week is a calendar week (ISO 8601) of year: 1 to 52, or 53 in a year that
+        /// has one; a failure is handled as onEx says, like CheckValue.
+        /// </summary>
+        public static bool CheckWeek(object year, object week, ExHandler.enuExHandling onEx, string fieldname = "")
+        {
+            try
+            {
+                string name = string.IsNullOrEmpty(fieldname) ? "Woche" : fieldname;
+                if (!IsNumeric(CString(year)) || CInt(year) < 1 || CInt(year) > 9998)
+                    throw new ArgumentOutOfRangeException(name, string.Format("{0}: '{1}' ist kein gültiges Jahr.", name, CString(year)));
+                if (!IsNumeric(CString(week)))
+                    throw new ArgumentException(string.Format("{0}: '{1}' ist keine gültige Kalenderwoche.", name, CString(week)));
+                int weeks = DateTimeUtilities.Week(new DateTime(CInt(year), 12, 28));
+                if (CInt(week) < 1 || CInt(week) > weeks)
+                    throw new ArgumentOutOfRangeException(name, string.Format("{0} muss zwischen 1 und {1} liegen.", name, weeks));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                new ExHandler().HandleException(ex, onEx);
+                return false;
+            }
+        }
+
         /// <summary>The value in a .NET format string; a string that reads as a date or number is formatted as one.</summary>
         public static string FormatValue(object value, string format)
         {

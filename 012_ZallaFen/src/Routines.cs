@@ -99,6 +99,35 @@ namespace ZallaFen
             return price - CalcDiscountSupplement(price, rebatePercent);
         }
 
+        /// <summary>
+        /// An article's sales price by its price formula: 1 the purchase price (the list price
+        /// where there is none), 2 the list price, each raised by the surcharge multi1 percent and
+        /// then by multi2 percent (as Articles.CalcSalesPrice raises by SalesPriceMulti1); a
+        /// surcharge of 0 takes the default one. Any other formula (0) is the fixed sales price.
+        /// </summary>
+        public static double ArticleCalcSalesPrice(double listPrice, double purchasePrice, double salesPriceFixed, int priceFormula,
+            float multi1, float multi2, float defaultMulti1, float defaultMulti2)
+        {
+            double basePrice;
+            switch (priceFormula)
+            {
+                case 1: basePrice = purchasePrice != 0 ? purchasePrice : listPrice; break;
+                case 2: basePrice = listPrice; break;
+                default: return salesPriceFixed;
+            }
+            double price = basePrice + CalcDiscountSupplement(basePrice, multi1 != 0 ? multi1 : defaultMulti1);
+            return price + CalcDiscountSupplement(price, multi2 != 0 ? multi2 : defaultMulti2);
+        }
+
+        /// <summary>
+        /// A value of a work position's data, which a document line keeps in DescriptionLine2 as a
+        /// parameter string ("IdEmployee=…|IdWageType=…|Workday=…"); "" where the key is missing.
+        /// </summary>
+        public static string GetWorkPosData(string workPosData, string key)
+        {
+            return DataHandler.CString(new ParamString(workPosData).GetValue(key)).Trim();
+        }
+
         /// <summary>The VAT rate in percent that a VAT amount is of a net amount (0 for no net).</summary>
         public static double CalcVatPercent(double net, double vat)
         {

@@ -897,7 +897,7 @@ namespace ZallaFen
             return Locate("", enuMoveDirections.MoveLast, iOnEx);            
         }
 
-        public virtual bool Read(string sID, ExHandler.enuExHandling iOnEx)
+        public virtual bool Read(string sID, ExHandler.enuExHandling iOnEx = ExHandler.enuExHandling.IgnoreException)
         {
             return Locate(sID, enuMoveDirections.MoveTo, iOnEx);            
         }
