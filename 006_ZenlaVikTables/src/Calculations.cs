@@ -12,7 +12,6 @@ namespace ZenlaVik.Tables
     using ZallaFen.DBConnection;
     using static ZallaFen.DataTypes;
     using static ZallaFen.ExHandler;
-    using static ZallaFen.TableHandler;
 
     using DevExpress.XtraGrid;
     using DevExpress.XtraGrid.Views.BandedGrid;

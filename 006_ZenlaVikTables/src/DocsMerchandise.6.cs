@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using ZallaFen;
-using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
-using static ZallaFen.ExHandler;
 using System.Windows.Forms;
 
 namespace ZenlaVik.Tables

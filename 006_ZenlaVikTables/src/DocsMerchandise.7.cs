@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using ZallaFen;
 using ZallaFen.Controls.IO;
-using static ZallaFen.ExHandler;
 using ZenlaVik.Tables;
 
 namespace ZenlaVik.Tables

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using static ZallaFen.TableHandler;
 using ZallaFen.DBConnection;
 using static ZallaFen.ExHandler;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using static ZallaFen.TableHandler;
 using ZallaFen.DBConnection;
 using static ZallaFen.DataHandler;
-using static ZallaFen.DataTypes;
 using static ZallaFen.ExHandler;
 
 namespace ZenlaVik.Tables

@@ -8,7 +8,6 @@ namespace ZenlaVik.Tables
     using ZallaFen.DBConnection;
     using static ZallaFen.ExHandler;
     using static ZallaFen.DataTypes;
-    using static ZallaFen.TableHandler;
     using System.Collections.Generic;
 
     /// <summary>

@@ -6,7 +6,6 @@ namespace ZenlaVik.Tables
     using System.Windows.Forms;
     using ZallaFen.DBConnection;
     using static ZallaFen.ExHandler;
-    using static ZallaFen.TableHandler;
     using static ZallaFen.DataTypes;
     using System.Text;
     using System.Globalization;

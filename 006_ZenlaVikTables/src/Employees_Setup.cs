@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using ZallaFen;
-using static ZallaFen.DataTypes;
 using static ZallaFen.ExHandler;
 using ZallaFen.DBConnection;
 

@@ -5,7 +5,6 @@ using ZallaFen;
 using static ZallaFen.DataHandler;
 using static ZallaFen.DataTypes;
 using static ZallaFen.ExHandler;
-using static ZallaFen.TableHandler;
 
 namespace ZenlaVik.Tables
 {    

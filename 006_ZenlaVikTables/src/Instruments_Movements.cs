@@ -2,9 +2,7 @@ using System;
 using System.Data;
 
 using ZallaFen;
-using static ZallaFen.DataHandler;
 using static ZallaFen.DataTypes;
-using static ZallaFen.ExHandler;
 using static ZallaFen.TableHandler;
 
 namespace ZenlaVik.Tables

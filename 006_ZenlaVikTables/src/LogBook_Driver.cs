@@ -4,7 +4,6 @@ using System.Data;
 using ZallaFen;
 using static ZallaFen.DataTypes;
 using static ZallaFen.ExHandler;
-using static ZallaFen.TableHandler;
 using static ZallaFen.DataHandler;
 
 namespace ZenlaVik.Tables

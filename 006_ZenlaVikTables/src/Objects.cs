@@ -5,7 +5,6 @@ using ZallaFen.DBConnection;
 using ZallaFen;
 using static ZallaFen.DataHandler;
 using static ZallaFen.ExHandler;
-using static ZallaFen.TableHandler;
 using static ZallaFen.DataTypes;
 
 namespace ZenlaVik.Tables

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 // SD
 using ZallaFen;
-using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 
 namespace ZenlaVik.Tables

@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows.Forms;
 // SD
 using ZallaFen;
-using static ZallaFen.DataTypes;
 using ZallaFen.DBConnection;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;
