@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using MySqlConnector;
 using Xunit;
 
 namespace ZallaFen.Tests
@@ -39,16 +40,18 @@ namespace ZallaFen.Tests
 
         private void Run(params string[] args)
         {
+            using (Process p = Start(args)) Assert.True(p.WaitForExit(120000), "the program did not end");
+        }
+
+        private Process Start(params string[] args)
+        {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + mExe + "\" " + string.Join(" ", args))
             {
                 UseShellExecute = false,
                 WorkingDirectory = mDir,
             };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process p = Process.Start(psi))
-            {
-                Assert.True(p.WaitForExit(120000), "the program did not end");
-            }
+            return Process.Start(psi);
         }
 
         /// <summary>A page image with German text lines.</summary>
@@ -132,6 +135,104 @@ namespace ZallaFen.Tests
             Run("FilePath=" + broken, "ShowMessages=false");
             Assert.Contains("Dateiformat wird nicht unterstützt: " + broken, LogText());
             Assert.False(File.Exists(Path.Combine(mDir, "kaputt_result.txt")));
+        }
+
+        // The database jobs (P2-P4) against the local MariaDB that .ci/run starts, on the shipped schema.
+        private const string Connect = "Server=127.0.0.1;Database=zallafen_test;User ID=zallafen;Password=zallafen";
+
+        private string Ini(string database)
+        {
+            string ini = Path.Combine(mDir, "db.ini");
+            File.WriteAllLines(ini, new[] { "ConnectionType=ConnectionTypeMySQL",
+                "DbConnect=" + Connect.Replace("zallafen_test", database), "DatabaseType=MariaDB" });
+            return ini;
+        }
+
+        private static object Sql(string sql, params object[] values)
+        {
+            using (MySqlConnection con = new MySqlConnection(Connect))
+            using (MySqlCommand cmd = new MySqlCommand(sql, con))
+            {
+                con.Open();
+                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>Loads the shipped schema and leaves tblFileAttachments with the given rows (SourceId, FileName, Details).</summary>
+        private void Attachments(params string[][] rows)
+        {
+            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../006_ZenlaVikTables/sql/mariadb.sql"));
+            foreach (string statement in schema.Split(';'))
+            {
+                string sql = string.Join("\n", Array.FindAll(statement.Split('\n'), l => !l.TrimStart().StartsWith("--")));
+                if (sql.Trim() != "") Sql(sql);
+            }
+            Sql("DELETE FROM tblFileAttachments");
+            foreach (string[] r in rows)
+                Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FilePath, FileName, Details) VALUES ('tblDocs', @p0, @p1, @p2, @p3)",
+                    r[0], mDir, r[1], (object)r[2] ?? DBNull.Value);
+        }
+
+        private static string Details(string fileName)
+        {
+            object d = Sql("SELECT Details FROM tblFileAttachments WHERE FileName = @p0", fileName);
+            return d == null || d == DBNull.Value ? null : (string)d;
+        }
+
+        [Fact]
+        public void P2_TextOfAFileGoesIntoItsAttachmentRecord()
+        {
+            Page("auftrag.png", "Auftrag Nummer 815");
+            Attachments(new[] { "1|10|815", "auftrag.png", "ContentId=ab12" }, new[] { "1|10|815", "anders.png", null });
+            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("zallafen_test"), "\"SourceId=1|10|815\"", "ShowMessages=false");
+            Assert.StartsWith("ContentId=ab12|OCRText=Auftrag Nummer 815", Details("auftrag.png"));
+            Assert.Null(Details("anders.png"));
+            Assert.Contains("SQL Statement: UPDATE tblFileAttachments SET", LogText());
+
+            // A SourceId without rows changes nothing; a database that isn't there ends the run quietly.
+            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("zallafen_test"), "\"SourceId=9|9|9\"", "ShowMessages=false");
+            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("fehlt_db"), "\"SourceId=1|10|815\"", "ShowMessages=false");
+            Assert.Null(Details("anders.png"));
+            Assert.Equal(2L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM tblFileAttachments WHERE Details IS NULL OR Details LIKE 'ContentId=ab12|OCRText=%'")));
+        }
+
+        [Fact]
+        public void P3_AttachmentsOfASourceAreFoundAlsoByTheirAlternatePath()
+        {
+            Page("gutschrift.png", "Gutschrift Kunde");
+            File.Move(Page("beleg.png", "Beleg Nummer 77"), Path.Combine(mDir, "01_10_00000077_beleg.png"));
+            Attachments(new[] { "1|10|77", "gutschrift.png", null }, new[] { "1|10|77", "beleg.png", null }, new[] { "1|10|77", "fehlt.png", null });
+            Run("IniPath=" + Ini("zallafen_test"), "\"SourceId=1|10|77\"", "ShowMessages=false");
+            Assert.Equal("OCRText=Gutschrift Kunde", Details("gutschrift.png"));
+            Assert.Equal("OCRText=Beleg Nummer 77", Details("beleg.png"));
+            Assert.Null(Details("fehlt.png"));
+            Assert.Contains("Datei nicht gefunden: " + mDir + "\\01_10_00000077_fehlt.png", LogText());
+        }
+
+        [Fact]
+        public void P4_TheBatchFillsOnlyEmptyDetailsAfterYesOnItsPrompt()
+        {
+            Page("leer.png", "Rechnung ohne Text");
+            Page("voll.png", "Rechnung mit Text");
+            Attachments(new[] { "1|10|1", "leer.png", null }, new[] { "1|10|2", "voll.png", "schon erkannt" });
+            using (Process program = Start("IniPath=" + Ini("zallafen_test"), "ShowMessages=false"))
+            {
+                // The prompt is answered as a user would: Return on its default button, Yes.
+                string window = "";
+                for (int i = 0; i < 120 && window == ""; i++)
+                {
+                    Process search = Process.Start(new ProcessStartInfo("xdotool", "search --name \"OCR Texterkennung\"") { UseShellExecute = false, RedirectStandardOutput = true });
+                    window = search.StandardOutput.ReadToEnd().Trim();
+                    search.WaitForExit();
+                    if (window == "") System.Threading.Thread.Sleep(500);
+                }
+                Assert.NotEqual("", window);
+                Process.Start("xdotool", "windowfocus --sync " + window.Split('\n')[0] + " key Return").WaitForExit();
+                Assert.True(program.WaitForExit(120000));
+            }
+            Assert.Equal("OCRText=Rechnung ohne Text", Details("leer.png"));
+            Assert.Equal("schon erkannt", Details("voll.png"));
         }
     }
 }
