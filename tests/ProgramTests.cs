@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
-using MySqlConnector;
 using Xunit;
 
 namespace ZallaFen.Tests
@@ -138,40 +137,27 @@ namespace ZallaFen.Tests
         }
 
         // The database jobs (P2-P4) against the local MariaDB that .ci/run starts, on the shipped schema.
-        private const string Connect = "Server=127.0.0.1;Database=zallafen_test;User ID=zallafen;Password=zallafen";
-
         private string Ini(string database)
         {
             string ini = Path.Combine(mDir, "db.ini");
             File.WriteAllLines(ini, new[] { "ConnectionType=ConnectionTypeMySQL",
-                "DbConnect=" + Connect.Replace("zallafen_test", database), "DatabaseType=MariaDB" });
+                "DbConnect=" + MariaDb.Connect.Replace(MariaDb.Database, database), "DatabaseType=MariaDB" });
             return ini;
         }
 
         private static object Sql(string sql, params object[] values)
         {
-            using (MySqlConnection con = new MySqlConnection(Connect))
-            using (MySqlCommand cmd = new MySqlCommand(sql, con))
-            {
-                con.Open();
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                return cmd.ExecuteScalar();
-            }
+            return MariaDb.Sql(sql, values);
         }
 
-        /// <summary>Loads the shipped schema and leaves tblFileAttachments with the given rows (SourceId, FileName, Details).</summary>
+        /// <summary>Leaves tblFileAttachments of the shipped schema with the given rows (SourceId, FileName, Details).</summary>
         private void Attachments(params string[][] rows)
         {
-            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../006_ZenlaVikTables/sql/mariadb.sql"));
-            foreach (string statement in schema.Split(';'))
-            {
-                string sql = string.Join("\n", Array.FindAll(statement.Split('\n'), l => !l.TrimStart().StartsWith("--")));
-                if (sql.Trim() != "") Sql(sql);
-            }
+            MariaDb.LoadSchema();
             Sql("DELETE FROM tblFileAttachments");
             foreach (string[] r in rows)
                 Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FilePath, FileName, Details) VALUES ('tblDocs', @p0, @p1, @p2, @p3)",
-                    r[0], mDir, r[1], (object)r[2] ?? DBNull.Value);
+                    r[0], mDir, r[1], r[2]);
         }
 
         private static string Details(string fileName)
@@ -185,13 +171,13 @@ namespace ZallaFen.Tests
         {
             Page("auftrag.png", "Auftrag Nummer 815");
             Attachments(new[] { "1|10|815", "auftrag.png", "ContentId=ab12" }, new[] { "1|10|815", "anders.png", null });
-            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("zallafen_test"), "\"SourceId=1|10|815\"", "ShowMessages=false");
+            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini(MariaDb.Database), "\"SourceId=1|10|815\"", "ShowMessages=false");
             Assert.StartsWith("ContentId=ab12|OCRText=Auftrag Nummer 815", Details("auftrag.png"));
             Assert.Null(Details("anders.png"));
             Assert.Contains("SQL Statement: UPDATE tblFileAttachments SET", LogText());
 
             // A SourceId without rows changes nothing; a database that isn't there ends the run quietly.
-            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("zallafen_test"), "\"SourceId=9|9|9\"", "ShowMessages=false");
+            Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini(MariaDb.Database), "\"SourceId=9|9|9\"", "ShowMessages=false");
             Run("FilePath=" + Path.Combine(mDir, "auftrag.png"), "IniPath=" + Ini("fehlt_db"), "\"SourceId=1|10|815\"", "ShowMessages=false");
             Assert.Null(Details("anders.png"));
             Assert.Equal(2L, Convert.ToInt64(Sql("SELECT COUNT(*) FROM tblFileAttachments WHERE Details IS NULL OR Details LIKE 'ContentId=ab12|OCRText=%'")));
@@ -203,7 +189,7 @@ namespace ZallaFen.Tests
             Page("gutschrift.png", "Gutschrift Kunde");
             File.Move(Page("beleg.png", "Beleg Nummer 77"), Path.Combine(mDir, "01_10_00000077_beleg.png"));
             Attachments(new[] { "1|10|77", "gutschrift.png", null }, new[] { "1|10|77", "beleg.png", null }, new[] { "1|10|77", "fehlt.png", null });
-            Run("IniPath=" + Ini("zallafen_test"), "\"SourceId=1|10|77\"", "ShowMessages=false");
+            Run("IniPath=" + Ini(MariaDb.Database), "\"SourceId=1|10|77\"", "ShowMessages=false");
             Assert.Equal("OCRText=Gutschrift Kunde", Details("gutschrift.png"));
             Assert.Equal("OCRText=Beleg Nummer 77", Details("beleg.png"));
             Assert.Null(Details("fehlt.png"));
@@ -216,7 +202,7 @@ namespace ZallaFen.Tests
             Page("leer.png", "Rechnung ohne Text");
             Page("voll.png", "Rechnung mit Text");
             Attachments(new[] { "1|10|1", "leer.png", null }, new[] { "1|10|2", "voll.png", "schon erkannt" });
-            using (Process program = Start("IniPath=" + Ini("zallafen_test"), "ShowMessages=false"))
+            using (Process program = Start("IniPath=" + Ini(MariaDb.Database), "ShowMessages=false"))
             {
                 // The prompt is answered as a user would: Return on its default button, Yes.
                 string window = "";
