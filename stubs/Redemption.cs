@@ -8,17 +8,5 @@ namespace Redemption
     public interface RDOMail { }
     public interface RDOAccounts { }
 
-    public enum rdoDefaultFolders
-    {
-        olFolderDeletedItems = 3,
-        olFolderOutbox = 4,
-        olFolderSentMail = 5,
-        olFolderInbox = 6,
-        olFolderCalendar = 9,
-        olFolderContacts = 10,
-        olFolderJournal = 11,
-        olFolderNotes = 12,
-        olFolderTasks = 13,
-        olFolderDrafts = 16,
-    }
+    public enum rdoDefaultFolders { }
 }
