@@ -25,7 +25,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 
 using SDImages;
-using SDGridHelper;
+using static ZallaFen.SDGridHelper;
 
 // intern
 using ZallaFen;

@@ -1,6 +1,4 @@
-using System;
 using System.Data;
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace ZallaFen.Controls.IO
@@ -10,20 +8,10 @@ namespace ZallaFen.Controls.IO
     {
         public static class frmSelectResult
         {
-            /// <summary>
-            /// Shows the table in the result window, owned by the form; DialogResult.None while the
-            /// result window is not part of the library.
-            /// </summary>
+            /// <summary>Shows the table in the result window, owned by the form.</summary>
             public static DialogResult ShowSelectDialog(DataTable dtRecords, Form owner)
             {
-                // Found by name, because the window is built into the library apart from these controls.
-                Type window = typeof(SDSelectResult).Assembly.GetType("ZallaFen.frmSelectResult");
-                MethodInfo show = window == null ? null : window.GetMethod("ShowSelectDialog", new[] { typeof(DataTable), typeof(Form) });
-                if (show == null)
-                {
-                    return DialogResult.None;
-                }
-                return (DialogResult)show.Invoke(null, new object[] { dtRecords, owner });
+                return ZallaFen.frmSelectResult.ShowSelectDialog(dtRecords, owner);
             }
         }
     }

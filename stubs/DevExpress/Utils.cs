@@ -1,5 +1,6 @@
-// Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.Utils, .Utils.Drawing,
-// .Utils.Win and .Utils.Menu: appearances, formats, super tips, drawing helpers and menu items.
+// Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.Utils, .Utils.Controls,
+// .Utils.Drawing, .Utils.Paint, .Utils.Win and .Utils.Menu: appearances, formats, super tips,
+// drawing helpers (a text with one part highlighted) and menu items.
 // Appearances and tips keep the values set on them; the controls read only what they need.
 using System;
 using System.Collections;
@@ -14,6 +15,10 @@ namespace DevExpress.Utils
     public enum FormatType { None, Numeric, DateTime, Custom }
 
     public enum Trimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
+
+    public enum GroupElementLocation { Default, BeforeText, AfterText }
+
+    public enum EditorShowMode { Default, MouseDown, MouseUp, Click, MouseDownFocused }
 
     /// <summary>Format type and format string of an editor's display or edit text.</summary>
     public class FormatInfo
@@ -33,13 +38,25 @@ namespace DevExpress.Utils
         }
     }
 
-    /// <summary>Which of an appearance's values are in force.</summary>
-    public class AppearanceOptions
+    /// <summary>Which of an appearance's values are in force; HighPriority puts them over selection colours.</summary>
+    public class AppearanceOptions : Controls.BaseOptions
     {
         public bool UseFont { get; set; }
         public bool UseForeColor { get; set; }
         public bool UseBackColor { get; set; }
         public bool UseTextOptions { get; set; }
+        public bool HighPriority { get; set; }
+
+        public override void Assign(Controls.BaseOptions options)
+        {
+            AppearanceOptions source = options as AppearanceOptions;
+            if (source == null) return;
+            UseFont = source.UseFont;
+            UseForeColor = source.UseForeColor;
+            UseBackColor = source.UseBackColor;
+            UseTextOptions = source.UseTextOptions;
+            HighPriority = source.HighPriority;
+        }
     }
 
     public class TextOptions
@@ -105,6 +122,24 @@ namespace DevExpress.Utils
         public Color BackColor2 { get; set; }
         public AppearanceOptions Options { get { return mOptions; } }
         public TextOptions TextOptions { get { return mTextOptions; } }
+
+        /// <summary>Changes come in at once here: the update brackets only pair up.</summary>
+        public void BeginUpdate()
+        {
+        }
+
+        public void EndUpdate()
+        {
+        }
+
+        /// <summary>Fills the bounds with the back colour (the window colour where none is set).</summary>
+        public void FillRectangle(Drawing.GraphicsCache cache, Rectangle bounds)
+        {
+            using (Brush brush = new SolidBrush(BackColor.IsEmpty ? SystemColors.Window : BackColor))
+            {
+                cache.Graphics.FillRectangle(brush, bounds);
+            }
+        }
 
         public void Assign(AppearanceObject source)
         {
@@ -237,6 +272,7 @@ namespace DevExpress.Utils.Drawing
         }
 
         public Graphics Graphics { get; private set; }
+        public DevExpress.Utils.Paint.XPaint Paint { get { return DevExpress.Utils.Paint.XPaint.Default; } }
 
         public void DrawString(string text, Font font, Brush foreBrush, Rectangle bounds, StringFormat format)
         {
@@ -281,6 +317,81 @@ namespace DevExpress.Utils.Drawing
         public static Rectangle GetCenterBounds(Rectangle bounds, Size size)
         {
             return new Rectangle(bounds.X + (bounds.Width - size.Width) / 2, bounds.Y + (bounds.Height - size.Height) / 2, size.Width, size.Height);
+        }
+    }
+}
+
+namespace DevExpress.Utils.Controls
+{
+    /// <summary>A set of options that can take over another set's values.</summary>
+    public class BaseOptions
+    {
+        public virtual void Assign(BaseOptions options)
+        {
+        }
+    }
+}
+
+namespace DevExpress.Utils.Paint
+{
+    using DevExpress.Utils.Drawing;
+
+    /// <summary>What a text with coloured parts is drawn with.</summary>
+    public class MultiColorDrawStringParams
+    {
+        private readonly AppearanceObject mAppearance = new AppearanceObject();
+
+        public MultiColorDrawStringParams(AppearanceObject appearance)
+        {
+            if (appearance != null) mAppearance.Assign(appearance);
+        }
+
+        public AppearanceObject Appearance { get { return mAppearance; } }
+        public Rectangle Bounds { get; set; }
+        public string Text { get; set; }
+    }
+
+    /// <summary>Text painting.</summary>
+    public class XPaint
+    {
+        private static readonly XPaint smDefault = new XPaint();
+
+        internal static XPaint Default { get { return smDefault; } }
+
+        /// <summary>
+        /// Draws the text in the appearance's font and colour, the part of matchedText's length from
+        /// startIndex in foreColor on backColor (invert swaps the two).
+        /// </summary>
+        public void DrawMultiColorString(GraphicsCache cache, Rectangle bounds, string text, string matchedText, AppearanceObject appearance,
+            Color foreColor, Color backColor, bool invert, int startIndex)
+        {
+            System.Drawing.Graphics g = cache.Graphics;
+            int length = Math.Max(0, Math.Min(matchedText.Length, text.Length - startIndex));
+            string[] parts = { text.Substring(0, startIndex), text.Substring(startIndex, length), text.Substring(startIndex + length) };
+            using (StringFormat format = new StringFormat(StringFormat.GenericTypographic))
+            {
+                format.FormatFlags |= StringFormatFlags.NoWrap | StringFormatFlags.MeasureTrailingSpaces;
+                format.LineAlignment = StringAlignment.Center;
+                float x = bounds.X + 2;
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    if (parts[i].Length == 0) continue;
+                    float width = g.MeasureString(parts[i], appearance.Font, PointF.Empty, format).Width;
+                    Color fore = i == 1 ? (invert ? backColor : foreColor) : (appearance.ForeColor.IsEmpty ? SystemColors.WindowText : appearance.ForeColor);
+                    if (i == 1)
+                    {
+                        using (Brush back = new SolidBrush(invert ? foreColor : backColor))
+                        {
+                            g.FillRectangle(back, x, bounds.Y + 1, width, bounds.Height - 2);
+                        }
+                    }
+                    using (Brush brush = new SolidBrush(fore))
+                    {
+                        g.DrawString(parts[i], appearance.Font, brush, new RectangleF(x, bounds.Y, Math.Max(1, bounds.Right - x), bounds.Height), format);
+                    }
+                    x += width;
+                }
+            }
         }
     }
 }

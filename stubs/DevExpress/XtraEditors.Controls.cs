@@ -9,6 +9,8 @@ namespace DevExpress.XtraEditors.Controls
 {
     public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, OK, Plus, Minus, Redo, Undo, Delete, Search, Clear, Combo, DropDown, Ellipsis, SpinUp, SpinDown, SpinLeft, SpinRight }
 
+    public enum CheckStyles { Standard, Radio, UserDefined }
+
     public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
 
     /// <summary>A button on an editor's edge.</summary>

@@ -1,7 +1,8 @@
-// Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.XtraEditors.Repository
-// and DevExpress.XtraEditors.Mask: an editor's Properties. ReadOnly, MaxLength, scroll bars, word
-// wrap, items and data source reach the editor that owns them (it listens to PropertiesChanged);
-// appearances, formats and masks keep their values.
+// Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.XtraEditors.Repository,
+// DevExpress.XtraEditors.Mask and DevExpress.XtraRichEdit (its DocumentFormat): an editor's
+// Properties. ReadOnly, MaxLength, scroll bars, word wrap, items and data source reach the editor
+// that owns them (it listens to PropertiesChanged); appearances, formats and masks keep their
+// values. The grid's cells use the check editor's values and pictures.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -39,6 +40,7 @@ namespace DevExpress.XtraEditors.Repository
         public event EventHandler PropertiesChanged;
 
         public string Name { get; set; }
+        public object Tag { get; set; }
         public ExportMode ExportMode { get; set; }
         public AppearanceObject Appearance { get { return mAppearance; } }
         public AppearanceObject AppearanceDisabled { get { return mAppearanceDisabled; } }
@@ -395,9 +397,40 @@ namespace DevExpress.XtraEditors.Repository
         }
     }
 
+    /// <summary>
+    /// A check editor: ValueChecked and ValueUnchecked are the cell values it stands for (true and
+    /// false unless set); with CheckStyle UserDefined it shows PictureChecked or PictureUnchecked.
+    /// </summary>
     public class RepositoryItemCheckEdit : RepositoryItem
     {
         private string msCaption = "";
+
+        public RepositoryItemCheckEdit()
+        {
+            ValueChecked = true;
+            ValueUnchecked = false;
+        }
+
+        /// <summary>Raised when the user switches the editor in a cell (sender: the column).</summary>
+        public event EventHandler CheckStateChanged;
+
+        public CheckStyles CheckStyle { get; set; }
+        public System.Drawing.Image PictureChecked { get; set; }
+        public System.Drawing.Image PictureUnchecked { get; set; }
+        public object ValueChecked { get; set; }
+        public object ValueUnchecked { get; set; }
+
+        internal bool IsChecked(object value)
+        {
+            if (value == null || value is DBNull) return false;
+            if (Equals(value, ValueChecked) || string.Equals(Convert.ToString(value, CultureInfo.InvariantCulture), Convert.ToString(ValueChecked, CultureInfo.InvariantCulture))) return true;
+            return value is bool && (bool)value;
+        }
+
+        internal void RaiseCheckStateChanged(object sender)
+        {
+            if (CheckStateChanged != null) CheckStateChanged(sender, EventArgs.Empty);
+        }
 
         public string Caption
         {
@@ -408,6 +441,19 @@ namespace DevExpress.XtraEditors.Repository
                 OnPropertiesChanged();
             }
         }
+    }
+
+    public class RepositoryItemRichTextEdit : RepositoryItem
+    {
+        public DevExpress.XtraRichEdit.DocumentFormat DocumentFormat { get; set; }
+    }
+
+    public class RepositoryItemProgressBar : RepositoryItem
+    {
+    }
+
+    public class RepositoryItemColorEdit : RepositoryItemButtonEdit
+    {
     }
 
     public class RepositoryItemRadioGroup : RepositoryItem
@@ -446,4 +492,9 @@ namespace DevExpress.XtraEditors.Mask
         {
         }
     }
+}
+
+namespace DevExpress.XtraRichEdit
+{
+    public enum DocumentFormat { Undefined, PlainText, Rtf, Html }
 }

@@ -1,7 +1,8 @@
 // Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.XtraEditors,
-// .XtraEditors.Popup and .XtraEditors.ViewInfo: the editors, each on the nearest Windows Forms
-// control. EditValue, Properties.Items, data sources, ReadOnly and MaxLength work on the control's
-// own data; look-and-feel, appearances and tool tips keep their values and do nothing more.
+// .XtraEditors.Popup and .XtraEditors.ViewInfo: the editors (font and colour pickers on a combo
+// box), each on the nearest Windows Forms control. EditValue, Properties.Items, data sources,
+// ReadOnly and MaxLength work on the control's own data; look-and-feel, appearances and tool tips
+// keep their values and do nothing more.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -425,6 +426,41 @@ namespace DevExpress.XtraEditors
         private void Properties_Changed(object sender, EventArgs e)
         {
             MaxLength = mProperties.MaxLength;
+        }
+    }
+
+    /// <summary>A combo of the installed font families; EditValue is the family name.</summary>
+    public class FontEdit : ComboBoxEdit
+    {
+        public FontEdit()
+        {
+            foreach (FontFamily family in FontFamily.Families) Items.Add(family.Name);
+        }
+    }
+
+    /// <summary>A combo of the named colours; Color is the one chosen (Color.Empty for none).</summary>
+    public class ColorEdit : ComboBoxEdit
+    {
+        public ColorEdit()
+        {
+            FormattingEnabled = true;
+            foreach (KnownColor known in Enum.GetValues(typeof(KnownColor)))
+            {
+                Color color = Color.FromKnownColor(known);
+                if (!color.IsSystemColor) Items.Add(color);
+            }
+        }
+
+        public Color Color
+        {
+            get { return EditValue is Color ? (Color)EditValue : Color.Empty; }
+            set { EditValue = value; }
+        }
+
+        protected override void OnFormat(ListControlConvertEventArgs e)
+        {
+            if (e.ListItem is Color) e.Value = ((Color)e.ListItem).Name;
+            base.OnFormat(e);
         }
     }
 
@@ -1027,6 +1063,18 @@ namespace DevExpress.XtraEditors.Popup
 
 namespace DevExpress.XtraEditors.ViewInfo
 {
+    /// <summary>How a text cell is painted: its appearance and look and feel.</summary>
+    public class TextEditViewInfo
+    {
+        internal TextEditViewInfo(AppearanceObject paintAppearance)
+        {
+            PaintAppearance = paintAppearance;
+        }
+
+        public UserLookAndFeel LookAndFeel { get { return UserLookAndFeel.Default; } }
+        public AppearanceObject PaintAppearance { get; private set; }
+    }
+
     /// <summary>Something whose height follows its content.</summary>
     public interface IHeightAdaptable
     {

@@ -1,8 +1,9 @@
 // Stand-in for DevExpress WinForms (not served here), namespaces DevExpress.XtraLayout,
-// .XtraLayout.Customization and .XtraLayout.Customization.Controls: a layout control whose items
-// are its child controls. The layout (name, bounds, visibility of each item) is saved to and
-// restored from XML files; the right-click menu raises ShowContextMenu and offers the
-// customization form, whose buttons panel saves and loads the layout.
+// .XtraLayout.Utils, .XtraLayout.Customization and .XtraLayout.Customization.Controls: a layout
+// control whose items are its child controls. The layout (name, bounds, visibility of each item) is
+// saved to and restored from XML files; the right-click menu raises ShowContextMenu and offers the
+// customization form, whose buttons panel saves and loads the layout. Base items and paddings are
+// what a grid's layout view describes its card with.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,8 +15,37 @@ using DevExpress.Utils.Menu;
 using DevExpress.XtraLayout.Customization;
 using DevExpress.XtraLayout.Customization.Controls;
 
+namespace DevExpress.XtraLayout.Utils
+{
+    public struct Padding
+    {
+        public Padding(int left, int right, int top, int bottom)
+            : this()
+        {
+            Left = left;
+            Right = right;
+            Top = top;
+            Bottom = bottom;
+        }
+
+        public int Left { get; private set; }
+        public int Right { get; private set; }
+        public int Top { get; private set; }
+        public int Bottom { get; private set; }
+    }
+}
+
 namespace DevExpress.XtraLayout
 {
+    /// <summary>An item of a layout (the fields and cards of a grid's layout view).</summary>
+    public class BaseLayoutItem
+    {
+        public string Name { get; set; }
+        public string Text { get; set; }
+        public string CustomizationFormText { get; set; }
+        public Size Size { get; set; }
+    }
+
     /// <summary>An item of a layout: one control and its place.</summary>
     public class LayoutControlItem
     {
