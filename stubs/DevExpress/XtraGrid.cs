@@ -260,6 +260,7 @@ namespace DevExpress.XtraGrid
             mGrid.BackgroundColor = SystemColors.Window;
             mGrid.CellValueNeeded += Grid_CellValueNeeded;
             mGrid.CellValuePushed += Grid_CellValuePushed;
+            mGrid.CellBeginEdit += (s, e) => e.Cancel = ShownView == null || ShownColumn(e.ColumnIndex) == null || !ShownView.CanEdit(ShownColumn(e.ColumnIndex));
             mGrid.CellPainting += Grid_CellPainting;
             mGrid.SelectionChanged += Grid_SelectionChanged;
             mGrid.CellMouseClick += Grid_CellMouseClick;

@@ -195,11 +195,12 @@ namespace DevExpress.XtraPrintingLinks
             const float dpi = 96f;
             Bitmap bitmap = new Bitmap((int)(Width / 72f * dpi), (int)(Height / 72f * dpi));
             using (Graphics g = Graphics.FromImage(bitmap))
-            using (Font font = new Font(System.Drawing.FontFamily.GenericSansSerif, FontSize, GraphicsUnit.Point))
+            using (Font font = new Font(System.Drawing.FontFamily.GenericSansSerif, FontSize, GraphicsUnit.World))
             using (Font bold = new Font(font, FontStyle.Bold))
             {
+                // Points by a scale (libgdiplus places text wrongly with PageUnit Point).
                 g.Clear(Color.White);
-                g.PageUnit = GraphicsUnit.Point;
+                g.ScaleTransform(dpi / 72f, dpi / 72f);
                 g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
                 StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter };
                 DrawPage(page,

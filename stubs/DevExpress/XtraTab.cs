@@ -3,6 +3,7 @@
 // counterparts; appearances and options keep their values.
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.Utils;
 
@@ -19,7 +20,7 @@ namespace DevExpress.XtraTab
         public AppearanceObject Header { get { return mHeader; } }
     }
 
-    public class XtraTabControl : TabControl
+    public class XtraTabControl : TabControl, ISupportInitialize
     {
         private readonly AppearanceObject mAppearance = new AppearanceObject();
         private readonly PageAppearance mAppearancePage = new PageAppearance();
@@ -31,6 +32,14 @@ namespace DevExpress.XtraTab
         {
             get { return SelectedTab as XtraTabPage; }
             set { SelectedTab = value; }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
         }
     }
 }
@@ -69,7 +78,7 @@ namespace DevExpress.XtraVerticalGrid
         public bool AutoScaleBands { get; set; }
     }
 
-    public class PropertyGridControl : PropertyGrid
+    public class PropertyGridControl : PropertyGrid, ISupportInitialize
     {
         private readonly PGridAppearanceCollection mAppearance = new PGridAppearanceCollection();
         private readonly PGridOptionsMenu mOptionsMenu = new PGridOptionsMenu();
@@ -78,5 +87,13 @@ namespace DevExpress.XtraVerticalGrid
         public PGridAppearanceCollection Appearance { get { return mAppearance; } }
         public PGridOptionsMenu OptionsMenu { get { return mOptionsMenu; } }
         public PGridOptionsView OptionsView { get { return mOptionsView; } }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
     }
 }

@@ -477,7 +477,7 @@ namespace ZallaFen
                     {
                         if (DataHandler.CString(colUnboundGridColumns[i].Tag) == "New")
                         {
-                            AcceptUnboundColumns(grdX.DefaultView.FormatConditions[i]);
+                            AcceptUnboundColumns(colUnboundGridColumns[i]);
                         }
                     }
                 }
@@ -487,7 +487,7 @@ namespace ZallaFen
                     {
                         if (DataHandler.CString(colUnboundPivotFields[i].Tag) == "New")
                         {
-                            AcceptUnboundColumns(pvtX.FormatConditions[i]);
+                            AcceptUnboundColumns(colUnboundPivotFields[i]);
                         }
                     }
                 }
