@@ -478,7 +478,9 @@ namespace ZallaFen.Tests
                 Assert.Equal(5, Shown(grid).Columns.Count);
                 Shot("U9-result");
 
-                // Each export through the window's menu and Mono's save dialog, read back.
+                // Each export of the rows shown (Shaft is filtered out) through the window's menu and
+                // Mono's save dialog, read back.
+                view.ActiveFilterString = "[Qty] > 1";
                 foreach (string ext in new[] { "txt", "csv", "xls", "xlsx", "pdf" })
                 {
                     string file = Path.Combine(Folder, "export." + ext);
@@ -488,20 +490,23 @@ namespace ZallaFen.Tests
                     Assert.True(File.Exists(file), ext);
                 }
                 Assert.Equal("Id;Name;City;Price;Qty", File.ReadAllLines(Path.Combine(Folder, "export.txt"))[0]);
-                Assert.StartsWith("6;\"Perlon cord\";\"Bremen\";", File.ReadAllLines(Path.Combine(Folder, "export.csv"))[6]);
+                Assert.Equal(6, File.ReadAllLines(Path.Combine(Folder, "export.txt")).Length);
+                Assert.StartsWith("6;\"Perlon cord\";\"Bremen\";", File.ReadAllLines(Path.Combine(Folder, "export.csv"))[5]);
                 foreach (string ext in new[] { "xls", "xlsx" })
                 {
                     using (FileStream stream = File.OpenRead(Path.Combine(Folder, "export." + ext)))
                     {
                         NPOI.SS.UserModel.ISheet sheet = NPOI.SS.UserModel.WorkbookFactory.Create(stream).GetSheetAt(0);
                         Assert.Equal("Name", sheet.GetRow(0).GetCell(1).StringCellValue);
-                        Assert.Equal("Shaft", sheet.GetRow(4).GetCell(1).StringCellValue);
+                        Assert.Equal("Spring", sheet.GetRow(4).GetCell(1).StringCellValue);
+                        Assert.Equal(5, sheet.LastRowNum);
                     }
                 }
                 string pdfText = Path.Combine(Folder, "export-pdf.txt");
                 using (Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "-layout " + Path.Combine(Folder, "export.pdf") + " " + pdfText) { UseShellExecute = false }))
                     pdftotext.WaitForExit(20000);
                 Assert.Contains("Perlon cord", File.ReadAllText(pdfText));
+                Assert.DoesNotContain("Shaft", File.ReadAllText(pdfText));
 
                 grid.ShowPrintPreview();
                 Form preview = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Druckvorschau");

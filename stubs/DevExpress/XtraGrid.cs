@@ -415,7 +415,7 @@ namespace DevExpress.XtraGrid
                         : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
                 }
                 mGrid.ReadOnly = !view.OptionsBehavior.Editable;
-                int rows = view.RowCount;
+                int rows = mGrid.Columns.Count == 0 ? 0 : view.RowCount;
                 if (mGrid.RowCount != rows)
                 {
                     mGrid.RowCount = 0;
