@@ -452,10 +452,6 @@ namespace DevExpress.XtraEditors.Repository
     {
     }
 
-    public class RepositoryItemColorEdit : RepositoryItemButtonEdit
-    {
-    }
-
     public class RepositoryItemRadioGroup : RepositoryItem
     {
     }

@@ -458,10 +458,11 @@ namespace DevExpress.XtraGrid.Views.Base
             }
         }
 
+        /// <summary>The column of the grid's current cell; the first shown column before one was focused.</summary>
         public GridColumn FocusedColumn
         {
             get { return mFocusedColumn != null && mFocusedColumn.View == this ? mFocusedColumn : ShownColumns().FirstOrDefault(); }
-            set { mFocusedColumn = value; }
+            internal set { mFocusedColumn = value; }
         }
 
         /// <summary>Selected rows in the order they were selected; the focused row while none was.</summary>
@@ -1048,10 +1049,6 @@ namespace DevExpress.XtraGrid.Views.Card
     {
         private readonly CardOptionsView mOptionsView = new CardOptionsView();
 
-        public CardView()
-        {
-        }
-
         public CardView(GridControl grid)
         {
             GridControl = grid;
@@ -1159,10 +1156,6 @@ namespace DevExpress.XtraGrid.Views.Layout
         private readonly LayoutViewOptionsView mOptionsView = new LayoutViewOptionsView();
         private readonly LayoutViewOptionsCarouselMode mOptionsCarouselMode = new LayoutViewOptionsCarouselMode();
         private readonly LayoutViewOptionsCustomization mOptionsCustomization = new LayoutViewOptionsCustomization();
-
-        public LayoutView()
-        {
-        }
 
         public LayoutView(GridControl grid)
         {

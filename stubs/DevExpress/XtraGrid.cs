@@ -45,7 +45,6 @@ namespace DevExpress.XtraEditors.Container
                 case "RichTextEdit": item = new RepositoryItemRichTextEdit(); break;
                 case "MemoEdit": item = new RepositoryItemMemoEdit(); break;
                 case "ProgressBarControl": item = new RepositoryItemProgressBar(); break;
-                case "CheckEdit": item = new RepositoryItemCheckEdit(); break;
                 default: throw new ArgumentException("Unknown editor " + editorName);
             }
             mItems.Add(item);
@@ -536,6 +535,7 @@ namespace DevExpress.XtraGrid
             mbSyncing = true;
             try
             {
+                if (mGrid.CurrentCell != null) view.FocusedColumn = ShownColumn(mGrid.CurrentCell.ColumnIndex);
                 view.SetSelection(focused, handles);
             }
             finally
@@ -850,7 +850,7 @@ namespace DevExpress.XtraGrid.Columns
             foreach (GridColumn column in mColumns.ToArray()) Remove(column);
         }
 
-        public int IndexOf(GridColumn column)
+        internal int IndexOf(GridColumn column)
         {
             return mColumns.IndexOf(column);
         }
@@ -1008,17 +1008,14 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
         public int Count { get { return mBands.Count; } }
         public GridBand this[int index] { get { return mBands[index]; } }
 
-        public GridBand Add(GridBand band)
-        {
-            mBands.Add(band);
-            band.View = mView;
-            mView.Refresh();
-            return band;
-        }
-
         public void AddRange(GridBand[] bands)
         {
-            foreach (GridBand band in bands) Add(band);
+            foreach (GridBand band in bands)
+            {
+                mBands.Add(band);
+                band.View = mView;
+            }
+            mView.Refresh();
         }
 
         public IEnumerator GetEnumerator()

@@ -75,7 +75,7 @@ namespace DevExpress.XtraPivotGrid
             if (mFields.Remove(field)) field.Owner = null;
         }
 
-        public int IndexOf(PivotGridField field)
+        internal int IndexOf(PivotGridField field)
         {
             return mFields.IndexOf(field);
         }
