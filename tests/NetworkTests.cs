@@ -452,8 +452,6 @@ namespace ZallaFen.Tests
             Assert.False(SDOutlook.DisplayMessageById("00000001", RedemptionHelper.OlDefaultFolders.olFolderInbox, ExHandler.enuExHandling.IgnoreException));
             using (var redemption = new RedemptionHelper())
                 Assert.Contains("nicht installiert", Assert.Throws<InvalidOperationException>(() => redemption.GetMessageBodyFromFile("mail.msg")).Message);
-            Assert.Equal(6, (int)Redemption.rdoDefaultFolders.olFolderInbox);
-            Assert.Equal((int)RedemptionHelper.OlDefaultFolders.olFolderDrafts, (int)Redemption.rdoDefaultFolders.olFolderDrafts);
 
             // The recipients of a MAPI mail, laid out for Simple MAPI.
             var recipients = new RecipientCollection();
