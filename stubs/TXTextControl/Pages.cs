@@ -39,12 +39,25 @@ namespace TXTextControl
         private List<PageLayout> mPages;
         private int miPagesVersion = -1;
 
+        private static readonly Dictionary<Font, Font> WorldFonts = new Dictionary<Font, Font>();
+
         private static Graphics CreateMeasure()
         {
             Graphics g = Graphics.FromImage(new Bitmap(1, 1));
-            g.PageUnit = GraphicsUnit.Inch;
-            g.PageScale = 0.01f;
+            g.PageUnit = GraphicsUnit.Pixel;
             return g;
+        }
+
+        /// <summary>The font sized in world units of 1/100 inch (so it scales with the drawing's transform).</summary>
+        private static Font World(Font font)
+        {
+            Font world;
+            if (!WorldFonts.TryGetValue(font, out world))
+            {
+                world = new Font(font.FontFamily, font.SizeInPoints * 100f / 72f, font.Style, GraphicsUnit.World);
+                WorldFonts[font] = world;
+            }
+            return world;
         }
 
         private static StringFormat CreateFormat()
@@ -173,7 +186,7 @@ namespace TXTextControl
 
         private static float Width(string text, Font font)
         {
-            return Measure.MeasureString(Shown(text), font, PointF.Empty, Typographic).Width;
+            return Measure.MeasureString(Shown(text), World(font), PointF.Empty, Typographic).Width;
         }
 
         /// <summary>Lines of text[from..to) no wider than width, broken between words (within a word where it has to).</summary>
@@ -203,7 +216,7 @@ namespace TXTextControl
             return lines;
         }
 
-        /// <summary>Draws a page (1-based) into g, whose units are 1/100 inch with the page's corner at 0,0.</summary>
+        /// <summary>Draws a page (1-based) into g, whose world units are 1/100 inch with the page's corner at 0,0.</summary>
         internal void DrawPage(Graphics g, int number)
         {
             PageLayout page = Pages[number - 1];
@@ -216,9 +229,10 @@ namespace TXTextControl
 
         private void DrawBlocks(Graphics g, TextPart part, List<Block> blocks, float x, float top, int number)
         {
-            Font font = part.Box.Font;
-            float lh = LineHeight(font);
+            Font font = World(part.Box.Font);
+            float lh = LineHeight(part.Box.Font);
             float y = top;
+            Pen pen = new Pen(Color.Black, 0.5f);
             foreach (Block b in blocks)
             {
                 if (part != Main) { b.Y = y - top; y += b.Height; }
@@ -234,7 +248,7 @@ namespace TXTextControl
                     float cw = TextWidth / b.CellLines.Count;
                     for (int c = 0; c < b.CellLines.Count; c++)
                     {
-                        g.DrawRectangle(Pens.Black, x + c * cw, by, cw, b.Height);
+                        g.DrawRectangle(pen, x + c * cw, by, cw, b.Height);
                         for (int l = 0; l < b.CellLines[c].Count; l++)
                         {
                             int[] line = b.CellLines[c][l];
@@ -282,8 +296,8 @@ namespace TXTextControl
             }
             using (Graphics g = Graphics.FromImage(mf))
             {
-                g.PageUnit = GraphicsUnit.Inch;
-                g.PageScale = 0.01f;
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.ScaleTransform(14.4f, 14.4f);
                 DrawPage(g, number);
             }
             return mf;

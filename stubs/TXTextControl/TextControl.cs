@@ -21,6 +21,7 @@ namespace TXTextControl
         public TextControl()
         {
             mDoc = new TxDocument(base.Font);
+            base.BackColor = SystemColors.Window;
             mPageView = new PageView(this);
             Controls.Add(mPageView);
             Hook(mDoc.Main);
@@ -105,7 +106,11 @@ namespace TXTextControl
             set
             {
                 mEditMode = value;
-                foreach (TextPart p in mDoc.Parts) p.Box.ReadOnly = value != EditMode.Edit;
+                foreach (TextPart p in mDoc.Parts)
+                {
+                    p.Box.ReadOnly = value != EditMode.Edit;
+                    p.Box.BackColor = BackColor;
+                }
             }
         }
 
@@ -234,17 +239,10 @@ namespace TXTextControl
             data = mDoc.SaveInternal(null);
         }
 
-        /// <summary>Draws page (1-based) on the printer's page.</summary>
+        /// <summary>Draws page (1-based) on the printer's page (its units are 1/100 inch).</summary>
         public void Print(int page, PrintPageEventArgs e)
         {
-            if (page < 1 || page > Pages) return;
-            Graphics g = e.Graphics;
-            GraphicsUnit unit = g.PageUnit;
-            float scale = g.PageScale;
-            g.PageUnit = GraphicsUnit.Inch;
-            g.PageScale = 0.01f;
-            try { mDoc.DrawPage(g, page); }
-            finally { g.PageUnit = unit; g.PageScale = scale; }
+            if (page >= 1 && page <= Pages) mDoc.DrawPage(e.Graphics, page);
         }
 
         /// <summary>The page format dialog: page size and margins in centimetres (the first tab only).</summary>
@@ -269,6 +267,7 @@ namespace TXTextControl
         {
             RichTextBox box = part.Box;
             box.ReadOnly = mEditMode != EditMode.Edit;
+            box.BackColor = BackColor;
             box.KeyDown += (s, e) =>
             {
                 OnKeyDown(e);
@@ -331,7 +330,6 @@ namespace TXTextControl
             if (!Controls.Contains(now.Box))
             {
                 Hook(now);
-                now.Box.BackColor = BackColor;
                 Controls.Add(now.Box);
             }
             now.Box.Visible = mViewMode != ViewMode.Image;
@@ -386,10 +384,8 @@ namespace TXTextControl
                     g.FillRectangle(Brushes.White, x, y, page.Width, page.Height);
                     g.DrawRectangle(Pens.DimGray, x, y, page.Width, page.Height);
                     System.Drawing.Drawing2D.GraphicsState state = g.Save();
-                    g.PageUnit = GraphicsUnit.Inch;
-                    g.PageScale = 0.01f;
-                    g.TranslateTransform(x * 100f / dpi, y * 100f / dpi);
-                    g.ScaleTransform(mOwner.ZoomFactor / 100f, mOwner.ZoomFactor / 100f);
+                    g.TranslateTransform(x, y);
+                    g.ScaleTransform(dpi / 100f * mOwner.ZoomFactor / 100f, dpi / 100f * mOwner.ZoomFactor / 100f);
                     g.SetClip(new RectangleF(0, 0, mOwner.PageSize.Width, mOwner.PageSize.Height));
                     mOwner.mDoc.DrawPage(g, n);
                     g.Restore(state);

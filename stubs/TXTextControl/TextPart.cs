@@ -72,6 +72,7 @@ namespace TXTextControl
             Replace(pos, 0, text, null);
             Span span = new Span(item, pos, text.Length, stickyStart);
             mSpans.Add(span);
+            Doc.Changed();
             return span;
         }
 
@@ -82,12 +83,14 @@ namespace TXTextControl
             if (span == null) return false;
             mSpans.Remove(span);
             if (removeText && span.Length > 0) Replace(span.Start, span.Length, "", null);
+            else Doc.Changed();
             return true;
         }
 
         internal void Attach(Span span)
         {
             mSpans.Add(span);
+            Doc.Changed();
         }
 
         /// <summary>Replaces text; owner's range keeps text put in at its edges.</summary>
