@@ -14,7 +14,7 @@ namespace TXTextControl
         internal TextPart Part;
 
         public TextField() { Editable = true; }
-        public TextField(string text) : this() { msText = text ?? ""; }
+        internal TextField(string text) : this() { msText = text ?? ""; }
 
         public int ID { get; set; }
         public string Name { get; set; }
@@ -61,9 +61,9 @@ namespace TXTextControl
             Parameters = parameters ?? new string[0];
         }
 
-        public ApplicationFieldFormat Format { get; private set; }
-        public string TypeName { get; private set; }
-        public string[] Parameters { get; private set; }
+        internal ApplicationFieldFormat Format { get; private set; }
+        internal string TypeName { get; private set; }
+        internal string[] Parameters { get; private set; }
     }
 
     /// <summary>What the field collections share: put in at the cursor, found by cursor or ID, removed with their text.</summary>
@@ -171,7 +171,7 @@ namespace TXTextControl
         }
     }
 
-    public class ImageCollection : IEnumerable
+    public class ImageCollection
     {
         private readonly Func<TextPart> mPart;
         internal ImageCollection(Func<TextPart> part) { mPart = part; }
@@ -205,7 +205,5 @@ namespace TXTextControl
             image.Part = null;
             return true;
         }
-
-        public IEnumerator GetEnumerator() { return All.ToList().GetEnumerator(); }
     }
 }

@@ -155,7 +155,7 @@ namespace TXTextControl
         private readonly Table mTable;
         internal TableCell(Table table, int row, int column) { mTable = table; Row = row; Column = column; }
 
-        public int Row { get; private set; }
+        internal int Row { get; private set; }
         public int Column { get; private set; }
 
         private int[] Range { get { return mTable.CellRange(Row, Column); } }
@@ -305,13 +305,12 @@ namespace TXTextControl
         }
     }
 
-    public class TableCollection : IEnumerable
+    public class TableCollection
     {
         private readonly Func<TextPart> mPart;
         internal TableCollection(Func<TextPart> part) { mPart = part; }
 
         private IEnumerable<Table> All { get { return mPart().Items<Table>(); } }
-        public int Count { get { return All.Count(); } }
 
         /// <summary>A table of two rows and two columns at the cursor (the stand-in has no insert dialog).</summary>
         public bool Add()
@@ -360,7 +359,5 @@ namespace TXTextControl
             Table t = mPart().TableAt(mPart().CursorPos);
             return t != null && mPart().Doc.RemoveTable(t);
         }
-
-        public IEnumerator GetEnumerator() { return All.ToList().GetEnumerator(); }
     }
 }

@@ -171,7 +171,7 @@ namespace TXTextControl
 
         public PageCollection GetPages() { return new PageCollection(mDoc); }
 
-        /// <summary>The cursor: text position, page, line and column (line and column counted in the text's lines).</summary>
+        /// <summary>The cursor: text position and page; set, the cursor goes there and is shown.</summary>
         public InputPosition InputPosition
         {
             get
@@ -182,9 +182,7 @@ namespace TXTextControl
                 if (part == mDoc.Main)
                     foreach (PageLayout p in mDoc.Pages)
                         if (p.Blocks.Count > 0 && pos >= p.Start) page = p.Number;
-                string before = part.Text.Substring(0, Math.Min(pos, part.Text.Length));
-                int lineStart = before.LastIndexOf('\n') + 1;
-                return new InputPosition(pos, page, before.Split('\n').Length, pos - lineStart);
+                return new InputPosition(pos, page);
             }
             set
             {
@@ -204,11 +202,6 @@ namespace TXTextControl
             mDoc.ResetContents();
         }
 
-        public void Load(string path, StreamType streamType)
-        {
-            Load(path, streamType, null);
-        }
-
         public void Load(string path, StreamType streamType, LoadSettings settings)
         {
             mDoc.Load(path, streamType, settings);
@@ -222,11 +215,6 @@ namespace TXTextControl
         public void Load(byte[] data, BinaryStreamType streamType)
         {
             mDoc.LoadInternal(data, true);
-        }
-
-        public void Save(string path, StreamType streamType)
-        {
-            Save(path, streamType, null);
         }
 
         public void Save(string path, StreamType streamType, SaveSettings settings)
@@ -453,7 +441,6 @@ namespace TXTextControl
         public TextFieldCollection TextFields { get; private set; }
         public ApplicationFieldCollection ApplicationFields { get; private set; }
         public TableCollection Tables { get; private set; }
-        public string Text { get { return mDoc.Main.Text; } }
 
         public bool Create() { return true; }
 

@@ -105,18 +105,13 @@ namespace TXTextControl
         public Section GetItem() { return new Section(mDoc.PageSize); }
     }
 
-    /// <summary>A place in the text: its 0-based text position, its page, line (1-based, in the document) and column.</summary>
+    /// <summary>A place in the text: its 0-based text position and its page.</summary>
     public class InputPosition
     {
         public InputPosition(int textPosition) { TextPosition = textPosition; }
-        internal InputPosition(int textPosition, int page, int line, int column)
-        {
-            TextPosition = textPosition; Page = page; Line = line; Column = column;
-        }
-        public int TextPosition { get; private set; }
+        internal InputPosition(int textPosition, int page) { TextPosition = textPosition; Page = page; }
+        internal int TextPosition { get; private set; }
         public int Page { get; private set; }
-        public int Line { get; private set; }
-        public int Column { get; private set; }
     }
 
     /// <summary>The selection of the active text part; Text replaces it, the font switches format it.</summary>
@@ -126,8 +121,8 @@ namespace TXTextControl
         internal Selection(Func<TextPart> part) { mPart = part; }
         private RichTextBox Box { get { return mPart().Box; } }
 
-        public int Start { get { return Box.SelectionStart; } set { Box.Select(value, 0); } }
-        public int Length { get { return Box.SelectionLength; } set { Box.Select(Box.SelectionStart, value); } }
+        public int Start { get { return Box.SelectionStart; } }
+        public int Length { get { return Box.SelectionLength; } }
 
         public string Text
         {
