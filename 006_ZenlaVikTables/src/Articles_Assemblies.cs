@@ -495,7 +495,7 @@ namespace ZenlaVik.Tables
 				try
 				{
 					string sSql = "SELECT ArticleId,Pieces,Quantity,SalesPriceUnit"
-						+ " FROM tblArticles_Assemblies WHERE IdArticle='"
+						+ " FROM tblArticles_Assemblies D LEFT JOIN tblArticles A ON A.ID=D.ArticleId WHERE IdArticle='"
 						+ SqlText(msIdArticle) + "' AND PosType='A' ORDER BY Line ASC";
 					Command.CommandText = sSql;
 					IDataAdapter da = ZallaFen.DBConnection.SDDBConnection.GetAdapter(_conDb, Transaction, sSql);
