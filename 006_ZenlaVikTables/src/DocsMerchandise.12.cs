@@ -155,11 +155,11 @@ namespace ZenlaVik.Tables
                         break;
                     default:
                         s = "UPDATE " + Details.Tablename + " SET QuantityDelivered=";
-                        // The CASE caps the follow-up sum at Quantity. Isnull only guards the
+                        // The CASE caps the follow-up sum at Quantity. The null guard only covers the
                         // comparison; in the ELSE branch a missing sum stays null, unlike the
                         // Access branch, which writes Quantity.
-                        s += "CASE WHEN Isnull((Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc;
-                        s += " AND D.SourceIdCompany=" + iIdCompany + " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle), 0) > Quantity THEN Quantity ";
+                        s += "CASE WHEN " + IsNullCondition("(Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc
+                            + " AND D.SourceIdCompany=" + iIdCompany + " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle)", "0", mDatabaseType) + " > Quantity THEN Quantity ";
                         s += "ELSE (Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc + " AND D.SourceIdCompany=" + iIdCompany;
                         s += " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle) END";
                         // Unlike the Access branch, this update has no Quantity >

@@ -48,7 +48,7 @@ namespace ZenlaVik.Tables
                 // Each document type takes its own path. Invoices and delivery notes reduce stock.
                 // Credit notes and sales documents increase it. Credit advices and operating costs
                 // write working hours. Orders do nothing.
-                switch ((ushort) IdDocType)
+                switch ((int) IdDocType)
                 {
                     
                     // Stock is booked on an invoice only when its source is an order or there is
@@ -750,7 +750,7 @@ namespace ZenlaVik.Tables
                             // The quantity is taken as hours worked.
                             var quantity = Convert.ToSingle(row["Quantity"]);
                             //Macs-Reversal
-                            if ((ushort) IdDocType == cDocTypeCreditAdvice)
+                            if ((int) IdDocType == cDocTypeCreditAdvice)
                             {
                                 // A credit advice negates the hours so that it offsets the
                                 // original records. For example, 8 hours become -8.

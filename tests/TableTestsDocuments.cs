@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Xunit;
+using ZallaFen;
+using ZenlaVik.Tables;
+
+namespace ZallaFen.Tests
+{
+    /// <summary>Documents (T4) on the local MariaDB: each test clears the tables it uses at its start.</summary>
+    public class TableTestsDocuments
+    {
+        /// <summary>Closes every message box the code under test shows, and keeps its texts.</summary>
+        private static List<string> CloseBoxes()
+        {
+            var texts = new List<string>();
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                foreach (Form f in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms))
+                {
+                    foreach (Control c in f.Controls) texts.Add(c.Text);
+                    f.Close();
+                }
+            };
+            timer.Start();
+            return texts;
+        }
+
+        private static void Clear(params string[] tables)
+        {
+            foreach (string t in tables) MariaDb.Sql("DELETE FROM " + t);
+        }
+
+        private static void AddLine(DocsMerchandise doc, int line, string article, double quantity, double price, int idVat)
+        {
+            doc.Details.Add();
+            doc.Details.Line = line; doc.Details.PosType = "A"; doc.Details.IdArticle = article;
+            doc.Details.Quantity = quantity; doc.Details.PiecePrice = price; doc.Details.PriceUnit = 1; doc.Details.IdVAT = idVat;
+            doc.Details.PlusMinusPercent = 0; doc.Details.PlusMinusPercent2 = 0;
+            doc.Details.Update();
+        }
+
+        [Fact]
+        public void DocumentFromOfferToInvoiceWithSumsAndVoucher()
+        {
+            var boxes = CloseBoxes();
+            using (var con = MariaDb.Open())
+            {
+                Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
+                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles");
+                MariaDb.Sql("INSERT INTO tblCountries (Nr, Country, IsMemberOfEU, VAT1, VAT2) VALUES (49, 'Deutschland', 1, 19, 7)");
+                MariaDb.Sql("INSERT INTO tblVAT_Settings (ID, ShortText, VATSetting1, VATSetting2, VATSetting3, VATSetting4, VATSetting5) VALUES (10, 'Inland', 1, 2, 3, 4, 5)");
+                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode) VALUES ('ART-1', 'Schraube'), ('ART-2', 'Mutter')");
+                var types = new DocsTypes(con);
+                foreach (int t in new[] { 10, 15, 25, 30 })
+                {
+                    types.Add(); types.FieldValSet("ID", t); types.FieldValSet("DocText", "Typ" + t); types.Update();
+                }
+                var accounts = new Accounts(con);
+                accounts.Add(); accounts.FieldValSet("ID", "8400"); accounts.FieldValSet("VAT", 19); accounts.Update();
+
+                // An offer numbered by DocsIds, with a line at 19 % and one at 7 %.
+                var offer = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeOffer);
+                offer.Add();
+                offer.VATSettings = 10; offer.IdAccount = "8400";
+                offer.Recipient.IdCountry = 49; offer.Recipient.FieldValSet("CompanyName1", "Kunde GmbH");
+                offer.Update();
+                Assert.Equal(1, DataHandler.CInt(offer.IdDoc));
+                Assert.Equal(2, new DocsIds(con).GetNextId(1, DocsMerchandise.cDocTypeOffer));
+                AddLine(offer, 1, "ART-1", 2, 50, 1);
+                AddLine(offer, 2, "ART-2", 1, 10, 2);
+                // Net 2*50 + 10 = 110, VAT 19 + 0.70 = 19.70, gross 129.70.
+                Assert.Equal(new[] { 110, 129.7, 19.7 }, offer.Sums(2));
+                Assert.Equal(19.7, offer.SumVAT());
+
+                offer.Edit(); offer.Subject = "Angebot"; offer.Update();
+                Assert.True(offer.Read("1", ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal("Angebot", offer.Subject);
+
+                // Copy: a second offer with both lines; Move runs over the two.
+                int copy = offer.Copy();
+                Assert.Equal(2, copy);
+                Assert.True(offer.MoveFirst(ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(1, DataHandler.CInt(offer.IdDoc));
+                Assert.True(offer.MoveNext("1", ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(2, DataHandler.CInt(offer.IdDoc));
+                Assert.Equal(new[] { 110, 129.7, 19.7 }, offer.Sums(2));
+
+                // Offer -> order -> delivery note -> invoice; the invoice is processed into its voucher.
+                Assert.True(offer.Read("1", ExHandler.enuExHandling.IgnoreException));
+                var order = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeOrder);
+                Assert.True(order.Read(offer.ConvertTo(DocsMerchandise.cDocTypeOrder, false, false, true).ToString(), ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(2.0, DataHandler.CDouble(MariaDb.Sql("SELECT QuantityDelivered FROM tblDocs_Details WHERE IdDocType=10 AND IdDoc=1 AND Line=1")));
+                var note = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeDeliveryNote);
+                Assert.True(note.Read(order.ConvertTo(DocsMerchandise.cDocTypeDeliveryNote, true, false, true).ToString(), ExHandler.enuExHandling.IgnoreException));
+                var invoice = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeInvoice);
+                Assert.True(invoice.Read(note.ConvertTo(DocsMerchandise.cDocTypeInvoice, false, false, true).ToString(), ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(new[] { 110, 129.7, 19.7 }, invoice.Sums(2));
+                Assert.Equal(25, DataHandler.CInt(invoice.SourceIdDocType));
+                invoice.Process(true, false, false, true);
+                Assert.Equal(1, invoice.VouchersCount());
+                Assert.Equal(129.7, DataHandler.CDouble(MariaDb.Sql("SELECT GrossAmount FROM tblVouchers WHERE IdDocType=30 AND IdDoc='1'")));
+                Assert.Empty(boxes);
+
+                // Delete takes the lines and the recipient along; a missing document reads false.
+                Assert.True(offer.Read("2", ExHandler.enuExHandling.IgnoreException));
+                Assert.True(offer.Delete(false));
+                Assert.False(offer.Read("2", ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs_Details WHERE IdDocType=10 AND IdDoc=2"));
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs_Recipients WHERE IdDocType=10 AND IdDoc=2"));
+
+                // An invoice needs an existing account: its Update throws before anything is written.
+                invoice.Add(); invoice.IdAccount = "9999";
+                Assert.ThrowsAny<Exception>(() => invoice.Update());
+                Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs WHERE IdDocType=30"));
+                // A duplicate account ends in Update's throwing error path.
+                accounts.Add(); accounts.FieldValSet("ID", "8400");
+                Assert.ThrowsAny<Exception>(() => accounts.Update());
+            }
+        }
+    }
+}
