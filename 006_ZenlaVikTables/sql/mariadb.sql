@@ -520,7 +520,7 @@ CREATE TABLE IF NOT EXISTS tblDocs (
   CurrencyRate DOUBLE NULL,
   AdditionalRebat DOUBLE NULL,
   CalcSurchargePercent DOUBLE NULL,
-  CalcNetPlusSurcharge TINYINT(1) NULL,
+  CalcNetPlusSurcharge TINYINT(1) NOT NULL DEFAULT 0,
   PriceFormula VARCHAR(255) NULL,
   Probability DOUBLE NULL,
   QuantityProduction DOUBLE NULL,
