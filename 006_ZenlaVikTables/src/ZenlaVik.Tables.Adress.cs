@@ -673,13 +673,13 @@ namespace ZenlaVik.Tables
 
 
 		/// <summary>
-		/// An ID is valid only if it is an integer 1 to 15 characters long.
+		/// An ID is valid only if it is 1 to 15 characters long.
 		/// </summary>
 		public bool CheckId(object id, enuExHandling onEx)
 		{
 
 			try {
-				CheckValue(id, enuPeldaTix.TypeInt32, 1, 15, enuExHandling.ThrowException, "ID");
+				CheckValue(id, enuPeldaTix.TypeString, 1, 15, enuExHandling.ThrowException, "ID");
 				return true;
 			} catch (Exception oExc) {
 				_clsExHandler.HandleException(oExc, onEx);
