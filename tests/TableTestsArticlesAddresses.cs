@@ -137,5 +137,96 @@ namespace ZallaFen.Tests
                 Clear("tblAdress", "tblAdress_History", "tblCountries", "tblCities", "tblCompanies", "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
             }
         }
+
+        [Fact]
+        public void T2_ArticleWithAssemblyBulkPricesStockAndMovements()
+        {
+            using (MySqlConnection con = MariaDb.Open())
+            {
+                Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+
+                Articles art = new Articles(con);
+                art.Add("P1");
+                Assert.Equal(1, Convert.ToInt32(art.SalesPriceUnit));
+                art.DescriptionLine1 = "Schraube"; art.PurchasePrice = 10; art.PurchasePriceUnit = 0; art.MustHaveStock = true;
+                art.Update();
+                Assert.Equal(1, Convert.ToInt32(MariaDb.Sql("SELECT PurchasePriceUnit FROM tblArticles WHERE ID='P1'")));   // a price unit 0 is stored as 1
+                art.Add("A1");
+                art.DescriptionLine1 = "Baugruppe";
+                art.Update();
+                AssertFails(() => art.Add("P1"));
+                Assert.True(art.MoveFirst(enuExHandling.ThrowException));
+                Assert.Equal("A1", art.ID);
+                Assert.True(art.MoveNext("A1", enuExHandling.ThrowException));
+                Assert.Equal("P1", art.ID);
+                Assert.False(art.Read("X9", enuExHandling.IgnoreException));
+                Assert.Single(art.Query("Schraube").Rows);
+
+                // A1 holds 2 x 3 pieces of P1 at 10: its purchase price is 60
+                art.Read("A1", enuExHandling.ThrowException);
+                Articles_Assemblies part = art.Assembly;
+                part.Add();
+                part.Line = 1; part.PosType = "A"; part.ArticleId = "P1"; part.Pieces = 2; part.Quantity = 3;
+                part.Update();
+                part.Add();
+                part.Line = 2; part.PosType = "A"; part.ArticleId = "A1";
+                AssertFails(() => part.Update());                    // an assembly cannot contain itself
+                Assert.True(art.HasAssembly);
+                Assert.Equal(60.0, art.PurchasePriceIncludingAssemblies(true), 6);
+                art.Copy("A2", true);
+                Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblArticles_Assemblies WHERE IdArticle='A2'"));
+
+                // bulk price of P1 by quantity and date
+                Articles_BulkPrices bulk = new Articles_BulkPrices(con);
+                bulk.IdArticle = "P1";
+                bulk.Add();
+                bulk.QuantityFrom = 1; bulk.QuantityTo = 9; bulk.Price = 10; bulk.UseForSale = true;
+                bulk.Update();
+                bulk.Add();
+                bulk.QuantityFrom = 10; bulk.QuantityTo = 99; bulk.Price = 8; bulk.UseForSale = true;
+                bulk.FromDate = new DateTime(2024, 1, 1); bulk.ToDate = new DateTime(2024, 6, 30);
+                bulk.Update();
+                Assert.Equal(10.0, bulk.GetBulkPrice(false, 5, "", new DateTime(2024, 3, 1)));
+                Assert.Equal(8.0, bulk.GetBulkPrice(false, 20, "", new DateTime(2024, 3, 1)));
+                Assert.Equal(0.0, bulk.GetBulkPrice(false, 20, "", new DateTime(2024, 9, 1)));
+                Assert.Equal(2, bulk.Count("P1"));
+
+                // stock and a movement of P1
+                Articles_Stock stock = new Articles_Stock(con);
+                stock.Add();
+                stock.IdCompany = 1; stock.IdArticle = "P1"; stock.IdStockRoom = 1; stock.Stock = 5;
+                stock.Update();
+                Assert.True(stock.Read(1, "P1", 1, enuExHandling.ThrowException));
+                stock.Edit();
+                stock.Stock = 3;
+                stock.Update();
+                art.Read("P1", enuExHandling.ThrowException);
+                Assert.Equal(3f, art.StockQuantity("", "1", ""));
+                Articles_Movements move = new Articles_Movements(con);
+                move.Add();
+                move.IdArticle = "P1"; move.IdCompany = 1; move.DateOfMovement = new DateTime(2024, 5, 2); move.Quantity = 2; move.PiecePrice = 12;
+                move.PlusMinusPercent = 0; move.PlusMinusPercent2 = 0; move.AdditionalRebat = 0; move.IsPurchase = false;
+                move.Update();
+                Assert.Equal(1, move.Count("P1"));
+                Assert.Equal(24.0, art.SalesFromMovements("P1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), false), 6);
+
+                // groups in a list control
+                Articles_Groups group = new Articles_Groups(con);
+                group.Add();
+                group.ID = "G1"; group.Grouping = ""; group.Lettering = "Schrauben";
+                group.Update();
+                using (Form form = new Form())
+                using (ListBox box = new ListBox())
+                {
+                    form.Controls.Add(box);
+                    group.FillListControl(box, null);
+                    Assert.Equal(1, box.Items.Count);
+                }
+
+                Assert.True(art.Delete(false));
+                Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblArticles"));
+                Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+            }
+        }
     }
 }
