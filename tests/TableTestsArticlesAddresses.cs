@@ -228,5 +228,78 @@ namespace ZallaFen.Tests
                 Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
             }
         }
+
+        [Fact]
+        public void T3_PriceListWithDetailsRebatGroupsAndShop()
+        {
+            using (MySqlConnection con = MariaDb.Open())
+            {
+                Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblIDS_Shops", "tblIDS_Users", "tblAdress", "tblArticles");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, IdPriceList) VALUES ('71001', 'VK1')");
+                MariaDb.Sql("INSERT INTO tblArticles (ID, SalesRebatGroup) VALUES ('P1', NULL), ('P2', 'S_Gold')");
+
+                RebatGroups group = new RebatGroups(con);
+                group.Add();
+                group.Type = "S"; group.Groupname = "Gold"; group.Amount = 15;
+                group.Update();
+                Assert.True(group.Read("S", "Gold", enuExHandling.ThrowException));
+                Assert.Equal("S_Gold", group.ID);
+                group.Edit();
+                group.Groupname = "Silber";
+                AssertFails(() => group.Update());                   // the key built from Type and Groupname may not change
+                using (Form form = new Form())
+                using (ListBox box = new ListBox())
+                {
+                    form.Controls.Add(box);
+                    group.FillListControl("S", box);
+                    Assert.Equal(1, box.Items.Count);
+                }
+
+                // price list VK1: a net price for P1, 15 % on the rebate group of P2
+                PriceLists list = new PriceLists(con);
+                list.Add("vk1");
+                list.Description = "Wiederverkäufer";
+                list.Update();
+                Assert.True(list.Read("VK1", enuExHandling.ThrowException));
+                AssertFails(() => list.Add("VK1"));
+                PriceLists_DetailsOleDb line = list.Details;
+                line.Add();
+                line.Line = 1; line.IdArticle = "P1"; line.KindOfRebat = 1; line.Amount = 9.5;
+                line.Update();
+                line.Add();
+                line.Line = 2; line.IdSalesRebatGroup = "S_Gold"; line.KindOfRebat = 0; line.Amount = 15;
+                line.Update();
+                bool net = false; int kind = -1;
+                Assert.Equal(9.5f, list.Rebat("71001", "P1", ref net, ref kind));
+                Assert.True(net);
+                Assert.Equal(15f, list.RebatFromPricelist("VK1", "P2", ref net, ref kind));
+                Assert.False(net);
+                list.Copy("VK2");
+                Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblPriceLists_Details WHERE IdPriceList='VK2'"));
+                Assert.True(list.MoveNext("VK1", enuExHandling.ThrowException));
+                Assert.Equal("VK2", list.ID);
+                Assert.True(list.Delete(false));
+
+                // web shop of supplier 71001 with its user; Delete takes the users with it
+                IDS_Shops shop = new IDS_Shops(con);
+                shop.Add();
+                shop.IdShop = "S1"; shop.IdAdress = "71001";
+                shop.Update();
+                object idShop = MariaDb.Sql("SELECT IdAuto FROM tblIDS_Shops WHERE IdShop='S1'");
+                IDS_Users user = shop.Users;
+                user.IdAutoShop = idShop; user.UserName = "meier";
+                user.Update();
+                Assert.True(shop.ReadIdSupplier("71001", enuExHandling.ThrowException));
+                Assert.True(shop.Read(idShop.ToString(), enuExHandling.ThrowException));
+                Assert.Equal("meier", shop.Users.UserName);
+                Assert.Single(user.Query(idShop.ToString(), enuExHandling.ThrowException).Rows);
+                Assert.False(shop.Read("0", enuExHandling.IgnoreException));
+                shop.Read(idShop.ToString(), enuExHandling.ThrowException);
+                Assert.True(shop.Delete(false));
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblIDS_Users"));
+
+                Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblAdress", "tblArticles");
+            }
+        }
     }
 }
