@@ -301,5 +301,49 @@ namespace ZallaFen.Tests
                 Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblAdress", "tblArticles");
             }
         }
+
+        [Fact]
+        public void T5_CalculationWithDetails()
+        {
+            using (MySqlConnection con = MariaDb.Open())
+            {
+                Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1) VALUES ('71001', 'Holzbau Meier')");
+
+                Calculations calc = new Calculations(con, 1, 80);
+                calc.Add();
+                Assert.Equal(DateTime.Today.Year, Convert.ToInt32(calc.DeliveryYear));
+                calc.IdDoc = 1; calc.IdAdress = "71001"; calc.Subject = "Treppe"; calc.Ordertext = "";
+                calc.Update();
+                Assert.Equal("ADMIN", MariaDb.Sql("SELECT IdClerk FROM tblCalculations WHERE IdDoc=1"));
+                Assert.Equal(" ", MariaDb.Sql("SELECT Ordertext FROM tblCalculations WHERE IdDoc=1"));
+
+                // one article line: 2 x (10 material + 30 minutes at 60 an hour + 5 other costs) = 90
+                Calculations_Details line = calc.Details;
+                line.Add();
+                line.Line = 1; line.PosType = "A"; line.FieldValSet("TotalQuantity", 2); line.PiecePrice = 10; line.PriceUnit = 1;
+                line.FieldValSet("Minutes", 30); line.FieldValSet("SalaryPerHour", 60); line.FieldValSet("PurchasePriceMisc", 5); line.FieldValSet("MerchandiseArticle", false);
+                line.Update();
+                Assert.Equal(90.0, calc.SumPurchase(true), 6);
+
+                int copy = calc.Copy();
+                Assert.NotEqual(0, copy);
+                Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblCalculations_Details WHERE IdDoc=@p0", copy));
+                Assert.True(calc.MoveFirst(enuExHandling.ThrowException));
+                Assert.Equal(1, Convert.ToInt32(calc.IdDoc));
+                Assert.True(calc.MoveNext("1", enuExHandling.ThrowException));
+                Assert.Equal(copy, Convert.ToInt32(calc.IdDoc));
+                Assert.False(calc.Read("999", enuExHandling.IgnoreException));
+
+                calc.IdAdress = "79999";
+                calc.Edit();
+                AssertFails(() => calc.Update());                    // the address must exist
+                calc.Read("1", enuExHandling.ThrowException);
+                Assert.True(calc.Delete(false));
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblCalculations_Details WHERE IdDoc=1"));
+
+                Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
+            }
+        }
     }
 }
