@@ -1423,7 +1423,7 @@ CREATE TABLE IF NOT EXISTS tblEmployees_Permissions (
   IdEmployee VARCHAR(15) NULL,
   Category VARCHAR(50) NULL,
   ID VARCHAR(100) NULL,
-  `Check` TINYINT(1) NULL,
+  `Check` INT NULL DEFAULT 0,
   PRIMARY KEY (IdAuto)
 );
 
