@@ -846,7 +846,7 @@ namespace ZenlaVik.Tables
                 double PayDiscVal1 = ZallaFen.DataHandler.NegateValue(PayDiscVal * 100 / (ZallaFen.DataHandler.CDouble(PayDisc))) *
                     ZallaFen.DataHandler.CDouble(-1);
                 //Real discount amount
-                PayDiscVal1 = PayDiscVal1 + PayDiscVal;
+                PayDiscVal1 = PayDiscVal1 - PayDiscVal;
                 //Payment amount with discount
                 strPhrase.Replace("{Skontozahlungswert}", ZallaFen.DataHandler.FormatValue(PayDiscVal1,
                     ZallaFen.DataTypes.enuPeldaTix.TypeDecimal));

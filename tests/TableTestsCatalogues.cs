@@ -1,0 +1,152 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using MySqlConnector;
+using Xunit;
+using ZenlaVik.Tables;
+using static ZallaFen.ExHandler;
+
+namespace ZallaFen.Tests
+{
+    /// <summary>
+    /// The catalogue tables of ZenlaVik.Tables on the local MariaDB (T12–T15): specification books,
+    /// constants and error catalogues, complaints, file attachments. Each test clears its own rows.
+    /// </summary>
+    public class TableTestsCatalogues : IDisposable
+    {
+        private readonly MySqlConnection mCon = MariaDb.Open();
+
+        public void Dispose()
+        {
+            mCon.Dispose();
+        }
+
+        /// <summary>Fills a control on a shown form, as the program's screens do.</summary>
+        private static T Filled<T>(Form form, T ctl, Action<T> fill) where T : Control
+        {
+            form.Controls.Add(ctl);
+            if (!form.Visible) form.Show();
+            fill(ctl);
+            System.Windows.Forms.Application.DoEvents();
+            return ctl;
+        }
+
+        private static string[] Texts(ListControl ctl)
+        {
+            var items = ctl is ComboBox ? (System.Collections.IList)((ComboBox)ctl).Items : ((ListBox)ctl).Items;
+            string[] texts = new string[items.Count];
+            for (int i = 0; i < texts.Length; i++) texts[i] = ctl.GetItemText(items[i]);
+            return texts;
+        }
+
+        [Fact]
+        public void T13_ConstantsAndErrorCatalogues()
+        {
+            MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = @p0", "T13GRP");
+            MariaDb.Sql("DELETE FROM tblError_Codes WHERE `Grouping` = @p0", "T13E");
+            MariaDb.Sql("DELETE FROM tblError_Groups WHERE ID LIKE @p0", "T13E%");
+
+            // Constants: the ID is built from grouping and number on every update.
+            var c = new Constants(mCon);
+            c.Add();
+            c.Grouping = "T13GRP"; c.Nr = 7; c.Lettering = "Zahlbar in {Nettotage} Tagen";
+            c.Update();
+            c.Add();
+            c.Grouping = "T13GRP"; c.Nr = 12; c.Lettering = null;
+            c.Update();
+            Assert.Equal("T13GRP_0007", MariaDb.Sql("SELECT ID FROM tblConstants WHERE `Grouping` = @p0 AND Nr = 7", "T13GRP"));
+
+            Assert.True(c.Read("T13GRP", 7, enuExHandling.ThrowException));
+            c.Edit();
+            c.Lettering = "Rein netto";
+            c.Update();
+            Assert.Equal("Rein netto", MariaDb.Sql("SELECT Lettering FROM tblConstants WHERE ID = @p0", "T13GRP_0007"));
+            // The key must not change in an edit; a second record with the same key is refused.
+            c.Edit();
+            c.Nr = 8;
+            Assert.Throws<ApplicationException>(() => c.Update());
+            c.Add();
+            c.Grouping = "T13GRP"; c.Nr = 12;
+            Assert.Throws<MySqlException>(() => c.Update());
+            Assert.False(c.Read("T13GRP", 99, enuExHandling.IgnoreException));
+            Assert.Throws<ApplicationException>(() => c.Read("T13GRP", 99, enuExHandling.ThrowException));
+
+            Assert.True(c.Read("T13GRP_0007", enuExHandling.ThrowException));
+            Assert.True(c.MoveNext("T13GRP_0007", enuExHandling.ThrowException));
+            Assert.Equal("T13GRP_0012", c.ID);
+            Assert.True(c.MovePrevious("T13GRP_0012", enuExHandling.ThrowException));
+            Assert.Equal(7, Convert.ToInt32(c.Nr));
+
+            DataTable dt = c.GetDataTable("T13GRP");
+            Assert.Equal(new object[] { "7 - Rein netto", "12 - " }, new object[] { dt.Rows[0]["Description"], dt.Rows[1]["Description"] });
+            dt = c.GetDataTable("T13GRP", "Text", "Value");
+            Assert.Equal(12, Convert.ToInt32(dt.Rows[1]["Value"]));
+
+            Assert.Equal("Sehr geehrter Dr. Muster, Hallo Anna", Constants.ReplaceVarsContact("Sehr geehrter {Titel+Name}, Hallo {Vorname}", "Dr.", "Anna", "Muster"));
+            Assert.Equal("Anna Muster", Constants.ReplaceVarsContact("{Titel+Vorname+Name}", "", "Anna", "Muster"));
+            string pay = Constants.ReplaceVarsPayment("{Nettotage}/{Skontotage}/{Skonto%}/{Skontowert}/{Skontozahlungswert}", 30, 10, 2f, new DateTime(2024, 1, 1), 3);
+            Assert.StartsWith("30/10/2", pay);
+            Assert.EndsWith("/3/147", pay);
+            var ps = new ParamString("Quantity=5|Measure=NULL");
+            Assert.Equal("5 Stück", Constants.ReplaceVarsPositionField("{Quantity} Stück{Measure}", ps));
+            Assert.Equal(2.5.ToString("0.000") + " / 100", Constants.ReplaceVarsSurcharge("{Menge} / {Preiseinheit}", 2.5f, 1, 2, 100, 0, 0));
+
+            using (var form = new Form())
+            {
+                var combo = Filled(form, new ComboBox(), x => c.FillListControl("T13GRP", x));
+                Assert.Equal(new[] { "Rein netto", "" }, Texts(combo));
+                var list = Filled(form, new ListBox(), x => c.FillListControl("T13GRP", x, "(keine)"));
+                Assert.Equal(new[] { "(keine)", "7 - Rein netto", "12 - " }, Texts(list));
+
+                // Error groups with their codes.
+                var g = new Error_Groups(mCon);
+                g.Add();
+                g.ID = "T13E"; g.Description = "Elektrik";
+                g.FieldValSet("IdObjectMainGroup", "M1"); g.FieldValSet("IdObjectSubGroup", "S1");
+                g.Update();
+                g.Add();
+                g.ID = "T13E2";
+                g.Update();
+                Assert.True(g.Read2("M1", "S1", enuExHandling.ThrowException));
+                Assert.Equal("Elektrik", g.Description);
+                Assert.False(g.Read2("M1", "S9", enuExHandling.IgnoreException));
+                Assert.True(g.MoveNext("T13E", enuExHandling.ThrowException));
+                Assert.Equal("T13E2", g.ID);
+                var groups = Filled(form, new ComboBox(), x => g.FillListControl(x, null));
+                Assert.Contains("T13E - Elektrik", Texts(groups));
+
+                Error_Codes codes = g.Codes;
+                foreach (string id in new[] { "E01", "E02" })
+                {
+                    codes.Add();
+                    codes.ID = id; codes.Grouping = "T13E"; codes.ErrorType = "A"; codes.Description = "Kurzschluss " + id;
+                    codes.Update();
+                }
+                codes.Add();
+                codes.ID = "E01"; codes.Grouping = "T13E"; codes.ErrorType = "B";
+                codes.Update();
+                Assert.True(codes.Read2("T13E", "E02", "A", enuExHandling.ThrowException));
+                codes.Edit();
+                codes.Details = "Sicherung";
+                codes.Update();
+                Assert.Equal("Sicherung", MariaDb.Sql("SELECT Details FROM tblError_Codes WHERE ID = 'E02' AND `Grouping` = @p0 AND ErrorType = 'A'", "T13E"));
+                Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblError_Codes WHERE ID = 'E01' AND `Grouping` = @p0", "T13E"));
+                Assert.False(codes.Read2("T13E", "E03", "A", enuExHandling.IgnoreException));
+                var codeList = Filled(form, new ListBox(), x => codes.FillListControl("T13E", "A", x));
+                Assert.Equal(new[] { "E01 - Kurzschluss E01", "E02 - Kurzschluss E02" }, Texts(codeList));
+
+                codes.DeleteAll("T13E");
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblError_Codes WHERE `Grouping` = @p0", "T13E"));
+                Assert.True(g.Read("T13E2", enuExHandling.ThrowException));
+                Assert.True(g.Delete(false));
+                Assert.True(g.Read("T13E", enuExHandling.ThrowException));
+                Assert.True(g.Delete(false));
+            }
+            Assert.True(c.Read("T13GRP", 12, enuExHandling.ThrowException));
+            Assert.True(c.Delete(false));
+            Assert.True(c.Read("T13GRP", 7, enuExHandling.ThrowException));
+            Assert.True(c.Delete(false));
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblConstants WHERE `Grouping` = @p0", "T13GRP"));
+        }
+    }
+}
