@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using MySqlConnector;
 using Xunit;
@@ -147,6 +148,102 @@ namespace ZallaFen.Tests
             Assert.True(c.Read("T13GRP", 7, enuExHandling.ThrowException));
             Assert.True(c.Delete(false));
             Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblConstants WHERE `Grouping` = @p0", "T13GRP"));
+        }
+
+        [Fact]
+        public void T15_FileAttachments()
+        {
+            MariaDb.Sql("DELETE FROM tblFileAttachments");
+            MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = 'DMSSTATE' AND Nr = 3");
+            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('DMSSTATE_0003', 'DMSSTATE', 3, 'Geprüft')");
+
+            var a = new FileAttachments(mCon);
+            int[] ids = new int[3];
+            string[][] rows =
+            {
+                new[] { "tblDocs", "IdDoc|IdDocType|IdCompany", "457|12|3", "Rechnung.PDF", "Kunden", "2023", "2023-05-04" },
+                new[] { "tblDocs", "IdDoc|IdDocType|IdCompany", "457|12|3", "Foto.jpg", "Kunden", "2024", "2024-01-10" },
+                new[] { "tblAdress", "ID", "K100", "Vertrag.pdf", "Lieferanten", "A'B", "2024-02-01" },
+            };
+            for (int i = 0; i < rows.Length; i++)
+            {
+                a.Add();
+                Assert.Equal("ADMIN", a.UserCreated);
+                a.SourceTable = rows[i][0]; a.SourceField = rows[i][1]; a.SourceId = rows[i][2];
+                a.FilePath = "/srv/docs"; a.FileName = rows[i][3]; a.FreeField1 = rows[i][4]; a.FreeField2 = rows[i][5];
+                a.DateCreated = DateTime.Parse(rows[i][6]);
+                a.Update();
+                ids[i] = Convert.ToInt32(MariaDb.Sql("SELECT MAX(IdAuto) FROM tblFileAttachments"));
+            }
+
+            // Locate within one source, edit and update.
+            Assert.True(a.Locate(0, "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveFirst, enuExHandling.ThrowException));
+            Assert.Equal(ids[0], Convert.ToInt32(a.IdAuto));
+            Assert.Equal(0, Convert.ToInt32(a.IdState));
+            Assert.True(a.Locate(ids[0], "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveNext, enuExHandling.ThrowException));
+            Assert.Equal("Foto.jpg", a.FileName);
+            Assert.False(a.Locate(ids[1], "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveNext, enuExHandling.IgnoreException));
+            Assert.Throws<ApplicationException>(() => a.Locate(ids[2], "tblDocs", "", "", TableHandler.enuMoveDirections.ActualPosition, enuExHandling.ThrowException));
+            Assert.True(a.Read(ids[0].ToString(), enuExHandling.ThrowException));
+            a.Edit();
+            a.IdState = 3;
+            a.Details = "Rechnung.PDF";
+            a.Update();
+            Assert.True(a.Read(ids[0].ToString(), enuExHandling.ThrowException));
+            Assert.Equal("Rechnung.PDF", a.ContentId);
+            Assert.Equal("", a.OCRText);
+            a.Edit();
+            a.Details = "ContentId=cid01|OCRText=Summe 12 Euro";
+            a.Update();
+            Assert.True(a.Read(ids[0].ToString(), enuExHandling.ThrowException));
+            Assert.Equal("cid01", a.ContentId);
+            Assert.Equal("Summe 12 Euro", a.OCRText);
+            Assert.Equal("457_12_00000003_Rechnung.PDF", a.AlternateFilePath);
+
+            Assert.Equal(2, a.Count("tblDocs", "IdDoc|IdDocType|IdCompany", "457|12|3"));
+            Assert.True(a.Exists("tblAdress", "", "", enuExHandling.ThrowException));
+            Assert.False(a.Exists("tblAdress", "", "K999", enuExHandling.ThrowException));
+
+            // Queries: by source (with state and employee), extension, year and month, free fields.
+            DataTable dt = a.Query("tblDocs", "", "457|12|3", enuExHandling.ThrowException, " ORDER BY A.IdAuto", true);
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("Geprüft", dt.Rows[0]["StateDescription"]);
+            Assert.Equal("PDF", dt.Rows[0]["Extension"]);
+            Assert.Equal("jpg", dt.Rows[1]["Extension"]);
+            Assert.Equal(2, a.Query("pdf", enuExHandling.ThrowException).Rows.Count);
+            Assert.Equal(2, a.Query(2024, enuExHandling.ThrowException).Rows.Count);
+            Assert.Equal("Foto.jpg", a.Query(2024, 1, enuExHandling.ThrowException).Rows[0]["FileName"]);
+            Assert.Equal("Vertrag.pdf", a.Query("Lieferanten", "A'B", "", "", "", enuExHandling.ThrowException).Rows[0]["FileName"]);
+            Assert.Equal(3, a.Query("", "", "", "", "", enuExHandling.ThrowException).Rows.Count);
+            Assert.Null(a.Query("tblDocs", "", "", enuExHandling.IgnoreException, " ORDER BY NoSuchColumn"));
+
+            Assert.Equal(new[] { "PDF", "jpg" }, a.UsedFileExtensions(enuExHandling.ThrowException).ToArray());
+            Assert.Equal(new[] { "2023", "2024" }, a.UsedYears(enuExHandling.ThrowException).OrderBy(y => y).ToArray());
+            Assert.Equal(new[] { "tblAdress", "tblDocs" }, a.UsedSourceTables(enuExHandling.ThrowException).OrderBy(y => y).ToArray());
+            Assert.Equal(new[] { "" }, a.UsedLockGuids(enuExHandling.ThrowException).ToArray());
+
+            // The folder tree of the free fields.
+            Assert.Equal(new[] { "Kunden", "Lieferanten" }, a.GetHierarchyFirstLevel(enuExHandling.ThrowException).ToArray());
+            Assert.Equal(new[] { "2023", "2024" }, a.GetHierarchyLevel(2, "Kunden", enuExHandling.ThrowException).ToArray());
+            Assert.Equal(new[] { "" }, a.GetHierarchyLevel3("Lieferanten", "A'B", enuExHandling.ThrowException).ToArray());
+            Assert.Empty(a.GetHierarchyLevel4("Kunden", "2024", "", enuExHandling.ThrowException));
+            Assert.Empty(a.GetHierarchyLevel5("Kunden", "2024", "", "", enuExHandling.ThrowException));
+            Assert.Null(a.GetHierarchyLevel(6, enuExHandling.IgnoreException));
+
+            // A document's attachments copied to another document, and to an e-mail (types 95, 96).
+            a.CopyDocsAttachments(457, 12, 3, 500, 12, 3);
+            Assert.Equal(2, a.Count("tblDocs", "IdDoc|IdDocType|IdCompany", "500|12|3"));
+            a.CopyDocsAttachments(500, 12, 3, 77, 95, 1);
+            Assert.Equal(2, a.Count("tblDocs", "ID", "1|95|77"));
+            Assert.Equal("ContentId=cid01|OCRText=Summe 12 Euro", a.Query("tblDocs", "ID", "1|95|77", enuExHandling.ThrowException, " ORDER BY A.IdAuto", true).Rows[0]["Details"]);
+
+            a.DeleteX("tblDocs", "", "500|12|3");
+            Assert.Equal(0, a.Count("tblDocs", "IdDoc|IdDocType|IdCompany", "500|12|3"));
+            Assert.True(a.Read(ids[2].ToString(), enuExHandling.ThrowException));
+            Assert.True(a.Delete(false));
+            a.DeleteX("tblDocs", "", "");
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblFileAttachments"));
+            MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = 'DMSSTATE' AND Nr = 3");
         }
     }
 }
