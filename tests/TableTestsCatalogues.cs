@@ -151,6 +151,104 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
+        public void T14_ComplaintWithTeamAndActions()
+        {
+            MariaDb.Sql("DELETE FROM tblComplaint_Action");
+            MariaDb.Sql("DELETE FROM tblComplaint_Team");
+            MariaDb.Sql("DELETE FROM tblComplaint");
+            MariaDb.Sql("DELETE FROM tblEmployees WHERE ID = @p0", "T14EMP");
+            MariaDb.Sql("INSERT INTO tblEmployees (ID, Surname, Forename) VALUES ('T14EMP', 'Muster', NULL)");
+            MariaDb.Sql("DELETE FROM tblConstants WHERE ID = @p0", "COMPSTATE_0002");
+            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('COMPSTATE_0002', 'COMPSTATE', 2, 'In Arbeit')");
+
+            var c = new Complaint(mCon);
+            foreach (string nr in new[] { "R-1", "R-2" })
+            {
+                c.Add();
+                c.ComplaintNumber = nr; c.IdComplaintState = 2; c.StartDate = new DateTime(2024, 3, 1); c.EndDate = new DateTime(2024, 3, 9);
+                c.CostsInternal = 120.5; c.CostsExternal = 30;
+                c.Update();
+            }
+            int id1 = Convert.ToInt32(MariaDb.Sql("SELECT IdComplaint FROM tblComplaint WHERE ComplaintNumber = 'R-1'"));
+            Assert.True(c.Read(id1.ToString(), enuExHandling.ThrowException));
+            Assert.Equal(150.5, c.CostsTotal);
+            c.Edit();
+            c.ErrorDescription = "Riss im Gehäuse";
+            c.Update();
+            Assert.True(c.MoveNext(id1.ToString(), enuExHandling.ThrowException));
+            Assert.Equal("R-2", c.ComplaintNumber);
+            Assert.False(c.MoveNext(c.IdComplaint.ToString(), enuExHandling.IgnoreException));
+            Assert.Throws<ApplicationException>(() => c.Read("999999", enuExHandling.ThrowException));
+            Assert.True(c.Read(id1.ToString(), enuExHandling.ThrowException));
+            Assert.Equal("Riss im Gehäuse", c.ErrorDescription);
+
+            // Team and actions of the first complaint.
+            Complaint_Team team = c.Team;
+            team.Add(); team.IdComplaint = id1; team.IdEmployee = "T14EMP"; team.Role = "Leitung"; team.Update();
+            team.Add(); team.IdComplaint = id1; team.IdEmployee = "NOBODY"; team.Role = "Prüfer"; team.Update();
+            Complaint_Action actions = c.Actions;
+            var types = new[] { Complaint_Action.ComplaintActionType.Immediate, Complaint_Action.ComplaintActionType.Planed, Complaint_Action.ComplaintActionType.Planed };
+            for (int i = 0; i < types.Length; i++)
+            {
+                actions.Add();
+                actions.IdComplaint = id1; actions.IdActionType = (int)types[i]; actions.PosNr = i + 1; actions.IdEmployee = "T14EMP";
+                actions.EndDate = new DateTime(2024, 3, 5); actions.CompletelyProcessed = true; actions.Description = "Maßnahme " + (i + 1);
+                actions.Update();
+            }
+            DataTable dt = team.Query(id1, "Role", true, enuExHandling.ThrowException);
+            Assert.Equal(new object[] { "Leitung", "Prüfer" }, new[] { dt.Rows[0]["Role"], dt.Rows[1]["Role"] });
+            Assert.Equal("Muster, ", dt.Rows[0]["Employee"]);
+            Assert.Equal(DBNull.Value, dt.Rows[1]["Employee"]);
+            Assert.Equal(3, actions.Count(id1));
+            Assert.Equal(2, actions.Count(id1, Complaint_Action.ComplaintActionType.Planed));
+            dt = actions.Query(id1, Complaint_Action.ComplaintActionType.Planed, "ORDER BY PosNr DESC", enuExHandling.ThrowException);
+            Assert.Equal(new object[] { 3, 2 }, new object[] { Convert.ToInt32(dt.Rows[0]["PosNr"]), Convert.ToInt32(dt.Rows[1]["PosNr"]) });
+            Assert.Null(actions.Query(id1, Complaint_Action.ComplaintActionType.Planed, "NoSuchColumn", enuExHandling.IgnoreException));
+
+            // The action report over complaint, article, address and attachments.
+            var att = new FileAttachments(mCon);
+            att.Add(); att.SourceTable = "tblComplaint"; att.SourceField = "IdComplaint"; att.SourceId = id1.ToString(); att.FileName = "foto.jpg"; att.Update();
+            dt = new DataTable();
+            using (var cmd = new MySqlCommand(Complaint_Action.ExtendedQuery(DataHandler.SupportedDatabases.MySql) + " WHERE C.IdComplaint = @id ORDER BY CA.PosNr", mCon))
+            {
+                cmd.Parameters.AddWithValue("@id", id1);
+                new MySqlDataAdapter(cmd).Fill(dt);
+            }
+            Assert.Equal(3, dt.Rows.Count);
+            Assert.Equal("Sofortmaßnahme", dt.Rows[0]["ActionType"]);
+            Assert.Equal("geplante Abstellmaßnahme", dt.Rows[1]["ActionType"]);
+            Assert.Equal("In Arbeit", dt.Rows[0]["ComplaintState"]);
+            Assert.Equal(1L, Convert.ToInt64(dt.Rows[0]["AttachmentCount"]));
+            Assert.Equal("Muster, ", dt.Rows[0]["Employee"]);
+
+            // A copy is open again, without number and end date, with its own team and actions.
+            c.Copy();
+            int id3 = Convert.ToInt32(MariaDb.Sql("SELECT MAX(IdComplaint) FROM tblComplaint"));
+            var copy = new Complaint(mCon);
+            Assert.True(copy.Read(id3.ToString(), enuExHandling.ThrowException));
+            Assert.Equal("", copy.ComplaintNumber);
+            Assert.Equal(DBNull.Value, copy.EndDate);
+            Assert.Equal("Riss im Gehäuse", copy.ErrorDescription);
+            Assert.Equal(3, copy.Actions.Count(id3));
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblComplaint_Action WHERE IdComplaint = @p0 AND (EndDate IS NOT NULL OR CompletelyProcessed <> 0)", id3));
+            Assert.Equal(2, copy.Team.Query(id3, "", enuExHandling.ThrowException).Rows.Count);
+            Assert.Equal(3, actions.Count(id1));
+
+            // Deleting a complaint removes its team and actions.
+            Assert.True(copy.Delete(false));
+            Assert.True(c.Read(id1.ToString(), enuExHandling.ThrowException));
+            Assert.True(c.Delete(false));
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblComplaint_Action"));
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblComplaint_Team"));
+            Assert.True(c.MoveFirst(enuExHandling.ThrowException));
+            Assert.True(c.Delete(false));
+            Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblComplaint"));
+            att.DeleteX("tblComplaint", "", "");
+            MariaDb.Sql("DELETE FROM tblEmployees WHERE ID = @p0", "T14EMP");
+            MariaDb.Sql("DELETE FROM tblConstants WHERE ID = @p0", "COMPSTATE_0002");
+        }
+
+        [Fact]
         public void T15_FileAttachments()
         {
             MariaDb.Sql("DELETE FROM tblFileAttachments");
