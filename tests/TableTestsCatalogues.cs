@@ -41,6 +41,129 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
+        public void T12_SpecificationBookDownToDetails()
+        {
+            foreach (string table in new[] { "PositionsDetails", "Positions", "SubGroups", "Groups" })
+                MariaDb.Sql("DELETE FROM tblSpecification_" + table + " WHERE IdBook LIKE @p0", "T12%");
+            MariaDb.Sql("DELETE FROM tblSpecification_Books WHERE ID LIKE @p0", "T12%");
+
+            var book = new Specification_Books(mCon);
+            foreach (string id in new[] { "T12A", "T12B" })
+            {
+                book.Add(id);
+                book.DescriptionLine1 = "LV " + id; book.Version = "1";
+                book.Update();
+            }
+            Assert.Throws<ApplicationException>(() => book.Add("T12A"));
+            Assert.Throws<ArgumentOutOfRangeException>(() => book.Add(new string('X', 51)));
+            Assert.True(book.Read("T12A", enuExHandling.ThrowException));
+            book.Edit();
+            book.Comment = "Rohbau";
+            book.Update();
+            Assert.True(book.MoveNext("T12A", enuExHandling.ThrowException));
+            Assert.Equal("T12B", book.ID);
+            Assert.False(book.Read("T12X", enuExHandling.IgnoreException));
+            Assert.True(book.Read("T12A", enuExHandling.ThrowException));
+            book.Copy("T12C");
+            Assert.Equal("Rohbau", MariaDb.Sql("SELECT Comment FROM tblSpecification_Books WHERE ID = 'T12C'"));
+
+            // Groups, subgroups, positions and details of book A.
+            Specification_Groups groups = book.Groups;
+            foreach (string nr in new[] { "01", "02" })
+            {
+                groups.Add();
+                groups.GroupNumber = nr; groups.DescriptionLine1 = "Gruppe " + nr; groups.PosNr = nr;
+                groups.Update();
+            }
+            Assert.Throws<ApplicationException>(() => groups.Add("01"));
+            Assert.Equal(2, groups.Count("T12A"));
+            Assert.True(groups.Read2("02", enuExHandling.ThrowException));
+            Assert.Equal("Gruppe 02", groups.DescriptionLine1);
+            Assert.True(groups.Read("T12A", "01", enuExHandling.ThrowException));
+
+            var sub = new Specification_SubGroups("T12A", "01", mCon);
+            sub.Add();
+            sub.SubGroupNumber = "1"; sub.DescriptionLine1 = "Mauerwerk"; sub.PosNr = "01 1";
+            sub.Update();
+            Assert.True(sub.Read("T12A", "01", "1", enuExHandling.ThrowException));
+            Assert.True(sub.Read2("T12A", "01", "01 1", enuExHandling.ThrowException));
+
+            var pos = new Specification_Positions("T12A", "01", "1", mCon);
+            Assert.Equal("1", pos.FreePositionNumber(enuExHandling.ThrowException));
+            foreach (string nr in new[] { "1", "2", "4" })
+            {
+                pos.Add();
+                pos.PositionNumber = nr; pos.DescriptionLine1 = "Position " + nr; pos.PosNr = "01 1 " + nr;
+                pos.PiecePricePurchase = 100; pos.PiecePriceSales = 120;
+                pos.Update();
+            }
+            Assert.Equal("3", pos.FreePositionNumber(enuExHandling.ThrowException));
+            Assert.Throws<ApplicationException>(() => pos.Add("2"));
+            Assert.True(pos.Read("T12A", "01", "1", "2", enuExHandling.ThrowException));
+            Assert.Equal(20, pos.CalculatedSurcharge, 6);
+            Assert.True(pos.Read3("01 1 4", enuExHandling.ThrowException));
+            Assert.Equal("4", pos.PositionNumber);
+            Assert.Equal(3, pos.Query(enuExHandling.ThrowException).Rows.Count);
+            string g = "", s = "", p = "";
+            Specification_Positions.FillDetailsFromPosNr("01 1 4", ref g, ref s, ref p);
+            Assert.Equal(new[] { "01", "1", "4" }, new[] { g, s, p });
+
+            Assert.True(pos.Read("T12A", "01", "1", "2", enuExHandling.ThrowException));
+            Specification_PositionsDetails details = pos.Details;
+            Assert.Equal(1, details.NextLine());
+            foreach (double minutes in new[] { 30.0, 15.0 })
+            {
+                details.Add();
+                details.Line = details.NextLine();
+                details.DescriptionLine1 = "Arbeit"; details.Minutes = minutes; details.SalaryPrice = 50; details.SurchargeSalary = 10;
+                details.MaterialPrice = 20; details.SurchargeMaterial = 25; details.Quantity = 3; details.PriceUnit = 1;
+                details.Update();
+            }
+            Assert.Equal(3, details.NextLine());
+            Assert.Equal(45, pos.Minutes);
+            Assert.True(details.Read("T12A", "01", "1", "2", "1", enuExHandling.ThrowException));
+            details.Edit();
+            details.DescriptionLine2 = "Mauern";
+            details.Update();
+            DataTable dt = details.Query(enuExHandling.ThrowException);
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal(27.5, Convert.ToDouble(dt.Rows[0]["SalaryCalculated"]), 6);
+            Assert.Equal(25, Convert.ToDouble(dt.Rows[0]["SalaryCalculatedExcl"]), 6);
+            Assert.Equal(75, Convert.ToDouble(dt.Rows[0]["MaterialCalculated"]), 6);
+            Assert.Equal("Mauern", dt.Rows[0]["DescriptionLine2"]);
+
+            using (var form = new Form())
+            {
+                var books = Filled(form, new ListBox(), x => book.FillListControl(x));
+                Assert.Contains("LV T12A", Texts(books));
+                var groupList = Filled(form, new ComboBox(), x => groups.FillListControl(x, "T12A", ""));
+                Assert.Equal(new[] { "Gruppe 01", "Gruppe 02" }, Texts(groupList));
+                var subList = Filled(form, new ComboBox(), x => sub.FillListControl(x, "T12A", "01"));
+                Assert.Equal(new[] { "Mauerwerk" }, Texts(subList));
+                var posList = Filled(form, new ComboBox(), x => pos.FillListControl(x, "T12A", "01", "1", null, true));
+                Assert.Equal(new[] { "Position 1", "Position 2", "Position 4" }, Texts(posList));
+            }
+
+            // Deleting a position takes its details; deleting a book takes everything below it.
+            Assert.True(pos.Read("T12A", "01", "1", "4", enuExHandling.ThrowException));
+            Assert.True(pos.Delete(false));
+            Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblSpecification_Positions WHERE IdBook = 'T12A'"));
+            details.DeleteAll(enuExHandling.ThrowException);
+            Assert.Equal(0d, pos.Read("T12A", "01", "1", "2", enuExHandling.ThrowException) ? pos.Minutes : -1);
+            Assert.True(groups.Read("T12A", "02", enuExHandling.ThrowException));
+            Assert.True(groups.Delete(false));
+            Assert.True(book.Read("T12A", enuExHandling.ThrowException));
+            Assert.True(book.Delete(false));
+            foreach (string table in new[] { "PositionsDetails", "Positions", "SubGroups", "Groups" })
+                Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblSpecification_" + table + " WHERE IdBook = 'T12A'"));
+            foreach (string id in new[] { "T12B", "T12C" })
+            {
+                Assert.True(book.Read(id, enuExHandling.ThrowException));
+                Assert.True(book.Delete(false));
+            }
+        }
+
+        [Fact]
         public void T13_ConstantsAndErrorCatalogues()
         {
             MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = @p0", "T13GRP");

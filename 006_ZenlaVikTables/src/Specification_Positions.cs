@@ -372,7 +372,7 @@ namespace ZenlaVik.Tables
                     // 1.2) * 100 = -20. The next line turns that into +20. A purchase price of
                     // zero leaves the result at 0 and avoids dividing by zero.
                     dResult = (1 - (dblSalesPrice / dblPurchasePrice)) * 100;
-                    dResult = DataHandler.CDouble(DataHandler.NegateValue(dResult) * -1);
+                    dResult = DataHandler.CDouble(DataHandler.NegateValue(dResult));
                 }
 
                 return dResult;

@@ -135,9 +135,8 @@ namespace ZenlaVik.Tables
 					+ " AND PositionNumber='" + SqlText(msIdPosNr) + "'";
 				Command.CommandText = sqlStr;
 				// Gives the highest line plus one, e.g. lines 1, 2 and 7 give 8. With no lines,
-				// MAX returns NULL and the conversion throws. The handler takes it and NextNr
-				// stays 1, so the first line of a position is 1.
-				NextNr = Convert.ToInt32(Command.ExecuteScalar()) + 1;
+				// MAX returns NULL, which counts as 0, so the first line of a position is 1.
+				NextNr = DataHandler.CInt(Command.ExecuteScalar()) + 1;
 			}
 			catch(Exception ex)
 			{
