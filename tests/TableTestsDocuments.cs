@@ -19,6 +19,7 @@ namespace ZallaFen.Tests
             {
                 foreach (Form f in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms))
                 {
+                    if (!f.GetType().Name.Contains("MessageBox")) continue;
                     foreach (Control c in f.Controls) texts.Add(c.Text);
                     f.Close();
                 }
