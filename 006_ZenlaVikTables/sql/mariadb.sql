@@ -1005,7 +1005,7 @@ CREATE TABLE IF NOT EXISTS tblVouchersCB_Protocoll (
   IDCashBox INT NULL,
   DocDate DATETIME NULL,
   DateOfBooking DATETIME NULL,
-  TypeOfBooking INT NULL,
+  TypeOfBooking VARCHAR(20) NULL,
   IdClerk VARCHAR(15) NULL,
   CurrentCounter DOUBLE NULL,
   GrossAmount DOUBLE NULL,
