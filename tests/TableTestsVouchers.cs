@@ -130,8 +130,13 @@ namespace ZallaFen.Tests
                 Assert.True(book.Read(last.ToString(), enuExHandling.ThrowException));
                 Assert.Equal(102.0, DataHandler.CDouble(book.ValueSystem));
                 var grid = new DevExpress.XtraGrid.GridControl();
+                var view = new DevExpress.XtraGrid.Views.BandedGrid.AdvBandedGridView();
+                grid.MainView = view;
                 book.FillIntoGrid(grid, "1");
+                book.FillIntoGrid(grid, "1");                            // a second fill builds the columns once
                 Assert.Equal(2, ((DataTable)grid.DataSource).Rows.Count);
+                Assert.Equal(2, view.Columns.Count);
+                Assert.Single(view.Bands);
 
                 // Cash box: add, active count, exists by address.
                 CashBox cb = new CashBox(con);
