@@ -111,5 +111,104 @@ namespace ZallaFen.Tests
                 Assert.True(app.Delete(false));
             });
         }
+
+        [Fact]
+        public void T8_RoomsInstrumentsCarsAndDriversLog()
+        {
+            Run(con =>
+            {
+                MariaDb.Sql("DELETE FROM tblRooms_Booking WHERE IdRoom LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblRooms WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblInstruments_Movements WHERE IdInstrument LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblInstruments WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblLogBook_Driver WHERE IdCar LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblCars WHERE ID LIKE 'zt%'");
+                DateTime day = new DateTime(2024, 3, 5);
+
+                // Rooms: add, read, edit, move, copy; a duplicate or too long ID is refused.
+                Rooms room = new Rooms(con);
+                room.Add("zt1"); room.DescriptionLine1 = "Hall"; room.Update();
+                room.Add("zt2"); room.DescriptionLine1 = "Office"; room.Update();
+                Assert.True(room.Read("zt1", enuExHandling.ThrowException));
+                room.Edit(); room.SquareMeters = 40.5; room.Update();
+                Assert.True(room.MoveNext("zt1", enuExHandling.ThrowException));
+                Assert.Equal("zt2", room.ID);
+                Assert.True(room.MovePrevious("zt2", enuExHandling.ThrowException));
+                Assert.Equal(40.5, Convert.ToDouble(room.SquareMeters));
+                room.Copy("zt3");
+                Assert.Equal("Hall", MariaDb.Sql("SELECT DescriptionLine1 FROM tblRooms WHERE ID='zt3'"));
+                Refused(() => room.Add("zt1"));
+                Refused(() => room.Add("zt-id-longer-than-15"));
+
+                // A booking from 9 to 12 on the 5th: free before, booked within, counted once.
+                Rooms_Booking booking = new Rooms_Booking(con);
+                booking.Add();
+                booking.IdRoom = "zt1"; booking.DateOfBookingStart = day.AddHours(9); booking.DateOfBookingEnd = day.AddHours(12);
+                booking.Update();
+                Assert.True(room.IsRoomFree("zt1", day.AddHours(6), day.AddHours(8)));
+                Assert.False(room.IsRoomFree("zt1", day.AddHours(11), day.AddHours(14)));
+                Assert.True(room.IsRoomFree("zt2", day.AddHours(11), day.AddHours(14)));
+                Assert.True(room.IsRoomFree());                     // nothing booked now
+                Assert.Equal(1, room.BookingsCount("zt1"));
+                // The sum of booked time is written in SQL Server's DATEDIFF(day, …) for every
+                // database but Access: MariaDB refuses it, the class shows its message and answers 0.
+                int boxes = sBoxes;
+                Assert.Equal(0, room.TotalTimeFromMovement_h("zt1"));
+                Assert.Equal(boxes + 1, sBoxes);
+
+                // Instruments: a movement makes it busy on its days (compared by date).
+                Instruments inst = new Instruments(con);
+                inst.Add("zt1"); inst.DescriptionLine1 = "Drill"; inst.Update();
+                inst.Add("zt2"); inst.DescriptionLine1 = "Saw"; inst.Update();
+                Assert.True(inst.MoveNext("zt1", enuExHandling.ThrowException));
+                Assert.Equal("Saw", inst.DescriptionLine1);
+                Refused(() => inst.Add("zt2"));
+                Instruments_Movements move = new Instruments_Movements(con);
+                move.Add();
+                move.IdInstrument = "zt1"; move.DateOfBookingStart = day.AddHours(8); move.DateOfBookingEnd = day.AddDays(1).AddHours(8);
+                move.Update();
+                Assert.False(inst.IsInstrumentFree("zt1", day.AddDays(1), day.AddDays(2)));
+                Assert.True(inst.IsInstrumentFree("zt1", day.AddDays(2), day.AddDays(3)));
+                Assert.True(inst.IsInstrumentFree("zt2", day, day));
+                Assert.Equal(1, inst.BookingsCount("zt1"));
+
+                // Cars with the driver's log: 100 -> 150 and 150 -> 230 km give 130 km, last 230.
+                Cars car = new Cars(con);
+                car.Add("zt1"); car.CarName1 = "Van"; car.Update();
+                car.Add("zt2"); car.CarName1 = "Truck"; car.Update();
+                Assert.True(car.MovePrevious("zt2", enuExHandling.ThrowException));
+                Assert.Equal("Van", car.CarName1);
+                LogBook_Driver log = new LogBook_Driver(con);
+                foreach (double[] trip in new[] { new[] { 100.0, 150.0 }, new[] { 150.0, 230.0 } })
+                {
+                    log.Add();
+                    log.IdCar = "zt1"; log.DateOfBooking = day; log.StartValue = trip[0]; log.EndValue = trip[1];
+                    log.Update();
+                }
+                Assert.Equal(130, car.KMFromMovements("zt1"));
+                Assert.Equal(230, car.MaxKMFromMovements("zt1"));
+                Assert.Equal(230, log.LastEndValue);
+                Assert.Equal(0, car.KMFromMovements("zt2"));
+                ComboBox box = new ComboBox();
+                car.FillListControl(box);
+                Assert.Single(((DataTable)box.DataSource).Select("ID='zt2' AND CarName1='Truck'"));
+
+                // Delete: a room with a file attached is refused; then all rows go.
+                MariaDb.Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FileName) VALUES ('tblRooms', 'zt2', 'zt.txt')");
+                Assert.True(room.Read("zt2", enuExHandling.ThrowException));
+                Refused(() => room.Delete(false));
+                MariaDb.Sql("DELETE FROM tblFileAttachments WHERE SourceTable='tblRooms' AND SourceId='zt2'");
+                foreach (string id in new[] { "zt1", "zt2", "zt3" })
+                    Assert.True(room.Read(id, enuExHandling.ThrowException) && room.Delete(false));
+                foreach (string id in new[] { "zt1", "zt2" })
+                {
+                    Assert.True(inst.Read(id, enuExHandling.ThrowException) && inst.Delete(false));
+                    Assert.True(car.Read(id, enuExHandling.ThrowException) && car.Delete(false));
+                }
+                MariaDb.Sql("DELETE FROM tblRooms_Booking WHERE IdRoom LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblInstruments_Movements WHERE IdInstrument LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblLogBook_Driver WHERE IdCar LIKE 'zt%'");
+            });
+        }
     }
 }
