@@ -210,5 +210,100 @@ namespace ZallaFen.Tests
                 MariaDb.Sql("DELETE FROM tblLogBook_Driver WHERE IdCar LIKE 'zt%'");
             });
         }
+
+        [Fact]
+        public void T9_ServiceObjectsWithDetailsAndHistory()
+        {
+            Run(con =>
+            {
+                // Service objects of company 9901, type 1; their numbers come from tblDocs_Ids.
+                foreach (string t in new[] { "tblObjects_Details_History", "tblObjects_Details", "tblObjects", "tblDocs_Ids" })
+                    MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
+                MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, Matchcode) VALUES ('99001', 'ZT OBJECTS')");
+
+                Objects obj = new Objects(con, 9901, 1);
+                obj.Add();
+                obj.IdAdress = "99001"; obj.ObjectName = "Boiler";
+                obj.Update();
+                Assert.Equal(1, Convert.ToInt32(obj.IdDoc));                      // first number drawn
+                obj.Add();
+                obj.IdAdress = "99001"; obj.ObjectName = "Pump";
+                obj.Update();
+                Assert.Equal(2, Convert.ToInt32(obj.IdDoc));
+                Assert.Equal(3, Convert.ToInt32(MariaDb.Sql("SELECT NextDocId FROM tblDocs_Ids WHERE IdCompany=9901 AND IdDocType=1")));
+                Assert.True(obj.Read("1", enuExHandling.ThrowException));
+                Assert.Equal("Boiler", obj.ObjectName);
+                obj.Edit(); obj.FreeTextField1 = "cellar"; obj.Update();
+                Assert.True(obj.MoveNext("1", enuExHandling.ThrowException));
+                Assert.Equal("Pump", obj.ObjectName);
+                Assert.True(obj.MovePrevious("2", enuExHandling.ThrowException));
+                Assert.Equal("cellar", obj.FreeTextField1);
+                Assert.True(obj.Read("99001", "9901", enuExHandling.ThrowException));  // by address
+                Assert.False(obj.Read("7", enuExHandling.IgnoreException));
+                Refused(() => obj.Read("7", enuExHandling.ThrowException));
+
+                // Details: two lines on object 1; each line keeps its service history.
+                Assert.True(obj.Read("1", enuExHandling.ThrowException));
+                Objects_Details det = obj.Details;
+                det.Add(); det.Line = 1; det.Description = "Burner"; det.Update();
+                det.Add(); det.Line = 2; det.Description = "Valve"; det.Update();
+                Assert.Equal(2, det.LastLine);
+                Assert.Equal(2, det.Query("", enuExHandling.ThrowException).Rows.Count);
+                Assert.True(det.Read("1", enuExHandling.ThrowException));
+                det.Edit(); det.Producer = "Acme"; det.Update();
+                Assert.Equal("Acme", det.Query("1", enuExHandling.ThrowException).Rows[0]["Producer"]);
+                Assert.True(det.MoveNext("1", enuExHandling.ThrowException));
+                Assert.Equal("Valve", det.Description);
+                Assert.True(det.Read("1", enuExHandling.ThrowException));
+                Assert.Equal(3, det.Copy());                                     // the copy becomes line 3
+
+                det.Line = 1;
+                Objects_Details_History hist = det.History;
+                foreach (DateTime d in new[] { new DateTime(2024, 1, 10), new DateTime(2024, 6, 10) })
+                {
+                    hist.Add(); hist.DateOfReport = d; hist.Report = "checked " + d.Month; hist.Update();
+                }
+                Assert.Equal(2, hist.Query(null, enuExHandling.ThrowException).Rows.Count);
+                Assert.Single(hist.Query(new DateTime(2024, 6, 10), enuExHandling.ThrowException).Rows);
+                Assert.True(hist.Exists("2024-01-10", enuExHandling.ThrowException));
+                Assert.True(hist.Locate("2024-01-10", TableHandler.enuMoveDirections.MoveNext, enuExHandling.ThrowException));
+                Assert.Equal("checked 6", hist.Report);
+                Assert.False(hist.Locate("2024-06-10", TableHandler.enuMoveDirections.MoveNext, enuExHandling.IgnoreException));
+
+                // Moving line 1 to object 2 takes its history along.
+                Assert.True(det.Read("1", enuExHandling.ThrowException));
+                Assert.Equal(1, det.MoveToObject("2"));
+                Assert.Equal(2L, Convert.ToInt64(MariaDb.Sql("SELECT COUNT(*) FROM tblObjects_Details_History WHERE IdCompany=9901 AND IdDoc=2 AND Line=1")));
+                Assert.Equal(0L, Convert.ToInt64(MariaDb.Sql("SELECT COUNT(*) FROM tblObjects_Details WHERE IdCompany=9901 AND IdDoc=1 AND Line=1")));
+
+                // Groups: main groups have an empty grouping, sub groups name their main group.
+                Objects_Groups groups = obj.Groups;
+                groups.Add(); groups.ID = "zt1"; groups.Grouping = ""; groups.Lettering = "Heating"; groups.Update();
+                groups.Add(); groups.ID = "zt2"; groups.Grouping = "zt1"; groups.Lettering = "Burners"; groups.Update();
+                ListBox main = new ListBox();
+                groups.FillListControlOnlyMain(main, "");
+                DataTable mains = (DataTable)main.DataSource;
+                Assert.Single(mains.Select("ID='zt1' AND Description='zt1 - Heating'"));
+                Assert.Empty(mains.Select("ID='zt2'"));
+                ComboBox sub = new ComboBox();
+                groups.FillListControlOnlySub(sub, "zt1", "");
+                Assert.Single(((DataTable)sub.DataSource).Select("ID='zt2' AND Lettering='Burners'"));
+                groups.DeleteSubs("zt1");
+                Assert.Equal(1L, Convert.ToInt64(MariaDb.Sql("SELECT COUNT(*) FROM tblObjects_Groups WHERE ID LIKE 'zt%'")));
+
+                // Deleting an object takes its detail lines with it.
+                Assert.True(obj.Read("1", enuExHandling.ThrowException));
+                Assert.True(obj.Delete(false));
+                Assert.Equal(0L, Convert.ToInt64(MariaDb.Sql("SELECT COUNT(*) FROM tblObjects_Details WHERE IdCompany=9901 AND IdDoc=1")));
+                Assert.True(obj.Read("2", enuExHandling.ThrowException));
+                Assert.True(obj.Delete(false));
+                foreach (string t in new[] { "tblObjects_Details_History", "tblDocs_Ids" })
+                    MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
+                MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
+            });
+        }
     }
 }
