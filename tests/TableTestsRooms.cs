@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using MySqlConnector;
 using Xunit;
 using ZallaFen;
+using ZallaFen.Controls.IO;
 using ZenlaVik.Tables;
 using enuExHandling = ZallaFen.ExHandler.enuExHandling;
 
@@ -303,6 +304,98 @@ namespace ZallaFen.Tests
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
                 MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
+            });
+        }
+
+        [Fact]
+        public void T10_PrivacyRegisterPermissionsRequests()
+        {
+            Run(con =>
+            {
+                // Rows of company 9901, address 99002, employee zt1 and the constants Nr 99001-2.
+                foreach (string child in new[] { "tblPrivacy_DataTypes", "tblPrivacy_Documentation", "tblPrivacy_Recipients" })
+                    MariaDb.Sql("DELETE FROM " + child + " WHERE IdAutoPrivacy IN (SELECT IdAuto FROM tblPrivacy_Relations WHERE IdCompany=9901)");
+                MariaDb.Sql("DELETE FROM tblPrivacy_Relations WHERE IdCompany=9901");
+                MariaDb.Sql("DELETE FROM tblPrivacy_Permissions WHERE IdAdress='99002' OR IdEmployee LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblPrivacy_Request WHERE IdCompany=9901");
+                MariaDb.Sql("DELETE FROM tblConstants WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99002'");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1, CompanyName2) VALUES ('99002', 'Zett', 'GmbH')");
+                MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('zt1', 'PRIVPERM', 99001, 'Newsletter'), ('zt2', 'PRIVPERM', 99002, 'Phone calls')");
+
+                // The register: two entries, read, edit, move within the company.
+                Privacy_Relations reg = new Privacy_Relations(con, 9901);
+                reg.Add(); reg.ID = 1; reg.DescriptionLine1 = "Customers"; reg.Update();
+                int first = Convert.ToInt32(reg.MaxId);
+                reg.Add(); reg.ID = 2; reg.DescriptionLine1 = "Staff"; reg.Update();
+                int second = Convert.ToInt32(reg.MaxId);
+                Assert.True(reg.Read(first.ToString(), enuExHandling.ThrowException));
+                Assert.Equal(9901, Convert.ToInt32(reg.IdCompany));
+                reg.Edit(); reg.HasSensibleDatas = true; reg.Update();
+                Assert.True(reg.Locate(first.ToString(), TableHandler.enuMoveDirections.MoveNext, enuExHandling.ThrowException));
+                Assert.Equal("Staff", reg.DescriptionLine1);
+                Assert.False(reg.Locate(second.ToString(), TableHandler.enuMoveDirections.MoveNext, enuExHandling.IgnoreException));
+                Assert.True(reg.Read(first.ToString(), enuExHandling.ThrowException));
+                Assert.True(reg.HasSensibleDatas);
+
+                // Its data types, recipients and documentation.
+                Privacy_DataTypes types = reg.DataTypesRecords;
+                types.Add(); types.IdAutoPrivacy = first; types.Fieldname = "eMail"; types.Update();
+                Privacy_Recipients rcp = reg.Recipients;
+                rcp.Add(); rcp.IdAutoPrivacy = first; rcp.IdAdress = "99002"; rcp.Description = "Tax office"; rcp.Update();
+                Privacy_Documentation doc = reg.Documentation;
+                doc.Add(); doc.IdAutoPrivacy = first; doc.WorkingDescription = "Checked"; doc.Update();
+                DataTable typeRows = types.Query(first, "Fieldname", enuExHandling.ThrowException);
+                Assert.Equal("Customers", typeRows.Rows[0]["DescriptionLine1"]);   // joined with its register entry
+                Assert.Equal("Zett", rcp.Query(first, enuExHandling.ThrowException).Rows[0]["ACompanyName1"]);
+                Assert.Single(doc.Query(first, enuExHandling.ThrowException).Rows);
+                Assert.Equal(1, doc.Count(first));
+
+                // A register entry with data types is not deleted; DeleteX takes the children along.
+                Refused(() => reg.Delete(false));
+                int copy = reg.Copy();
+                Assert.Equal(first, Convert.ToInt32(MariaDb.Sql("SELECT IdParent FROM tblPrivacy_Relations WHERE IdAuto=@p0", copy)));
+                // (the children are asked afresh through reg: the handles above hold Copy's ended transaction)
+                Assert.Equal(1, reg.DataTypesRecords.Count(copy));
+                Assert.Equal(1, reg.Recipients.Count(copy));
+                Assert.True(reg.DeleteX(false));
+                Assert.Equal(0, reg.DataTypesRecords.Count(first) + reg.Recipients.Count(first) + reg.Documentation.Count(first));
+                foreach (int id in new[] { second, copy })
+                {
+                    Assert.True(reg.Read(id.ToString(), enuExHandling.ThrowException));
+                    Assert.True(reg.DeleteX(false));
+                }
+
+                // Permissions of an address (joined with its names) and of an employee.
+                Privacy_Permissions perm = new Privacy_Permissions(con);
+                perm.Add(); perm.TypeOfContact = 0; perm.IdAdress = "99002"; perm.PrivacyId = 99001; perm.IsChecked = true; perm.Update();
+                perm.Add(); perm.TypeOfContact = 2; perm.IdEmployee = "zt1"; perm.PrivacyId = 99002; perm.IsChecked = true; perm.Update();
+                DataTable adr = perm.Query("99002", Privacy_Permissions.enuTypeOfContact.Adress, "", enuExHandling.ThrowException);
+                Assert.Equal("Zett", adr.Rows[0]["Name1"]);
+                Assert.Equal(1, perm.Count("zt1", Privacy_Permissions.enuTypeOfContact.Employee));
+                SDCheckedListBoxControl list = new SDCheckedListBoxControl();
+                perm.FillListPrivacy(list, "99002", Privacy_Permissions.enuTypeOfContact.Adress);
+                CheckState newsletter = CheckState.Indeterminate, phone = CheckState.Indeterminate;
+                for (int i = 0; i < list.Items.Count; i++)
+                {
+                    if (list.Items[i].Value.ToString() == "99001") newsletter = list.Items[i].CheckState;
+                    if (list.Items[i].Value.ToString() == "99002") phone = list.Items[i].CheckState;
+                }
+                Assert.Equal(CheckState.Checked, newsletter);
+                Assert.Equal(CheckState.Unchecked, phone);                   // stored for the employee only
+                perm.Delete("99002", Privacy_Permissions.enuTypeOfContact.Adress);
+                perm.Delete("zt1", Privacy_Permissions.enuTypeOfContact.Employee);
+                Assert.Equal(0, perm.Count("99002", Privacy_Permissions.enuTypeOfContact.Adress));
+
+                // A request runs one month from today.
+                Privacy_Request req = new Privacy_Request(con);
+                req.Add(); req.IdCompany = 9901; req.IdAdress = "99002"; req.DescriptionLine1 = "Information"; req.Update();
+                Assert.Equal(DateTime.Today.AddMonths(1), Convert.ToDateTime(MariaDb.Sql("SELECT EndDate FROM tblPrivacy_Request WHERE IdCompany=9901")));
+                Assert.True(req.Read(req.MaxId.ToString(), enuExHandling.ThrowException));
+                Assert.True(req.Delete(false));
+
+                MariaDb.Sql("DELETE FROM tblConstants WHERE ID LIKE 'zt%'");
+                MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99002'");
             });
         }
     }

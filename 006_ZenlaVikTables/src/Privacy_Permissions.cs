@@ -124,7 +124,7 @@ namespace ZenlaVik.Tables
                     switch (iTypeOfContact)
                     {
                         case 0:
-                            strSQL += "A.ComanyName1 AS Name1, A.CompanyName2 AS Name2 FROM " + Tablename + " AS D INNER JOIN tblAdress AS A ON D.IdAdress = A.ID ";
+                            strSQL += "A.CompanyName1 AS Name1, A.CompanyName2 AS Name2 FROM " + Tablename + " AS D INNER JOIN tblAdress AS A ON D.IdAdress = A.ID ";
                             strWhere += " AND D.IdAdress='" + sID + "'";
                             break;
                         case 1:
