@@ -217,6 +217,7 @@ namespace ZallaFen.Tests
         {
             Run(con =>
             {
+                int boxes = sBoxes;                  // no error path may show its message here
                 // Service objects of company 9901, type 1; their numbers come from tblDocs_Ids.
                 foreach (string t in new[] { "tblObjects_Details_History", "tblObjects_Details", "tblObjects", "tblDocs_Ids" })
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
@@ -304,6 +305,7 @@ namespace ZallaFen.Tests
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
                 MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
+                Assert.Equal(boxes, sBoxes);
             });
         }
 
@@ -312,6 +314,7 @@ namespace ZallaFen.Tests
         {
             Run(con =>
             {
+                int boxes = sBoxes;                  // no error path may show its message here
                 // Rows of company 9901, address 99002, employee zt1 and the constants Nr 99001-2.
                 foreach (string child in new[] { "tblPrivacy_DataTypes", "tblPrivacy_Documentation", "tblPrivacy_Recipients" })
                     MariaDb.Sql("DELETE FROM " + child + " WHERE IdAutoPrivacy IN (SELECT IdAuto FROM tblPrivacy_Relations WHERE IdCompany=9901)");
@@ -396,6 +399,7 @@ namespace ZallaFen.Tests
 
                 MariaDb.Sql("DELETE FROM tblConstants WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99002'");
+                Assert.Equal(boxes, sBoxes);
             });
         }
     }
