@@ -49,10 +49,10 @@ namespace ZallaFen.Tests
             using (var con = MariaDb.Open())
             {
                 Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
-                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles");
+                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements");
                 MariaDb.Sql("INSERT INTO tblCountries (Nr, Country, IsMemberOfEU, VAT1, VAT2) VALUES (49, 'Deutschland', 1, 19, 7)");
                 MariaDb.Sql("INSERT INTO tblVAT_Settings (ID, ShortText, VATSetting1, VATSetting2, VATSetting3, VATSetting4, VATSetting5) VALUES (10, 'Inland', 1, 2, 3, 4, 5)");
-                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode) VALUES ('ART-1', 'Schraube'), ('ART-2', 'Mutter')");
+                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode, MustHaveStock) VALUES ('ART-1', 'Schraube', 1), ('ART-2', 'Mutter', 1)");
                 var types = new DocsTypes(con);
                 foreach (int t in new[] { 10, 15, 25, 30 })
                 {
@@ -95,6 +95,10 @@ namespace ZallaFen.Tests
                 Assert.Equal(2.0, DataHandler.CDouble(MariaDb.Sql("SELECT QuantityDelivered FROM tblDocs_Details WHERE IdDocType=10 AND IdDoc=1 AND Line=1")));
                 var note = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeDeliveryNote);
                 Assert.True(note.Read(order.ConvertTo(DocsMerchandise.cDocTypeDeliveryNote, true, false, true).ToString(), ExHandler.enuExHandling.IgnoreException));
+                // Processing the delivery note books the goods out of stock (articles that must have stock).
+                note.Process(true, false, false, true);
+                Assert.Equal(-2.0, DataHandler.CDouble(MariaDb.Sql("SELECT SUM(Stock) FROM tblArticles_Stock WHERE IdArticle='ART-1'")));
+                Assert.Equal(-1.0, DataHandler.CDouble(MariaDb.Sql("SELECT SUM(Stock) FROM tblArticles_Stock WHERE IdArticle='ART-2'")));
                 var invoice = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeInvoice);
                 Assert.True(invoice.Read(note.ConvertTo(DocsMerchandise.cDocTypeInvoice, false, false, true).ToString(), ExHandler.enuExHandling.IgnoreException));
                 Assert.Equal(new[] { 110, 129.7, 19.7 }, invoice.Sums(2));

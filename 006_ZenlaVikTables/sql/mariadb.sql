@@ -381,7 +381,7 @@ CREATE TABLE IF NOT EXISTS tblArticles_Serialnumbers (
 CREATE TABLE IF NOT EXISTS tblArticles_Stock (
   IdCompany INT NOT NULL,
   IdArticle VARCHAR(50) NOT NULL,
-  IdStockRoom INT NOT NULL,
+  IdStockRoom INT NOT NULL DEFAULT 0,
   Stock DOUBLE NULL,
   MinimumStock DOUBLE NULL,
   LastSale DATETIME NULL,
@@ -578,7 +578,7 @@ CREATE TABLE IF NOT EXISTS tblDocs_Details (
   PriceUnit DOUBLE NULL,
   IdVAT INT NULL,
   IdAccount INT NULL,
-  IdStockRoom INT NULL,
+  IdStockRoom INT NOT NULL DEFAULT 0,
   DrawingIndex VARCHAR(50) NULL,
   SalesPriceArticle DOUBLE NULL,
   SalaryPerHour DOUBLE NULL,
