@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using MySqlConnector;
+using Xunit;
 
 namespace ZallaFen.Tests
 {
@@ -46,6 +49,44 @@ namespace ZallaFen.Tests
                 for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
                 return cmd.ExecuteScalar();
             }
+        }
+
+        /// <summary>Message boxes closed by the watcher of Run while a body ran.</summary>
+        public static int BoxesClosed;
+
+        /// <summary>
+        /// Runs the body on an STA thread with an open connection; a timer closes every message box
+        /// that an error path shows (and counts it), so no modal box is left waiting.
+        /// </summary>
+        public static void Run(Action<MySqlConnection> body)
+        {
+            Exception error = null;
+            Thread thread = new Thread(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.Visible && f.GetType().Name.Contains("MessageBox")) { BoxesClosed++; f.Close(); break; }
+                };
+                timer.Start();
+                try
+                {
+                    using (MySqlConnection con = Open()) body(con);
+                }
+                catch (Exception ex) { error = ex; }
+                timer.Stop();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(120000), "table test timed out");
+            if (error != null) throw new Exception(error.Message, error);
+        }
+
+        /// <summary>Asserts that the call ends in the class's own thrown error (ThrowException mode).</summary>
+        public static void Refused(Action call)
+        {
+            Assert.ThrowsAny<Exception>(call);
         }
     }
 }

@@ -16,43 +16,6 @@ namespace ZallaFen.Tests
     /// </summary>
     public class TableTestsOffice
     {
-        /// <summary>Message boxes closed by the watcher while the body ran.</summary>
-        private static int sBoxes;
-
-        /// <summary>
-        /// Runs the body on an STA thread with an open connection; a timer closes every message box
-        /// that an error path shows (and counts it), so no modal box is left waiting.
-        /// </summary>
-        private static void Run(Action<MySqlConnection> body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in System.Windows.Forms.Application.OpenForms)
-                        if (f.Visible && f.GetType().Name.Contains("MessageBox")) { sBoxes++; f.Close(); break; }
-                };
-                timer.Start();
-                try
-                {
-                    using (MySqlConnection con = MariaDb.Open()) body(con);
-                }
-                catch (Exception ex) { error = ex; }
-                timer.Stop();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "table test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
-
-        /// <summary>Asserts that the call ends in the class's own thrown error (ThrowException mode).</summary>
-        private static void Refused(Action call)
-        {
-            Assert.ThrowsAny<Exception>(call);
-        }
 
         private static void Employee(string id, string surname)
         {
@@ -62,7 +25,7 @@ namespace ZallaFen.Tests
         [Fact]
         public void T11_EmployeesPermissionsSetupWorkingTimesLogins()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
                 foreach (string t in new[] { "tblEmployees_Permissions", "tblEmployees_Setup", "tblEmployees_WorkingTimes", "tblLogins" })
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdEmployee LIKE 'zt%'");
@@ -87,10 +50,10 @@ namespace ZallaFen.Tests
                 Assert.Equal("zt1", emp.ID);
                 Assert.True(emp.Read2("ZB", enuExHandling.ThrowException));
                 Assert.Equal("zt2", emp.ID);
-                Refused(() => emp.Add("zt1"));                       // duplicate key
-                Refused(() => emp.Add("zt-id-longer-than-15"));      // CheckId: 1 to 15 characters
+                MariaDb.Refused(() => emp.Add("zt1"));                       // duplicate key
+                MariaDb.Refused(() => emp.Add("zt-id-longer-than-15"));      // CheckId: 1 to 15 characters
                 Assert.False(emp.Read("zt9", enuExHandling.IgnoreException));
-                Refused(() => emp.Read("zt9", enuExHandling.ThrowException));
+                MariaDb.Refused(() => emp.Read("zt9", enuExHandling.ThrowException));
                 Assert.True(emp.Read("zt1", enuExHandling.ThrowException));
                 emp.Copy("zt3");
                 Assert.Equal("Berlin", MariaDb.Sql("SELECT City FROM tblEmployees WHERE ID='zt3'"));
@@ -115,7 +78,7 @@ namespace ZallaFen.Tests
 
                 // A user whose rights are checked: Add needs MENU_A1, Edit needs MENU_A2.
                 emp.UserId = "zt2";
-                Refused(() => emp.Edit());
+                MariaDb.Refused(() => emp.Edit());
                 perm.DeleteX("zt1");
                 Assert.Empty(perm.Query("zt1", "", "", enuExHandling.ThrowException).Rows);
 

@@ -17,48 +17,10 @@ namespace ZallaFen.Tests
     /// </summary>
     public class TableTestsRooms
     {
-        /// <summary>Message boxes closed by the watcher while the body ran.</summary>
-        private static int sBoxes;
-
-        /// <summary>
-        /// Runs the body on an STA thread with an open connection; a timer closes every message box
-        /// that an error path shows (and counts it), so no modal box is left waiting.
-        /// </summary>
-        private static void Run(Action<MySqlConnection> body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in System.Windows.Forms.Application.OpenForms)
-                        if (f.Visible && f.GetType().Name.Contains("MessageBox")) { sBoxes++; f.Close(); break; }
-                };
-                timer.Start();
-                try
-                {
-                    using (MySqlConnection con = MariaDb.Open()) body(con);
-                }
-                catch (Exception ex) { error = ex; }
-                timer.Stop();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "table test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
-
-        /// <summary>Asserts that the call ends in the class's own thrown error (ThrowException mode).</summary>
-        private static void Refused(Action call)
-        {
-            Assert.ThrowsAny<Exception>(call);
-        }
-
         [Fact]
         public void T7_AppointmentsWithContactsAndReminder()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
                 MariaDb.Sql("DELETE FROM tblAppointments_Contacts WHERE IdAppointment LIKE 'zt%' OR IdEmployee LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAppointments WHERE ID LIKE 'zt%' OR IdEmployee LIKE 'zt%'");
@@ -84,7 +46,7 @@ namespace ZallaFen.Tests
                 Assert.Equal("zt2", app.ID);
                 Assert.True(app.MovePrevious("zt2", enuExHandling.ThrowException));
                 Assert.Equal("zt1", app.ID);
-                Refused(() => { app.Add(); app.ID = "zt1"; app.Update(); });   // duplicate key
+                MariaDb.Refused(() => { app.Add(); app.ID = "zt1"; app.Update(); });   // duplicate key
 
                 // A contact of zt2 is an employee zt8: zt8's next reminder is zt2's.
                 Appointments_Contacts contact = app.Contacts;
@@ -116,7 +78,7 @@ namespace ZallaFen.Tests
         [Fact]
         public void T8_RoomsInstrumentsCarsAndDriversLog()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
                 MariaDb.Sql("DELETE FROM tblRooms_Booking WHERE IdRoom LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblRooms WHERE ID LIKE 'zt%'");
@@ -138,8 +100,8 @@ namespace ZallaFen.Tests
                 Assert.Equal(40.5, Convert.ToDouble(room.SquareMeters));
                 room.Copy("zt3");
                 Assert.Equal("Hall", MariaDb.Sql("SELECT DescriptionLine1 FROM tblRooms WHERE ID='zt3'"));
-                Refused(() => room.Add("zt1"));
-                Refused(() => room.Add("zt-id-longer-than-15"));
+                MariaDb.Refused(() => room.Add("zt1"));
+                MariaDb.Refused(() => room.Add("zt-id-longer-than-15"));
 
                 // A booking from 9 to 12 on the 5th: free before, booked within, counted once.
                 Rooms_Booking booking = new Rooms_Booking(con);
@@ -153,9 +115,9 @@ namespace ZallaFen.Tests
                 Assert.Equal(1, room.BookingsCount("zt1"));
                 // The sum of booked time is written in SQL Server's DATEDIFF(day, …) for every
                 // database but Access: MariaDB refuses it, the class shows its message and answers 0.
-                int boxes = sBoxes;
+                int boxes = MariaDb.BoxesClosed;
                 Assert.Equal(0, room.TotalTimeFromMovement_h("zt1"));
-                Assert.Equal(boxes + 1, sBoxes);
+                Assert.Equal(boxes + 1, MariaDb.BoxesClosed);
 
                 // Instruments: a movement makes it busy on its days (compared by date).
                 Instruments inst = new Instruments(con);
@@ -163,7 +125,7 @@ namespace ZallaFen.Tests
                 inst.Add("zt2"); inst.DescriptionLine1 = "Saw"; inst.Update();
                 Assert.True(inst.MoveNext("zt1", enuExHandling.ThrowException));
                 Assert.Equal("Saw", inst.DescriptionLine1);
-                Refused(() => inst.Add("zt2"));
+                MariaDb.Refused(() => inst.Add("zt2"));
                 Instruments_Movements move = new Instruments_Movements(con);
                 move.Add();
                 move.IdInstrument = "zt1"; move.DateOfBookingStart = day.AddHours(8); move.DateOfBookingEnd = day.AddDays(1).AddHours(8);
@@ -197,7 +159,7 @@ namespace ZallaFen.Tests
                 // Delete: a room with a file attached is refused; then all rows go.
                 MariaDb.Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FileName) VALUES ('tblRooms', 'zt2', 'zt.txt')");
                 Assert.True(room.Read("zt2", enuExHandling.ThrowException));
-                Refused(() => room.Delete(false));
+                MariaDb.Refused(() => room.Delete(false));
                 MariaDb.Sql("DELETE FROM tblFileAttachments WHERE SourceTable='tblRooms' AND SourceId='zt2'");
                 foreach (string id in new[] { "zt1", "zt2", "zt3" })
                     Assert.True(room.Read(id, enuExHandling.ThrowException) && room.Delete(false));
@@ -215,9 +177,9 @@ namespace ZallaFen.Tests
         [Fact]
         public void T9_ServiceObjectsWithDetailsAndHistory()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
-                int boxes = sBoxes;                  // no error path may show its message here
+                int boxes = MariaDb.BoxesClosed;                  // no error path may show its message here
                 // Service objects of company 9901, type 1; their numbers come from tblDocs_Ids.
                 foreach (string t in new[] { "tblObjects_Details_History", "tblObjects_Details", "tblObjects", "tblDocs_Ids" })
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
@@ -244,7 +206,7 @@ namespace ZallaFen.Tests
                 Assert.Equal("cellar", obj.FreeTextField1);
                 Assert.True(obj.Read("99001", "9901", enuExHandling.ThrowException));  // by address
                 Assert.False(obj.Read("7", enuExHandling.IgnoreException));
-                Refused(() => obj.Read("7", enuExHandling.ThrowException));
+                MariaDb.Refused(() => obj.Read("7", enuExHandling.ThrowException));
 
                 // Details: two lines on object 1; each line keeps its service history.
                 Assert.True(obj.Read("1", enuExHandling.ThrowException));
@@ -305,16 +267,16 @@ namespace ZallaFen.Tests
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
                 MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
-                Assert.Equal(boxes, sBoxes);
+                Assert.Equal(boxes, MariaDb.BoxesClosed);
             });
         }
 
         [Fact]
         public void T10_PrivacyRegisterPermissionsRequests()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
-                int boxes = sBoxes;                  // no error path may show its message here
+                int boxes = MariaDb.BoxesClosed;                  // no error path may show its message here
                 // Rows of company 9901, address 99002, employee zt1 and the constants Nr 99001-2.
                 foreach (string child in new[] { "tblPrivacy_DataTypes", "tblPrivacy_Documentation", "tblPrivacy_Recipients" })
                     MariaDb.Sql("DELETE FROM " + child + " WHERE IdAutoPrivacy IN (SELECT IdAuto FROM tblPrivacy_Relations WHERE IdCompany=9901)");
@@ -355,7 +317,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(1, doc.Count(first));
 
                 // A register entry with data types is not deleted; DeleteX takes the children along.
-                Refused(() => reg.Delete(false));
+                MariaDb.Refused(() => reg.Delete(false));
                 int copy = reg.Copy();
                 Assert.Equal(first, Convert.ToInt32(MariaDb.Sql("SELECT IdParent FROM tblPrivacy_Relations WHERE IdAuto=@p0", copy)));
                 // (the children are asked afresh through reg: the handles above hold Copy's ended transaction)
@@ -399,7 +361,7 @@ namespace ZallaFen.Tests
 
                 MariaDb.Sql("DELETE FROM tblConstants WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99002'");
-                Assert.Equal(boxes, sBoxes);
+                Assert.Equal(boxes, MariaDb.BoxesClosed);
             });
         }
     }
