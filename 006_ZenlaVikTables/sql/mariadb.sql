@@ -2,7 +2,7 @@
 -- Load it with:  mysql -u <user> -p <database> < 006_ZenlaVikTables/sql/mariadb.sql
 -- One table for each table class of 006 (ZenlaVik.Tables) and for the tables their SQL joins.
 -- The primary key of each table is the key its class reads and writes by (TableHandler.SqlWhere).
--- A numbering column outside the key (IdAuto) carries a plain index, which MariaDB asks of AUTO_INCREMENT.
+-- A numbering column outside the key (IdAuto, ID) carries a plain index, which MariaDB asks of AUTO_INCREMENT.
 
 -- T1 addresses, contacts, history, cities, countries, companies, relations
 
@@ -131,7 +131,7 @@ CREATE TABLE IF NOT EXISTS tblAdress_History (
 );
 
 CREATE TABLE IF NOT EXISTS tblCities (
-  ID INT NOT NULL,
+  ID INT NOT NULL AUTO_INCREMENT,
   Country VARCHAR(10) NULL,
   Zip VARCHAR(20) NULL,
   City VARCHAR(100) NULL,
@@ -1518,6 +1518,7 @@ CREATE TABLE IF NOT EXISTS tblSpecification_Positions (
   GroupNumber VARCHAR(20) NOT NULL,
   SubGroupNumber VARCHAR(20) NOT NULL,
   PositionNumber VARCHAR(20) NOT NULL,
+  ID INT NOT NULL AUTO_INCREMENT,
   MainGroupNumber VARCHAR(20) NULL,
   UpperGroupNumber VARCHAR(20) NULL,
   PosNr VARCHAR(50) NULL,
@@ -1536,7 +1537,8 @@ CREATE TABLE IF NOT EXISTS tblSpecification_Positions (
   MaterialPricePurchase DOUBLE NULL,
   SurchargeSalary DOUBLE NULL,
   SurchargeMaterial DOUBLE NULL,
-  PRIMARY KEY (IdBook, GroupNumber, SubGroupNumber, PositionNumber)
+  PRIMARY KEY (IdBook, GroupNumber, SubGroupNumber, PositionNumber),
+  KEY (ID)
 );
 
 CREATE TABLE IF NOT EXISTS tblSpecification_PositionsDetails (
@@ -1545,6 +1547,7 @@ CREATE TABLE IF NOT EXISTS tblSpecification_PositionsDetails (
   SubGroupNumber VARCHAR(20) NOT NULL,
   PositionNumber VARCHAR(20) NOT NULL,
   Line INT NOT NULL,
+  ID INT NOT NULL AUTO_INCREMENT,
   IdArticle VARCHAR(50) NULL,
   DescriptionLine1 VARCHAR(255) NULL,
   DescriptionLine2 VARCHAR(255) NULL,
@@ -1558,7 +1561,8 @@ CREATE TABLE IF NOT EXISTS tblSpecification_PositionsDetails (
   MaterialPrice DOUBLE NULL,
   SurchargeSalary DOUBLE NULL,
   SurchargeMaterial DOUBLE NULL,
-  PRIMARY KEY (IdBook, GroupNumber, SubGroupNumber, PositionNumber, Line)
+  PRIMARY KEY (IdBook, GroupNumber, SubGroupNumber, PositionNumber, Line),
+  KEY (ID)
 );
 
 -- T13 constants, error catalogues, application values

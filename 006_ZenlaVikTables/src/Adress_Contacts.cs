@@ -406,7 +406,7 @@ namespace ZenlaVik.Tables
 
                 if (!string.IsNullOrEmpty(export))
                 {
-                    sWhere += " AND Export=" + ZallaFen.DataHandler.CSqlBool(ZallaFen.DataHandler.CBoolean(export), mDatabaseType);
+                    sWhere += " AND Export=" + ZallaFen.DataHandler.CSqlBool(export, mDatabaseType);
                 }
 				this.Command.CommandText = sql + sWhere + " " + sort;
 				IDataAdapter dbAdapter= SDDBConnection.GetAdapter(this._conDb,(sql + sWhere + " " + sort));

@@ -1770,7 +1770,7 @@ namespace ZenlaVik.Tables
                 sResult = formula.Replace(DataHandler.SysDecimalSign, ".");
                 string sqlMetalPrice = "";
                 string sMetalPrice = "";
-                if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
+                if (mDatabaseType == DataHandler.SupportedDatabases.MySql)
                 {
                     sqlMetalPrice = "(SELECT a.PricePer1 AS Price FROM tblMetalPricing AS a WHERE a.Materialnumber=" + idMaterial.ToString() + " And a.Metaldate=(Select MAX(MetalDate) from tblMetalPricing Where Materialnumber=" + idMaterial.ToString() + ") LIMIT 1)";
                 }
@@ -1841,7 +1841,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    if (mDatabaseType == DataHandler.SupportedDatabases.MariaDB)
+                    if (mDatabaseType == DataHandler.SupportedDatabases.MySql)
                     {
                         sqlMetalPrice = "SELECT a.PricePer1 AS Price FROM tblMetalPricing AS a WHERE a.Materialnumber=" + sMetalPrice + " And a.Metaldate=(Select MAX(MetalDate) from tblMetalPricing Where Materialnumber=" + sMetalPrice + ") LIMIT 1";
                     }

@@ -274,19 +274,15 @@ namespace ZenlaVik.Tables {
 		sSql += "Round((Select SUM(Quantity) From tblArticles_Movements AS M Where M.IdArticle = S.IdArticle AND M.IdDocType > 50), 2) AS Zugang, ";
 		sSql += "Round((Select SUM(Quantity) From tblArticles_Movements AS M Where M.IdArticle = S.IdArticle AND M.IdDocType < 50 AND M.IdDocType > 0), 2) AS Abgang, ";
 		sSql += "Round((Select SUM(Quantity) From tblArticles_Movements AS M Where M.IdArticle = S.IdArticle AND M.IdDocType = 0), 2) AS Lagerkorrektur ";
-		sSql += " From tblArticles_Stock AS S Group By IdArticle";
+		sSql += " From tblArticles_Stock AS S";
+		if (string.IsNullOrEmpty(sIdCompany) == false) {
+			// The company filter picks the stock rows before they are grouped by article.
+			sSql = sSql + " Where S.IdCompany = " + SqlNumber(sIdCompany);
+		}
+		sSql += " Group By IdArticle";
 		if (string.IsNullOrEmpty(sIdArticle) == false) {
 			// The filter sits in HAVING because it applies after Group By IdArticle.
 			sSql = sSql + " Having IdArticle = '" + SqlText(sIdArticle) + "'";
-		}
-		if (string.IsNullOrEmpty(sIdCompany) == false) {
-			if (string.IsNullOrEmpty(sIdArticle) == false) {
-				// When both filters are given they are joined with AND into one HAVING clause.
-				sSql = sSql + " AND IdCompany = " + SqlNumber(sIdCompany);
-			}
-			else {
-				sSql = sSql + " Having IdCompany = " + SqlNumber(sIdCompany);
-			}
 		}
 		
 		// Example: Zugang 10, Abgang 3 and Lagerkorrektur 1 give a computed stock of 10 - 3 + 1 =

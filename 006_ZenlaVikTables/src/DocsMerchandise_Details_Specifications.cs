@@ -244,7 +244,7 @@ namespace ZenlaVik.Tables
         }
 
         /// <summary>
-        /// Returns the highest line + 1. With no lines, MAX is NULL, Convert.ToInt32 turns it into
+        /// Returns the highest line + 1. With no lines, MAX is NULL, DataHandler.CInt turns it into
         /// 0, and the result is 1. If the query fails, the result is also 1.
         /// </summary>
         public int NextLine(string SpecificationGuid)
@@ -257,7 +257,7 @@ namespace ZenlaVik.Tables
 
                 sCmd = "SELECT MAX(Line) FROM " + Tablename + " WHERE SpecificationGuid='" + SqlText(SpecificationGuid) + "'";
                 Command.CommandText = sCmd;
-                iReturn = Convert.ToInt32(Command.ExecuteScalar());
+                iReturn = DataHandler.CInt(Command.ExecuteScalar());
                 iReturn++;
             }
             catch (Exception exc)

@@ -254,7 +254,7 @@ namespace ZenlaVik.Tables
             {
                 // The id is checked as a document type before it goes into the query. A failed
                 // check throws into the catch, so onEx applies and the result stays false.
-                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.TypeInt32, "0", "", ZallaFen.ExHandler.enuExHandling.ThrowException);
+                ZallaFen.DataHandler.CheckValue(idDocType, ZallaFen.DataTypes.enuPeldaTix.TypeInt32, 0, "", ZallaFen.ExHandler.enuExHandling.ThrowException);
 
                 Command.CommandText = "SELECT COUNT(*) FROM " + Tablename + " WHERE ID=" + idDocType;
 

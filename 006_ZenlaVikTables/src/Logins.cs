@@ -193,7 +193,7 @@ namespace ZenlaVik.Tables
                 string sSQL = "DELETE FROM " + Tablename;
                 if (loginTimeLessThan != null)
                 {
-                    sSQL = "DELETE FROM " + Tablename + " WHERE LoginTime <" + DataHandler.CSqlDateTime(DataHandler.CDate(loginTimeLessThan), mDatabaseType);
+                    sSQL = "DELETE FROM " + Tablename + " WHERE LoginTime <" + DataHandler.CSqlDateTime(loginTimeLessThan, mDatabaseType);
                 }
                 Command.CommandText = sSQL;
                 Command.ExecuteNonQuery();

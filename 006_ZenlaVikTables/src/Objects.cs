@@ -913,17 +913,17 @@ namespace ZenlaVik.Tables
 
                 // The address is read again only when a different one is needed, so repeated field
                 // reads share one query.
-                if (mclsAdress.IsNothing || mclsAdress.ID.ToString() != IdAdress.ToString())
-                    mclsAdress.Read(IdAdress.ToString(), enuExHandling.IgnoreException);
+                if (Adress.IsNothing || Adress.ID.ToString() != IdAdress.ToString())
+                    Adress.Read(IdAdress.ToString(), enuExHandling.IgnoreException);
 
-                if (mclsAdress.IsNothing == false)
+                if (Adress.IsNothing == false)
                 {
                     // Country is asked from the address handler's own property, not read as a
                     // plain field.
                     if (fieldname.ToLower() == "country")
-                        return mclsAdress.Country;
+                        return Adress.Country;
                     else
-                        return mclsAdress.FieldValGet(fieldname);
+                        return Adress.FieldValGet(fieldname);
                 }
                 else
                     return "?";

@@ -299,7 +299,7 @@ namespace ZenlaVik.Tables
 				// result to one report.
 				if (sDateOfReport != null)
 				{
-					sSqlCmd += " AND DateOfReport=" + DataHandler.CSqlDate(DataHandler.CDate(sDateOfReport), mDatabaseType);
+					sSqlCmd += " AND DateOfReport=" + DataHandler.CSqlDate(sDateOfReport, mDatabaseType);
 				}
 				
 				// Rows come back oldest first.
@@ -429,7 +429,7 @@ namespace ZenlaVik.Tables
 					" AND IdDocType=" + miIdDocType + 
 					" AND IdDoc=" + miIdDoc +
 					" AND Line=" + miLine +
-					" AND DateOfReport=" + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType); 
+					" AND DateOfReport=" + DataHandler.CSqlDate(dateOfReport, mDatabaseType); 
 				Command.CommandText = sSqlCmd;
 				if (Convert.ToInt32(Command.ExecuteScalar()) != 0) 
 				{
@@ -492,27 +492,27 @@ namespace ZenlaVik.Tables
 					case enuMoveDirections.FindFirst:
 						// FindFirst picks the latest report on or before the given date, falling
 						// back to an earlier one when that date has none.
-						sSqlCmd += " AND DateOfReport <= " + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType)  + " ORDER BY DateOfReport DESC";
+						sSqlCmd += " AND DateOfReport <= " + DataHandler.CSqlDate(dateOfReport, mDatabaseType)  + " ORDER BY DateOfReport DESC";
 						break;
 					case enuMoveDirections.FindNext:
 						// FindNext picks the earliest report on or after the given date.
-						sSqlCmd += " AND DateOfReport >= " + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType) + " ORDER BY DateOfReport ASC";
+						sSqlCmd += " AND DateOfReport >= " + DataHandler.CSqlDate(dateOfReport, mDatabaseType) + " ORDER BY DateOfReport ASC";
 						break;
 					case enuMoveDirections.MoveFirst:
 						sSqlCmd += " ORDER BY DateOfReport ASC";
 						break;
 					case enuMoveDirections.MovePrevious:
-						sSqlCmd += " AND DateOfReport < " + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType) + " ORDER BY DateOfReport DESC";
+						sSqlCmd += " AND DateOfReport < " + DataHandler.CSqlDate(dateOfReport, mDatabaseType) + " ORDER BY DateOfReport DESC";
 						break;
 					case enuMoveDirections.MoveNext:
-						sSqlCmd += " AND DateOfReport > " + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType) + " ORDER BY DateOfReport ASC";
+						sSqlCmd += " AND DateOfReport > " + DataHandler.CSqlDate(dateOfReport, mDatabaseType) + " ORDER BY DateOfReport ASC";
 						break;
 					case enuMoveDirections.MoveLast:
 						sSqlCmd += " ORDER BY DateOfReport DESC";
 						break;
 					// Any other direction needs an exact date match.
 					default:
-						sSqlCmd += " AND DateOfReport=" + DataHandler.CSqlDate(DataHandler.CDate(dateOfReport), mDatabaseType);
+						sSqlCmd += " AND DateOfReport=" + DataHandler.CSqlDate(dateOfReport, mDatabaseType);
 						break;
 				}
 				// For any database not listed above the command text starts empty and the

@@ -184,7 +184,7 @@ namespace ZenlaVik.Tables
             {
                 strSQL = WorkingTimes.SqlSelect;
                 DataTable dtTmp = this.Relations.Query("tblPrivacy_Documentation", "IdAuto", DataHandler.CString(this.IdAuto),"","","", ExHandler.enuExHandling.ThrowException);
-                string strIn = SDTableHelper.SqlInString(dtTmp, "");
+                string strIn = SDTableHelper.SqlInString(dtTmp, "TargetId");
 
                 if (!string.IsNullOrEmpty(strIn)){ strSQL = strSQL + " WHERE IdAuto " + strIn; }
                 else {strSQL = strSQL + " WHERE 1=2 ";}

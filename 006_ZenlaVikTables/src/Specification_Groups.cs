@@ -197,12 +197,9 @@ namespace ZenlaVik.Tables
         /// </summary>
         public override void Add()
         {
-            // Add("") clears all fields, so the book key is restored afterwards from msIdBook.
+            // Add("") clears all fields and sets the book key from msIdBook.
             // GroupNumber stays empty.
             this.Add("");
-
-            // Primärschlüssel setzen
-            this.FieldValSet("IdBook", this.msIdBook);
         }
 
         /// <summary>
@@ -233,6 +230,7 @@ namespace ZenlaVik.Tables
             // TableHandler.Add aufrufen
             base.Add();
             // Primärschlüssel setzen
+            this.FieldValSet("IdBook", this.msIdBook);
             this.GroupNumber = id;
         }
 

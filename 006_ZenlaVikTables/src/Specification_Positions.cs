@@ -413,9 +413,6 @@ namespace ZenlaVik.Tables
             // The key is taken from the scope passed to the constructor or set last. An empty
             // PositionNumber skips the id check, so the caller must set the number before saving.
             Add("");
-            FieldValSet("IdBook", msIdBook);
-            FieldValSet("GroupNumber", msIdGroup);
-            FieldValSet("SubGroupNumber", msIdSubGroup);
         }
 
         public void Add(string id)
@@ -432,6 +429,9 @@ namespace ZenlaVik.Tables
             }
 
             base.Add();
+            FieldValSet("IdBook", msIdBook);
+            FieldValSet("GroupNumber", msIdGroup);
+            FieldValSet("SubGroupNumber", msIdSubGroup);
             PositionNumber = id;
         }
 

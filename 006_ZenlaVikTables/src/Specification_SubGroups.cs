@@ -190,8 +190,6 @@ namespace ZenlaVik.Tables
         public override void Add()
         {
             Add("");
-            FieldValSet("IdBook", msIdBook);
-            FieldValSet("GroupNumber", msIdGroup);
         }
 
 
@@ -219,6 +217,8 @@ namespace ZenlaVik.Tables
             base.Add();
 
             // Primärschlüssel schreiben
+            FieldValSet("IdBook", msIdBook);
+            FieldValSet("GroupNumber", msIdGroup);
             this.SubGroupNumber = id;
 		}
 

@@ -139,7 +139,7 @@ namespace ZenlaVik.Tables
             {
                 CheckId(id, enuExHandling.ShowErrorMessage);
                 // Calls the base Exists directly, because this class has no keyed override.
-                if (base.Exists(id, enuExHandling.ThrowException))
+                if (base.Exists(id, enuExHandling.IgnoreException))
                 {
                     _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
                 }

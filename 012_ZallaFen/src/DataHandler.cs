@@ -215,8 +215,9 @@ namespace ZallaFen
             }
         }
 
-        public static string CSqlBool(bool value, SupportedDatabases database)
+        public static string CSqlBool(object flag, SupportedDatabases database)
         {
+            bool value = CBoolean(flag);
             switch (Dialect(database))
             {
                 case 1: return value ? "True" : "False";
@@ -230,8 +231,9 @@ namespace ZallaFen
             return value.ToString("0.##########", CultureInfo.InvariantCulture);
         }
 
-        public static string CSqlDate(DateTime value, SupportedDatabases database)
+        public static string CSqlDate(object date, SupportedDatabases database)
         {
+            DateTime value = CDate(date);
             switch (Dialect(database))
             {
                 case 1: return value.ToString("#MM\\/dd\\/yyyy#", CultureInfo.InvariantCulture);
@@ -241,8 +243,9 @@ namespace ZallaFen
             }
         }
 
-        public static string CSqlDateTime(DateTime value, SupportedDatabases database)
+        public static string CSqlDateTime(object date, SupportedDatabases database)
         {
+            DateTime value = CDate(date);
             switch (Dialect(database))
             {
                 case 1: return value.ToString("#MM\\/dd\\/yyyy HH:mm:ss#", CultureInfo.InvariantCulture);
@@ -306,9 +309,9 @@ namespace ZallaFen
         /// Checks that a value fits its type code and lies between min and max (strings: their
         /// length; numbers: their value); a failure is handled as onEx says (ExHandler.HandleException).
         /// </summary>
-        public static bool CheckValue(object value, enuPeldaTix type, int min, int max, ExHandler.enuExHandling onEx, string fieldname = "")
+        public static bool CheckValue(object value, enuPeldaTix type, object min, object max, ExHandler.enuExHandling onEx, string fieldname = "")
         {
-            return CheckValue(value, type, min.ToString(CultureInfo.InvariantCulture), max.ToString(CultureInfo.InvariantCulture), onEx, fieldname);
+            return CheckValue(value, type, Convert.ToString(min, CultureInfo.InvariantCulture), Convert.ToString(max, CultureInfo.InvariantCulture), onEx, fieldname);
         }
 
         public static bool CheckValue(object value, enuPeldaTix type, string min)
