@@ -71,6 +71,9 @@ namespace ZallaFen.Tests
                 contact.Update();
                 Assert.True(contact.Read("71001", "Meier", "Eva", enuExHandling.ThrowException));
                 Assert.Single(contact.GetDataTable("71001").Rows);
+                contact.Edit(); contact.Export = true; contact.Update();
+                Assert.Single(contact.GetDataTable("", "true").Rows);     // the export flag as text, as the callers pass it
+                Assert.Empty(contact.GetDataTable("", "0").Rows);
                 using (ListBox box = new ListBox())
                 using (Form form = new Form())
                 {
@@ -88,6 +91,11 @@ namespace ZallaFen.Tests
                     Assert.False(city.Read("DE", "00000", enuExHandling.IgnoreException));
                     city.FillListControl(box, "DE", "89%", null);
                     Assert.Equal("Ulm", ((DataRowView)box.Items[0])["City"]);
+                    city.Add();                                             // the class sets no ID: the database numbers the city
+                    city.Country = "DE"; city.Zip = "10115"; city.City = "Berlin";
+                    city.Update();
+                    Assert.True(city.Read("DE", "10115", enuExHandling.ThrowException));
+                    Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblCities"));
 
                     Companies company = new Companies(con);
                     company.Add(1);
@@ -209,6 +217,21 @@ namespace ZallaFen.Tests
                 move.Update();
                 Assert.Equal(1, move.Count("P1"));
                 Assert.Equal(24.0, art.SalesFromMovements("P1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), false), 6);
+
+                // the stock analysis of company 1 leaves out the stock of company 2
+                stock.Add();
+                stock.IdCompany = 2; stock.IdArticle = "P1"; stock.IdStockRoom = 1; stock.Stock = 7;
+                stock.Update();
+                Assert.Equal(3.0, Convert.ToDouble(((DataRow)Assert.Single(stock.Query("", "1", true, true, enuExHandling.ThrowException).Rows))["Lagerstand"]));
+
+                // the newest metal price of the article's material, alone and in a surcharge formula
+                MariaDb.Sql("DELETE FROM tblMetalPricing WHERE Materialnumber=@p0", 77);
+                MariaDb.Sql("INSERT INTO tblMetalPricing (MetalDate, Materialnumber, PricePer1) VALUES (@p0, @p1, @p2), (@p3, @p1, @p4)",
+                            new DateTime(2024, 5, 1), 77, 4.5, new DateTime(2024, 4, 1), 3.5);
+                art.IdMaterial = 77;
+                Assert.Equal(4.5, art.CurrentMetalPrice());
+                Assert.Equal("4.5*2", art.SurchargeFormula("{Metallpreis}*2", 1, 0, 0, 0, 1, 0, 0, 0, 0, 0, 77));
+                MariaDb.Sql("DELETE FROM tblMetalPricing WHERE Materialnumber=@p0", 77);
 
                 // groups in a list control
                 Articles_Groups group = new Articles_Groups(con);

@@ -108,6 +108,20 @@ namespace ZallaFen.Tests
             Specification_Positions.FillDetailsFromPosNr("01 1 4", ref g, ref s, ref p);
             Assert.Equal(new[] { "01", "1", "4" }, new[] { g, s, p });
 
+            // Add(id) and so Copy set the keys above their own number (in book B).
+            var groupsB = new Specification_Groups("T12B", mCon);
+            groupsB.Add("01"); groupsB.DescriptionLine1 = "Gruppe B"; groupsB.Update();
+            groupsB.Copy("02");
+            Assert.Equal("Gruppe B", MariaDb.Sql("SELECT DescriptionLine1 FROM tblSpecification_Groups WHERE IdBook=@p0 AND GroupNumber=@p1", "T12B", "02"));
+            var subB = new Specification_SubGroups("T12B", "01", mCon);
+            subB.Add("1"); subB.DescriptionLine1 = "Putz"; subB.Update();
+            subB.Copy("2");
+            Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblSpecification_SubGroups WHERE IdBook=@p0 AND GroupNumber=@p1", "T12B", "01"));
+            var posB = new Specification_Positions("T12B", "01", "1", mCon);
+            posB.Add("1"); posB.DescriptionLine1 = "Position B"; posB.Update();
+            posB.Copy("2");
+            Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblSpecification_Positions WHERE IdBook=@p0 AND SubGroupNumber=@p1", "T12B", "1"));
+
             Assert.True(pos.Read("T12A", "01", "1", "2", enuExHandling.ThrowException));
             Specification_PositionsDetails details = pos.Details;
             Assert.Equal(1, details.NextLine());
@@ -142,6 +156,10 @@ namespace ZallaFen.Tests
                 Assert.Equal(new[] { "Mauerwerk" }, Texts(subList));
                 var posList = Filled(form, new ComboBox(), x => pos.FillListControl(x, "T12A", "01", "1", null, true));
                 Assert.Equal(new[] { "Position 1", "Position 2", "Position 4" }, Texts(posList));
+                var posValues = Filled(form, new ComboBox(), x => pos.FillListControl(x, "T12A", "01", "1", null, false));
+                Assert.IsType<int>(posValues.SelectedValue);                   // the value is the column ID
+                var detailValues = Filled(form, new ListBox(), x => details.FillListControl(x, "T12A", "01", "1", "2", null));
+                Assert.IsType<int>(detailValues.SelectedValue);
             }
 
             // Deleting a position takes its details; deleting a book takes everything below it.

@@ -106,6 +106,21 @@ namespace ZallaFen.Tests
                 invoice.Process(true, false, false, true);
                 Assert.Equal(1, invoice.VouchersCount());
                 Assert.Equal(129.7, DataHandler.CDouble(MariaDb.Sql("SELECT GrossAmount FROM tblVouchers WHERE IdDocType=30 AND IdDoc='1'")));
+
+                // A VAT setting under a new number is added through its class; the number again is refused.
+                var vat = new VAT_Settings(con);
+                vat.Add("20"); vat.FieldValSet("ShortText", "EU"); vat.Update();
+                Assert.Equal("EU", MariaDb.Sql("SELECT ShortText FROM tblVAT_Settings WHERE ID=@p0", 20));
+                Assert.ThrowsAny<Exception>(() => vat.Add("20"));
+                Assert.True(types.Exists(30, ExHandler.enuExHandling.ThrowException));
+                Assert.False(types.Exists(-1, ExHandler.enuExHandling.IgnoreException));   // below the lowest type 0
+                // The lines of a new specification start at 1.
+                MariaDb.Sql("DELETE FROM tblDocs_Details_Specifications WHERE SpecificationGuid=@p0", "zt-spec");
+                var spec = new DocsMerchandise_Details_Specifications("zt-spec", con);
+                Assert.Equal(1, spec.NextLine());
+                spec.Add(); spec.FieldValSet("Line", 1); spec.Update();
+                Assert.Equal(2, spec.NextLine());
+                MariaDb.Sql("DELETE FROM tblDocs_Details_Specifications WHERE SpecificationGuid=@p0", "zt-spec");
                 Assert.Empty(boxes);
 
                 // Delete takes the lines and the recipient along; a missing document reads false.

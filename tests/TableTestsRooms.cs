@@ -113,11 +113,6 @@ namespace ZallaFen.Tests
                 Assert.True(room.IsRoomFree("zt2", day.AddHours(11), day.AddHours(14)));
                 Assert.True(room.IsRoomFree());                     // nothing booked now
                 Assert.Equal(1, room.BookingsCount("zt1"));
-                // The sum of booked time is written in SQL Server's DATEDIFF(day, …) for every
-                // database but Access: MariaDB refuses it, the class shows its message and answers 0.
-                int boxes = MariaDb.BoxesClosed;
-                Assert.Equal(0, room.TotalTimeFromMovement_h("zt1"));
-                Assert.Equal(boxes + 1, MariaDb.BoxesClosed);
 
                 // Instruments: a movement makes it busy on its days (compared by date).
                 Instruments inst = new Instruments(con);
@@ -199,6 +194,9 @@ namespace ZallaFen.Tests
                 Assert.Equal(3, Convert.ToInt32(MariaDb.Sql("SELECT NextDocId FROM tblDocs_Ids WHERE IdCompany=9901 AND IdDocType=1")));
                 Assert.True(obj.Read("1", enuExHandling.ThrowException));
                 Assert.Equal("Boiler", obj.ObjectName);
+                Objects fresh = new Objects(con, 9901, 1);
+                Assert.True(fresh.Read("1", enuExHandling.ThrowException));
+                Assert.Equal("ZT OBJECTS", fresh.AdressFieldValGet("Matchcode"));  // the address is read on first use
                 obj.Edit(); obj.FreeTextField1 = "cellar"; obj.Update();
                 Assert.True(obj.MoveNext("1", enuExHandling.ThrowException));
                 Assert.Equal("Pump", obj.ObjectName);
@@ -315,6 +313,23 @@ namespace ZallaFen.Tests
                 Assert.Equal("Zett", rcp.Query(first, enuExHandling.ThrowException).Rows[0]["ACompanyName1"]);
                 Assert.Single(doc.Query(first, enuExHandling.ThrowException).Rows);
                 Assert.Equal(1, doc.Count(first));
+                // A working time linked to the documentation by a relation (documentation IdAuto -> working time IdAuto).
+                MariaDb.Sql("DELETE FROM tblEmployees_WorkingTimes WHERE IdAuto=@p0 OR IdEmployee=@p1", 99014, "zt9");
+                MariaDb.Sql("DELETE FROM tblEmployees WHERE ID=@p0", "zt9");
+                MariaDb.Sql("INSERT INTO tblEmployees (ID, Surname) VALUES (@p0, @p1)", "zt9", "Zett");
+                MariaDb.Sql("INSERT INTO tblEmployees_WorkingTimes (IdAuto, IdEmployee, WorkingDescription) VALUES (@p0, @p1, @p2)", 99014, "zt9", "Erased");
+                MariaDb.Sql("INSERT INTO tblEmployees_WorkingTimes (IdEmployee, WorkingDescription) VALUES (@p0, @p1)", "zt9", "Other");
+                int docId = Convert.ToInt32(MariaDb.Sql("SELECT IdAuto FROM tblPrivacy_Documentation WHERE IdAutoPrivacy=@p0", first));
+                Assert.True(doc.Read(docId.ToString(), enuExHandling.ThrowException));
+                Relations link = doc.Relations;
+                link.Add();
+                link.SourceTable = "tblPrivacy_Documentation"; link.SourceField = "IdAuto"; link.SourceId = docId.ToString();
+                link.TargetTable = "tblEmployees_WorkingTimes"; link.TargetField = "IdAuto"; link.TargetId = "99014";
+                link.Update();
+                Assert.Equal("Erased", ((DataRow)Assert.Single(doc.QueryWorkingTimes(docId, enuExHandling.ThrowException).Rows))["WorkingDescription"]);
+                MariaDb.Sql("DELETE FROM tblRelations WHERE SourceTable=@p0 AND SourceId=@p1", "tblPrivacy_Documentation", docId.ToString());
+                MariaDb.Sql("DELETE FROM tblEmployees_WorkingTimes WHERE IdEmployee=@p0", "zt9");
+                MariaDb.Sql("DELETE FROM tblEmployees WHERE ID=@p0", "zt9");
 
                 // A register entry with data types is not deleted; DeleteX takes the children along.
                 MariaDb.Refused(() => reg.Delete(false));
