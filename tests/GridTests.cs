@@ -275,6 +275,10 @@ namespace ZallaFen.Tests
                 Assert.Equal(11f, view.Columns["Name"].AppearanceHeader.Font.Size);
                 view.BestFitColumns();
                 Assert.True(view.Columns["Name"].Width >= TextRenderer.MeasureText("Perlon cord", view.Columns["Name"].AppearanceCell.Font).Width);
+                // On the shown grid a new font reaches the headers, and editing switched off then on lets a typed name reach the table.
+                SDGridHelper.SetFont(grid, "DejaVu Sans Mono", 10f);
+                Assert.Equal("DejaVu Sans Mono", Shown(grid).Columns[0].HeaderCell.InheritedStyle.Font.Name);
+                SDGridHelper.SetEditModeOfDataGrids(grid, false);
 
                 // The behaviour switches: filtering off shows every row, editing off locks the grid.
                 view.ActiveFilterString = "[City] = 'Berlin'";
@@ -285,6 +289,13 @@ namespace ZallaFen.Tests
                 Assert.Equal(2, view.RowCount);
                 SDGridHelper.SetGridIncrementalSearch(grid, true);
                 Assert.True(view.OptionsBehavior.AllowIncrementalSearch);
+                SDGridHelper.SetEditModeOfDataGrids(grid, true);
+                DataGridView shown = Shown(grid);
+                shown.CurrentCell = shown[shown.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == "Name").Index, 1];
+                Assert.True(shown.BeginEdit(true));
+                shown.EditingControl.Text = "Berger";
+                Assert.True(shown.EndEdit());
+                Assert.Equal("Berger", ((DataTable)grid.DataSource).Rows[2]["Name"]);
                 SDGridHelper.SetEditModeOfDataGrids(grid, false);
                 Assert.False(view.OptionsBehavior.Editable);
                 Assert.True(view.Columns["Name"].OptionsColumn.ReadOnly);

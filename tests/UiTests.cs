@@ -241,6 +241,17 @@ namespace ZallaFen.Tests
                 Application.DoEvents();
                 combi.LookUpEdit.ItemIndex = 2;
                 Assert.Equal("3", combi.Text);
+
+                // An unknown code and clearing leave the list on no row; its context menu offers the data source.
+                combi.TextBox.Focus();
+                Application.DoEvents();
+                combi.TextBox.Text = "XX";
+                Assert.Equal(-1, combi.LookUpEdit.SelectedIndex);
+                Assert.Equal("", combi.LookUpEdit.Text);
+                combi.TextBox.Text = "1";
+                ScreenHandler.ControlClear(combi);
+                Assert.Equal(-1, combi.LookUpEdit.SelectedIndex);
+                Assert.Equal("Datenquelle anzeigen", combi.LookUpEdit.ContextMenuStrip.Items[0].Text);
                 form.Close();
             });
         }
@@ -266,6 +277,28 @@ namespace ZallaFen.Tests
                 ScreenHandler.ControlClear(dat);
                 Assert.Null(dat.EditValue);
                 Assert.Equal(DateTime.MinValue, dat.DateTime);
+
+                // On screen (inside the border, left of the button): the date shows; a click on it and Delete blank the field, also after focus leaves.
+                TextBox other = new TextBox();
+                Form form = ShowHost(dat, other);
+                dat.EditValue = new DateTime(2024, 3, 6);
+                Func<string, int> darkAfter = xdotool =>
+                {
+                    System.Diagnostics.Process.Start("xdotool", xdotool).WaitForExit();
+                    for (int i = 0; i < 25; i++) { Application.DoEvents(); Thread.Sleep(20); }
+                    using (Bitmap screen = new Bitmap(dat.Width - 24, dat.Height - 4))
+                    {
+                        using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(dat.PointToScreen(new Point(2, 2)), Point.Empty, screen.Size);
+                        int dark = 0;
+                        for (int x = 0; x < screen.Width; x++) for (int y = 0; y < screen.Height; y++) if (screen.GetPixel(x, y).GetBrightness() < 0.3f) dark++;
+                        return dark;
+                    }
+                };
+                Point at = dat.PointToScreen(new Point(10, dat.Height / 2)), away = other.PointToScreen(new Point(5, 5));
+                Assert.True(darkAfter("mousemove " + at.X + " " + at.Y + " click 1") > 0);
+                Assert.Equal(0, darkAfter("key Delete mousemove " + away.X + " " + away.Y + " click 1"));
+                Assert.Null(dat.EditValue);
+                form.Close();
             });
         }
 
@@ -338,6 +371,20 @@ namespace ZallaFen.Tests
                 Assert.Equal("Qty BETWEEN 1 AND 9", where("Qty", SDSelect.enuComparators.IsBetween, "1", "9"));
                 Assert.Equal("DocDate BETWEEN '2024-03-01' AND '2024-03-31'",
                     where("DocDate", SDSelect.enuComparators.IsBetween, "01.03.2024", "31.03.2024"));
+
+                // Values ticked in the possible-values list give the IN list.
+                DataTable status = new DataTable();
+                status.Columns.Add("Status", typeof(string));
+                foreach (string code in new[] { "A", "R", "L" }) status.Rows.Add(code);
+                sel.DataSource = new ArrayList { new SelectItem("Status", "d.Status", (int)DataTypes.enuPeldaTix.TypeString, status) };
+                sel.DefaultItem = "d.Status";
+                sel.DefaultComparator = SDSelect.enuComparators.Contains;
+                SDCheckedComboBox values = (SDCheckedComboBox)sel.Controls.Find("cmbContent2", true)[0];
+                values.ShowPopup();
+                CheckedListBoxControl list = (CheckedListBoxControl)values.PopupWindow.Controls[0].Controls[0];
+                list.SetItemChecked(0, true);
+                list.SetItemChecked(2, true);
+                Assert.Equal("d.Status IN ('A','L')", sel.SqlWhere);
                 form.Close();
             });
         }

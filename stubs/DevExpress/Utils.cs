@@ -93,6 +93,7 @@ namespace DevExpress.Utils
     public class AppearanceObject
     {
         private Font mFont;
+        private int miUpdates;
         private readonly AppearanceOptions mOptions = new AppearanceOptions();
         private readonly TextOptions mTextOptions = new TextOptions();
 
@@ -114,8 +115,11 @@ namespace DevExpress.Utils
         public Font Font
         {
             get { return mFont ?? Control.DefaultFont; }
-            set { mFont = value; }
+            set { mFont = value; OnChanged(); }
         }
+
+        /// <summary>Called when the font changes, outside the update brackets.</summary>
+        internal Action Changed;
 
         public Color ForeColor { get; set; }
         public Color BackColor { get; set; }
@@ -123,13 +127,20 @@ namespace DevExpress.Utils
         public AppearanceOptions Options { get { return mOptions; } }
         public TextOptions TextOptions { get { return mTextOptions; } }
 
-        /// <summary>Changes come in at once here: the update brackets only pair up.</summary>
+        /// <summary>Changes within the update brackets are announced once, at the end.</summary>
         public void BeginUpdate()
         {
+            miUpdates++;
         }
 
         public void EndUpdate()
         {
+            if (miUpdates > 0 && --miUpdates == 0) OnChanged();
+        }
+
+        private void OnChanged()
+        {
+            if (miUpdates == 0 && Changed != null) Changed();
         }
 
         /// <summary>Fills the bounds with the back colour (the window colour where none is set).</summary>

@@ -23,6 +23,7 @@ namespace DevExpress.XtraEditors.Repository
         private bool mbReadOnly;
         private bool mbEnabled = true;
         private int miUpdates;
+        private ContextMenuStrip mContextMenuStrip;
         private readonly AppearanceObject mAppearance = new AppearanceObject();
         private readonly AppearanceObject mAppearanceDisabled = new AppearanceObject();
         private readonly AppearanceObject mAppearanceFocused = new AppearanceObject();
@@ -50,7 +51,16 @@ namespace DevExpress.XtraEditors.Repository
         public FormatInfo EditFormat { get { return mEditFormat; } }
         public DefaultBoolean AllowNullInput { get; set; }
         public string NullText { get; set; }
-        public ContextMenuStrip ContextMenuStrip { get; set; }
+
+        public ContextMenuStrip ContextMenuStrip
+        {
+            get { return mContextMenuStrip; }
+            set
+            {
+                mContextMenuStrip = value;
+                OnPropertiesChanged();
+            }
+        }
 
         public bool ReadOnly
         {
@@ -355,11 +365,13 @@ namespace DevExpress.XtraEditors.Repository
             }
         }
 
+        /// <summary>Setting the member it has keeps the items and their ticks.</summary>
         public string DisplayMember
         {
             get { return msDisplayMember; }
             set
             {
+                if ((value ?? "") == msDisplayMember) return;
                 msDisplayMember = value ?? "";
                 FillItems();
             }
@@ -370,6 +382,7 @@ namespace DevExpress.XtraEditors.Repository
             get { return msValueMember; }
             set
             {
+                if ((value ?? "") == msValueMember) return;
                 msValueMember = value ?? "";
                 FillItems();
             }

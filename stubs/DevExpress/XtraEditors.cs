@@ -482,11 +482,11 @@ namespace DevExpress.XtraEditors
         public bool IsModified { get; set; }
         public bool EditorContainsFocus { get { return ContainsFocus; } }
 
-        /// <summary>Index of the selected row, -1 for none.</summary>
+        /// <summary>Index of the selected row, -1 for none (set twice: a bound list takes the first -1 as row 0).</summary>
         public int ItemIndex
         {
             get { return SelectedIndex; }
-            set { SelectedIndex = value < Items.Count ? value : -1; }
+            set { SelectedIndex = value < Items.Count ? value : -1; if (value < 0 || value >= Items.Count) SelectedIndex = -1; }
         }
 
         public object EditValue
@@ -494,7 +494,7 @@ namespace DevExpress.XtraEditors
             get { return SelectedIndex >= 0 ? SelectedValue : null; }
             set
             {
-                if (value == null || value is DBNull) SelectedIndex = -1;
+                if (value == null || value is DBNull) ItemIndex = -1;
                 else SelectedValue = value;
             }
         }
@@ -524,6 +524,7 @@ namespace DevExpress.XtraEditors
 
         private void Properties_Changed(object sender, EventArgs e)
         {
+            ContextMenuStrip = mProperties.ContextMenuStrip;
             if (mbBinding) return;
             mbBinding = true;
             try
@@ -827,15 +828,18 @@ namespace DevExpress.XtraEditors
             return value is DateTime && (DateTime)value == mProperties.NullDate;
         }
 
+        /// <summary>A blank format; Mono's picker repaints for a new format only when told.</summary>
         private void ShowEmpty()
         {
             CustomFormat = " ";
+            Invalidate();
         }
 
         private void ShowDate()
         {
             string format = mProperties.DisplayFormat.FormatString;
             CustomFormat = string.IsNullOrEmpty(format) ? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern : format;
+            Invalidate();
         }
 
         private void Properties_Changed(object sender, EventArgs e)

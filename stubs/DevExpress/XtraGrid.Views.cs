@@ -89,13 +89,23 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class ColumnViewOptionsBehavior
     {
+        private bool mbEditable;
+
+        /// <summary>Called when editing is switched, so the view's grid shows it.</summary>
+        internal Action Changed;
+
         public ColumnViewOptionsBehavior()
         {
             Editable = true;
             AutoPopulateColumns = true;
         }
 
-        public bool Editable { get; set; }
+        public bool Editable
+        {
+            get { return mbEditable; }
+            set { mbEditable = value; if (Changed != null) Changed(); }
+        }
+
         public DefaultBoolean AllowAddRows { get; set; }
         public DefaultBoolean AllowDeleteRows { get; set; }
         public EditorShowMode EditorShowMode { get; set; }
@@ -180,6 +190,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             mColumns = CreateColumnCollection();
             mOptionsBehavior = CreateOptionsBehavior();
+            mOptionsBehavior.Changed = Refresh;
         }
 
         public event EventHandler ColumnFilterChanged;

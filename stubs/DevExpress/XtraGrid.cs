@@ -623,6 +623,12 @@ namespace DevExpress.XtraGrid.Columns
 
     public class OptionsColumn
     {
+        private bool mbAllowEdit;
+        private bool mbReadOnly;
+
+        /// <summary>Called when editing is switched, so the column's grid shows it.</summary>
+        internal Action Changed;
+
         public OptionsColumn()
         {
             AllowEdit = true;
@@ -633,14 +639,24 @@ namespace DevExpress.XtraGrid.Columns
             ShowInCustomizationForm = true;
         }
 
-        public bool AllowEdit { get; set; }
+        public bool AllowEdit
+        {
+            get { return mbAllowEdit; }
+            set { mbAllowEdit = value; if (Changed != null) Changed(); }
+        }
+
         public bool AllowFocus { get; set; }
         public DefaultBoolean AllowGroup { get; set; }
         public DefaultBoolean AllowMerge { get; set; }
         public bool AllowMove { get; set; }
         public bool AllowShowHide { get; set; }
         public DefaultBoolean AllowSort { get; set; }
-        public bool ReadOnly { get; set; }
+        public bool ReadOnly
+        {
+            get { return mbReadOnly; }
+            set { mbReadOnly = value; if (Changed != null) Changed(); }
+        }
+
         public bool ShowCaption { get; set; }
         public bool ShowInCustomizationForm { get; set; }
     }
@@ -687,6 +703,8 @@ namespace DevExpress.XtraGrid.Columns
             FilterInfo = new ColumnFilterInfo();
             ColumnEditName = "";
             CustomizationCaption = "";
+            mOptionsColumn.Changed = () => Changed(false);
+            mAppearanceHeader.Changed = () => Changed(false);
         }
 
         public string Name { get; set; }
