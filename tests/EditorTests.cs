@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using TXTextControl;
@@ -166,6 +167,9 @@ namespace ZallaFen.Tests
                     ed.PageNumberFieldInsertRemove();
                     tx.Selection.Text = " von ";
                     ed.FieldInsert(91);
+                    ed.HeadersAndFootersToggle();
+                    Assert.True(ed.CursorPosIsFooter);
+                    tx.Selection.Text = "Zahlbar sofort";
                     ed.HeadersAndFootersDeactivate();
                     Assert.False(ed.CursorPosIsHeaderFooter);
                     Assert.False(ed.FieldExists(91));
@@ -188,6 +192,8 @@ namespace ZallaFen.Tests
                     Assert.Equal(1, tx.HeadersAndFooters.GetItem(HeaderFooterType.Header).PageNumberFields.Count);
                     Assert.Equal(2, tx.Pages);
                     Assert.Equal(2, ed.DetailRowInsert(-1, Position(80, 4, "A-400", "Dübel", 10, 0.5), true, ExThrow));
+                    Assert.Equal("80", ed.DetailColGetValue(2, "PosID"));   // the loaded rows have no row data
+                    Assert.Equal("", ed.DetailColGetValue(0, "PosID"));
                     Assert.Equal("Dübel", Cell(tx, 3, 3));
 
                     // Exported to RTF and text; formats the stand-in does not write are refused.
@@ -219,6 +225,21 @@ namespace ZallaFen.Tests
             string printed = PdfText(ps);
             Assert.Contains("Seite 2 von 2", printed);
             Assert.Contains("A-300", printed);
+
+            // Printed where the preview draws (1/100 inch = 0.72 pt): margins 72 pt, 10-pt text, the footer on the page.
+            string boxes = PdfText(ps, "-bbox ");
+            Func<string, float[]> box = word =>
+            {
+                Match m = Regex.Match(boxes, "xMin=\"([\\d.]+)\" yMin=\"([\\d.]+)\" xMax=\"([\\d.]+)\" yMax=\"([\\d.]+)\">" + word + "<");
+                Assert.True(m.Success, word + " is not on the printed page");
+                return Enumerable.Range(1, 4).Select(i => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
+            };
+            float[] body = box("Muster"), right = box("12,00"), footer = box("sofort");
+            Assert.InRange(body[0], 71, 73);
+            Assert.InRange(box("Zweite")[0], 71, 73);   // page 2 as page 1
+            Assert.InRange(body[3] - body[1], 8, 11);
+            Assert.InRange(right[2], 450, (827 - 100) * 0.72f - 3);
+            Assert.InRange(footer[3], 780, 1169 * 0.72f - 36);
         }
 
         /// <summary>When the preview is up: prints its document to the file (no status window), then closes it.</summary>
@@ -242,11 +263,11 @@ namespace ZallaFen.Tests
         }
 
         /// <summary>The text of a PostScript file, through ps2pdf and pdftotext.</summary>
-        private static string PdfText(string ps)
+        private static string PdfText(string ps, string options = "")
         {
             string pdf = Path.ChangeExtension(ps, ".pdf");
             Process.Start("ps2pdf", "\"" + ps + "\" \"" + pdf + "\"").WaitForExit();
-            Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            Process p = Process.Start(new ProcessStartInfo("pdftotext", options + "\"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
             string text = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return text;

@@ -380,7 +380,8 @@ namespace ZallaFen.Controls.IO {
                 }
                 tt.Rows.GetItem(index + 1).AllowPageBreak = bAllowPageBreak;
                 if (arrPosDatas == null) arrPosDatas = new List<string>();
-                arrPosDatas.Insert(Math.Min(index, arrPosDatas.Count), PosDatas.String);
+                while (arrPosDatas.Count < index) arrPosDatas.Add("");
+                arrPosDatas.Insert(index, PosDatas.String);
                 RenderRow(textcontrol, tt, index, PosDatas, arrDataFields, lstSkipFields, Formated, lstFieldsInColumns, null);
                 return index;
             }

@@ -227,10 +227,22 @@ namespace TXTextControl
             data = mDoc.SaveInternal(null);
         }
 
-        /// <summary>Draws page (1-based) on the printer's page (its units are 1/100 inch).</summary>
+        /// <summary>
+        /// Draws page (1-based) on the printer's page in 1/100 inch. Mono's printer graphics (at the
+        /// printer's resolution; not the preview's) place and size text in points whatever the
+        /// PageUnit: there the page is drawn in points, scaled to 1/100 inch.
+        /// </summary>
         public void Print(int page, PrintPageEventArgs e)
         {
-            if (page >= 1 && page <= Pages) mDoc.DrawPage(e.Graphics, page);
+            if (page < 1 || page > Pages) return;
+            System.Drawing.Drawing2D.GraphicsState state = e.Graphics.Save();
+            if (e.Graphics.DpiX == e.PageSettings.PrinterResolution.X)
+            {
+                e.Graphics.PageUnit = GraphicsUnit.Point;
+                e.Graphics.ScaleTransform(0.72f, 0.72f);
+            }
+            mDoc.DrawPage(e.Graphics, page);
+            e.Graphics.Restore(state);
         }
 
         /// <summary>The page format dialog: page size and margins in centimetres (the first tab only).</summary>
