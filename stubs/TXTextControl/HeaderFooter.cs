@@ -25,8 +25,6 @@ namespace TXTextControl
         public TextFieldCollection TextFields { get; private set; }
         public PageNumberFieldCollection PageNumberFields { get; private set; }
 
-        internal bool IsHeader { get { return Type == HeaderFooterType.Header || Type == HeaderFooterType.HeaderFirstPage; } }
-
         /// <summary>Puts the cursor into this header or footer.</summary>
         public void Activate() { mDoc.Activate(Part); }
 

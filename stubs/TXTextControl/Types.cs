@@ -17,14 +17,14 @@ namespace TXTextControl
     /// <summary>Kinds of headers and footers (flag values; 0x80 and 0x8000 are not used here).</summary>
     public enum HeaderFooterType { Header = 0x1, HeaderFirstPage = 0x2, Footer = 0x100, FooterFirstPage = 0x200 }
 
-    public enum HighlightMode { Never, Always }
-    public enum ImageSaveMode { Auto, SaveCompleteData }
+    public enum HighlightMode { Always }
+    public enum ImageSaveMode { SaveCompleteData }
 
     /// <summary>Unit of the page values shown to the user; sizes in the API stay in 1/100 inch.</summary>
-    public enum MeasuringUnit { HundredthsOfAnInch, Point }
+    public enum MeasuringUnit { Point }
 
     public enum NumberFormat { ArabicNumbers }
-    public enum RulerBarAlignment { Top, Left }
+    public enum RulerBarAlignment { Left }
     public enum FontUnderlineStyle { None, Single, Doubled }
 
     public enum StreamType
