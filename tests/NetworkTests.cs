@@ -449,7 +449,7 @@ namespace ZallaFen.Tests
         {
             Assert.Null(SDOutlook.GetApplication(ExHandler.enuExHandling.IgnoreException));
             Assert.IsType<NotImplementedException>(Record.Exception(() => SDOutlook.GetApplication(ExHandler.enuExHandling.ThrowException)));
-            Assert.False(SDOutlook.DisplayMessageById("00000001", RedemptionHelper.OlDefaultFolders.olFolderInbox, ExHandler.enuExHandling.IgnoreException));
+            Assert.False(SDOutlook.DisplayMessageById("00000001", default(RedemptionHelper.OlDefaultFolders), ExHandler.enuExHandling.IgnoreException));
             using (var redemption = new RedemptionHelper())
                 Assert.Contains("nicht installiert", Assert.Throws<InvalidOperationException>(() => redemption.GetMessageBodyFromFile("mail.msg")).Message);
 

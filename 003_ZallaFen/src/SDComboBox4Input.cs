@@ -539,7 +539,7 @@ namespace ZallaFen
                                         // SelectedValue relies on when it reads
                                         // dx.Rows[SelectedIndex]. If a row were ever skipped here,
                                         // later items would point at the wrong row.
-                                        this.Properties.Items.Add(new Controls.SDComboBoxItem(dx.Rows[i][this.msDisplayMember].ToString(), DataHandler.CString(dx.Rows[i][this.msValueMember])));
+                                        this.Properties.Items.Add(new SDComboBoxItem4Input(dx.Rows[i][this.msDisplayMember].ToString(), DataHandler.CString(dx.Rows[i][this.msValueMember])));
                                     }
                                     else
                                     {

@@ -51,7 +51,7 @@ namespace ZallaFen.FTP
             _Username = user;
             _Password = password;
             _Port = port;
-            _FtpPath = path + ":" + port;
+            _FtpPath = path + (port > 0 ? ":" + port : "");
             InitWebClient();
         }
 

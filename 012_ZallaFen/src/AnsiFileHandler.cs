@@ -10,8 +10,6 @@ namespace ZallaFen
         public enum enuCodepages
         {
             windows_1252 = 1252,
-            iso_8859_1 = 28591,
-            ibm850 = 850,
             utf8 = 65001,
         }
 
@@ -71,7 +69,6 @@ namespace ZallaFen
             public Writer(string path, FileMode mode)
             {
                 mStream = new FileStream(path, mode, FileAccess.Write, FileShare.Read);
-                if (mode == FileMode.Append) mStream.Seek(0, SeekOrigin.End);
             }
 
             public enuCodepages Codepage

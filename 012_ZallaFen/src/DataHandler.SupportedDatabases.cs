@@ -5,7 +5,7 @@ namespace ZallaFen
         /// <summary>
         /// The databases the SQL builders tell apart. The hundred value marks the dialect that
         /// DataHandler writes: 1xx Access/Jet, 2xx SQL Server, 3xx MySQL and MariaDB, 4xx PostgreSQL,
-        /// 5xx SQLite, 6xx Oracle, 7xx Firebird/InterBase, 8xx other OLE DB/ODBC sources.
+        /// 5xx SQLite, 6xx Oracle, 8xx other OLE DB/ODBC sources.
         /// Each spelling of the tree is pointed at its member by the SQL of its branch (IIF, CLng, TOP:
         /// Access; CONVERT, ISNULL, GETDATE: SQL Server; LIMIT, IFNULL, CONCAT, backticks: MySQL;
         /// LIMIT with ||, ::casts: PostgreSQL); two spellings that stand as separate case labels of
@@ -33,7 +33,6 @@ namespace ZallaFen
             PostgreSQL = 400,
             SQLite = 500,
             Oracle = 600,
-            Firebird = 700,
             OleDb = 800,
             Odbc = 801,
         }

@@ -53,9 +53,6 @@ namespace ZallaFen
     {
         public enum AnimateStyle
         {
-            SlideDown = 1,
-            FadeIn = 2,
-            ZoomIn = 3
         }
     }
 }

@@ -919,35 +919,14 @@ namespace ZallaFen
                     break;
                 case "SDTextBox":
                 case "SDCalcEdit":
-                    if (bUseBlackColorAsDefaultDisabledFont)
-                    {
-                        TextEdit txtX = (TextEdit)ctlX;
-                        txtX.Properties.AppearanceDisabled.ForeColor = Color.Black;
-                        txtX.Properties.AppearanceDisabled.Options.UseForeColor = true;
-                    }
-                    break;
                 case "SDMultiLineTextBox":
-                    if (bUseBlackColorAsDefaultDisabledFont)
-                    {
-                        Controls.IO.SDMultiLineTextBox mltxtX = (Controls.IO.SDMultiLineTextBox)ctlX;
-                        mltxtX.Properties.AppearanceDisabled.ForeColor = Color.Black;
-                        mltxtX.Properties.AppearanceDisabled.Options.UseForeColor = true;
-                    }
-                    break;
                 case "SDComboBox":
-                    if (bUseBlackColorAsDefaultDisabledFont)
-                    {
-                        Controls.IO.SDComboBox cmbX = (Controls.IO.SDComboBox)ctlX;
-                        cmbX.Properties.AppearanceDisabled.ForeColor = Color.Black;
-                        cmbX.Properties.AppearanceDisabled.Options.UseForeColor = true;
-                    }
-                    break;
                 case "SDDateTimePicker":
                     if (bUseBlackColorAsDefaultDisabledFont)
                     {
-                        Controls.SDDateTimePicker dttmX = (Controls.SDDateTimePicker)ctlX;
-                        dttmX.Properties.AppearanceDisabled.ForeColor = Color.Black;
-                        dttmX.Properties.AppearanceDisabled.Options.UseForeColor = true;
+                        RepositoryItem properties = ctlX is TextEdit ? ((TextEdit)ctlX).Properties : ctlX is DateEdit ? ((DateEdit)ctlX).Properties : (RepositoryItem)((ComboBoxEdit)ctlX).Properties;
+                        properties.AppearanceDisabled.ForeColor = Color.Black;
+                        properties.AppearanceDisabled.Options.UseForeColor = true;
                     }
                     break;
             }

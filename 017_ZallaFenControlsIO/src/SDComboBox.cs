@@ -20,6 +20,25 @@ namespace ZallaFen.Controls.IO
         {
         }
 
+        /// <summary>
+        /// The list is built as the input box's is; its entries then become SDComboBoxItem, the
+        /// entries that the forms' code reads from an SDComboBox.
+        /// </summary>
+        [Browsable(false)]
+        public new object DataSource
+        {
+            get { return base.DataSource; }
+            set
+            {
+                base.DataSource = value;
+                for (int i = 0; i < Properties.Items.Count; i++)
+                {
+                    SDComboBoxItem4Input item = Properties.Items[i] as SDComboBoxItem4Input;
+                    if (item != null) Properties.Items[i] = new SDComboBoxItem(item.Field, item.Value);
+                }
+            }
+        }
+
         [Description("get/set TypeCode")]
         public int TypeCode
         {
