@@ -27,12 +27,19 @@ namespace ZallaFen.Stubs
 
         readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         readonly Func<Uri, Answer> _answer;
+        readonly Action<NetworkStream> _talk;
         readonly List<string> _requests = new List<string>();
 
         /// <summary>Starts the server on a free port of 127.0.0.1; answer turns a requested address into the answer.</summary>
-        public LocalWebServer(Func<Uri, Answer> answer)
+        public LocalWebServer(Func<Uri, Answer> answer) : this(answer, null)
+        {
+        }
+
+        /// <summary>The same listener; talk, where given, holds each connection in place of HTTP (SmtpSink).</summary>
+        internal LocalWebServer(Func<Uri, Answer> answer, Action<NetworkStream> talk)
         {
             _answer = answer;
+            _talk = talk ?? Handle;
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -68,7 +75,7 @@ namespace ZallaFen.Stubs
                 catch (Exception) { return; }
                 using (client)
                 {
-                    try { Handle(client.GetStream()); }
+                    try { _talk(client.GetStream()); }
                     catch (IOException) { }
                 }
             }

@@ -4,10 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace ZallaFen.Stubs
 {
@@ -21,18 +19,17 @@ namespace ZallaFen.Stubs
             public string Data = "";
         }
 
-        readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly LocalWebServer _server;
         readonly List<Mail> _mails = new List<Mail>();
 
         public SmtpSink()
         {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            _server = new LocalWebServer(null, Talk);
         }
 
         public int Port
         {
-            get { return ((IPEndPoint)_listener.LocalEndpoint).Port; }
+            get { return _server.Port; }
         }
 
         public List<Mail> Mails
@@ -42,22 +39,7 @@ namespace ZallaFen.Stubs
 
         public void Dispose()
         {
-            _listener.Stop();
-        }
-
-        void Serve()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = _listener.AcceptTcpClient(); }
-                catch (Exception) { return; }
-                using (client)
-                {
-                    try { Talk(client.GetStream()); }
-                    catch (IOException) { }
-                }
-            }
+            _server.Dispose();
         }
 
         static string Address(string line)

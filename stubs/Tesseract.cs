@@ -16,18 +16,12 @@ namespace Tesseract
     public enum EngineMode
     {
         Default = 0,
-        TesseractOnly = 1,
-        LstmOnly = 2,
-        TesseractAndLstm = 3,
     }
 
     /// <summary>Tesseract's page segmentation mode (--psm).</summary>
     public enum PageSegMode
     {
         Auto = 3,
-        SingleColumn = 4,
-        SingleBlock = 6,
-        SingleLine = 7,
     }
 
     /// <summary>An engine for one data folder and language ("deu", "deu+eng").</summary>

@@ -18,9 +18,9 @@ namespace DevExpress.Data
 
 namespace DevExpress.Data.Filtering
 {
-    public enum BinaryOperatorType { Equal, NotEqual, Greater, Less, LessOrEqual, GreaterOrEqual, Like }
+    public enum BinaryOperatorType { Like }
 
-    public enum GroupOperatorType { And, Or }
+    public enum GroupOperatorType { Or }
 
     /// <summary>A filter criterion; ToString gives it in DataTable.Select syntax.</summary>
     public abstract class CriteriaOperator
@@ -57,11 +57,6 @@ namespace DevExpress.Data.Filtering
             switch (mType)
             {
                 case BinaryOperatorType.Like: return "Convert(" + column + ", 'System.String') Like " + Literal(Convert.ToString(mValue, CultureInfo.InvariantCulture));
-                case BinaryOperatorType.NotEqual: return column + " <> " + Literal(mValue);
-                case BinaryOperatorType.Greater: return column + " > " + Literal(mValue);
-                case BinaryOperatorType.Less: return column + " < " + Literal(mValue);
-                case BinaryOperatorType.LessOrEqual: return column + " <= " + Literal(mValue);
-                case BinaryOperatorType.GreaterOrEqual: return column + " >= " + Literal(mValue);
                 default: return column + " = " + Literal(mValue);
             }
         }

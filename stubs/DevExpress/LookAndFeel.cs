@@ -13,9 +13,9 @@ using DevExpress.Utils.Drawing;
 
 namespace DevExpress.LookAndFeel
 {
-    public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, WindowsXP, Skin }
+    public enum LookAndFeelStyle { Office2003, Skin }
 
-    public enum ActiveLookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, WindowsXP, Skin }
+    public enum ActiveLookAndFeelStyle { Office2003, Skin }
 
     /// <summary>Skin name and style of a control, or the application's default.</summary>
     public class UserLookAndFeel : ISkinProvider

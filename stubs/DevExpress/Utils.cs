@@ -12,13 +12,13 @@ namespace DevExpress.Utils
 {
     public enum DefaultBoolean { True, False, Default }
 
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum FormatType { None, Numeric, DateTime }
 
-    public enum Trimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
+    public enum Trimming { Default, EllipsisCharacter }
 
-    public enum GroupElementLocation { Default, BeforeText, AfterText }
+    public enum GroupElementLocation { Default, AfterText }
 
-    public enum EditorShowMode { Default, MouseDown, MouseUp, Click, MouseDownFocused }
+    public enum EditorShowMode { Default }
 
     /// <summary>Format type and format string of an editor's display or edit text.</summary>
     public class FormatInfo
@@ -169,10 +169,6 @@ namespace DevExpress.Utils
             switch (mTextOptions.Trimming)
             {
                 case Trimming.EllipsisCharacter: format.Trimming = StringTrimming.EllipsisCharacter; break;
-                case Trimming.EllipsisWord: format.Trimming = StringTrimming.EllipsisWord; break;
-                case Trimming.EllipsisPath: format.Trimming = StringTrimming.EllipsisPath; break;
-                case Trimming.Word: format.Trimming = StringTrimming.Word; break;
-                case Trimming.None: format.Trimming = StringTrimming.None; break;
                 default: format.Trimming = StringTrimming.Character; break;
             }
             return format;
@@ -256,7 +252,7 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Utils.Drawing
 {
-    public enum ObjectState { Normal, Hot, Pressed, Disabled, Selected }
+    public enum ObjectState { Normal }
 
     /// <summary>A graphics surface with the drawing calls of the painters.</summary>
     public class GraphicsCache : IDisposable

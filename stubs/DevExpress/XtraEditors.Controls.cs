@@ -7,11 +7,11 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, OK, Plus, Minus, Redo, Undo, Delete, Search, Clear, Combo, DropDown, Ellipsis, SpinUp, SpinDown, SpinLeft, SpinRight }
+    public enum ButtonPredefines { Combo, DropDown, Ellipsis }
 
-    public enum CheckStyles { Standard, Radio, UserDefined }
+    public enum CheckStyles { Standard, UserDefined }
 
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BorderStyles { Default, NoBorder }
 
     /// <summary>A button on an editor's edge.</summary>
     public class EditorButton

@@ -15,7 +15,7 @@ using DevExpress.XtraEditors.Mask;
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public enum ExportMode { Default, Value, DisplayText }
+    public enum ExportMode { Default, DisplayText }
 
     /// <summary>The settings of an editor.</summary>
     public class RepositoryItem : Component, ISupportInitialize
@@ -464,7 +464,7 @@ namespace DevExpress.XtraEditors.Repository
 
 namespace DevExpress.XtraEditors.Mask
 {
-    public enum MaskType { None, DateTime, DateTimeAdvancingCaret, Numeric, RegEx, Simple, Regular }
+    public enum MaskType { None, DateTime, DateTimeAdvancingCaret }
 
     /// <summary>An editor's input mask; kept as set.</summary>
     public class MaskProperties
@@ -492,5 +492,5 @@ namespace DevExpress.XtraEditors.Mask
 
 namespace DevExpress.XtraRichEdit
 {
-    public enum DocumentFormat { Undefined, PlainText, Rtf, Html }
+    public enum DocumentFormat { Rtf }
 }

@@ -30,7 +30,7 @@ using DevExpress.XtraPrinting;
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ShowButtonModeEnum { Default, ShowAlways, ShowForFocusedCell, ShowForFocusedRow, ShowOnlyInEditor }
+    public enum ShowButtonModeEnum { Default }
 
     public class RowCellCustomDrawEventArgs : EventArgs
     {
@@ -733,7 +733,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     using DevExpress.XtraGrid.Columns;
     using DevExpress.XtraGrid.Views.Base;
 
-    public enum GridMenuType { User, Summary, Column, Group, Row }
+    public enum GridMenuType { Column, Row }
 
     public class GridMenuEventArgs : EventArgs
     {
@@ -1072,7 +1072,7 @@ namespace DevExpress.XtraGrid.Views.Layout
     using DevExpress.XtraGrid.Views.Base;
     using DevExpress.XtraLayout;
 
-    public enum LayoutViewMode { SingleRecord, Row, Column, MultiRow, MultiColumn, Carousel }
+    public enum LayoutViewMode { Column }
 
     public class LayoutViewOptionsBehavior : ColumnViewOptionsBehavior
     {

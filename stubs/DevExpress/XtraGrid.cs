@@ -606,15 +606,15 @@ namespace DevExpress.XtraGrid.Columns
 {
     using DevExpress.XtraGrid.Views.BandedGrid;
 
-    public enum AutoFilterCondition { Default, Like, Equals, Contains, BeginsWith, EndsWith }
+    public enum AutoFilterCondition { Default, Contains }
 
-    public enum FilterPopupMode { Default, List, CheckedList, Date }
+    public enum FilterPopupMode { Default, CheckedList }
 
-    public enum FixedStyle { None, Left, Right }
+    public enum FixedStyle { None }
 
-    public enum ColumnFilterMode { Value, DisplayText }
+    public enum ColumnFilterMode { Value }
 
-    public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+    public enum ColumnSortMode { Default }
 
     /// <summary>The filter set on a single column (the stand-in filters through the view's filter string).</summary>
     public class ColumnFilterInfo

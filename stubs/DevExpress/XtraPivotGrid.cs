@@ -10,7 +10,7 @@ using DevExpress.XtraGrid;
 
 namespace DevExpress.XtraPivotGrid
 {
-    public enum PivotArea { RowArea, ColumnArea, FilterArea, DataArea }
+    public enum PivotArea { ColumnArea }
 
     public class PivotGridFieldOptions
     {

@@ -108,7 +108,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
 namespace DevExpress.XtraTreeList
 {
-    public enum FilterConditionEnum { Equal, NotEqual, Contains, NotContains, Greater, Less }
+    public enum FilterConditionEnum { NotContains }
 
     /// <summary>A test on one column; a node that fails a condition is hidden.</summary>
     public class FilterCondition
@@ -129,12 +129,7 @@ namespace DevExpress.XtraTreeList
             string test = Convert.ToString(Value1);
             switch (Condition)
             {
-                case FilterConditionEnum.Equal: return value == test;
-                case FilterConditionEnum.NotEqual: return value != test;
-                case FilterConditionEnum.Contains: return value.Contains(test);
                 case FilterConditionEnum.NotContains: return !value.Contains(test);
-                case FilterConditionEnum.Greater: return string.CompareOrdinal(value, test) > 0;
-                case FilterConditionEnum.Less: return string.CompareOrdinal(value, test) < 0;
                 default: return true;
             }
         }
@@ -211,16 +206,6 @@ namespace DevExpress.XtraTreeList
         {
             get { return mFocusedNode; }
             set { SetFocusedNode(value); }
-        }
-
-        /// <summary>Adds a node; the values go to the columns in their order.</summary>
-        public TreeListNode AppendNode(object[] nodeData, TreeListNode parentNode)
-        {
-            TreeListNode node = new TreeListNode(this, parentNode);
-            for (int i = 0; nodeData != null && i < nodeData.Length && i < mColumns.Count; i++) node[mColumns[i]] = nodeData[i];
-            (parentNode == null ? mNodes : parentNode.Nodes).Add(node);
-            RefreshView();
-            return node;
         }
 
         /// <summary>The first node, depth first, that the test accepts; null if none.</summary>
