@@ -61,12 +61,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class RowObjectCustomDrawEventArgs : EventArgs
     {
-        public RowObjectCustomDrawEventArgs(int rowHandle, object info)
-        {
-            RowHandle = rowHandle;
-            Info = info;
-        }
-
         public int RowHandle { get; private set; }
         public object Info { get; private set; }
     }
