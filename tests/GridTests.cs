@@ -320,7 +320,7 @@ namespace ZallaFen.Tests
                 Assert.True(SDGridHelper.ChangeViewType(grid, "LayoutView", ""));
                 LayoutView layout = Assert.IsType<LayoutView>(grid.MainView);
                 Assert.Equal("LayoutcolPrice", layout.Columns["Price"].Name);
-                Assert.Equal(5, layout.TemplateCard.Items.Count);
+                Assert.Equal(5, layout.Columns.Count);
                 Assert.Equal(6, layout.DataRowCount);
                 Assert.Equal("Gear", layout.GetDataRow(2)["Name"]);
 

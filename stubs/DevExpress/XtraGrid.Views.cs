@@ -745,11 +745,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class GridOptionsBehavior : ColumnViewOptionsBehavior
     {
-        public GridOptionsBehavior()
-        {
-            AllowIncrementalSearch = false;
-        }
-
         public bool AllowIncrementalSearch { get; set; }
     }
 
@@ -954,11 +949,6 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
 
     public class BandedGridOptionsView : GridOptionsView
     {
-        public BandedGridOptionsView()
-        {
-            ShowBands = true;
-        }
-
         public bool ShowBands { get; set; }
     }
 
@@ -1114,9 +1104,6 @@ namespace DevExpress.XtraGrid.Views.Layout
     public class LayoutViewCardItems
     {
         private readonly List<BaseLayoutItem> mItems = new List<BaseLayoutItem>();
-
-        public int Count { get { return mItems.Count; } }
-        public BaseLayoutItem this[int index] { get { return mItems[index]; } }
 
         public void AddRange(BaseLayoutItem[] items)
         {

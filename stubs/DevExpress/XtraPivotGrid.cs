@@ -14,11 +14,6 @@ namespace DevExpress.XtraPivotGrid
 
     public class PivotGridFieldOptions
     {
-        public PivotGridFieldOptions()
-        {
-            AllowEdit = true;
-        }
-
         public bool AllowEdit { get; set; }
         public DefaultBoolean AllowSort { get; set; }
         public bool ReadOnly { get; set; }
@@ -56,7 +51,7 @@ namespace DevExpress.XtraPivotGrid
         internal PivotGridFieldCollection Owner { get; set; }
     }
 
-    public class PivotGridFieldCollection : IEnumerable
+    public class PivotGridFieldCollection
     {
         private readonly List<PivotGridField> mFields = new List<PivotGridField>();
 
@@ -78,11 +73,6 @@ namespace DevExpress.XtraPivotGrid
         internal int IndexOf(PivotGridField field)
         {
             return mFields.IndexOf(field);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return mFields.GetEnumerator();
         }
     }
 
