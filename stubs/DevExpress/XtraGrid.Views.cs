@@ -30,7 +30,7 @@ using DevExpress.XtraPrinting;
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ShowButtonModeEnum { Default, ShowAlways, ShowForFocusedCell, ShowForFocusedRow, ShowOnlyInEditor }
+    public enum ShowButtonModeEnum { Default }
 
     public class RowCellCustomDrawEventArgs : EventArgs
     {
@@ -61,12 +61,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class RowObjectCustomDrawEventArgs : EventArgs
     {
-        public RowObjectCustomDrawEventArgs(int rowHandle, object info)
-        {
-            RowHandle = rowHandle;
-            Info = info;
-        }
-
         public int RowHandle { get; private set; }
         public object Info { get; private set; }
     }
@@ -744,7 +738,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     using DevExpress.XtraGrid.Columns;
     using DevExpress.XtraGrid.Views.Base;
 
-    public enum GridMenuType { User, Summary, Column, Group, Row }
+    public enum GridMenuType { Column, Row }
 
     public class GridMenuEventArgs : EventArgs
     {
@@ -762,11 +756,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class GridOptionsBehavior : ColumnViewOptionsBehavior
     {
-        public GridOptionsBehavior()
-        {
-            AllowIncrementalSearch = false;
-        }
-
         public bool AllowIncrementalSearch { get; set; }
     }
 
@@ -971,11 +960,6 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
 
     public class BandedGridOptionsView : GridOptionsView
     {
-        public BandedGridOptionsView()
-        {
-            ShowBands = true;
-        }
-
         public bool ShowBands { get; set; }
     }
 
@@ -1083,7 +1067,7 @@ namespace DevExpress.XtraGrid.Views.Layout
     using DevExpress.XtraGrid.Views.Base;
     using DevExpress.XtraLayout;
 
-    public enum LayoutViewMode { SingleRecord, Row, Column, MultiRow, MultiColumn, Carousel }
+    public enum LayoutViewMode { Column }
 
     public class LayoutViewOptionsBehavior : ColumnViewOptionsBehavior
     {
@@ -1131,9 +1115,6 @@ namespace DevExpress.XtraGrid.Views.Layout
     public class LayoutViewCardItems
     {
         private readonly List<BaseLayoutItem> mItems = new List<BaseLayoutItem>();
-
-        public int Count { get { return mItems.Count; } }
-        public BaseLayoutItem this[int index] { get { return mItems[index]; } }
 
         public void AddRange(BaseLayoutItem[] items)
         {
