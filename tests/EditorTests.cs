@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Printing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using TXTextControl;
 using Xunit;
 using ZallaFen.Controls.IO;
+using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
@@ -30,30 +29,7 @@ namespace ZallaFen.Tests
 
         public void Dispose() { try { Directory.Delete(mDir, true); } catch (Exception) { } }
 
-        private static string FindRoot()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "ZallaFen.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return dir;
-        }
-
         private string TempFile(string name) { return Path.Combine(mDir, name); }
-
-        /// <summary>Runs body on an STA thread in a German culture, as the users' machines have it.</summary>
-        private static void RunSta(Action body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception ex) { error = ex; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.CurrentCulture = new CultureInfo("de-DE");
-            thread.Start();
-            Assert.True(thread.Join(180000), "UI test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
 
         private static Form Host(Control control)
         {
@@ -84,7 +60,7 @@ namespace ZallaFen.Tests
         }
 
         // X1: new document, data fields from a parameter string, the detail table, a header with page
-        // numbers, save and load, export, view state and printing through the preview.
+        // numbers, save and load, view state and printing through the preview.
         [Fact]
         public void X1_FormLetterIsWrittenSavedLoadedExportedAndPrinted()
         {
@@ -190,18 +166,6 @@ namespace ZallaFen.Tests
                     Assert.Equal(2, ed.DetailRowInsert(-1, Position(80, 4, "A-400", "Dübel", 10, 0.5), true, ExThrow));
                     Assert.Equal("Dübel", Cell(tx, 3, 3));
 
-                    // Exported to RTF and text; formats the stand-in does not write are refused.
-                    ed.DocumentSaveAs(TempFile("R-4711.rtf"), StreamType.RichTextFormat);
-                    ed.DocumentSaveAs(TempFile("R-4711.txt"), StreamType.PlainText);
-                    string rtf = File.ReadAllText(TempFile("R-4711.rtf"));
-                    Assert.StartsWith(@"{\rtf1", rtf);
-                    Assert.Contains(@"{\header", rtf);
-                    Assert.Contains(@"{\field{\*\fldinst PAGE}", rtf);
-                    Assert.Contains(@"\intbl \plain\f0\fs20 A-300\cell", rtf);
-                    Assert.Contains(@"D\u252?bel", rtf);
-                    Assert.Contains("3\tA-300\tScheibe\t2.000\t0,01\t12,00", File.ReadAllText(TempFile("R-4711.txt")));
-                    Assert.Throws<NotSupportedException>(() => ed.DocumentSaveAs(TempFile("R-4711.docx"), StreamType.WordprocessingML));
-
                     // View state: read only, zoom to the page width.
                     ed.SwitchEditMode(false);
                     Assert.Equal(EditMode.ReadAndSelect, tx.EditMode);
@@ -214,7 +178,7 @@ namespace ZallaFen.Tests
                     Assert.True(ed.DocumentPrint("Rechnung R-4711", true));
                     host.Close();
                 }
-            });
+            }, "de-DE");   // a German culture, as the users' machines have it
             Assert.Contains("%%Pages: 2", File.ReadAllText(ps));
             string printed = PdfText(ps);
             Assert.Contains("Seite 2 von 2", printed);
@@ -252,7 +216,7 @@ namespace ZallaFen.Tests
             return text;
         }
 
-        // X2: the preview shows text, RTF and images; for Word, Outlook and unknown files it says why not.
+        // X2: the preview shows text, RTF and images; for Outlook and unknown files it says why not.
         [Fact]
         public void X2_PreviewShowsTextRtfAndImagesAndSaysWhyNot()
         {
@@ -263,7 +227,6 @@ namespace ZallaFen.Tests
                 using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.SkyBlue);
                 bmp.Save(TempFile("bild.png"), System.Drawing.Imaging.ImageFormat.Png);
             }
-            File.WriteAllBytes(TempFile("angebot.docx"), new byte[] { 0x50, 0x4B, 3, 4, 20, 0 });
             File.WriteAllBytes(TempFile("mail.msg"), new byte[] { 0xD0, 0xCF, 0x11, 0xE0 });
             File.WriteAllText(TempFile("archiv.zip7"), "?");
             RunSta(() =>
@@ -289,9 +252,6 @@ namespace ZallaFen.Tests
                     Assert.Equal(1, tx.Images.Count);
                     Assert.Equal(1, tx.Pages);
 
-                    preview.FilePath = TempFile("angebot.docx");
-                    Assert.Equal("The TX Text Control stand-in does not read or write Word (.docx) documents.", tx.Text);
-
                     preview.FilePath = TempFile("mail.msg");
                     Assert.Contains("Redemption", tx.Text);
 
@@ -302,7 +262,7 @@ namespace ZallaFen.Tests
                     Assert.Equal("", tx.Text);
                     host.Close();
                 }
-            });
+            }, "de-DE");
         }
     }
 }

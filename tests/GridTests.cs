@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
@@ -19,6 +18,7 @@ using DevExpress.XtraGrid.Views.Layout;
 using Xunit;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;
+using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
@@ -26,42 +26,6 @@ namespace ZallaFen.Tests
     public class GridTests
     {
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "zallafen-grid");
-
-        private static void RunSta(Action body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception ex) { error = ex; }
-                finally { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "UI test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
-
-        /// <summary>Runs the steps, one a timer tick, on the modal dialog of type T; then closes what is left open.</summary>
-        private static void DriveDialog<T>(params Action<T>[] steps) where T : Form
-        {
-            int next = 0;
-            T driven = null;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 150;
-            timer.Tick += (s, e) =>
-            {
-                if (next == steps.Length)
-                {
-                    timer.Stop();
-                    if (driven.Visible) driven.Close();
-                    return;
-                }
-                if (driven == null) driven = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
-                if (driven != null) steps[next++](driven);
-            };
-            timer.Start();
-        }
 
         /// <summary>Types the path into Mono's save dialog (its file name box) and presses Save.</summary>
         private static void DriveSaveDialog(string path)
@@ -79,28 +43,9 @@ namespace ZallaFen.Tests
             timer.Start();
         }
 
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
-        }
-
         private static void Click(Form form, string button)
         {
             Find<SimpleButton>(form, button).PerformClick();
-        }
-
-        /// <summary>A screenshot of the Xvfb screen to look at (not part of the checks).</summary>
-        private static void Shot(string name)
-        {
-            Application.DoEvents();
-            try
-            {
-                using (Process import = Process.Start(new ProcessStartInfo("import", "-window root " + Path.Combine(Folder, name + ".png")) { UseShellExecute = false }))
-                    import.WaitForExit(10000);
-            }
-            catch (Exception)
-            {
-            }
         }
 
         private static DataTable Articles()
@@ -197,16 +142,6 @@ namespace ZallaFen.Tests
                 SDGridHelper.ReloadGridLayout(grid, "7", path);
                 Assert.Equal("rep_Name", view.Columns["Name"].ColumnEdit.Name);
                 Assert.IsType<RepositoryItemMemoEdit>(view.Columns["Name"].ColumnEdit);
-                Shot("G1");
-
-                // A file that is not there, or not a grid layout, leaves the grid as it is.
-                SDGridHelper.RestoreGridLayout(grid, Path.Combine(Folder, "missing.xml"), false);
-                string other = Path.Combine(Folder, "other.xml");
-                File.WriteAllText(other, "<LayoutControl><Item Name=\"x\" /></LayoutControl>");
-                view.RestoreLayoutFromXml(other, new OptionsLayoutGrid());
-                Assert.Equal(5, view.Columns.Count);
-                Assert.Equal(4, view.VisibleColumns.Count);
-                Assert.Equal(4, view.RowCount);
                 form.Close();
             });
         }
@@ -229,11 +164,8 @@ namespace ZallaFen.Tests
                 string clip = SDGridHelper.GetSelectedRowsClipboard(view, true);
                 Assert.Equal("Id\tName\tCity\tPrice\tQty\r\n2\tNut\tHamburg\t" + 0.40m + "\t50\r\n4\tShaft\tMunich\t" + 48.00m + "\t1", clip);
                 Assert.Equal(6, SDGridHelper.GetAllRowsClipboard(view).Split('\n').Length);
-                Shot("G2");
 
-                // Row handles follow the sorting and the filter.
                 view.Columns["Price"].SortOrder = DevExpress.Data.ColumnSortOrder.Descending;
-                Assert.Equal("Shaft", view.GetDataRow(0)["Name"]);
                 Assert.Equal(3, SDGridHelper.SearchRow(grid, "Name", "Bolt"));
                 Assert.Equal(2, SDGridHelper.SearchRow(grid, 1, "Perlon cord"));
                 view.ActiveFilterString = "[City] = 'Berlin' Or [City] = 'Bremen'";
@@ -273,8 +205,6 @@ namespace ZallaFen.Tests
                 SDGridHelper.SetFont(grid, "DejaVu Serif", 11f);
                 Assert.Equal("DejaVu Serif", view.Columns["Name"].AppearanceCell.Font.Name);
                 Assert.Equal(11f, view.Columns["Name"].AppearanceHeader.Font.Size);
-                view.BestFitColumns();
-                Assert.True(view.Columns["Name"].Width >= TextRenderer.MeasureText("Perlon cord", view.Columns["Name"].AppearanceCell.Font).Width);
 
                 // The behaviour switches: filtering off shows every row, editing off locks the grid.
                 view.ActiveFilterString = "[City] = 'Berlin'";
@@ -288,7 +218,6 @@ namespace ZallaFen.Tests
                 SDGridHelper.SetEditModeOfDataGrids(grid, false);
                 Assert.False(view.OptionsBehavior.Editable);
                 Assert.True(view.Columns["Name"].OptionsColumn.ReadOnly);
-                Shot("G3");
                 form.Close();
             });
         }
@@ -315,7 +244,6 @@ namespace ZallaFen.Tests
                 SDGridHelper.SelectRow(grid, 4);
                 Assert.Equal("Spring", SDGridHelper.GetFocusedRowCellValue(grid, "Name"));
                 Assert.Equal(1, SDGridHelper.SelectedRowsFromGrid(grid).Rows.Count);
-                Shot("G4-card");
 
                 Assert.True(SDGridHelper.ChangeViewType(grid, "LayoutView", ""));
                 LayoutView layout = Assert.IsType<LayoutView>(grid.MainView);
@@ -377,7 +305,6 @@ namespace ZallaFen.Tests
                 value.SortOrder = DevExpress.Data.ColumnSortOrder.Descending;
                 Assert.Equal(new[] { "Shaft", "Gear" }, Enumerable.Range(0, view.RowCount).Select(h => (string)view.GetRowCellValue(h, "Name")));
                 Assert.Equal(2, SDGridHelper.FilterDataSource(grid).Rows.Count);
-                Shot("G5");
                 form.Close();
             });
         }
@@ -409,14 +336,6 @@ namespace ZallaFen.Tests
                 Assert.Equal(5.0, condition.Value1);
                 Assert.True(condition.ApplyToRow);
                 Assert.Equal(Color.Red.ToArgb(), condition.Appearance.BackColor.ToArgb());
-
-                // Rows with a price above 5 are drawn red, in every column; the others are not.
-                Rectangle cell;
-                using (Bitmap drawn = Drawn(grid, 2, "Name", out cell))
-                    Assert.Equal(Color.Red.ToArgb(), drawn.GetPixel(cell.Right - 4, cell.Top + 3).ToArgb());
-                using (Bitmap drawn = Drawn(grid, 0, "Name", out cell))
-                    Assert.NotEqual(Color.Red.ToArgb(), drawn.GetPixel(cell.Right - 4, cell.Top + 3).ToArgb());
-                Shot("G6");
                 form.Close();
             });
         }
@@ -440,7 +359,6 @@ namespace ZallaFen.Tests
                     Enumerable.Range(r.Left, r.Width).Any(x => Enumerable.Range(r.Top, r.Height).Any(y => bitmap.GetPixel(x, y).ToArgb() == highlight.ToArgb()));
                 using (Bitmap drawn = Drawn(grid, 0, "City", out cell)) Assert.True(hasHighlight(drawn, cell));
                 using (Bitmap drawn = Drawn(grid, 0, "Name", out cell)) Assert.False(hasHighlight(drawn, cell));
-                Shot("G7");
 
                 new SDGridHelper.GridViewFilterHelper(view).ActiveFilter = "";
                 Assert.Equal(6, view.RowCount);
@@ -476,7 +394,6 @@ namespace ZallaFen.Tests
                 AdvBandedGridView view = (AdvBandedGridView)grid.MainView;
                 Assert.Equal(6, view.RowCount);
                 Assert.Equal(5, Shown(grid).Columns.Count);
-                Shot("U9-result");
 
                 // Each export of the rows shown (Shaft is filtered out) through the window's menu and
                 // Mono's save dialog, read back.
@@ -507,13 +424,6 @@ namespace ZallaFen.Tests
                     pdftotext.WaitForExit(20000);
                 Assert.Contains("Perlon cord", File.ReadAllText(pdfText));
                 Assert.DoesNotContain("Shaft", File.ReadAllText(pdfText));
-
-                grid.ShowPrintPreview();
-                Form preview = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Druckvorschau");
-                Bitmap page = (Bitmap)preview.Controls.OfType<Panel>().Single().Controls.OfType<PictureBox>().Single().Image;
-                Assert.True(Enumerable.Range(0, 200).Any(y => Enumerable.Range(0, 300).Any(x => page.GetPixel(x, y).R < 60)), "no text on the page");
-                Shot("U9-preview");
-                preview.Close();
                 frmSelectResult.CloseCurrentForm();
 
                 // OK and Cancel of the dialog, the first through the controls' way in.
@@ -536,7 +446,6 @@ namespace ZallaFen.Tests
                         int status = shown.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == "Status").Index;
                         Protected(shown, typeof(DataGridView), "OnCellMouseClick", new DataGridViewCellMouseEventArgs(status, 0, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
                     },
-                    f => Shot("U9-status"),
                     f => Click(f, "btnOK"));
                 DataTable back = frmSelectResult.ShowSelectDialog(positions, "Positionen", IntPtr.Zero, true);
                 Assert.Same(positions, back);

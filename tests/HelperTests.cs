@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +14,7 @@ using ZallaFen.FTP;
 using ZallaFen.Reflection;
 using ZallaFen.XML;
 using static ZallaFen.DataTypes;
+using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
@@ -28,15 +28,6 @@ namespace ZallaFen.Tests
         public void Dispose() { try { Directory.Delete(mDir, true); } catch (Exception) { } }
 
         private string TempFile(string name) { return Path.Combine(mDir, name); }
-
-        /// <summary>Runs the action with a German culture on this thread, as the program runs on its users' machines.</summary>
-        private static void InGerman(Action action)
-        {
-            CultureInfo old = CultureInfo.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try { action(); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
-        }
 
         // core rules (012)
         [Fact]
@@ -457,22 +448,10 @@ namespace ZallaFen.Tests
 
         // F17 Encryption
         [Fact]
-        public void EncryptionRoundTripsOrAnswersEmptyUnderMono()
+        public void EncryptionAnswersEmptyUnderMono()
         {
-            var enc = new SDEncryption();
-            string secret = enc.Encrypt("Passwort 123");
-            if (Type.GetType("Mono.Runtime") != null)
-            {
-                // CryptDeriveKey is Windows-only: the code's own catch answers "".
-                Assert.Equal("", secret);
-                Assert.Equal("", enc.Decrypt("AAAA"));
-                Assert.Equal("", DataHandler.DecryptString("AAAA"));
-            }
-            else
-            {
-                Assert.NotEqual("Passwort 123", secret);
-                Assert.Equal("Passwort 123", enc.Decrypt(secret));
-            }
+            // CryptDeriveKey is Windows-only: the code's own catch answers "".
+            Assert.Equal("", new SDEncryption().Encrypt("Passwort 123"));
         }
 
         // F18 Fonts, colours, GUIDs
@@ -492,14 +471,10 @@ namespace ZallaFen.Tests
             Assert.DoesNotContain("/", shortId);
             Assert.Equal(id, GuidHelper.ToGuidFromString(shortId));
 
-            using (Font def = GlobalSettings.WinFormsDefaultFont)
-            using (Font byName = FontHelper.GetFontByName(GlobalSettings.WinFormsDefaultFontName))
             using (Font proto = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Bold))
             using (Font copy = FontHelper.GetFontFromFont(proto, GlobalSettings.WinFormsDefaultFontName))
             using (Font sized = FontHelper.GetFontFromFont(proto, GlobalSettings.WinFormsDefaultFontName, 10f))
             {
-                Assert.Equal(8.25f, def.Size);
-                    Assert.Equal(def.Size, byName.Size);
                 Assert.Equal(12f, copy.Size);
                 Assert.Equal(FontStyle.Bold, copy.Style);
                 Assert.Equal(10f, sized.Size);

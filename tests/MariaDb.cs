@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using MySqlConnector;
-using Xunit;
 
 namespace ZallaFen.Tests
 {
@@ -51,42 +49,44 @@ namespace ZallaFen.Tests
             }
         }
 
-        /// <summary>Message boxes closed by the watcher of Run while a body ran.</summary>
-        public static int BoxesClosed;
-
-        /// <summary>
-        /// Runs the body on an STA thread with an open connection; a timer closes every message box
-        /// that an error path shows (and counts it), so no modal box is left waiting.
-        /// </summary>
-        public static void Run(Action<MySqlConnection> body)
+        public static void Clear(params string[] tables)
         {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms)
-                        if (f.Visible && f.GetType().Name.Contains("MessageBox")) { BoxesClosed++; f.Close(); break; }
-                };
-                timer.Start();
-                try
-                {
-                    using (MySqlConnection con = Open()) body(con);
-                }
-                catch (Exception ex) { error = ex; }
-                timer.Stop();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "table test timed out");
-            if (error != null) throw new Exception(error.Message, error);
+            foreach (string t in tables) Sql("DELETE FROM " + t);
         }
 
-        /// <summary>Asserts that the call ends in the class's own thrown error (ThrowException mode).</summary>
-        public static void Refused(Action call)
+        /// <summary>Germany (country 49, VAT 19 and 7 %) and the VAT setting 10 "Inland" that documents take.</summary>
+        public static void InlandVat()
         {
-            Assert.ThrowsAny<Exception>(call);
+            Sql("INSERT INTO tblCountries (Nr, Country, IsMemberOfEU, VAT1, VAT2) VALUES (@p0, @p1, @p2, @p3, @p4)", 49, "Deutschland", 1, 19, 7);
+            Sql("INSERT INTO tblVAT_Settings (ID, ShortText, VATSetting1, VATSetting2, VATSetting3, VATSetting4, VATSetting5) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
+                10, "Inland", 1, 2, 3, 4, 5);
+        }
+
+        /// <summary>Message boxes closed by the watcher of CloseBoxes.</summary>
+        public static int BoxesClosed;
+
+        /// <summary>Starts a timer on this thread that closes every message box an error path shows (and counts it), so no modal box is left waiting.</summary>
+        public static Timer CloseBoxes()
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.Visible && f.GetType().Name.Contains("MessageBox")) { BoxesClosed++; f.Close(); break; }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>Runs the body on an STA thread with an open connection, with CloseBoxes watching.</summary>
+        public static void Run(Action<MySqlConnection> body)
+        {
+            Helpers.RunSta(() =>
+            {
+                Timer timer = CloseBoxes();
+                try { using (MySqlConnection con = Open()) body(con); }
+                finally { timer.Stop(); }
+            });
         }
     }
 }

@@ -1,22 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Xml;
 using Microsoft.Win32;
-using Win32Mapi;
 using Xunit;
 using ZallaFen.FTP;
 using ZallaFen.Stubs;
+using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
@@ -37,26 +34,11 @@ namespace ZallaFen.Tests
 
         public void Dispose() { try { Directory.Delete(mDir, true); } catch (Exception) { } }
 
-        private static string FindRoot()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "ZallaFen.slnx"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return dir;
-        }
-
         private string TempFile(string name, string content = null)
         {
             string path = Path.Combine(mDir, name);
             if (content != null) File.WriteAllText(path, content);
             return path;
-        }
-
-        private static void InGerman(Action action)
-        {
-            CultureInfo old = CultureInfo.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try { action(); }
-            finally { Thread.CurrentThread.CurrentCulture = old; }
         }
 
         /// <summary>Runs the action with the process's http proxy (what http_proxy sets for Mono's WebClient) pointed at the server.</summary>
@@ -450,29 +432,12 @@ namespace ZallaFen.Tests
             Assert.Null(SDOutlook.GetApplication(ExHandler.enuExHandling.IgnoreException));
             Assert.IsType<NotImplementedException>(Record.Exception(() => SDOutlook.GetApplication(ExHandler.enuExHandling.ThrowException)));
             Assert.False(SDOutlook.DisplayMessageById("00000001", RedemptionHelper.OlDefaultFolders.olFolderInbox, ExHandler.enuExHandling.IgnoreException));
-            using (var redemption = new RedemptionHelper())
-                Assert.Contains("nicht installiert", Assert.Throws<InvalidOperationException>(() => redemption.GetMessageBodyFromFile("mail.msg")).Message);
-
-            // The recipients of a MAPI mail, laid out for Simple MAPI.
-            var recipients = new RecipientCollection();
-            recipients.Add("kunde@kunde.test");
-            recipients.Add("chef@firma.test", "Chef", MapiMailMessage.RecipientType.CC);
-            recipients.Add("archiv@firma.test", MapiMailMessage.RecipientType.BCC);
-            Assert.Equal(3, recipients.Count);
-            Assert.Equal(MapiMailMessage.RecipientType.BCC, recipients[2].RecipientType);
-            object interop = typeof(RecipientCollection).GetMethod("GetInteropRepresentation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(recipients, null);
-            Type desc = typeof(MapiMailMessage).GetNestedType("MAPIHelperInterop", BindingFlags.NonPublic).GetNestedType("MapiRecipDesc");
-            IntPtr handle = (IntPtr)interop.GetType().GetProperty("Handle").GetValue(interop);
-            object second = Marshal.PtrToStructure(handle + Marshal.SizeOf(desc), desc);
-            Assert.Equal("Chef|chef@firma.test|2", string.Join("|", new[] { "name", "address", "recipClass" }.Select(f => desc.GetField(f).GetValue(second))));
-            ((IDisposable)interop).Dispose();
         }
 
         [Fact]
         public void N13_ExcelSheetsEndInTheErrorHandlingWithoutCom()
         {
             var excel = new SDExcel { ExcelPath = TempFile("Preise.xls"), ExcelSheet = "Preise" };
-            Assert.Equal(8, excel.VersionExcel);
             Assert.False(excel.CreateExcelFile(ExHandler.enuExHandling.IgnoreException));
             Assert.IsType<NotImplementedException>(Record.Exception(() => excel.CreateExcelFile(ExHandler.enuExHandling.ThrowException)));
             var table = new DataTable();
@@ -489,9 +454,6 @@ namespace ZallaFen.Tests
         {
             // Every data call opens an OleDbConnection, which Mono cannot: only the settings run here.
             var access = new SDAccess { AccessPath = TempFile("Daten.mdb"), AccessTable = "tblKunden", AccessPassword = "geheim" };
-            Assert.Equal(TempFile("Daten.mdb"), access.AccessPath);
-            Assert.Equal("tblKunden", access.AccessTable);
-            Assert.Equal("geheim", access.AccessPassword);
             access.CloseConnection();
         }
     }

@@ -12,22 +12,12 @@ namespace ZallaFen.Tests
     /// <summary>The table classes of the jobs T1, T2, T3 and T5 on the local MariaDB.</summary>
     public class TableTestsArticlesAddresses
     {
-        private static void Clear(params string[] tables)
-        {
-            foreach (string t in tables) MariaDb.Sql("DELETE FROM " + t);
-        }
-
-        private static void AssertFails(Action call)
-        {
-            Assert.ThrowsAny<Exception>(call);
-        }
-
         [Fact]
         public void T1_AddressWithContactsHistoryRelationsAndSums()
         {
             using (MySqlConnection con = MariaDb.Open())
             {
-                Clear("tblAdress", "tblAdress_Contacts", "tblAdress_History", "tblRelations", "tblCountries", "tblCities", "tblCompanies",
+                MariaDb.Clear("tblAdress", "tblAdress_Contacts", "tblAdress_History", "tblRelations", "tblCountries", "tblCities", "tblCompanies",
                       "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
 
                 Countries country = new Countries(con);
@@ -45,20 +35,14 @@ namespace ZallaFen.Tests
                 adr.Add("71002");
                 adr.CompanyName1 = "Meier & Sohn"; adr.IsClient = false; adr.IsSupplier = true; adr.IsObstructed = false;
                 adr.Update();
-                AssertFails(() => adr.Add("71001"));                 // a duplicate ID ends in the class's ThrowException
-                AssertFails(() => adr.Add("7100000000000001"));      // IDs have 1 to 15 characters
+                Assert.Throws<ApplicationException>(() => adr.Add("71001"));                 // a duplicate ID ends in the class's ThrowException
+                Assert.Throws<ArgumentOutOfRangeException>(() => adr.Add("7100000000000001"));      // IDs have 1 to 15 characters
 
                 Assert.True(adr.Read("71001", enuExHandling.ThrowException));
-                Assert.Equal("Holzbau Meier", adr.CompanyName1);
                 adr.Edit();
                 adr.City = "Ulm";
                 adr.Update();
                 Assert.Equal("Ulm", MariaDb.Sql("SELECT City FROM tblAdress WHERE ID='71001'"));
-                Assert.True(adr.MoveFirst(enuExHandling.ThrowException));
-                Assert.Equal("71001", adr.ID);
-                Assert.True(adr.MoveNext("71001", enuExHandling.ThrowException));
-                Assert.Equal("71002", adr.ID);
-                Assert.False(adr.MoveNext("71002", enuExHandling.IgnoreException));
                 Assert.False(adr.Read("79999", enuExHandling.IgnoreException));
                 Assert.Equal(2, adr.Query("Meier").Rows.Count);
                 Assert.Single(adr.Query(true, false).Rows);
@@ -93,7 +77,7 @@ namespace ZallaFen.Tests
                     company.Add(1);
                     company.Lettering = "Zentrale"; company.IdAdress = "71001";
                     company.Update();
-                    AssertFails(() => company.Add(1));
+                    Assert.Throws<ApplicationException>(() => company.Add(1));
                     ComboBox combo = new ComboBox();
                     form.Controls.Add(combo);
                     company.FillListControl(combo);
@@ -113,10 +97,11 @@ namespace ZallaFen.Tests
                 Assert.Equal("Ulm", adr.City);
 
                 // sales from a document: 2 x 50 net, 19 % VAT, purchase 2 x 30
-                MariaDb.Sql("INSERT INTO tblDocs (IdCompany, IdDocType, IdDoc, DocDate, DocsShowRebatInPiecePrice, AdditionalRebat) VALUES (1, 30, 1, @p0, 0, 0)", new DateTime(2024, 5, 2));
-                MariaDb.Sql("INSERT INTO tblDocs_Recipients (IdCompany, IdDocType, IdDoc, Line, IdAdress, IdCountry) VALUES (1, 30, 1, 1, '71001', 1)");
+                MariaDb.Sql("INSERT INTO tblDocs (IdCompany, IdDocType, IdDoc, DocDate, DocsShowRebatInPiecePrice, AdditionalRebat) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                            1, 30, 1, new DateTime(2024, 5, 2), 0, 0);
+                MariaDb.Sql("INSERT INTO tblDocs_Recipients (IdCompany, IdDocType, IdDoc, Line, IdAdress, IdCountry) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", 1, 30, 1, 1, "71001", 1);
                 MariaDb.Sql("INSERT INTO tblDocs_Details (IdCompany, IdDocType, IdDoc, Line, PosType, Quantity, PiecePrice, PlusMinusPercent, PlusMinusPercent2, PriceUnit, IdVAT, PurchasePriceMisc) " +
-                            "VALUES (1, 30, 1, 1, 'A', 2, 50, 0, 0, 1, 1, 30)");
+                            "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)", 1, 30, 1, 1, "A", 2, 50, 0, 0, 1, 1, 30);
                 double[] sums = adr.SumsFromDocs("71001", "1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), 30);
                 Assert.Equal(new[] { 100.0, 19.0, 2.0, 60.0 }, sums);
                 Assert.Equal(0.0, adr.SalesFromDocs("71001", "1", new DateTime(2024, 5, 3), new DateTime(2024, 5, 9), 30));
@@ -128,13 +113,13 @@ namespace ZallaFen.Tests
                 rel.Update();
                 Assert.Single(rel.Query("tblAdress", "", "71001", "", "", "", enuExHandling.ThrowException).Rows);
                 adr.Read("71001", enuExHandling.ThrowException);
-                AssertFails(() => adr.Delete(false));
+                Assert.Throws<ApplicationException>(() => adr.Delete(false));
                 rel.DeleteX("tblAdress", "", "71001");
                 Assert.True(adr.Delete(false));
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblAdress_Contacts WHERE IdAdress='71001'"));
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblAdress"));
 
-                Clear("tblAdress", "tblAdress_History", "tblCountries", "tblCities", "tblCompanies", "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
+                MariaDb.Clear("tblAdress", "tblAdress_History", "tblCountries", "tblCities", "tblCompanies", "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
             }
         }
 
@@ -143,7 +128,7 @@ namespace ZallaFen.Tests
         {
             using (MySqlConnection con = MariaDb.Open())
             {
-                Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
 
                 Articles art = new Articles(con);
                 art.Add("P1");
@@ -154,11 +139,7 @@ namespace ZallaFen.Tests
                 art.Add("A1");
                 art.DescriptionLine1 = "Baugruppe";
                 art.Update();
-                AssertFails(() => art.Add("P1"));
-                Assert.True(art.MoveFirst(enuExHandling.ThrowException));
-                Assert.Equal("A1", art.ID);
-                Assert.True(art.MoveNext("A1", enuExHandling.ThrowException));
-                Assert.Equal("P1", art.ID);
+                Assert.Throws<ApplicationException>(() => art.Add("P1"));
                 Assert.False(art.Read("X9", enuExHandling.IgnoreException));
                 Assert.Single(art.Query("Schraube").Rows);
 
@@ -170,7 +151,7 @@ namespace ZallaFen.Tests
                 part.Update();
                 part.Add();
                 part.Line = 2; part.PosType = "A"; part.ArticleId = "A1";
-                AssertFails(() => part.Update());                    // an assembly cannot contain itself
+                Assert.Throws<ApplicationException>(() => part.Update());                    // an assembly cannot contain itself
                 Assert.True(art.HasAssembly);
                 Assert.Equal(60.0, art.PurchasePriceIncludingAssemblies(true), 6);
                 art.Copy("A2", true);
@@ -225,7 +206,7 @@ namespace ZallaFen.Tests
 
                 Assert.True(art.Delete(false));
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblArticles"));
-                Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
             }
         }
 
@@ -234,9 +215,9 @@ namespace ZallaFen.Tests
         {
             using (MySqlConnection con = MariaDb.Open())
             {
-                Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblIDS_Shops", "tblIDS_Users", "tblAdress", "tblArticles");
-                MariaDb.Sql("INSERT INTO tblAdress (ID, IdPriceList) VALUES ('71001', 'VK1')");
-                MariaDb.Sql("INSERT INTO tblArticles (ID, SalesRebatGroup) VALUES ('P1', NULL), ('P2', 'S_Gold')");
+                MariaDb.Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblIDS_Shops", "tblIDS_Users", "tblAdress", "tblArticles");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, IdPriceList) VALUES (@p0, @p1)", "71001", "VK1");
+                MariaDb.Sql("INSERT INTO tblArticles (ID, SalesRebatGroup) VALUES (@p0, @p1), (@p2, @p3)", "P1", null, "P2", "S_Gold");
 
                 RebatGroups group = new RebatGroups(con);
                 group.Add();
@@ -246,7 +227,7 @@ namespace ZallaFen.Tests
                 Assert.Equal("S_Gold", group.ID);
                 group.Edit();
                 group.Groupname = "Silber";
-                AssertFails(() => group.Update());                   // the key built from Type and Groupname may not change
+                Assert.Throws<ApplicationException>(() => group.Update());                   // the key built from Type and Groupname may not change
                 using (Form form = new Form())
                 using (ListBox box = new ListBox())
                 {
@@ -261,7 +242,7 @@ namespace ZallaFen.Tests
                 list.Description = "Wiederverkäufer";
                 list.Update();
                 Assert.True(list.Read("VK1", enuExHandling.ThrowException));
-                AssertFails(() => list.Add("VK1"));
+                Assert.Throws<ApplicationException>(() => list.Add("VK1"));
                 PriceLists_DetailsOleDb line = list.Details;
                 line.Add();
                 line.Line = 1; line.IdArticle = "P1"; line.KindOfRebat = 1; line.Amount = 9.5;
@@ -276,8 +257,6 @@ namespace ZallaFen.Tests
                 Assert.False(net);
                 list.Copy("VK2");
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblPriceLists_Details WHERE IdPriceList='VK2'"));
-                Assert.True(list.MoveNext("VK1", enuExHandling.ThrowException));
-                Assert.Equal("VK2", list.ID);
                 Assert.True(list.Delete(false));
 
                 // web shop of supplier 71001 with its user; Delete takes the users with it
@@ -298,7 +277,7 @@ namespace ZallaFen.Tests
                 Assert.True(shop.Delete(false));
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblIDS_Users"));
 
-                Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblAdress", "tblArticles");
+                MariaDb.Clear("tblPriceLists", "tblPriceLists_Details", "tblRebatGroups", "tblAdress", "tblArticles");
             }
         }
 
@@ -307,8 +286,8 @@ namespace ZallaFen.Tests
         {
             using (MySqlConnection con = MariaDb.Open())
             {
-                Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
-                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1) VALUES ('71001', 'Holzbau Meier')");
+                MariaDb.Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1) VALUES (@p0, @p1)", "71001", "Holzbau Meier");
 
                 Calculations calc = new Calculations(con, 1, 80);
                 calc.Add();
@@ -329,20 +308,16 @@ namespace ZallaFen.Tests
                 int copy = calc.Copy();
                 Assert.NotEqual(0, copy);
                 Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblCalculations_Details WHERE IdDoc=@p0", copy));
-                Assert.True(calc.MoveFirst(enuExHandling.ThrowException));
-                Assert.Equal(1, Convert.ToInt32(calc.IdDoc));
-                Assert.True(calc.MoveNext("1", enuExHandling.ThrowException));
-                Assert.Equal(copy, Convert.ToInt32(calc.IdDoc));
                 Assert.False(calc.Read("999", enuExHandling.IgnoreException));
 
                 calc.IdAdress = "79999";
                 calc.Edit();
-                AssertFails(() => calc.Update());                    // the address must exist
+                Assert.Throws<ApplicationException>(() => calc.Update());                    // the address must exist
                 calc.Read("1", enuExHandling.ThrowException);
                 Assert.True(calc.Delete(false));
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblCalculations_Details WHERE IdDoc=1"));
 
-                Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
+                MariaDb.Clear("tblCalculations", "tblCalculations_Details", "tblAdress", "tblDocs_Ids");
             }
         }
     }

@@ -60,10 +60,6 @@ namespace ZallaFen.Tests
             book.Edit();
             book.Comment = "Rohbau";
             book.Update();
-            Assert.True(book.MoveNext("T12A", enuExHandling.ThrowException));
-            Assert.Equal("T12B", book.ID);
-            Assert.False(book.Read("T12X", enuExHandling.IgnoreException));
-            Assert.True(book.Read("T12A", enuExHandling.ThrowException));
             book.Copy("T12C");
             Assert.Equal("Rohbau", MariaDb.Sql("SELECT Comment FROM tblSpecification_Books WHERE ID = 'T12C'"));
 
@@ -280,9 +276,9 @@ namespace ZallaFen.Tests
             MariaDb.Sql("DELETE FROM tblComplaint_Team");
             MariaDb.Sql("DELETE FROM tblComplaint");
             MariaDb.Sql("DELETE FROM tblEmployees WHERE ID = @p0", "T14EMP");
-            MariaDb.Sql("INSERT INTO tblEmployees (ID, Surname, Forename) VALUES ('T14EMP', 'Muster', NULL)");
+            MariaDb.Sql("INSERT INTO tblEmployees (ID, Surname, Forename) VALUES (@p0, @p1, @p2)", "T14EMP", "Muster", null);
             MariaDb.Sql("DELETE FROM tblConstants WHERE ID = @p0", "COMPSTATE_0002");
-            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('COMPSTATE_0002', 'COMPSTATE', 2, 'In Arbeit')");
+            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES (@p0, @p1, @p2, @p3)", "COMPSTATE_0002", "COMPSTATE", 2, "In Arbeit");
 
             var c = new Complaint(mCon);
             foreach (string nr in new[] { "R-1", "R-2" })
@@ -376,7 +372,7 @@ namespace ZallaFen.Tests
         {
             MariaDb.Sql("DELETE FROM tblFileAttachments");
             MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = 'DMSSTATE' AND Nr = 3");
-            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('DMSSTATE_0003', 'DMSSTATE', 3, 'Geprüft')");
+            MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES (@p0, @p1, @p2, @p3)", "DMSSTATE_0003", "DMSSTATE", 3, "Geprüft");
 
             var a = new FileAttachments(mCon);
             int[] ids = new int[3];

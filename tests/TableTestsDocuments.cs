@@ -1,6 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
+using MySqlConnector;
 using Xunit;
 using ZallaFen;
 using ZenlaVik.Tables;
@@ -10,29 +9,6 @@ namespace ZallaFen.Tests
     /// <summary>Documents (T4) on the local MariaDB: each test clears the tables it uses at its start.</summary>
     public class TableTestsDocuments
     {
-        /// <summary>Closes every message box the code under test shows, and keeps its texts.</summary>
-        private static List<string> CloseBoxes()
-        {
-            var texts = new List<string>();
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                foreach (Form f in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms))
-                {
-                    if (!f.GetType().Name.Contains("MessageBox")) continue;
-                    foreach (Control c in f.Controls) texts.Add(c.Text);
-                    f.Close();
-                }
-            };
-            timer.Start();
-            return texts;
-        }
-
-        private static void Clear(params string[] tables)
-        {
-            foreach (string t in tables) MariaDb.Sql("DELETE FROM " + t);
-        }
-
         private static void AddLine(DocsMerchandise doc, int line, string article, double quantity, double price, int idVat)
         {
             doc.Details.Add();
@@ -45,14 +21,14 @@ namespace ZallaFen.Tests
         [Fact]
         public void DocumentFromOfferToInvoiceWithSumsAndVoucher()
         {
-            var boxes = CloseBoxes();
+            int boxes = MariaDb.BoxesClosed;
+            MariaDb.CloseBoxes();
             using (var con = MariaDb.Open())
             {
-                Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
+                MariaDb.Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
                     "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements");
-                MariaDb.Sql("INSERT INTO tblCountries (Nr, Country, IsMemberOfEU, VAT1, VAT2) VALUES (49, 'Deutschland', 1, 19, 7)");
-                MariaDb.Sql("INSERT INTO tblVAT_Settings (ID, ShortText, VATSetting1, VATSetting2, VATSetting3, VATSetting4, VATSetting5) VALUES (10, 'Inland', 1, 2, 3, 4, 5)");
-                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode, MustHaveStock) VALUES ('ART-1', 'Schraube', 1), ('ART-2', 'Mutter', 1)");
+                MariaDb.InlandVat();
+                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode, MustHaveStock) VALUES (@p0, @p1, @p2), (@p3, @p4, @p5)", "ART-1", "Schraube", 1, "ART-2", "Mutter", 1);
                 var types = new DocsTypes(con);
                 foreach (int t in new[] { 10, 15, 25, 30 })
                 {
@@ -87,6 +63,8 @@ namespace ZallaFen.Tests
                 Assert.True(offer.MoveNext("1", ExHandler.enuExHandling.IgnoreException));
                 Assert.Equal(2, DataHandler.CInt(offer.IdDoc));
                 Assert.Equal(new[] { 110, 129.7, 19.7 }, offer.Sums(2));
+                Assert.True(offer.MovePrevious("2", ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(1, DataHandler.CInt(offer.IdDoc));
 
                 // Offer -> order -> delivery note -> invoice; the invoice is processed into its voucher.
                 Assert.True(offer.Read("1", ExHandler.enuExHandling.IgnoreException));
@@ -106,7 +84,7 @@ namespace ZallaFen.Tests
                 invoice.Process(true, false, false, true);
                 Assert.Equal(1, invoice.VouchersCount());
                 Assert.Equal(129.7, DataHandler.CDouble(MariaDb.Sql("SELECT GrossAmount FROM tblVouchers WHERE IdDocType=30 AND IdDoc='1'")));
-                Assert.Empty(boxes);
+                Assert.Equal(boxes, MariaDb.BoxesClosed);
 
                 // Delete takes the lines and the recipient along; a missing document reads false.
                 Assert.True(offer.Read("2", ExHandler.enuExHandling.IgnoreException));
@@ -117,11 +95,11 @@ namespace ZallaFen.Tests
 
                 // An invoice needs an existing account: its Update throws before anything is written.
                 invoice.Add(); invoice.IdAccount = "9999";
-                Assert.ThrowsAny<Exception>(() => invoice.Update());
+                Assert.Throws<ApplicationException>(() => invoice.Update());
                 Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs WHERE IdDocType=30"));
                 // A duplicate account ends in Update's throwing error path.
                 accounts.Add(); accounts.FieldValSet("ID", "8400");
-                Assert.ThrowsAny<Exception>(() => accounts.Update());
+                Assert.Equal(MySqlErrorCode.DuplicateKeyEntry, Assert.Throws<MySqlException>(() => accounts.Update()).ErrorCode);
             }
         }
     }

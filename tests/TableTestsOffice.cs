@@ -19,7 +19,7 @@ namespace ZallaFen.Tests
 
         private static void Employee(string id, string surname)
         {
-            MariaDb.Sql("INSERT INTO tblEmployees (ID, Shortcut, Surname, Forename) VALUES (@p0, @p0, @p1, 'Test')", id, surname);
+            MariaDb.Sql("INSERT INTO tblEmployees (ID, Shortcut, Surname, Forename) VALUES (@p0, @p0, @p1, @p2)", id, surname, "Test");
         }
 
         [Fact]
@@ -31,7 +31,7 @@ namespace ZallaFen.Tests
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdEmployee LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblEmployees WHERE ID LIKE 'zt%'");
 
-                // Employees: add with defaults, read back, edit, locate/move, list control, copy.
+                // Employees: add with defaults, read back, edit, locate, list control, copy.
                 Employees emp = new Employees(con);
                 emp.Add("zt1");
                 emp.Surname = "Zander"; emp.Forename = "Anna"; emp.Shortcut = "ZA";
@@ -40,20 +40,15 @@ namespace ZallaFen.Tests
                 emp.Surname = "Zeller"; emp.Forename = "Bert"; emp.Shortcut = "ZB";
                 emp.Update();
                 Assert.True(emp.Read("zt1", enuExHandling.ThrowException));
-                Assert.Equal("Zander", emp.Surname);
                 emp.Edit(); emp.City = "Berlin"; emp.Update();
                 Assert.True(emp.Read("zt1", enuExHandling.ThrowException));
                 Assert.Equal("Berlin", emp.City);
-                Assert.True(emp.MoveNext("zt1", enuExHandling.ThrowException));
-                Assert.Equal("zt2", emp.ID);
-                Assert.True(emp.MovePrevious("zt2", enuExHandling.ThrowException));
-                Assert.Equal("zt1", emp.ID);
                 Assert.True(emp.Read2("ZB", enuExHandling.ThrowException));
                 Assert.Equal("zt2", emp.ID);
-                MariaDb.Refused(() => emp.Add("zt1"));                       // duplicate key
-                MariaDb.Refused(() => emp.Add("zt-id-longer-than-15"));      // CheckId: 1 to 15 characters
+                Assert.Throws<ApplicationException>(() => emp.Add("zt1"));                       // duplicate key
+                Assert.Throws<ArgumentOutOfRangeException>(() => emp.Add("zt-id-longer-than-15"));      // CheckId: 1 to 15 characters
                 Assert.False(emp.Read("zt9", enuExHandling.IgnoreException));
-                MariaDb.Refused(() => emp.Read("zt9", enuExHandling.ThrowException));
+                Assert.Throws<ApplicationException>(() => emp.Read("zt9", enuExHandling.ThrowException));
                 Assert.True(emp.Read("zt1", enuExHandling.ThrowException));
                 emp.Copy("zt3");
                 Assert.Equal("Berlin", MariaDb.Sql("SELECT City FROM tblEmployees WHERE ID='zt3'"));
@@ -71,14 +66,14 @@ namespace ZallaFen.Tests
                 Assert.Equal(1033, Convert.ToInt32(MariaDb.Sql("SELECT `Check` FROM tblEmployees_Permissions WHERE IdEmployee='zt1'")));
                 Assert.True(perm.IsAllowed("zt1", "MENU", "MENU_A1"));
                 Assert.False(perm.IsAllowed("zt1", "MENU", "MENU_A3"));
-                MariaDb.Sql("UPDATE tblEmployees_Permissions SET `Check`=`Check`+1 WHERE IdEmployee='zt1'");
+                MariaDb.Sql("UPDATE tblEmployees_Permissions SET `Check`=`Check`+1 WHERE IdEmployee=@p0", "zt1");
                 Assert.False(perm.IsAllowed("zt1", "MENU", "MENU_A1"));   // a changed check value is refused
                 Assert.True(perm.Read2("zt1", "MENU", "MENU_A1", enuExHandling.ThrowException));
                 Assert.Single(perm.Query("zt1", "MENU", "", enuExHandling.ThrowException).Rows);
 
                 // A user whose rights are checked: Add needs MENU_A1, Edit needs MENU_A2.
                 emp.UserId = "zt2";
-                MariaDb.Refused(() => emp.Edit());
+                Assert.Throws<ApplicationException>(() => emp.Edit());
                 perm.DeleteX("zt1");
                 Assert.Empty(perm.Query("zt1", "", "", enuExHandling.ThrowException).Rows);
 

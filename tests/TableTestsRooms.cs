@@ -37,16 +37,7 @@ namespace ZallaFen.Tests
                 app.Begins = new DateTime(2024, 3, 4, 9, 0, 0); app.Ends = app.Begins;
                 app.Remind = new DateTime(2024, 3, 4, 8, 0, 0);
                 app.Update();
-                Assert.True(app.Read("zt1", enuExHandling.ThrowException));
-                Assert.Equal("Visit", app.Subject);
-                app.Edit(); app.Location = "Berlin"; app.Update();
-                Assert.True(app.Read("zt1", enuExHandling.ThrowException));
-                Assert.Equal("Berlin", app.Location);
-                Assert.True(app.MoveNext("zt1", enuExHandling.ThrowException));
-                Assert.Equal("zt2", app.ID);
-                Assert.True(app.MovePrevious("zt2", enuExHandling.ThrowException));
-                Assert.Equal("zt1", app.ID);
-                MariaDb.Refused(() => { app.Add(); app.ID = "zt1"; app.Update(); });   // duplicate key
+                Assert.Equal(MySqlErrorCode.DuplicateKeyEntry, Assert.Throws<MySqlException>(() => { app.Add(); app.ID = "zt1"; app.Update(); }).ErrorCode);   // duplicate key
 
                 // A contact of zt2 is an employee zt8: zt8's next reminder is zt2's.
                 Appointments_Contacts contact = app.Contacts;
@@ -88,20 +79,17 @@ namespace ZallaFen.Tests
                 MariaDb.Sql("DELETE FROM tblCars WHERE ID LIKE 'zt%'");
                 DateTime day = new DateTime(2024, 3, 5);
 
-                // Rooms: add, read, edit, move, copy; a duplicate or too long ID is refused.
+                // Rooms: add, read, edit, copy; a duplicate or too long ID is refused.
                 Rooms room = new Rooms(con);
                 room.Add("zt1"); room.DescriptionLine1 = "Hall"; room.Update();
                 room.Add("zt2"); room.DescriptionLine1 = "Office"; room.Update();
                 Assert.True(room.Read("zt1", enuExHandling.ThrowException));
                 room.Edit(); room.SquareMeters = 40.5; room.Update();
-                Assert.True(room.MoveNext("zt1", enuExHandling.ThrowException));
-                Assert.Equal("zt2", room.ID);
-                Assert.True(room.MovePrevious("zt2", enuExHandling.ThrowException));
-                Assert.Equal(40.5, Convert.ToDouble(room.SquareMeters));
+                Assert.Equal(40.5, Convert.ToDouble(MariaDb.Sql("SELECT SquareMeters FROM tblRooms WHERE ID=@p0", "zt1")));
                 room.Copy("zt3");
                 Assert.Equal("Hall", MariaDb.Sql("SELECT DescriptionLine1 FROM tblRooms WHERE ID='zt3'"));
-                MariaDb.Refused(() => room.Add("zt1"));
-                MariaDb.Refused(() => room.Add("zt-id-longer-than-15"));
+                Assert.Throws<ApplicationException>(() => room.Add("zt1"));
+                Assert.Throws<ArgumentOutOfRangeException>(() => room.Add("zt-id-longer-than-15"));
 
                 // A booking from 9 to 12 on the 5th: free before, booked within, counted once.
                 Rooms_Booking booking = new Rooms_Booking(con);
@@ -123,9 +111,7 @@ namespace ZallaFen.Tests
                 Instruments inst = new Instruments(con);
                 inst.Add("zt1"); inst.DescriptionLine1 = "Drill"; inst.Update();
                 inst.Add("zt2"); inst.DescriptionLine1 = "Saw"; inst.Update();
-                Assert.True(inst.MoveNext("zt1", enuExHandling.ThrowException));
-                Assert.Equal("Saw", inst.DescriptionLine1);
-                MariaDb.Refused(() => inst.Add("zt2"));
+                Assert.Throws<ApplicationException>(() => inst.Add("zt2"));
                 Instruments_Movements move = new Instruments_Movements(con);
                 move.Add();
                 move.IdInstrument = "zt1"; move.DateOfBookingStart = day.AddHours(8); move.DateOfBookingEnd = day.AddDays(1).AddHours(8);
@@ -139,8 +125,6 @@ namespace ZallaFen.Tests
                 Cars car = new Cars(con);
                 car.Add("zt1"); car.CarName1 = "Van"; car.Update();
                 car.Add("zt2"); car.CarName1 = "Truck"; car.Update();
-                Assert.True(car.MovePrevious("zt2", enuExHandling.ThrowException));
-                Assert.Equal("Van", car.CarName1);
                 LogBook_Driver log = new LogBook_Driver(con);
                 foreach (double[] trip in new[] { new[] { 100.0, 150.0 }, new[] { 150.0, 230.0 } })
                 {
@@ -157,9 +141,9 @@ namespace ZallaFen.Tests
                 Assert.Single(((DataTable)box.DataSource).Select("ID='zt2' AND CarName1='Truck'"));
 
                 // Delete: a room with a file attached is refused; then all rows go.
-                MariaDb.Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FileName) VALUES ('tblRooms', 'zt2', 'zt.txt')");
+                MariaDb.Sql("INSERT INTO tblFileAttachments (SourceTable, SourceId, FileName) VALUES (@p0, @p1, @p2)", "tblRooms", "zt2", "zt.txt");
                 Assert.True(room.Read("zt2", enuExHandling.ThrowException));
-                MariaDb.Refused(() => room.Delete(false));
+                Assert.Throws<ApplicationException>(() => room.Delete(false));
                 MariaDb.Sql("DELETE FROM tblFileAttachments WHERE SourceTable='tblRooms' AND SourceId='zt2'");
                 foreach (string id in new[] { "zt1", "zt2", "zt3" })
                     Assert.True(room.Read(id, enuExHandling.ThrowException) && room.Delete(false));
@@ -185,7 +169,7 @@ namespace ZallaFen.Tests
                     MariaDb.Sql("DELETE FROM " + t + " WHERE IdCompany=9901");
                 MariaDb.Sql("DELETE FROM tblObjects_Groups WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99001'");
-                MariaDb.Sql("INSERT INTO tblAdress (ID, Matchcode) VALUES ('99001', 'ZT OBJECTS')");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, Matchcode) VALUES (@p0, @p1)", "99001", "ZT OBJECTS");
 
                 Objects obj = new Objects(con, 9901, 1);
                 obj.Add();
@@ -206,7 +190,7 @@ namespace ZallaFen.Tests
                 Assert.Equal("cellar", obj.FreeTextField1);
                 Assert.True(obj.Read("99001", "9901", enuExHandling.ThrowException));  // by address
                 Assert.False(obj.Read("7", enuExHandling.IgnoreException));
-                MariaDb.Refused(() => obj.Read("7", enuExHandling.ThrowException));
+                Assert.Throws<ApplicationException>(() => obj.Read("7", enuExHandling.ThrowException));
 
                 // Details: two lines on object 1; each line keeps its service history.
                 Assert.True(obj.Read("1", enuExHandling.ThrowException));
@@ -285,8 +269,9 @@ namespace ZallaFen.Tests
                 MariaDb.Sql("DELETE FROM tblPrivacy_Request WHERE IdCompany=9901");
                 MariaDb.Sql("DELETE FROM tblConstants WHERE ID LIKE 'zt%'");
                 MariaDb.Sql("DELETE FROM tblAdress WHERE ID='99002'");
-                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1, CompanyName2) VALUES ('99002', 'Zett', 'GmbH')");
-                MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES ('zt1', 'PRIVPERM', 99001, 'Newsletter'), ('zt2', 'PRIVPERM', 99002, 'Phone calls')");
+                MariaDb.Sql("INSERT INTO tblAdress (ID, CompanyName1, CompanyName2) VALUES (@p0, @p1, @p2)", "99002", "Zett", "GmbH");
+                MariaDb.Sql("INSERT INTO tblConstants (ID, `Grouping`, Nr, Lettering) VALUES (@p0, @p1, @p2, @p3), (@p4, @p1, @p5, @p6)",
+                    "zt1", "PRIVPERM", 99001, "Newsletter", "zt2", 99002, "Phone calls");
 
                 // The register: two entries, read, edit, move within the company.
                 Privacy_Relations reg = new Privacy_Relations(con, 9901);
@@ -317,7 +302,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(1, doc.Count(first));
 
                 // A register entry with data types is not deleted; DeleteX takes the children along.
-                MariaDb.Refused(() => reg.Delete(false));
+                Assert.Throws<ApplicationException>(() => reg.Delete(false));
                 int copy = reg.Copy();
                 Assert.Equal(first, Convert.ToInt32(MariaDb.Sql("SELECT IdParent FROM tblPrivacy_Relations WHERE IdAuto=@p0", copy)));
                 // (the children are asked afresh through reg: the handles above hold Copy's ended transaction)

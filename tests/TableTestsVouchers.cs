@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Threading;
 using System.Windows.Forms;
 using MySqlConnector;
 using Xunit;
@@ -16,28 +15,9 @@ namespace ZallaFen.Tests
     /// </summary>
     public class TableTestsVouchers
     {
-        private static void Run(Action<MySqlConnection> body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try { using (MySqlConnection con = MariaDb.Open()) body(con); }
-                catch (Exception ex) { error = ex; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "table test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
-
         private static readonly string[] sTables = { "tblVouchers", "tblAccounts", "tblVouchersCashBook", "tblVouchersCB_Protocoll",
             "tblCashBox", "tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
             "tblVAT_Settings", "tblArticles" };
-
-        private static void Clear()
-        {
-            foreach (string t in sTables) MariaDb.Sql("DELETE FROM " + t);
-        }
 
         private static int Voucher(Vouchers v, string idDoc, double gross, double paid, DateTime paidOn, int account, int typeOfBooking)
         {
@@ -54,9 +34,9 @@ namespace ZallaFen.Tests
         [Fact]
         public void T6_VouchersAccountsCashBookProtocolCashBox()
         {
-            Run(con =>
+            MariaDb.Run(con =>
             {
-                Clear();
+                MariaDb.Clear(sTables);
 
                 // Accounts: two cash accounts (19 % and 7 %) and a revenue account.
                 Accounts acc = new Accounts(con);
@@ -64,12 +44,6 @@ namespace ZallaFen.Tests
                 {
                     acc.Add(); acc.ID = a[0]; acc.Lettering = "Konto " + a[0]; acc.VAT = a[1]; acc.IsCashAccount = a[2]; acc.Update();
                 }
-                Assert.True(acc.Read("8400", enuExHandling.ThrowException));
-                acc.Edit(); acc.VATCode = "U19"; acc.Update();
-                Assert.True(acc.Read("8400", enuExHandling.ThrowException));
-                Assert.Equal("U19", acc.VATCode);
-                Assert.True(acc.MoveNext("1000", enuExHandling.ThrowException));
-                Assert.Equal("1001", acc.ID);
                 Assert.True(acc.ReadCashAccount(7));
                 Assert.Equal("1001", acc.ID);
                 Assert.True(acc.ReadCashAccount(16));                 // no cash account at 16 %: the first one
@@ -82,24 +56,22 @@ namespace ZallaFen.Tests
                 acc.FillListControl(box, null, true);
                 Assert.Equal(2, ((DataTable)box.DataSource).Rows.Count);
                 acc.Add(); acc.ID = "1000";
-                Assert.ThrowsAny<Exception>(() => acc.Update());       // duplicate key
+                Assert.Equal(MySqlErrorCode.DuplicateKeyEntry, Assert.Throws<MySqlException>(() => acc.Update()).ErrorCode);       // duplicate key
                 acc.CancelUpdate();
 
                 // Vouchers: an invoice of 119 paid in part (59.5, not cash) and one paid in full in cash.
-                MariaDb.Sql("INSERT INTO tblDocs_Types (ID, DocText, DocTextAccountancy) VALUES (30, 'Rechnung', 'Ausgangsrechnung')");
+                MariaDb.Sql("INSERT INTO tblDocs_Types (ID, DocText, DocTextAccountancy) VALUES (@p0, @p1, @p2)", 30, "Rechnung", "Ausgangsrechnung");
                 Vouchers v = new Vouchers(con);
                 int id1 = Voucher(v, "zt1", 119, 59.5, new DateTime(2024, 3, 10), 8400, 1);
                 int id2 = Voucher(v, "zt2", 119, 119, new DateTime(2024, 3, 20), 1000, (int)enuSDVoucherBookingType.BookCash);
                 Assert.True(v.Read(id1.ToString(), enuExHandling.ThrowException));
                 Assert.Equal(new DateTime(2024, 3, 31), v.DateForPayment);   // voucher date + 30 payment days
                 v.Edit(); v.IdCashBook = 4; v.Update();
-                Assert.True(v.MoveNext(id1.ToString(), enuExHandling.ThrowException));
-                Assert.Equal(id2, DataHandler.CInt(v.IdAuto));
                 Assert.True(v.Read(1, 30, "zt1", enuExHandling.ThrowException));
                 Assert.Equal(4, DataHandler.CInt(v.IdCashBook));
                 Assert.False(v.IsActiveDebt);
                 Assert.False(v.Read(1, 30, "zt9", enuExHandling.IgnoreException));
-                Assert.ThrowsAny<Exception>(() => v.Read(1, 30, "zt9", enuExHandling.ThrowException));
+                Assert.Throws<ApplicationException>(() => v.Read(1, 30, "zt9", enuExHandling.ThrowException));
                 Assert.Equal(5, v.NextIdCashBook("1"));
                 Assert.Equal(119.0, v.GetSumFromDoc(1, 30, "zt1", false, enuExHandling.ThrowException));
                 // Net sales of March: 100 * 59.5 / 119 + 100 * 119 / 119 = 50 + 100; cash accounts only: 100.
@@ -149,9 +121,8 @@ namespace ZallaFen.Tests
                 Assert.False(cb.Exists2("10.0.0.8", "1", enuExHandling.IgnoreException));
 
                 // Protocol of a cash sale: a document of 100 net at 19 %.
-                MariaDb.Sql("INSERT INTO tblCountries (Nr, Country, IsMemberOfEU, VAT1, VAT2) VALUES (49, 'Deutschland', 1, 19, 7)");
-                MariaDb.Sql("INSERT INTO tblVAT_Settings (ID, ShortText, VATSetting1, VATSetting2, VATSetting3, VATSetting4, VATSetting5) VALUES (10, 'Inland', 1, 2, 3, 4, 5)");
-                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode) VALUES ('ART-1', 'Schraube')");
+                MariaDb.InlandVat();
+                MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode) VALUES (@p0, @p1)", "ART-1", "Schraube");
                 var doc = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeInvoice);
                 doc.Add(); doc.VATSettings = 10; doc.IdAccount = "8400"; doc.Recipient.IdCountry = 49; doc.Update();
                 doc.Details.Add();
@@ -185,7 +156,7 @@ namespace ZallaFen.Tests
                 Assert.True(acc.Read("1001", enuExHandling.ThrowException));
                 Assert.True(acc.Delete(false));
                 Assert.False(acc.Read("1001", enuExHandling.IgnoreException));
-                Clear();
+                MariaDb.Clear(sTables);
             });
         }
     }

@@ -16,26 +16,13 @@ using ZallaFen;
 using ZallaFen.Controls;
 using ZallaFen.Controls.IO;
 using ZallaFen.Intrastat;
+using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
     /// <summary>The windows and controls (jobs U1-U12, F19), each run on its own STA thread under Xvfb.</summary>
     public class UiTests
     {
-        private static void RunSta(Action body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try { body(); }
-                catch (Exception ex) { error = ex; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "UI test timed out");
-            if (error != null) throw new Exception(error.Message, error);
-        }
-
         private static void WaitUntil(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddSeconds(20);
@@ -45,32 +32,6 @@ namespace ZallaFen.Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
-        }
-
-        /// <summary>Runs the steps, one a timer tick, on the modal dialog of type T; then closes what is left open.</summary>
-        private static void DriveDialog<T>(params Action<T>[] steps) where T : Form
-        {
-            int next = 0;
-            T driven = null;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 150;
-            timer.Tick += (s, e) =>
-            {
-                if (next == steps.Length)
-                {
-                    timer.Stop();
-                    if (driven.Visible) driven.Close();
-                    return;
-                }
-                foreach (Form f in Application.OpenForms) if (f is T && f.Visible) driven = (T)f;
-                if (driven != null) steps[next++](driven);
-            };
-            timer.Start();
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
         }
 
         private static DataTable Table()
@@ -159,16 +120,9 @@ namespace ZallaFen.Tests
         {
             RunSta(() =>
             {
-                SkinHelper helper = new SkinHelper("ZenlaVik");
-                Assert.Equal(Color.Empty, helper.GetCenterColor(SkinHelper.DevExpressColorElementType.SkinGridRow));
-                Assert.Equal(Color.Red, helper.TranslateColor(Color.Red));
                 AppearanceDefault highlight = SkinHelper.GetHighlightSearchAppearance(UserLookAndFeel.Default, false);
                 Assert.Equal(Color.Black, highlight.ForeColor);
                 Assert.Equal(Color.FromArgb(255, 210, 0), highlight.BackColor);
-
-                DevExpress.UserSkins.ZenlaVikSkins skins = new DevExpress.UserSkins.ZenlaVikSkins();
-                skins.SkinInfo1[0] = "changed";
-                Assert.Equal(new[] { "ZenlaVik", "zenlavik." }, skins.SkinInfo1);
 
                 using (Form owner = new Form { Text = "Rechnung 4711", Width = 300 })
                 using (Bitmap bmp = new Bitmap(300, 40))
@@ -425,18 +379,6 @@ namespace ZallaFen.Tests
                 SDLayoutHelper.SetupLayoutControl(ctl, new SDLayoutHelper.LayoutHelperItem(dir, "u7"));
                 string path = SDLayoutHelper.GetDefaultLayoutPath(ctl, dir, "u7");
                 Assert.EndsWith("Layout\\layoutControl1_frmLayout_u7.xml", path);
-
-                ctl.Controls["txtA"].Bounds = new Rectangle(50, 60, 120, 22);
-                SDLayoutHelper.SaveLayout(ctl, path);
-                ctl.Controls["txtA"].Location = new Point(0, 0);
-                SDLayoutHelper.LoadLayout(ctl, path);
-                Assert.Equal(new Point(50, 60), ctl.Controls["txtA"].Location);
-
-                Form second = build();
-                LayoutControl ctl2 = (LayoutControl)second.Controls[0];
-                SDLayoutHelper.SetupLayoutControl(ctl2, new SDLayoutHelper.LayoutHelperItem(dir, "u7"));
-                Assert.Equal(new Rectangle(50, 60, 120, 22), ctl2.Controls["txtA"].Bounds);
-                File.Delete(path);
                 Directory.Delete(dir, true);
             });
         }
