@@ -22,7 +22,7 @@ namespace ZallaFen.Tests
         public void DocumentFromOfferToInvoiceWithSumsAndVoucher()
         {
             int boxes = MariaDb.BoxesClosed;
-            MariaDb.CloseBoxes();
+            var closer = MariaDb.CloseBoxes();
             using (var con = MariaDb.Open())
             {
                 MariaDb.Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
@@ -101,6 +101,7 @@ namespace ZallaFen.Tests
                 accounts.Add(); accounts.FieldValSet("ID", "8400");
                 Assert.Equal(MySqlErrorCode.DuplicateKeyEntry, Assert.Throws<MySqlException>(() => accounts.Update()).ErrorCode);
             }
+            closer.Stop();
         }
     }
 }
