@@ -233,16 +233,20 @@ namespace ZallaFen.Tests
         [Fact]
         public void F3_EdifactOrdersAreReadAndWrittenBack()
         {
-            var reader = new Edi.Reader(TempFile(Orders, Encoding.Default));
+            // The first line carries its VAT value (MOA+124), which read and written back stays.
+            var reader = new Edi.Reader(TempFile(Orders.Replace("MOA+203:125.50'", "MOA+203:125.50'\nMOA+124:23.85'"), Encoding.Default));
             reader.InitializeProperties();
             Assert.True(reader.IsInitialized);
             AssertOrder(reader.Document);
+            Assert.Equal(23.85, reader.Document.Positions[0].PositionVatValue);
 
             string copy = TempFile(null, null);
             Assert.True(new Edi.Writer(copy, reader.Document).WriteFile());
+            Assert.Contains("MOA+203:125.5'MOA+124:23.85'", File.ReadAllText(copy));
             var again = new Edi.Reader(copy);
             again.InitializeProperties();
             AssertOrder(again.Document);
+            Assert.Equal(23.85, again.Document.Positions[0].PositionVatValue);
 
             // UNT counts the message's segments from UNH to UNT itself.
             List<string> segments = File.ReadAllText(copy).Split('\'').ToList();
@@ -314,6 +318,13 @@ namespace ZallaFen.Tests
             string copy = TempFile(null, null);
             Assert.True(new Ugl.Writer(copy, d).WriteFile());
             Assert.Equal(content, File.ReadAllText(copy));
+
+            // A negative value (a discount line) keeps its sign before the zeros, read and written back.
+            string discount = content.Replace(Poa("10", "Kabel NYM-J 3x1,5", "12550"), Poa("10", "Rabatt", "-0000001000"));
+            d = new Ugl.Reader(TempFile(discount, Encoding.Default)).Document;
+            Assert.Equal(-10.0, d.Positionen[0].PositionswertNetto);
+            Assert.True(new Ugl.Writer(copy, d).WriteFile());
+            Assert.Equal(discount, File.ReadAllText(copy));
         }
 
         [Fact]

@@ -134,7 +134,7 @@ namespace ZallaFen.Tests
             Assert.Equal("gz", Routines.FileExtension("/srv/in/archive.tar.gz"));
             Assert.Equal("", Routines.FileExtension(@"C:\Daten\README"));
             Assert.Equal(@"C:\Daten\", Routines.FilePath(@"C:\Daten\scan.tif"));
-            Assert.Equal(@"C:\Daten\", Routines.AddSlashToPath(@"C:\Daten", true));
+            Assert.Equal(@"C:\Daten" + Path.DirectorySeparatorChar, Routines.AddSlashToPath(@"C:\Daten", true));
             Assert.Equal("ftp://host/in/", Routines.AddSlashToPath("ftp://host/in/", false));
 
             string[] args = { "IniPath=/etc/app.ini", "filepath=\"/tmp/my scan.tif\"", "Flag" };
@@ -261,6 +261,8 @@ namespace ZallaFen.Tests
             var fromDb = new SDXML(SDXML.GetXmlDocFromString("<Root><Item a=\"1\"/><Item a=\"2\"/></Root>"));
             Assert.Equal(2, fromDb.NodeList("Item").Count);
             Assert.False(fromDb.IsZenlaVikXmlDocument);
+            Assert.Equal(new[] { "Item", "Item" }, fromDb.lstElements("Item"));
+            Assert.Equal("3", fromDb.CheckXMLFile().GetValue("Elements"));
             Assert.Null(SDXML.GetXmlDocFromString("<Root>"));
         }
 

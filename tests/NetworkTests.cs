@@ -332,6 +332,11 @@ namespace ZallaFen.Tests
                 Assert.Equal("LER-Daten", File.ReadAllText(TempFile("ref.ler")));
                 Assert.False(tomra.FtpClient.FileExists(dir + "/123.ler"));
                 Assert.False(tomra.GetReferenceFile("000999", TempFile("none.ler"), true));
+                // Kept on the server when the caller says so.
+                Assert.True(tomra.FtpClient.UploadFile(TempFile("124.ler", "LER-Daten 2"), dir + "/124.ler"));
+                Assert.True(tomra.GetReferenceFile("124", TempFile("keep.ler"), false));
+                Assert.Equal("LER-Daten 2", File.ReadAllText(TempFile("keep.ler")));
+                Assert.True(tomra.FtpClient.FileExists(dir + "/124.ler"));
                 tomra.Disconnect();
 
                 // FTP document by name, moved to save/ with a time stamp first.
@@ -393,7 +398,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(exe, Consolidate.ConsolidateExePath());
                 Consolidate.SendMail("kunde@kunde.test", "chef@firma.test", "", "Angebot", "Guten Tag",
                     new[] { "/tmp/a.pdf", "/tmp/b.pdf" }, false, true);
-                Assert.Matches("^<xml><cmd>filecommand</cmd><param1>/.*ConsolidateFile.xml</param1></xml>$", WaitForLog(log)[0]);
+                Assert.Equal("<xml><cmd>filecommand</cmd><param1>" + Path.Combine(System.Windows.Forms.Application.StartupPath, "ConsolidateFile.xml") + "</param1></xml>", WaitForLog(log)[0]);
                 XmlElement cmd = command();
                 Assert.Equal(new[] { "cmd", "param1", "param2", "param3", "param4", "param5", "param11", "param16", "param28", "param29" },
                     cmd.ChildNodes.Cast<XmlNode>().Select(n => n.Name));

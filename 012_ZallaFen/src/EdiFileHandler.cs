@@ -2828,11 +2828,10 @@ namespace ZallaFen
 							dRet = this.dPicePriceGross * dQty;
 						}
 					}
-					// Any positive base, whether stored or derived from the gross price, has the
-					// net value subtracted. So a stored VAT value greater than zero is also
-					// reduced by the net value. Example: gross price 11.90 × qty 10 = 119.00 minus
-					// net 100.00 gives 19.00.
-					if (dRet > 0.0)
+					// Only a positive base derived from the gross price has the net value
+					// subtracted; a stored VAT value stays as it is. Example: gross price
+					// 11.90 × qty 10 = 119.00 minus net 100.00 gives 19.00.
+					if (dRet > 0.0 && this.dPositionVatValue == 0.0)
 					{
 						dRet -= this.PositionNetValue;
 					}

@@ -10,11 +10,11 @@ namespace ZallaFen
     /// <summary>General routines: paths and file names, program arguments, mail bodies, rounding and price arithmetic.</summary>
     public static class Routines
     {
-        /// <summary>The path with a trailing separator: a backslash (Windows path) or, with backslash false, a slash (FTP or web path).</summary>
+        /// <summary>The path with a trailing separator: the platform's (a backslash on Windows) or, with backslash false, a slash (FTP or web path).</summary>
         public static string AddSlashToPath(string path, bool backslash)
         {
             string p = path ?? "";
-            string sep = backslash ? "\\" : "/";
+            string sep = backslash ? Path.DirectorySeparatorChar.ToString() : "/";
             if (p.Length > 0 && (p.EndsWith("\\") || p.EndsWith("/"))) return p;
             return p + sep;
         }

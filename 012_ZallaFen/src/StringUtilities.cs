@@ -16,12 +16,13 @@ namespace ZallaFen
             return s.Length >= length ? s.Substring(0, length) : s.PadRight(length, fillChar);
         }
 
-        /// <summary>The text right-aligned in a field of the given length, filled on the left with the fill string (numbers with leading zeros).</summary>
+        /// <summary>The text right-aligned in a field of the given length, filled on the left with the fill string (numbers with leading zeros, a minus sign before them).</summary>
         public static string PadRight(string text, string fill, int length)
         {
             string s = text ?? "";
             if (s.Length >= length) return s.Substring(s.Length - length);
             char c = string.IsNullOrEmpty(fill) ? ' ' : fill[0];
+            if (c == '0' && s.StartsWith("-")) return "-" + s.Substring(1).PadLeft(length - 1, c);
             return s.PadLeft(length, c);
         }
 
@@ -57,10 +58,18 @@ namespace ZallaFen
             return char.ToUpper(text[0]) + text.Substring(1);
         }
 
-        /// <summary>The text as UTF-8 in a stream positioned at its start.</summary>
+        /// <summary>The text in the encoding its XML declaration names (UTF-8 without one), led by that encoding's byte-order mark, in a stream positioned at its start.</summary>
         public static Stream ToStream(string text)
         {
-            return new MemoryStream(Encoding.UTF8.GetBytes(text ?? ""));
+            Match m = Regex.Match(text ?? "", "^<\\?xml[^>]*encoding=[\"']([^\"']+)[\"']");
+            Encoding encoding = m.Success ? Encoding.GetEncoding(m.Groups[1].Value) : Encoding.UTF8;
+            byte[] bom = encoding.GetPreamble();
+            byte[] bytes = encoding.GetBytes(text ?? "");
+            MemoryStream stream = new MemoryStream(bom.Length + bytes.Length);
+            stream.Write(bom, 0, bom.Length);
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Position = 0;
+            return stream;
         }
     }
 }

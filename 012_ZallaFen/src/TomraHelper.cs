@@ -154,7 +154,7 @@ namespace ZallaFen
                         string sRemotePath = Routines.AddSlashToPath(_params.HostDefaultPath, false) + umbenannt;
                         if (_client.Session.FileExists(sRemotePath))
                         {
-                            bRes = DownloadFile(sLocalPath, sRemotePath);
+                            bRes = DownloadFile(sLocalPath, sRemotePath, bDeleteRemoteFile);
 
                             // Here the remote file is deleted even when the download failed,
                             // unlike the second branch below, which deletes only after success.
@@ -172,7 +172,7 @@ namespace ZallaFen
                             sRemotePath = Routines.AddSlashToPath(_params.HostDefaultPath, false) + umbenannt;
                             if (_client.Session.FileExists(sRemotePath))
                             {
-                                bRes = DownloadFile(sLocalPath, sRemotePath);
+                                bRes = DownloadFile(sLocalPath, sRemotePath, bDeleteRemoteFile);
 
                                 if (bRes)
                                 {
@@ -201,18 +201,17 @@ namespace ZallaFen
         /// </summary>
         /// <param name="sLocalPath">Path of the File to save</param>
         /// <param name="sRemotePath">Path of the File to download</param>
+        /// <param name="bDeleteRemote">Whether WinSCPClient deletes the remote file after the transfer</param>
         /// <returns>TRUE if successful, FALSE if failed</returns>
-        private bool DownloadFile(string sLocalPath, string sRemotePath)
+        private bool DownloadFile(string sLocalPath, string sRemotePath, bool bDeleteRemote)
         {
             bool bRes = false;
             try
             {
                 if (_client != null)
                 {
-                    // The fourth argument is true, but the deletion still depends on what
-                    // WinSCPClient does with it, and GetReferenceFile may issue a delete of its
-                    // own afterwards.
-                    if (_client.DownloadFile(sRemotePath, sLocalPath, true, true))
+                    // GetReferenceFile may issue a delete of its own afterwards.
+                    if (_client.DownloadFile(sRemotePath, sLocalPath, true, bDeleteRemote))
                     {
                         bRes = true;
                     }
