@@ -261,8 +261,15 @@ namespace ZallaFen.Tests
             var fromDb = new SDXML(SDXML.GetXmlDocFromString("<Root><Item a=\"1\"/><Item a=\"2\"/></Root>"));
             Assert.Equal(2, fromDb.NodeList("Item").Count);
             Assert.False(fromDb.IsZenlaVikXmlDocument);
-            Assert.Equal(new[] { "Item", "Item" }, fromDb.lstElements("Item"));
-            Assert.Equal("3", fromDb.CheckXMLFile().GetValue("Elements"));
+            // The line-based queries read its text (declared utf-16); a box of theirs is closed, so they return.
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f.GetType().Name.Contains("MessageBox")) { f.Close(); break; } };
+            closer.Start();
+            List<string> items = fromDb.lstElements("Item");
+            ParamString dbCheck = fromDb.CheckXMLFile();
+            closer.Stop();
+            Assert.Equal(new[] { "Item", "Item" }, items);
+            Assert.Equal("3", dbCheck.GetValue("Elements"));
             Assert.Null(SDXML.GetXmlDocFromString("<Root>"));
         }
 

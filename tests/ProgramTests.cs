@@ -193,7 +193,7 @@ namespace ZallaFen.Tests
             Assert.Equal("OCRText=Gutschrift Kunde", Details("gutschrift.png"));
             Assert.Equal("OCRText=Beleg Nummer 77", Details("beleg.png"));
             Assert.Null(Details("fehlt.png"));
-            Assert.Contains("Datei nicht gefunden: " + mDir + "\\01_10_00000077_fehlt.png", LogText());
+            Assert.Contains("Datei nicht gefunden: " + Path.Combine(mDir, "01_10_00000077_fehlt.png"), LogText());
         }
 
         [Fact]
