@@ -125,7 +125,7 @@ namespace ZallaFen.Tests
             Assert.Equal("gz", Routines.FileExtension("/srv/in/archive.tar.gz"));
             Assert.Equal("", Routines.FileExtension(@"C:\Daten\README"));
             Assert.Equal(@"C:\Daten\", Routines.FilePath(@"C:\Daten\scan.tif"));
-            Assert.Equal(@"C:\Daten\", Routines.AddSlashToPath(@"C:\Daten", true));
+            Assert.Equal(@"C:\Daten" + Path.DirectorySeparatorChar, Routines.AddSlashToPath(@"C:\Daten", true));
             Assert.Equal("ftp://host/in/", Routines.AddSlashToPath("ftp://host/in/", false));
 
             string[] args = { "IniPath=/etc/app.ini", "filepath=\"/tmp/my scan.tif\"", "Flag" };
@@ -252,6 +252,15 @@ namespace ZallaFen.Tests
             var fromDb = new SDXML(SDXML.GetXmlDocFromString("<Root><Item a=\"1\"/><Item a=\"2\"/></Root>"));
             Assert.Equal(2, fromDb.NodeList("Item").Count);
             Assert.False(fromDb.IsZenlaVikXmlDocument);
+            // The line-based queries read its text (declared utf-16); a box of theirs is closed, so they return.
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f.GetType().Name.Contains("MessageBox")) { f.Close(); break; } };
+            closer.Start();
+            List<string> items = fromDb.lstElements("Item");
+            ParamString dbCheck = fromDb.CheckXMLFile();
+            closer.Stop();
+            Assert.Equal(new[] { "Item", "Item" }, items);
+            Assert.Equal("3", dbCheck.GetValue("Elements"));
             Assert.Null(SDXML.GetXmlDocFromString("<Root>"));
         }
 
