@@ -253,9 +253,7 @@ namespace ZallaFen.Tests
             Assert.Equal(2, fromDb.NodeList("Item").Count);
             Assert.False(fromDb.IsZenlaVikXmlDocument);
             // The line-based queries read its text (declared utf-16); a box of theirs is closed, so they return.
-            var closer = new Timer { Interval = 200 };
-            closer.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f.GetType().Name.Contains("MessageBox")) { f.Close(); break; } };
-            closer.Start();
+            var closer = MariaDb.CloseBoxes();
             List<string> items = fromDb.lstElements("Item");
             ParamString dbCheck = fromDb.CheckXMLFile();
             closer.Stop();

@@ -70,7 +70,7 @@ namespace ZallaFen.Tests
                 WaitForm.ShowWaitForm("", "Bitte warten", "Daten werden verarbeitet");
                 WaitForm form = WaitForm.GetWaitForm();
                 Assert.NotNull(form);
-                Assert.True(form.InvokeRequired);
+                WaitUntil(() => form.InvokeRequired);   // the form lives on its own thread (Mono marks that just after the handle)
                 WaitUntil(() => (string)form.Invoke((Func<string>)(() => form.Text)) == "Bitte warten");
                 WaitForm.SetCaption("Fast fertig");
                 WaitUntil(() => (string)form.Invoke((Func<string>)(() => form.Text)) == "Fast fertig");
