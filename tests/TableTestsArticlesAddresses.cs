@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using MySqlConnector;
 using Xunit;
@@ -145,11 +146,13 @@ namespace ZallaFen.Tests
                 art.Update();
                 Assert.Equal(1, Convert.ToInt32(MariaDb.Sql("SELECT PurchasePriceUnit FROM tblArticles WHERE ID='P1'")));   // a price unit 0 is stored as 1
                 art.Add("A1");
-                art.DescriptionLine1 = "Baugruppe";
+                art.DescriptionLine1 = "Baugruppe Schraube";
                 art.Update();
                 Assert.Throws<ApplicationException>(() => art.Add("P1"));
                 Assert.False(art.Read("X9", enuExHandling.IgnoreException));
-                Assert.Single(art.Query("Schraube").Rows);
+                // The exact match comes before A1, which the table holds first
+                DataTable hits = art.Query("Schraube");
+                Assert.Equal(new object[] { "P1", "A1" }, hits.Rows.Cast<DataRow>().Select(r => r["ID"]));
 
                 // A1 holds 2 x 3 pieces of P1 at 10: its purchase price is 60
                 art.Read("A1", enuExHandling.ThrowException);

@@ -71,7 +71,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(4, DataHandler.CInt(v.IdCashBook));
                 Assert.False(v.IsActiveDebt);
                 Assert.False(v.Read(1, 30, "zt9", enuExHandling.IgnoreException));
-                Assert.Throws<ApplicationException>(() => v.Read(1, 30, "zt9", enuExHandling.ThrowException));
+                Assert.Contains("nicht gefunden", Assert.Throws<ApplicationException>(() => v.Read(1, 30, "zt9", enuExHandling.ThrowException)).Message);
                 Assert.Equal(5, v.NextIdCashBook("1"));
                 Assert.Equal(119.0, v.GetSumFromDoc(1, 30, "zt1", false, enuExHandling.ThrowException));
                 // Net sales of March: 100 * 59.5 / 119 + 100 * 119 / 119 = 50 + 100; cash accounts only: 100.

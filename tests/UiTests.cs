@@ -444,8 +444,8 @@ namespace ZallaFen.Tests
             Assert.Equal("Fuß", ((ToolTipTitleItem)tip.Items[2]).Text);
             SuperTipHelper.ClearFooterItem(tip);
             Assert.Equal("", ((ToolTipTitleItem)tip.Items[2]).Text);
-            SuperTipHelper.SetIcon(tip, SystemIcons.Information);
-            Assert.Same(SystemIcons.Information, SuperTipHelper.GetIcon(tip));
+            SuperTipHelper.SetIcon(tip, GraphicsHelper.SystemIconType.Warning);
+            Assert.Same(SystemIcons.Warning, SuperTipHelper.GetIcon(tip));
             SuperTipHelper.AssignFont(tip, GlobalSettings.WinFormsDefaultFontName);
             Assert.True(tip.Items[0].Appearance.Font.Bold);
         }

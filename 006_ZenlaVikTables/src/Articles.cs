@@ -1059,7 +1059,7 @@ namespace ZenlaVik.Tables
                         break;
                     case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                     case DataHandler.SupportedDatabases.SqlServerExpress:
-                    case DataHandler.SupportedDatabases.MariaDB:
+                    case DataHandler.SupportedDatabases.MySql:
                         sql = sql + " ORDER BY CASE WHEN A.DescriptionLine1 = '" + sLike + "' THEN 0 WHEN A.DescriptionLine1 LIKE '" + sLike + "%' THEN 1 WHEN A.DescriptionLine1 LIKE '%" + sLike + "' THEN 3 ELSE 2 END";
                         break;
                 }

@@ -194,8 +194,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    // This branch also covers mariadb, so MariaDB gets the CONVERT form rather
-                    // than the MySQL CAST form.
+                    // MariaDB connections report MySql and take the CAST form above.
                     sID = "CONVERT(varchar,T.IdAuto)";
                     sSqlA = ",CASE WHEN (SELECT COUNT(IdAuto) FROM tblFileAttachments WHERE " +
                         "SourceTable='tblEmployees_WorkingTimes' AND " +

@@ -769,7 +769,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists);
+                    _clsExHandler.ThrowException(enuMsgNoPs.RecordNotFound);
                     return false;
                 }
             }

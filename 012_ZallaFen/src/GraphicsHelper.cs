@@ -9,11 +9,33 @@ namespace ZallaFen
     {
         public enum SystemIconType
         {
+            Application,
+            Asterisk,
+            Error,
+            Exclamation,
+            Hand,
+            Information,
+            Question,
+            Shield,
+            Warning,
+            WinLogo,
         }
 
         public static Icon GetSystemIcon(SystemIconType iconType)
         {
-            return SystemIcons.Application;
+            switch (iconType)
+            {
+                case SystemIconType.Asterisk: return SystemIcons.Asterisk;
+                case SystemIconType.Error: return SystemIcons.Error;
+                case SystemIconType.Exclamation: return SystemIcons.Exclamation;
+                case SystemIconType.Hand: return SystemIcons.Hand;
+                case SystemIconType.Information: return SystemIcons.Information;
+                case SystemIconType.Question: return SystemIcons.Question;
+                case SystemIconType.Shield: return SystemIcons.Shield;
+                case SystemIconType.Warning: return SystemIcons.Warning;
+                case SystemIconType.WinLogo: return SystemIcons.WinLogo;
+                default: return SystemIcons.Application;
+            }
         }
 
         /// <summary>The image saved in the format into a memory stream positioned at its start.</summary>

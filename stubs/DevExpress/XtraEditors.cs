@@ -507,6 +507,12 @@ namespace DevExpress.XtraEditors
             return row[fieldName];
         }
 
+        /// <summary>The right button is left to the context menu: the list opens on the left one only.</summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Right) base.OnMouseDown(e);
+        }
+
         /// <summary>Choosing a row changes the text shown, so TextChanged follows the selection.</summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
