@@ -323,7 +323,14 @@ namespace ZallaFen
                     {
                         if (this.Properties.Items.Count == 1 && dx != null)
                         {
-                            sValue = dx.Rows[0][this.ValueMember];
+                            if (dx.Columns[this.ValueMember] != null)
+                            {
+                                sValue = dx.Rows[0][this.ValueMember];
+                            }
+                            else if (dx.Columns[this.DataField] != null)
+                            {
+                                sValue = dx.Rows[0][this.DataField];
+                            }
                         }
                     }
                     else
@@ -391,7 +398,7 @@ namespace ZallaFen
                         }
                         else
                         {
-                            if (this.SelectedValue.ToString() == DataHandler.CString(val))
+                            if (DataHandler.CString(this.Properties.Items[i]) == DataHandler.CString(val))
                             {
                                 bFound = true;
                                 this.SelectedIndex = i;
