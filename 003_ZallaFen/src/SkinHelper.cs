@@ -151,6 +151,15 @@ namespace ZallaFen
         private DevExpress.Skins.Skin _mCurrentGridSkin;
         private DevExpress.Skins.Skin _mCurrentEditorSkin;
         private DevExpress.Skins.Skin _mCurrentNavBarSkin;
+        /// <summary>
+        /// Own look and feel used when the helper is built for a named skin.
+        /// </summary>
+        private UserLookAndFeel _mSkinLookAndFeel;
+
+        private UserLookAndFeel ActiveLookAndFeel
+        {
+            get { return _mSkinLookAndFeel ?? _mLookAndFeel.LookAndFeel; }
+        }
         #endregion
 
         #region constructor
@@ -166,7 +175,9 @@ namespace ZallaFen
         public SkinHelper(string skinName)
         {
             DefaultLookAndFeel df = new DefaultLookAndFeel();
-            df.LookAndFeel.SkinName = skinName;
+            _mSkinLookAndFeel = new UserLookAndFeel(this);
+            _mSkinLookAndFeel.UseDefaultLookAndFeel = false;
+            _mSkinLookAndFeel.SetSkinStyle(skinName);
             _mLookAndFeel = df;
         }
         #endregion
@@ -186,7 +197,7 @@ namespace ZallaFen
                 {
                     // Only the first access reaches DevExpress. Later accesses return the stored
                     // skin, and the other five getters follow the same pattern.
-                    _mCurrentCommonSkin = DevExpress.Skins.CommonSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentCommonSkin = DevExpress.Skins.CommonSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
@@ -203,7 +214,7 @@ namespace ZallaFen
             {
                 if (_mCurrentBarSkin == null && _mLookAndFeel != null)
                 {
-                    _mCurrentBarSkin = DevExpress.Skins.BarSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentBarSkin = DevExpress.Skins.BarSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
@@ -220,7 +231,7 @@ namespace ZallaFen
             {
                 if (_mCurrentNavBarSkin == null && _mLookAndFeel != null)
                 {
-                    _mCurrentNavBarSkin = DevExpress.Skins.NavBarSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentNavBarSkin = DevExpress.Skins.NavBarSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
@@ -237,7 +248,7 @@ namespace ZallaFen
             {
                 if (_mCurrentEditorSkin == null && _mLookAndFeel != null)
                 {
-                    _mCurrentEditorSkin = DevExpress.Skins.EditorsSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentEditorSkin = DevExpress.Skins.EditorsSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
@@ -254,7 +265,7 @@ namespace ZallaFen
             {
                 if (_mCurrentFormSkin == null && _mLookAndFeel != null)
                 {
-                    _mCurrentFormSkin = DevExpress.Skins.FormSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentFormSkin = DevExpress.Skins.FormSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
@@ -271,7 +282,7 @@ namespace ZallaFen
             {
                 if (_mCurrentGridSkin == null && _mLookAndFeel != null)
                 {
-                    _mCurrentGridSkin = DevExpress.Skins.GridSkins.GetSkin(_mLookAndFeel.LookAndFeel);
+                    _mCurrentGridSkin = DevExpress.Skins.GridSkins.GetSkin(ActiveLookAndFeel);
                 }
 
 
