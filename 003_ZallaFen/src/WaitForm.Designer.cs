@@ -73,13 +73,13 @@ namespace ZallaFen
             if (mStringAction != null)
             {
                 System.Threading.Tasks.Task.Factory.StartNew(() => mStringAction(msSql))
-                .ContinueWith(t => Close(), System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+                .ContinueWith(t => { if (t.Exception != null) DialogResult = DialogResult.Abort; Close(); }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
             }
 
             if (mDefaultAction != null)
             {
                 System.Threading.Tasks.Task.Factory.StartNew(() => mDefaultAction())
-                .ContinueWith(t => Close(), System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+                .ContinueWith(t => { if (t.Exception != null) DialogResult = DialogResult.Abort; Close(); }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
             }
 
         }
