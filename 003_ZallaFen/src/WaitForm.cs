@@ -72,6 +72,9 @@ namespace ZallaFen
         //this is the pointer to the owner window
         private IntPtr mOwner = IntPtr.Zero;
 
+        //set once the font from GlobalSettings has been applied to the status label
+        private bool mbDefaultFontApplied = false;
+
         /// <summary>
         /// Passed as the argument to mStringAction when the form loads.
         /// </summary>
@@ -153,13 +156,17 @@ namespace ZallaFen
         {
             // W I N F O R M S
             // this will use the font from GlobalSettings to set fonts
-            lblStatusText.Font = FontHelper.GetFontFromFont(lblStatusText.Font, GlobalSettings.WinFormsDefaultFontName);
+            if (!mbDefaultFontApplied)
+            {
+                lblStatusText.Font = FontHelper.GetFontFromFont(lblStatusText.Font, GlobalSettings.WinFormsDefaultFontName);
+                mbDefaultFontApplied = true;
+            }
 
             // Look'n'Feel (aus dem Übergabeparameter)
             AssignLookAndFeel(this, ms_LookAndFeel);
 
             //adjust the status text font only if we need to
-            if (lblStatusText.Font.Height != mStatusFontHeight)
+            if (lblStatusText.Font.SizeInPoints != mStatusFontHeight)
             {
                 Font newFont = GetFont(mStatusFontHeight);
                 lblStatusText.Font = newFont;
@@ -242,7 +249,9 @@ namespace ZallaFen
                 }
             }
             catch (Exception)
-            { }
+            {
+                ms_frmWait = null;
+            }
         }
 
         /// <summary>
@@ -251,8 +260,8 @@ namespace ZallaFen
         private static void ShowFormInThread()
         {
             // Returns once the form exists and has a handle, so the static setters called next
-            // find a non-null ms_frmWait. A second call while a form is open leaves that form
-            // unchanged.
+            // find a non-null ms_frmWait, or once the form's thread has ended without one. A
+            // second call while a form is open leaves that form unchanged.
             try
             {
                 //abort if form is already displayed - could be multiple calls
@@ -271,7 +280,7 @@ namespace ZallaFen
 
                 //wait until the form propagates and creates a valid 
                 //instance - TIMER_INTERVAL is the sleep time
-                while ((ms_frmWait == null) || (!ms_frmWait.IsHandleCreated))
+                while (((ms_frmWait == null) || (!ms_frmWait.IsHandleCreated)) && ms_oThread.IsAlive)
                 {
                     System.Threading.Thread.Sleep(TIMER_INTERVAL);
                 }
