@@ -408,7 +408,7 @@ namespace ZallaFen
                 {
                     // Returns the value-member column of the selected row, not the text shown to
                     // the user.
-                    result.Text = inputBox.comboBox.SelectedValue.ToString();
+                    result.Text = Convert.ToString(inputBox.comboBox.SelectedValue);
                     result.OK = true;
                 }
 
