@@ -133,7 +133,7 @@ namespace ZallaFen.Controls.IO
         {
             get
             {
-                return cmbReferences.SelectedText;
+                return cmbReferences.Text;
             }
         }
 
@@ -227,9 +227,9 @@ namespace ZallaFen.Controls.IO
         {
             get
             {
-                // This is true only when both editors are modified, while the setter sets both
+                // This is true when either editor is modified, while the setter sets both
                 // editors.
-                return txtNo.IsModified && cmbReferences.IsModified;
+                return txtNo.IsModified || cmbReferences.IsModified;
             }
             set
             {
@@ -420,7 +420,7 @@ namespace ZallaFen.Controls.IO
             // This is wired to TextChanged. It writes back only while the list has focus, so
             // selections set by ForceSetValue are not copied into the code field.
             if (this.ComboBox_Focused && this.cmbReferences.SelectedText != null)
-                this.txtNo.Text = cmbReferences.GetColumnValue(this.ValueMember).ToString();
+                this.txtNo.Text = Convert.ToString(cmbReferences.GetColumnValue(this.ValueMember));
         }
 
         private void txtNo_TextChanged(object sender, EventArgs e)
@@ -437,7 +437,7 @@ namespace ZallaFen.Controls.IO
         /// Re-selects the list entry whose value-member text equals the trimmed code, then raises
         /// Text_Changed. It is skipped while the list has focus, so a code written back by
         /// cmbReferences_SelectedValueChanged does not start a second search. Exceptions are
-        /// swallowed, and if one occurs, Text_Changed is not raised.
+        /// swallowed.
         /// </summary>
         private void ForceSetValue(EventArgs e)
         {
@@ -453,28 +453,37 @@ namespace ZallaFen.Controls.IO
                     cmbReferences.Enabled = true;
                     cmbReferences.Properties.ReadOnly = false;
 
-                    cmbReferences.ItemIndex = -1;
                     bool boIsRecordFound = false;
-                    // This is a linear scan that moves the selection row by row. A later row with
-                    // the same value is never reached. It finds nothing unless the source is a
-                    // DataTable, because DataSource_ItemCount is 0 for any other source.
-                    for (int i = 0; i < DataSource_ItemCount; i++)
+                    try
                     {
-                        cmbReferences.ItemIndex = i;
-                        if (cmbReferences.GetColumnValue(this.ValueMember).ToString() == this.txtNo.Text.Trim())
+                        cmbReferences.ItemIndex = -1;
+                        // This is a linear scan that moves the selection row by row. A later row with
+                        // the same value is never reached. It finds nothing unless the source is a
+                        // DataTable, because DataSource_ItemCount is 0 for any other source.
+                        for (int i = 0; i < DataSource_ItemCount; i++)
                         {
-                            boIsRecordFound = true;
-                            break;
+                            cmbReferences.ItemIndex = i;
+                            if (cmbReferences.GetColumnValue(this.ValueMember).ToString() == this.txtNo.Text.Trim())
+                            {
+                                boIsRecordFound = true;
+                                break;
+                            }
                         }
                     }
-                    // When no row matches, including an empty code, the list is left with no
-                    // selection.
-                    if (!boIsRecordFound)
-                        cmbReferences.ItemIndex = -1;
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        // When no row matches, including an empty code, the list is left with no
+                        // selection.
+                        if (!boIsRecordFound)
+                            cmbReferences.ItemIndex = -1;
 
-                    cmbReferences.Enabled = boOldEnableValue;
-                    cmbReferences.Properties.ReadOnly = boOldReadOnlyValue;
-                    cmbReferences.Properties.EndUpdate();
+                        cmbReferences.Enabled = boOldEnableValue;
+                        cmbReferences.Properties.ReadOnly = boOldReadOnlyValue;
+                        cmbReferences.Properties.EndUpdate();
+                    }
                 }
                 // e is null only when called through the public ForceSetValue(), so that call
                 // re-syncs the selection without raising Text_Changed.
