@@ -106,7 +106,8 @@ namespace ZenlaVik.Tables
 						" WHERE" + 
 						" IsCashAccount=" + DataHandler.CSqlBool(bIsCashAccount, this.mDatabaseType) + 
 						" AND VAT=" + DataHandler.CSqlNum(dblVat) + 
-						" AND ID>'" + sIdAccountSql + "'";						
+						" AND ID>'" + sIdAccountSql + "'" +
+						" ORDER BY ID ASC";
 				}
 				else
 				{
@@ -115,7 +116,7 @@ namespace ZenlaVik.Tables
 						" IsCashAccount=" + DataHandler.CSqlBool(bIsCashAccount, this.mDatabaseType) + 
 						" AND VAT=" + DataHandler.CSqlNum(dblVat) + 
 						" AND ID>'" + sIdAccountSql + "'" +
-						" LIMIT 1";					
+						" ORDER BY ID ASC LIMIT 1";
 				}
 				this.Command.CommandText	= strQuery;
 				myDataReader				= this.Command.ExecuteReader();
