@@ -446,8 +446,8 @@ namespace ZenlaVik.Tables
 
                 IDbCommand cmd = this._conDb.CreateCommand();
 
-                // The command is given no transaction. If Transaction is set on this handler,
-                // check that the engine runs this delete inside it.
+                // The command runs inside this handler's Transaction when one is set.
+                cmd.Transaction = Transaction;
                 cmd.CommandText = SQL;
 
                 // Deleting zero rows is not an error. Errors are only logged, so the caller cannot
