@@ -431,10 +431,9 @@ namespace ZenlaVik.Tables
 				bool bOut = false;
 				try 
 				{
-                    // Returns true when the calculation has no lines of type 'T', even though the
-                    // name suggests the opposite.
+                    // Returns true when the calculation has at least one line of type 'T'.
                     Command.CommandText = "SELECT Count(*) FROM " + Details.Tablename + " " + SqlWhere + " AND PosType='T'";
-					if (Convert.ToInt32(Command.ExecuteScalar()) == 0)
+					if (Convert.ToInt32(Command.ExecuteScalar()) > 0)
 					{
 						bOut = true;
 					}
