@@ -336,13 +336,12 @@ namespace ZenlaVik.Tables
             switch (Direction)
             {
                case enuMoveDirections.FindFirst:
-                  // FindFirst matches any line at or below the given one and FindNext any at or
-                  // above; with no ORDER BY the row returned is whichever the database yields
-                  // first.
-                  strSql += " AND Line <= @Line";
+                  // FindFirst returns the highest line at or below the given one, FindNext the
+                  // lowest at or above it.
+                  strSql += " AND Line <= @Line ORDER BY Line DESC";
                   break;
                case enuMoveDirections.FindNext:
-                  strSql += " AND Line >= @Line";
+                  strSql += " AND Line >= @Line ORDER BY Line ASC";
                   break;
                case enuMoveDirections.MoveFirst:
                   // MoveFirst and MoveLast sort instead of filtering, so no @Line parameter is
@@ -351,10 +350,10 @@ namespace ZenlaVik.Tables
                   bUseLine = false;
                   break;
                case enuMoveDirections.MovePrevious:
-                  strSql += " AND Line < @Line";
+                  strSql += " AND Line < @Line ORDER BY Line DESC";
                   break;
                case enuMoveDirections.MoveNext:
-                  strSql += " AND Line > @Line";
+                  strSql += " AND Line > @Line ORDER BY Line ASC";
                   break;
                case enuMoveDirections.MoveLast:
                   strSql += " ORDER BY Line DESC";
