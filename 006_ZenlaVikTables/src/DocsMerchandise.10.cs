@@ -76,6 +76,8 @@ namespace ZenlaVik.Tables
 						_bTrans=true;
 					}
 
+					_clsStock.Transaction = Transaction;
+
 					foreach (DataRow _drMovements in _tblMovements.Rows)
 					{
 						if (Articles.Read(_drMovements["IdArticle"].ToString(),ExHandler.enuExHandling.ThrowException))
