@@ -146,7 +146,7 @@ namespace ZenlaVik.Tables
                         oVoucher.GrossAmount = dSums[1];
                         // Derives the rate from the totals. For example, net 100 and gross 119
                         // give (119 / 100 - 1) * 100 = 19.
-                        oVoucher.VAT1 = ((DataHandler.CDouble(oVoucher.GrossAmount) / DataHandler.CDouble(oVoucher.NetAmount)) - 1) * 100;
+                        oVoucher.VAT1 = DataHandler.CDouble(oVoucher.NetAmount) != 0 ? ((DataHandler.CDouble(oVoucher.GrossAmount) / DataHandler.CDouble(oVoucher.NetAmount)) - 1) * 100 : 0;
                         // Gross below net would give a negative rate, so it is stored as 0.
                         if (DataHandler.CDouble(oVoucher.VAT1) < 0)
                         {
@@ -654,9 +654,11 @@ namespace ZenlaVik.Tables
                 }
 
                 // Averages the fractions and converts them back to percent. For example, two lines
-                // at 0.19 give (0.38 / 2) * 100 = 19. When no row matches, the error is logged and
-                // 0 is returned.
-                sRet = (sPercent / DataHandler.CDouble(iNumberOfFields)) * 100;
+                // at 0.19 give (0.38 / 2) * 100 = 19. When no row matches, 0 is returned.
+                if (iNumberOfFields > 0)
+                {
+                    sRet = (sPercent / DataHandler.CDouble(iNumberOfFields)) * 100;
+                }
 
             }
             catch (Exception ex)
