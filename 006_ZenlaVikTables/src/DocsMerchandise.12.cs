@@ -104,7 +104,8 @@ namespace ZenlaVik.Tables
             // Sums open quantity over article lines only (PosType 'A'); rows of other position
             // types never take part in this update. If nothing is open, the method returns without
             // touching any line.
-            string s = "Select SUM(Quantity - QuantityDelivered) From " + Details.Tablename + SqlWhere + " AND PosType='A'"; 
+            string sWhere = " WHERE IdCompany=" + iIdCompany + " AND IdDocType=" + iIdDocType + " AND IdDoc=" + iIdDoc;
+            string s = "Select SUM(Quantity - QuantityDelivered) From " + Details.Tablename + sWhere + " AND PosType='A'"; 
             Command.CommandText = s;
             float f = CFloat(Command.ExecuteScalar());
             // A result of zero or less means every article line is already fully delivered, so no
@@ -125,7 +126,7 @@ namespace ZenlaVik.Tables
                         s += "Quantity, ";
                         s += "(Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc + " AND D.SourceIdCompany=" + iIdCompany;
                         s += " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle)) AS QDelivered ";
-                        s += "From " + Details.Tablename + " " + SqlWhere + " AND PosType='A'";
+                        s += "From " + Details.Tablename + " " + sWhere + " AND PosType='A'";
                         // The Access branch loads the lines first and writes them one by one
                         // instead of issuing one UPDATE with subqueries in SET.
                         IDataAdapter dadp = SDDBConnection.GetAdapter(_conDb, Transaction, s);
@@ -145,9 +146,9 @@ namespace ZenlaVik.Tables
                                 } else {
                                     s += CSqlVal(CDouble(dtbl.Rows[i]["Quantity"]), enuPeldaTix.TypeDouble, mDatabaseType);
                                 }
-                                // SqlWhere limits the update to the current document, and Line
+                                // The where clause limits the update to the given document, and Line
                                 // picks the one row within it.
-                                s += " " + SqlWhere + " AND Line=" + dtbl.Rows[i]["Line"].ToString(); 
+                                s += " " + sWhere + " AND Line=" + dtbl.Rows[i]["Line"].ToString(); 
                                 Command.CommandText = s;
                                 Command.ExecuteNonQuery();
                             }
@@ -156,16 +157,16 @@ namespace ZenlaVik.Tables
                     default:
                         s = "UPDATE " + Details.Tablename + " SET QuantityDelivered=";
                         // The CASE caps the follow-up sum at Quantity. The null guard only covers the
-                        // comparison; in the ELSE branch a missing sum stays null, unlike the
-                        // Access branch, which writes Quantity.
+                        // comparison; in the ELSE branch a missing sum keeps the stored value,
+                        // unlike the Access branch, which writes Quantity.
                         s += "CASE WHEN " + IsNullCondition("(Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc
                             + " AND D.SourceIdCompany=" + iIdCompany + " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle)", "0", mDatabaseType) + " > Quantity THEN Quantity ";
-                        s += "ELSE (Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc + " AND D.SourceIdCompany=" + iIdCompany;
-                        s += " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle) END";
+                        s += "ELSE COALESCE((Select SUM(Quantity) From " + Details.Tablename + " AS D Where D.SourceIdDoc=" + iIdDoc + " AND D.SourceIdCompany=" + iIdCompany;
+                        s += " AND D.SourceIDDocType=" + iIdDocType + " AND D.IdArticle = " + Details.Tablename + ".IdArticle), QuantityDelivered) END";
                         // Unlike the Access branch, this update has no Quantity >
                         // QuantityDelivered filter, so every article line of the document is
                         // rewritten.
-                        s += " " + SqlWhere + " AND PosType='A'";
+                        s += " " + sWhere + " AND PosType='A'";
                         Command.CommandText = s;
                         Command.ExecuteNonQuery();
                         break;
