@@ -584,16 +584,19 @@ namespace ZenlaVik.Tables
                         if (IDVat == 0)
                         {
                             if (SDDataHandler.CBoolean(PartInvoiceSumFromPayments) == false)
-                                {partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["SumVAT"]);}
+                                {partinvoiceVAT += bIsNetSum ? SDDataHandler.CDouble(dt.Rows[i]["SumNet"]) : SDDataHandler.CDouble(dt.Rows[i]["SumVAT"]);}
                             else
                             {   // the partinvoice sum does not yet contain VAT
                                 // A payment includes VAT, so its VAT share comes from the part
-                                // invoice's VAT-to-net ratio, rounded to one decimal. For example,
-                                // SumVat 19 and SumNet 100 give a ratio of 0.2, and a payment of
-                                // 120 gives 120 - 120 / 1.2 = 20 VAT.
-                                vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["SumVat"]) / SDDataHandler.CDouble(dt.Rows[i]["SumNet"]), 1);
-                                // the payment contains VAT, get the VAT part
-                                partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) - SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) / (1 + vatClientRatio);
+                                // invoice's VAT-to-net ratio, rounded to four decimals. For example,
+                                // SumVat 19 and SumNet 100 give a ratio of 0.19, and a payment of
+                                // 119 gives 119 - 119 / 1.19 = 19 VAT.
+                                vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["SumVat"]) / SDDataHandler.CDouble(dt.Rows[i]["SumNet"]), 4);
+                                // the payment contains VAT, get the VAT part or the net part
+                                if (bIsNetSum)
+                                    partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) / (1 + vatClientRatio);
+                                else
+                                    partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) - SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) / (1 + vatClientRatio);
                             }
                         }
                         else
@@ -615,7 +618,7 @@ namespace ZenlaVik.Tables
                                             // In the net case the whole payment is divided by 1 +
                                             // ratio. For example, a payment of 120 with a ratio of
                                             // 0.2 gives a net of 100.
-                                            vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["VATSum" + vatcount]) / SDDataHandler.CDouble(dt.Rows[i]["VATNetSum" + vatcount]), 1);
+                                            vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["VATSum" + vatcount]) / SDDataHandler.CDouble(dt.Rows[i]["VATNetSum" + vatcount]), 4);
                                             // Payment already contains VAT, calculate net
                                             partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"])  / (1 + vatClientRatio);
                                         }
@@ -627,7 +630,7 @@ namespace ZenlaVik.Tables
                                             {partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["VATSum" + vatcount]);}
                                         else
                                         {   // the partinvoice sum contains Vat
-                                            vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["VATSum" + vatcount]) / SDDataHandler.CDouble(dt.Rows[i]["VATNetSum" + vatcount]), 1);
+                                            vatClientRatio = Math.Round(SDDataHandler.CDouble(dt.Rows[i]["VATSum" + vatcount]) / SDDataHandler.CDouble(dt.Rows[i]["VATNetSum" + vatcount]), 4);
                                             // Payment already contains VAT, get the VAT Part
                                             partinvoiceVAT += SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) - SDDataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) / (1 + vatClientRatio);
                                         }
