@@ -70,10 +70,10 @@ namespace ZenlaVik.Tables {
 							dblCalculatedGross += (CDouble(dtPartInvoices.Rows[iCounter]["SumVat"]) + CDouble(dtPartInvoices.Rows[iCounter]["SumNet"]));
 						} else {
 							// The VAT rate is estimated from the stored VAT/net of the partial
-							// invoice, rounded to one decimal, e.g. 19/100 = 0.19 -> 0.2. A
+							// invoice, rounded to four decimals, e.g. 19/100 = 0.19. A
 							// partial invoice with SumNet 0 makes this division produce NaN or
 							// Infinity.
-							double dblVatPercentageManual = Math.Round(CDouble(dtPartInvoices.Rows[iCounter]["SumVat"]) / CDouble(dtPartInvoices.Rows[iCounter]["SumNet"]), 1);
+							double dblVatPercentageManual = Math.Round(CDouble(dtPartInvoices.Rows[iCounter]["SumVat"]) / CDouble(dtPartInvoices.Rows[iCounter]["SumNet"]), 4);
 							// The payment amount is treated as gross and split back into net using
 							// the estimated rate. Example: payment 120 at rate 0.2 gives net 100
 							// and VAT 20.
@@ -99,10 +99,10 @@ namespace ZenlaVik.Tables {
 					dblAmounts[1] = Routines.RoundCommercial((dblSumPos + dblSumPosVAT + CDouble(Toll) + CDouble(StreetTaxes) + DataHandler.NegateValue(CDouble(PaymentBonus))), 2);
 					double dblVatPercentage = 0;
 					if (dblTempSumPosVAT > 0) {
-						// This is the ratio net/VAT taken before partial invoices were deducted.
+						// This is the VAT percentage of net taken before partial invoices were deducted.
 						// It stays 0 when the original VAT is not positive, and then the whole
 						// gross is treated as net.
-						dblVatPercentage = dblTempSumPos / dblTempSumPosVAT;
+						dblVatPercentage = dblTempSumPosVAT / dblTempSumPos * 100;
 					}
 					// Also correct SumPos
 					dblAmounts[0] = Math.Round((dblAmounts[1] / (100 + dblVatPercentage) * 100), 2);
