@@ -284,12 +284,14 @@ namespace ZenlaVik.Tables
     /// </summary>
     override public void Add()
     {
+      object assemblyVersion = this.AssemblyVersion;
+      object idArticle = this.IdArticle;
       base.Add();
-      // base.Add clears the fields, so the assembly version and owning article are read back
+      // base.Add clears the fields, so the assembly version and owning article are read before it
       // through the properties and written again to keep the new line attached to the same
       // assembly.
-      base.FieldValSet("AssemblyVersion", this.AssemblyVersion);
-      base.FieldValSet("IdArticle", this.IdArticle);
+      base.FieldValSet("AssemblyVersion", assemblyVersion);
+      base.FieldValSet("IdArticle", idArticle);
     }
 
     /// <summary>
