@@ -18,7 +18,7 @@ namespace ZenlaVik.Tables
         private double CalcSalesSum(bool completeDoc, bool salary, bool useRemainingQuantity)
         {
             string
-            cPiecePriceFormula = "(Quantity - QuantityDelivered) * " + TableHandler.cPiecePriceFormulaSimple + "/ PriceUnit / PriceUnit",
+            cPiecePriceFormula = "(Quantity - QuantityDelivered) * " + TableHandler.cPiecePriceFormulaSimple + "/ PriceUnit",
             cPiecePrice = "(Quantity - QuantityDelivered) * PiecePrice / PriceUnit",
             cPiecePriceFormulaCompleteDoc = "Quantity * " + TableHandler.cPiecePriceFormulaSimple, 
             cPiecePriceFormulaRemaining = "(Quantity - QuantityDelivered) * " + TableHandler.cPiecePriceFormulaSimple,
@@ -253,9 +253,9 @@ namespace ZenlaVik.Tables
                         else
                         {
                             // The VAT rate is derived from the part invoice itself and rounded to
-                            // one decimal, so 19 / 100 becomes 0.2 and not 0.19. A part invoice
+                            // four decimals, so 19 / 100 stays 0.19. A part invoice
                             // with SumNet of zero makes this division meaningless.
-                            dblVat = Math.Round(DataHandler.CDouble(dt.Rows[i]["SumVat"]) / DataHandler.CDouble(dt.Rows[i]["SumNet"]), 1);
+                            dblVat = Math.Round(DataHandler.CDouble(dt.Rows[i]["SumVat"]) / DataHandler.CDouble(dt.Rows[i]["SumNet"]), 4);
                             // The paid gross amount is turned back into net with that rate. For
                             // example, a payment of 120 at rate 0.2 counts as 100 net.
                             dblSumPartPayments = DataHandler.CDouble(dt.Rows[i]["AmountOfPayment"]) / (1 + dblVat);
