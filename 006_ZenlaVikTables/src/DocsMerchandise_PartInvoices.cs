@@ -153,7 +153,7 @@ namespace ZenlaVik.Tables
                     }
 
                     // Suche nur Teilrechnungen ...
-                    sCmd += ") AND IdDocSpecification IN (" + 3010 + ", " + 3011 + ") AND IdDocType=30 AND IdDoc<>" + CInt(miIdDoc);
+                    sCmd += ") AND IdDocSpecification IN (" + 3010 + ", " + 3011 + ") AND IdDocType=30";
                     DataSet ds = new DataSet();
                     IDataAdapter IAdapter = SDDBConnection.GetAdapter(mclsRelations.Connection, Transaction, sCmd);
                     IAdapter.Fill(ds);
