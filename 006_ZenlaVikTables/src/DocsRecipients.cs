@@ -446,24 +446,24 @@ namespace ZenlaVik.Tables
                         break;
                 }
 
-                // Line is compared as a number through SqlLine. Only MoveFirst and MoveLast add an
+                // Line is compared as a number through SqlLine. Every listed direction adds an
                 // ORDER BY. Any direction not listed, MoveTo among them, looks for the exact line.
                 switch (Direction)
                 {
                     case enuMoveDirections.FindFirst:
-                        SSQL = SSQL + " AND Line <= " + SqlLine(Line);
+                        SSQL = SSQL + " AND Line <= " + SqlLine(Line) + " ORDER BY Line DESC";
                         break;
                     case enuMoveDirections.FindNext:
-                        SSQL = SSQL + " AND Line >= " + SqlLine(Line);
+                        SSQL = SSQL + " AND Line >= " + SqlLine(Line) + " ORDER BY Line ASC";
                         break;
                     case enuMoveDirections.MoveFirst:
                         SSQL += " ORDER BY Line ASC";
                         break;
                     case enuMoveDirections.MovePrevious:
-                        SSQL= SSQL + " AND Line < " + SqlLine(Line);
+                        SSQL= SSQL + " AND Line < " + SqlLine(Line) + " ORDER BY Line DESC";
                         break;
                     case enuMoveDirections.MoveNext:
-                        SSQL = SSQL + " AND Line > " + SqlLine(Line);
+                        SSQL = SSQL + " AND Line > " + SqlLine(Line) + " ORDER BY Line ASC";
                         break;
                     case enuMoveDirections.MoveLast:
                         SSQL += " ORDER BY Line DESC";
