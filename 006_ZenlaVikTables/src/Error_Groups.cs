@@ -71,13 +71,12 @@ namespace ZenlaVik.Tables
         /// </summary>
         public Error_Codes Codes
         {
-            // First created without a transaction; the current one is passed on only from the
-            // second call onward.
+            // The current transaction is passed on at every call, including the first.
             get
             {
                 if (this.mclsCodes == null)
                 {
-                    this.mclsCodes = new Error_Codes(this._conDb);
+                    this.mclsCodes = new Error_Codes(this._conDb, this.Transaction);
                 }
                 else
                 {
