@@ -371,7 +371,7 @@ namespace ZenlaVik.Tables
                     break;
                 case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                 case DataHandler.SupportedDatabases.SqlServerExpress:
-                    sSelect += "RIGHT(RTRIM(Filename), CHARINDEX('.', REVERSE(RTRIM(Filename))) - 1) AS Extension ";
+                    sSelect += "CASE WHEN CHARINDEX('.', REVERSE(RTRIM(Filename))) > 0 THEN RIGHT(RTRIM(Filename), CHARINDEX('.', REVERSE(RTRIM(Filename))) - 1) ELSE '' END AS Extension ";
                     break;
             }
 
@@ -497,6 +497,8 @@ namespace ZenlaVik.Tables
                 // The leading WHERE is removed so the filter can be joined with AND after the
                 // IdAuto condition.
                 string where = SqlWhere(sourceTable, sourceField, sourceId).Replace("WHERE", "").Trim();
+                if (where.Length == 0)
+                    where = "1=1";
                 switch (iDirection)
                 {
                     case TableHandler.enuMoveDirections.FindFirst:
