@@ -232,10 +232,11 @@ namespace ZenlaVik.Tables
 
             try
             {
-                // Runs on the bare connection with no transaction assigned. A null grouping
+                // Runs on the connection within the current transaction, if any. A null grouping
                 // deletes the rows whose Grouping is exactly ''.
                 SQL = "DELETE FROM " + Tablename + " WHERE " + DataHandler.EscapeSqlField("Grouping", mDatabaseType) + " = '" + SqlText(grouping) + "'";
                 command          = _conDb.CreateCommand();
+                command.Transaction = Transaction;
                 command.CommandText = SQL;
                 command.ExecuteNonQuery();
             }
