@@ -140,6 +140,7 @@ namespace ZenlaVik.Tables
                             break;
                     }
                 }
+                if (strSQL.EndsWith(", ")) { strSQL = "SELECT D.* FROM " + Tablename + " AS D "; }
                 strSQL = strSQL + strWhere;
                 // sOrderBy is added to the SQL as it is given, so it must only hold column names
                 // of the result, such as Name1 or Surname.
@@ -296,6 +297,7 @@ namespace ZenlaVik.Tables
                         }
                         break;
                     case 1: // Contact
+                        if (string.IsNullOrEmpty(sID)) { sID = "NULL"; }
                         sqlStr = "SELECT C.*, (SELECT TOP 1 R.IdAuto FROM tblPrivacy_Permissions R WHERE R.IdContact=" + sID + " AND C.Nr = R.PrivacyId) AS IdAuto, "
                         + "(SELECT TOP 1 R.IsChecked FROM tblPrivacy_Permissions R WHERE R.IdContact=" + sID + " AND C.Nr = R.PrivacyId) AS IsChecked, "
                         + "(SELECT TOP 1 R.Description FROM tblPrivacy_Permissions R WHERE R.IdContact=" + sID + " AND C.Nr = R.PrivacyId) AS Tag "
@@ -351,15 +353,14 @@ namespace ZenlaVik.Tables
                 }
                 rs.Close();
                 rs.Dispose();
-                // On error EndUpdate is not reached, so the control may remain in update mode.
-                ctlX.EndUpdate();
+                // EndUpdate runs in the finally block, so the control also leaves update mode on error.
             }
             catch (Exception ex)
             {
                 this._clsExHandler.HandleException(ex, ExHandler.enuExHandling.ShowErrorMessage);
                 return;
             }
-            finally { CommandClear(); }
+            finally { ctlX.EndUpdate(); CommandClear(); }
         }
         private static ParamString CDataReader2ParamString(IDataReader rs)
         {
