@@ -11,7 +11,7 @@ namespace ZenlaVik.Tables
     public class RebatGroups : ZallaFen.TableHandlerDb
     {
         /// <summary>
-        /// ID as read at Edit time; Update compares the recomputed ID against it to detect a change
+        /// ID as read at Edit time or saved by the last Update; Update compares the recomputed ID against it to detect a change
         /// of Type or Groupname on an existing record.
         /// </summary>
         private string msIdOld;
@@ -182,9 +182,8 @@ namespace ZenlaVik.Tables
                 {
                     sql += "CONCAT(Groupname, ' (',  Description, ')') AS " + sDisplayMember + " FROM " + this.Tablename;
                 }
-                // An empty type returns the groups of both types. A null type is not empty, so it
-                // filters on an empty Type value.
-                if (sType != "")
+                // An empty or null type returns the groups of both types.
+                if (!string.IsNullOrEmpty(sType))
                 {
                     sql += " WHERE Type = '" + SqlText(sType) + "'";
                 }
@@ -316,6 +315,7 @@ namespace ZenlaVik.Tables
                     // After a successful save the record stays in update mode, so a later Update
                     // writes to the same row.
                     _iEditMode = TableHandler.enuEditModes.EditModeUpdate;
+                    msIdOld = new_ID;
                 }
             }
             catch (Exception ex)
