@@ -135,6 +135,7 @@ namespace ZenlaVik.Tables
         {
             bool blnFlag=false;
             bool blnSetTransaction=false;
+            bool blnSetDocsTransaction=false;
 
             try
             {
@@ -172,6 +173,7 @@ namespace ZenlaVik.Tables
                 if (clsDocs.Transaction==null)
                 {
                     clsDocs.Transaction=this.Transaction;
+                    blnSetDocsTransaction=true;
                 }
                 double[] dblSumsArray = clsDocs.Sums(DocsMerchandise.enuSumsMethod.General);
                 double dblPrice=dblSumsArray[(int)DocsMerchandise.enuDocSum.Ex];
@@ -220,6 +222,10 @@ namespace ZenlaVik.Tables
                     // The transaction field is reset only when it was opened here, so the next
                     // call starts without a finished transaction.
                     this.Transaction = null;
+                    if (blnSetDocsTransaction)
+                    {
+                        clsDocs.Transaction = null;
+                    }
                 }
                 this.CommandClear();
             }
