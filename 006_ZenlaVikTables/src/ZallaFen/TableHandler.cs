@@ -958,11 +958,11 @@ namespace ZallaFen
                         case "update":
                         case "delete":
                         case "alter":                                                        
-                            int endOf1 = text.IndexOf(sCheck, sCheck.Length);
+                            int endOf1 = text.IndexOf(sCheck, sCheck.Length, StringComparison.OrdinalIgnoreCase);
                             if (endOf1 < 0)
                                 continue;
                             string cRL = text.Substring(endOf1 - 1, 1);
-                            string cRR = text.Substring(endOf1 + sCheck.Length, 1);
+                            string cRR = endOf1 + sCheck.Length < text.Length ? text.Substring(endOf1 + sCheck.Length, 1) : " ";
 
                             if ( cRL == " "  &&  cRR == " ")  // the last character must be a blank...
                                 isInjection = true;      
@@ -971,7 +971,7 @@ namespace ZallaFen
                         case "@@" :
                         case "@" :
                             int endOf2 = text.IndexOf(sCheck, StringComparison.OrdinalIgnoreCase);
-                            string cL = text.Substring(endOf2 - sCheck.Length, 1);
+                            string cL = endOf2 > 0 ? text.Substring(endOf2 - 1, 1) : " ";
 
                             if ( cL == " ")  // the last character must be a blank...
                                 isInjection = true;    
@@ -985,8 +985,8 @@ namespace ZallaFen
                         case "sysobjects" :
                         case "syscolumns" :
                             int endOf3 = text.IndexOf(sCheck, StringComparison.OrdinalIgnoreCase);
-                            string cLr = text.Substring(endOf3 - 1, 1);
-                            string cRr = text.Substring(endOf3 + sCheck.Length, 1);
+                            string cLr = endOf3 > 0 ? text.Substring(endOf3 - 1, 1) : " ";
+                            string cRr = endOf3 + sCheck.Length < text.Length ? text.Substring(endOf3 + sCheck.Length, 1) : " ";
 
                             if ( cLr == " "  &&  cRr == " ")  // the last character must be a blank...
                                 isInjection = true;                                                  
