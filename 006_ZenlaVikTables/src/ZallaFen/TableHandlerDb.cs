@@ -238,6 +238,7 @@ namespace ZallaFen
                 {
                     sSql = "SELECT MAX(" + PrimaryKeyName + ") FROM " + Tablename;
                     cmd = _conDb.CreateCommand();
+                    cmd.Transaction = mTransaction;
                     cmd.CommandText = sSql;
 
                     int nextValue = Convert.ToInt32(cmd.ExecuteScalar());
@@ -419,6 +420,7 @@ namespace ZallaFen
                 }
 
                 cmd = _conDb.CreateCommand();
+                cmd.Transaction = mTransaction;
                 cmd.CommandText = sSql;
                 int iValue = Convert.ToInt32(cmd.ExecuteScalar());
 
