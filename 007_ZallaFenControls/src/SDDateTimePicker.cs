@@ -51,7 +51,7 @@ namespace ZallaFen.Controls
 
                 // If the editor shows no text but still holds a value, the value's own ToString is
                 // returned so the text is never lost.
-                if (string.IsNullOrEmpty(result) && EditValue != null)
+                if (string.IsNullOrEmpty(result) && EditValue != null && !EditValue.Equals(Properties.NullDate))
                 {
                     result = EditValue.ToString();
                 }
