@@ -121,7 +121,7 @@ namespace PelleTro
                             case "wmf":
                                 this.textControl1.ViewMode = TXTextControl.ViewMode.Image;
 
-                                System.Drawing.Image image = System.Drawing.Image.FromFile(msFilePath);
+                                System.Drawing.Image image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(msFilePath)));
 
                                 // create new image object   
                                 TXTextControl.Image txImage = new TXTextControl.Image(image);
