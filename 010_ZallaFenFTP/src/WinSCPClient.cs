@@ -340,9 +340,9 @@ namespace ZallaFen.FTP
             try
             {
                 string fileName = Path.GetFileName(serverfilePath);
-                // Path.GetDirectoryName uses backslashes on Windows, so "/in/a.txt" gives
-                // "\in/a.txt.tmp".
-                string path = Path.GetDirectoryName(serverfilePath) + "/" + fileName + ".tmp";
+                // Keeps the remote directory part as given, so "/in/a.txt" gives "/in/a.txt.tmp"
+                // and "a.txt" gives "a.txt.tmp".
+                string path = serverfilePath.Substring(0, serverfilePath.LastIndexOf('/') + 1) + fileName + ".tmp";
                 localfilePath = Path.GetFullPath(localfilePath);
 
                 if (session != null)
@@ -372,7 +372,7 @@ namespace ZallaFen.FTP
                             // Derived from the local file name, so the remote copy takes the local
                             // base name plus the timestamp.
                             string fileNewName = localfilePath.Replace("." + fileExt, timestamp);
-                            fileNewName = Path.GetDirectoryName(serverfilePath) + "/" + Path.GetFileName(fileNewName);
+                            fileNewName = serverfilePath.Substring(0, serverfilePath.LastIndexOf('/') + 1) + Path.GetFileName(fileNewName);
                             session.MoveFile(path, fileNewName);
                         }
                         
