@@ -126,6 +126,7 @@ namespace SDGridHelpers
                 case "RadioGroup":
                 case "SDTreeList":
                 case "SDSelect":
+                case "TextEdit":
                 case "RadioButton":
                 case "PropertyGridControl":
                     isContainerControlRet = false;
