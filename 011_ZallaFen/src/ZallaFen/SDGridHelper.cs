@@ -168,7 +168,7 @@ namespace ZallaFen {
                     RestoreGridLayout(grd, SpalteXml, false);
 
                     if (isNewCol) {
-                        for (int c = 0; c < ((EditorContainer)grd).RepositoryItems.Count; c++) {
+                        for (int c = 0; c < alRepositoryItems.Count; c++) {
                             // The type is taken from item 0 on each pass. The item at that
                             // position is removed, and a new one is added at the end, so the loop
                             // works through the items in turn.
@@ -246,7 +246,7 @@ namespace ZallaFen {
 
                                 } //switch (((EditorContainer)grd).RepositoryItems[0].GetType().Name) {
 
-                        } //for (int c = 0; c < ((EditorContainer)grd).RepositoryItems.Count; c++) {                   
+                        } //for (int c = 0; c < alRepositoryItems.Count; c++) {                   
                     } //if (isNewCol) {
                 }
             } catch (Exception exc) {
@@ -299,12 +299,14 @@ namespace ZallaFen {
                             // Restoring into a view without columns means the file decides which
                             // columns exist. The options from GetLayout add columns that appear
                             // only in the file.
-                            gridViewAdvBandedX.RestoreLayoutFromXml(Path, GetLayout());
-
-                            // EndUpdate and Visible = true are skipped if RestoreLayoutFromXml
-                            // throws, and the grid then stays hidden.
-                            ctlX.EndUpdate();
-                            ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            // EndUpdate and Visible = true run even if RestoreLayoutFromXml
+                            // throws, so the grid does not stay hidden.
+                            try {
+                                gridViewAdvBandedX.RestoreLayoutFromXml(Path, GetLayout());
+                            } finally {
+                                ctlX.EndUpdate();
+                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            }
                             break;
                         case "BandedGridView":
                             gridViewX = (DevExpress.XtraGrid.Views.BandedGrid.BandedGridView)ctlX.DefaultView;
@@ -318,10 +320,12 @@ namespace ZallaFen {
                             }
                             gridViewX.Columns.Clear();
 
-                            gridViewX.RestoreLayoutFromXml(Path, GetLayout());
-
-                            ctlX.EndUpdate();
-                            ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            try {
+                                gridViewX.RestoreLayoutFromXml(Path, GetLayout());
+                            } finally {
+                                ctlX.EndUpdate();
+                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            }
                             break;
                         case "GridView":
                             gridView1X = (DevExpress.XtraGrid.Views.Grid.GridView)ctlX.DefaultView;
@@ -330,10 +334,12 @@ namespace ZallaFen {
                             ctlX.BeginUpdate();
                             gridView1X.Columns.Clear();
 
-                            gridView1X.RestoreLayoutFromXml(Path, GetLayout());
-
-                            ctlX.EndUpdate();
-                            ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            try {
+                                gridView1X.RestoreLayoutFromXml(Path, GetLayout());
+                            } finally {
+                                ctlX.EndUpdate();
+                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            }
                             break;
                         case "CardView":
                             cardViewX = (DevExpress.XtraGrid.Views.Card.CardView)ctlX.DefaultView;
@@ -342,10 +348,12 @@ namespace ZallaFen {
                             ctlX.BeginUpdate();
                             cardViewX.Columns.Clear();
 
-                            cardViewX.RestoreLayoutFromXml(Path, GetLayout());
-
-                            ctlX.EndUpdate();
-                            ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            try {
+                                cardViewX.RestoreLayoutFromXml(Path, GetLayout());
+                            } finally {
+                                ctlX.EndUpdate();
+                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            }
                             break;
                         case "LayoutView":
                             layoutView1X = (DevExpress.XtraGrid.Views.Layout.LayoutView)ctlX.DefaultView;
@@ -354,10 +362,12 @@ namespace ZallaFen {
                             ctlX.BeginUpdate();
                             layoutView1X.Columns.Clear();
 
-                           layoutView1X.RestoreLayoutFromXml(Path, GetLayout());
-
-                            ctlX.EndUpdate();
-                            ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            try {
+                                layoutView1X.RestoreLayoutFromXml(Path, GetLayout());
+                            } finally {
+                                ctlX.EndUpdate();
+                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                            }
                             break;
                     } //switch (sGridViewType) {
                 }                
@@ -424,6 +434,7 @@ namespace ZallaFen {
                                 DataRow NewRow = dt.NewRow();
                                 // Selected handles can include group rows, for which GetDataRow
                                 // has no data row.
+                                if (advBandedGridView.IsGroupRow(selectedIndex[i])) continue;
                                 NewRow.ItemArray = advBandedGridView.GetDataRow(selectedIndex[i]).ItemArray;
                                 dt.Rows.Add(NewRow);
                             }
@@ -435,6 +446,7 @@ namespace ZallaFen {
                             int[] selectedIndex = bandedGridView.GetSelectedRows();
                             for (int i = 0; i < selectedIndex.Length; i++) {
                                 DataRow NewRow = dt.NewRow();
+                                if (bandedGridView.IsGroupRow(selectedIndex[i])) continue;
                                 NewRow.ItemArray = bandedGridView.GetDataRow(selectedIndex[i]).ItemArray;
                                 dt.Rows.Add(NewRow);
                             }
@@ -446,6 +458,7 @@ namespace ZallaFen {
                             int[] selectedIndex = gridView.GetSelectedRows();
                             for (int i = 0; i < selectedIndex.Length; i++) {
                                 DataRow NewRow = dt.NewRow();
+                                if (gridView.IsGroupRow(selectedIndex[i])) continue;
                                 NewRow.ItemArray = gridView.GetDataRow(selectedIndex[i]).ItemArray;
                                 dt.Rows.Add(NewRow);
                             }
@@ -1519,11 +1532,15 @@ namespace ZallaFen {
             return AddUnboundColumn(grd, "", DevExpress.Data.UnboundColumnType.Decimal);     
         }
         /// <summary>
-        /// New fields are numbered by how many calculated fields already exist. With two of them,
-        /// the new field is "Unbound2" with the name "grdCol_Unbound_2".
+        /// New fields are numbered by how many calculated fields already exist, moving past any
+        /// number still in use. With two of them, the new field is "Unbound2" with the name
+        /// "grdCol_Unbound_2".
         /// </summary>
         public static int AddUnboundColumn(PivotGridControl grd, string caption, DevExpress.Data.UnboundColumnType colType) {
             int nCount = GetAllUnboundColumns(grd).Count;
+            while (GetFieldByFieldName(grd, "Unbound" + nCount.ToString()) != null) {
+                nCount++;
+            }
             int nNewColIndex = -1;
 
             string sColCaption = caption;
@@ -1561,9 +1578,12 @@ namespace ZallaFen {
         }
         //==================================================================================================================
         public static int AddUnboundColumn(DevExpress.XtraGrid.GridControl grd, string caption, DevExpress.Data.UnboundColumnType colType) {
-            // Numbering follows the count of calculated columns. If one of them was deleted, the
-            // next number can match a name that is still in use.
+            // Numbering starts at the count of calculated columns and moves past any number whose
+            // field name is still in use.
             int nCount = GetAllUnboundColumns(grd).Count;
+            while (GetGridColumn(grd, "Unbound" + nCount.ToString()) != null) {
+                nCount++;
+            }
             int nNewColIndex = -1;
             DevExpress.XtraGrid.Columns.GridColumn colGrid = null;
             DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn colBanded = null;
@@ -1658,9 +1678,9 @@ namespace ZallaFen {
         /// <param name="fontname"></param>
         /// <returns></returns>
         public static DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn GetBandedGridColumn(string caption, string fieldname, string fontname) {
-            // Here the caption is passed as the field name and the field name as the caption, the
-            // reverse of the other overloads.
-            return GetBandedGridColumn(caption, fieldname, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
+            // Here the caption comes first in the parameter list, the reverse of the other
+            // overloads.
+            return GetBandedGridColumn(fieldname, caption, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
         }
         public static DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn GetBandedGridColumn(string fieldname, string fontname) {
             return GetBandedGridColumn(fieldname, fieldname, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
@@ -1806,8 +1826,8 @@ namespace ZallaFen {
         /// <param name="fontname"></param>
         /// <returns></returns>
         public static DevExpress.XtraGrid.Columns.GridColumn GetGridColumn(string caption, string fieldname, string fontname) {
-            // As with GetBandedGridColumn, the caption is passed as the field name here.
-            return GetGridColumn(caption, fieldname, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
+            // As with GetBandedGridColumn, the caption comes first in the parameter list here.
+            return GetGridColumn(fieldname, caption, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
         }
         public static DevExpress.XtraGrid.Columns.GridColumn GetGridColumn(string fieldname, string fontname) {
             return GetGridColumn(fieldname, fieldname, "GridColumn" + fieldname, false, true, false, true, true, 0, fontname);
