@@ -727,9 +727,9 @@ namespace ZallaFen
 
 					styleFormatCondition.ApplyToRow		= this.pchkFormatCompleteRow.Checked;
 
-					// The expression is only overwritten when the condition already has one, so a
-					// condition with no expression never gets the typed text here.
-					if (!string.IsNullOrEmpty(DataHandler.CString(styleFormatCondition.Expression)))
+					// The expression is overwritten when the condition already has one or when
+					// text was typed into the expression box.
+					if (!string.IsNullOrEmpty(DataHandler.CString(styleFormatCondition.Expression)) || !string.IsNullOrEmpty(this.ptxtExpression.Text))
 					{
 						styleFormatCondition.Expression	= this.ptxtExpression.Text;
 					}
@@ -765,7 +765,7 @@ namespace ZallaFen
 					{
 						styleFormatPivotCondition.Value2		= GetObjectValue(this.ptxtValue2.Text, sColumnType);
 					}
-					if (!string.IsNullOrEmpty(DataHandler.CString(styleFormatPivotCondition.Expression)))
+					if (!string.IsNullOrEmpty(DataHandler.CString(styleFormatPivotCondition.Expression)) || !string.IsNullOrEmpty(this.ptxtExpression.Text))
 					{
 						styleFormatPivotCondition.Expression	= this.ptxtExpression.Text;
 					}
@@ -778,6 +778,7 @@ namespace ZallaFen
 			}
 			catch(Exception ex)
 			{
+				throw;
 			}
 		}
 
