@@ -169,8 +169,8 @@ namespace ZallaFen
 
                             bRes = DownloadFile(sLocalPath, sRemotePath);
 
-                            // The deletion runs even when the download failed.
-                            if (bDeleteRemoteFile)
+                            // The deletion runs only when the download succeeded.
+                            if (bDeleteRemoteFile && bRes)
                             {
                                 _client.DeleteFile(sRemotePath);
                             }
