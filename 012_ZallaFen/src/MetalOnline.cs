@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Text;
 using System.Net;
+using System.Globalization;
 
 namespace ZallaFen
 {
@@ -62,10 +63,10 @@ namespace ZallaFen
 			/// <value>gibt den Preis eines KG des Metalles in $ zurck</value>
 			public double PreisProKG
 			{
-				// Divides by 100, so 2500 per tonne gives 25.
+				// Divides by 1000, so 2500 per tonne gives 2.5.
 				get
 				{
-					return (_Preis / 100);
+					return (_Preis / 1000);
 				}
 			}
 		}
@@ -176,8 +177,8 @@ namespace ZallaFen
 				dr = dt.NewRow();
 				dr["Name"] = m.Metallname;
 				dr["Preis"] = m.Preis;
-				// Uses the same divide-by-100 as Metals.PreisProKG; keep the two in step.
-				dr["PreisProKG"] = m.Preis / 100;
+				// Uses the same divide-by-1000 as Metals.PreisProKG; keep the two in step.
+				dr["PreisProKG"] = m.Preis / 1000;
 				dt.Rows.Add(dr);
 			}
 			return dt;
@@ -216,10 +217,9 @@ namespace ZallaFen
 							{
 								if (n1.ChildNodes[i].Name == "preis")
 								{
-									// The dot is turned into a comma so the value parses under a
-									// comma-decimal culture; under a dot-decimal culture "1234.5"
-									// would become 12345.
-									preis = Convert.ToDouble(n1.ChildNodes[i].InnerText.Replace(".", ","));
+									// The value uses a dot as decimal separator and is parsed
+									// with the invariant culture, independent of the current culture.
+									preis = Convert.ToDouble(n1.ChildNodes[i].InnerText, CultureInfo.InvariantCulture);
 								}
 							}
 						}
