@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
+using System.Globalization;
 
 using System.Net;
 
@@ -198,19 +199,19 @@ namespace ZallaFen
                                     sIconPath = "http://openweathermap.org/img/w/" + node.Attributes[2].InnerText + ".png";   //Icon für den Tag, Beispiel: <Bildpfad>
                                     break;
                                 case "windDirection":
-                                    sWind = "Wind aus " + ReplaceWind(node.Attributes[2].InnerText) + " (" + DataHandler.CInt(Convert.ToDouble(node.Attributes[0].InnerText.Replace(".", ","))) + "°)"; //Windrichtung, Beispiel: "Wind aus Süd-Süd-West (210°)"
+                                    sWind = "Wind aus " + ReplaceWind(node.Attributes[2].InnerText) + " (" + DataHandler.CInt(Convert.ToDouble(node.Attributes[0].InnerText.Replace(".", ","), CultureInfo.GetCultureInfo("de-DE"))) + "°)"; //Windrichtung, Beispiel: "Wind aus Süd-Süd-West (210°)"
                                     break;
                                 case "windSpeed":
                                     // CalcKmh turns metres per second into km/h rounded to two
                                     // places, e.g. 6.1 × 3600 / 1000 = 21.96.
-                                    sWindSpeed = " mit " + CalcKmh(Convert.ToDouble(node.Attributes[0].InnerText.Replace(".", ","))) + " Km/h";  //Windgeschwindigkeit, Beispiel: "mit 22 km/h"
+                                    sWindSpeed = " mit " + CalcKmh(Convert.ToDouble(node.Attributes[0].InnerText.Replace(".", ","), CultureInfo.GetCultureInfo("de-DE"))) + " Km/h";  //Windgeschwindigkeit, Beispiel: "mit 22 km/h"
                                     break;
                                 case "temperature":
                                     // Read by position: index 3 is taken as the maximum and index
                                     // 2 as the minimum; values are Celsius because the query asks
                                     // for metric units.
-                                    dTemperatureHigh = Convert.ToDouble(node.Attributes[3].InnerText.Replace(".", ","));    //Tageshöchsttemperatur, Beispiel: "14.0"°C
-                                    dTemperatureLow = Convert.ToDouble(node.Attributes[2].InnerText.Replace(".", ","));     //Tagestiefsttemperatur, Beispiel: "8.0"°C
+                                    dTemperatureHigh = Convert.ToDouble(node.Attributes[3].InnerText.Replace(".", ","), CultureInfo.GetCultureInfo("de-DE"));    //Tageshöchsttemperatur, Beispiel: "14.0"°C
+                                    dTemperatureLow = Convert.ToDouble(node.Attributes[2].InnerText.Replace(".", ","), CultureInfo.GetCultureInfo("de-DE"));     //Tagestiefsttemperatur, Beispiel: "8.0"°C
                                     break;
                                 case "pressure":
                                     sPressure = node.Attributes[1].InnerText + " " + node.Attributes[0].InnerText; //Luftdruck, Beispiel: hPa 1019
