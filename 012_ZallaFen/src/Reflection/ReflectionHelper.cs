@@ -413,15 +413,16 @@ namespace ZallaFen.Reflection
 					int c = 0;
 					foreach (ParameterInfo inf in arr)
 					{
-						// Compares the short type name, so only plain EventHandler parameters get
-						// null; EventHandler<T> is named "EventHandler`1" and does not match.
+						// Compares the short type name; EventHandler<T> is named "EventHandler`1" and
+						// does not match. Every parameter gets null, which Invoke turns into the
+						// default value for value types.
 						if (inf.ParameterType.Name == "EventHandler")
 						{
 							paramList[c] = null;
 						}
 						else
 						{
-							paramList[c] = inf.ParameterType;
+							paramList[c] = null;
 						}
 						c++;
 					}
