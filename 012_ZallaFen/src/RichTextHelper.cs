@@ -30,14 +30,18 @@ namespace ZallaFen
         {
             foreach (KeyValuePair<string, Color> pair in keywords)
             {
-                // Find returns only the first match, so each keyword is coloured only once. Its
-                // position also depends on the current selection and options.
-                int index = richTextBox1.Find(pair.Key);
-                if (index >= 0)
+                // Each match is found in turn, searching on after the previous one, so every
+                // occurrence of a keyword is coloured.
+                int index = richTextBox1.Find(pair.Key, 0, RichTextBoxFinds.None);
+                while (index >= 0)
                 {
                     richTextBox1.SelectionStart = index;
                     richTextBox1.SelectionLength = pair.Key.Length;
                     richTextBox1.SelectionColor = pair.Value;
+                    int next = index + pair.Key.Length;
+                    if (next >= richTextBox1.TextLength)
+                        break;
+                    index = richTextBox1.Find(pair.Key, next, RichTextBoxFinds.None);
                 }
             }
         }
