@@ -544,7 +544,7 @@ namespace ZallaFen
 				if(boCreated == true)
 				{
 					string strTable = "";
-					strTable = ExcelSheet;
+					strTable = useTranslation ? Translate(ExcelSheet) : ExcelSheet;
 
 					string strSQL = "";
 					if (strTable.EndsWith("$"))
