@@ -186,8 +186,8 @@ namespace ZallaFen
                     {
                         msFilePath = sDir + msControlName + "_" + msGridType + "_" + msControlIndex + "_" + msFormName + "_" + msUserId + ".xml";
                     }
-                    // With no grid type this yields a double underscore, e.g. grdX__2_frmA*.xml.
-                    msSearchPattern = msControlName + "_" + msGridType + "_" + msControlIndex + "_" + msFormName + "*.xml";
+                    // A grid type, when given, sits between the control name and the index, e.g. grdX_Card_2_frmA*.xml.
+                    msSearchPattern = msControlName + "_" + (string.IsNullOrEmpty(msGridType) ? "" : msGridType + "_") + msControlIndex + "_" + msFormName + "*.xml";
                 }
             }
             else if (sControlNameLower.Contains("layoutcontrol"))
@@ -339,11 +339,11 @@ namespace ZallaFen
                     }
                     if (string.IsNullOrEmpty(msControlIndex))
                     {
-                        msSearchPattern = msControlName + "_" + sFormName + "*.xml";
+                        msSearchPattern = msFileName.Substring(0, sASCLayout.Length) + sFormName + "*.xml";
                     }
                     else
                     {
-                        msSearchPattern = msControlName + "_" + msControlIndex + "_" + sFormName + "*.xml";
+                        msSearchPattern = msFileName.Substring(0, sASCLayout.Length) + msControlIndex + "_" + sFormName + "*.xml";
                     }
                     break;
 
