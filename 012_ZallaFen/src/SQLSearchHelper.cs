@@ -56,6 +56,11 @@ namespace ZallaFen
 
 				for(int i=0;i<Tokens.Length;i++)
 				{
+					if(Tokens[i].Length==0 && Searchstring.Trim().Length>0)
+					{
+						continue;
+					}
+
 					string strToken=Tokens[i].Replace("'","''");
 
 					if(string.Compare(strCondition,"(")==0)  
