@@ -216,11 +216,10 @@ namespace ZallaFen
                 frmFront.StartPosition = FormStartPosition.Manual;
                 frmFront.Left = frmBack.Left;
                 // The form is placed 40 pixels below the back form. Its height is the back form's
-                // height minus this Top, which is a screen coordinate, so a back form lower on the
-                // screen gives a smaller or negative height.
+                // height minus these 40 pixels.
                 frmFront.Top = frmBack.Top + 40;
 
-                frmFront.Height = frmBack.Height - frmFront.Top;
+                frmFront.Height = frmBack.Height - 40;
                 frmFront.Width = frmBack.Width;
             }
             catch
@@ -648,7 +647,7 @@ namespace ZallaFen
                         foreach (Control oCtlX in ctlX.Controls)
                         {
                             // wenn es ein Container-Conntrol ist -> Rekursion
-                            AssignFontToControl(oCtlX, FontName);
+                            AssignFontToControl(oCtlX, FontName, recursive);
                         }
                     }
                 }
@@ -1216,6 +1215,7 @@ namespace ZallaFen
                 case "RadioGroup":
                 case "SDTreeList":
                 case "SDSelect":
+                case "TextEdit":
                 case "RadioButton":
                 case "PropertyGridControl":
                     isContainerControl = false;
@@ -1503,10 +1503,14 @@ namespace ZallaFen
                                 ((Controls.IO.SDComboBox)ctlX).Enabled = bAllowEdit;           
                                 break;
                             case "SDTextBox":
-                            case "TextBox":
                                 ((Controls.IO.SDTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
                                 ((Controls.IO.SDTextBox)ctlX).Enabled = bAllowEdit;
                                 ((Controls.IO.SDTextBox)ctlX).TabStop = bAllowEdit;
+                                break;
+                            case "TextBox":
+                                ((TextBox)ctlX).ReadOnly = !bAllowEdit;
+                                ((TextBox)ctlX).Enabled = bAllowEdit;
+                                ((TextBox)ctlX).TabStop = bAllowEdit;
                                 break;
                             case "SDMultiLineTextBox":
                                 ((Controls.IO.SDMultiLineTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
@@ -1530,8 +1534,8 @@ namespace ZallaFen
                                 ((DevExpress.XtraEditors.TimeEdit)ctlX).Properties.ReadOnly = !bAllowEdit;
                                 break;
                             case "TextEdit":
-                                ((Controls.IO.SDTextBox)ctlX).Enabled = bAllowEdit;
-                                ((Controls.IO.SDTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
+                                ((DevExpress.XtraEditors.TextEdit)ctlX).Enabled = bAllowEdit;
+                                ((DevExpress.XtraEditors.TextEdit)ctlX).Properties.ReadOnly = !bAllowEdit;
                                 break;
                             case "ComboBoxEdit":
                                 ((DevExpress.XtraEditors.ComboBoxEdit)ctlX).Enabled = bAllowEdit;
@@ -1631,9 +1635,12 @@ namespace ZallaFen
                             ((Controls.IO.SDCalcEdit)ctlX).Properties.ReadOnly = !bAllowEdit;
                             break;
                         case "SDTextBox":
-                        case "TextBox":
                             ((Controls.IO.SDTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
                             ((Controls.IO.SDTextBox)ctlX).TabStop = bAllowEdit;
+                            break;
+                        case "TextBox":
+                            ((TextBox)ctlX).ReadOnly = !bAllowEdit;
+                            ((TextBox)ctlX).TabStop = bAllowEdit;
                             break;
                         case "SDMultiLineTextBox":
                             ((Controls.IO.SDMultiLineTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
@@ -1652,7 +1659,7 @@ namespace ZallaFen
                             ((DevExpress.XtraEditors.ComboBoxEdit)ctlX).Properties.ReadOnly = !bAllowEdit;
                             break;
                         case "TextEdit":
-                            ((Controls.IO.SDTextBox)ctlX).Properties.ReadOnly = !bAllowEdit;
+                            ((DevExpress.XtraEditors.TextEdit)ctlX).Properties.ReadOnly = !bAllowEdit;
                             break;
                         case "RadioGroup":
                             ((DevExpress.XtraEditors.RadioGroup)ctlX).Properties.ReadOnly = !bAllowEdit;
@@ -1803,8 +1810,10 @@ namespace ZallaFen
                     isEditable = !((Controls.IO.SDComboBox)ctlX).ReadOnly;
                     break;
                 case "SDTextBox":
-                case "TextBox":
                     isEditable = !((Controls.IO.SDTextBox)ctlX).Properties.ReadOnly;
+                    break;
+                case "TextBox":
+                    isEditable = !((TextBox)ctlX).ReadOnly;
                     break;
                 case "SDCalcEdit":
                     isEditable = !((Controls.IO.SDCalcEdit)ctlX).Properties.ReadOnly;
