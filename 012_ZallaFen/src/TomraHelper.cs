@@ -156,9 +156,9 @@ namespace ZallaFen
                         {
                             bRes = DownloadFile(sLocalPath, sRemotePath, bDeleteRemoteFile);
 
-                            // Here the remote file is deleted even when the download failed,
-                            // unlike the second branch below, which deletes only after success.
-                            if (bDeleteRemoteFile)
+                            // Here the remote file is deleted only after a successful download,
+                            // like the second branch below.
+                            if (bRes && bDeleteRemoteFile)
                             {
                                 _client.DeleteFile(sRemotePath);
                             }
