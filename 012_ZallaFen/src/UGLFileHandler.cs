@@ -427,9 +427,10 @@ namespace ZallaFen
                 {
                     if (clsUGLDocument != null)
 	                {
-                        // The existing file is deleted before writing. If the document's GetString
-                        // throws, for example because of a missing header, the old file is already
-                        // gone.
+                        // The content is built before the existing file is deleted. If the
+                        // document's GetString throws, for example because of a missing header,
+                        // the old file stays in place.
+                        string sText = clsUGLDocument.GetString();
                         if (File.Exists(mPath))
                         {
                             File.Delete(mPath);
@@ -437,7 +438,7 @@ namespace ZallaFen
                         using (System.IO.StreamWriter sw=new StreamWriter(mPath,false,mEncoding))
                         {
                             sw.AutoFlush = true;
-                            sw.Write(clsUGLDocument.GetString());
+                            sw.Write(sText);
                             sw.Close();
                         }
                         bReturn = true;
@@ -1006,10 +1007,9 @@ namespace ZallaFen
             {
                 get 
                 {
-                    // An empty flag reads as true. A blank column therefore displays as "technical
-                    // clarification needed", while setting false writes blank again and still
-                    // reads back as true.
-                    if (string.IsNullOrEmpty(sTechnischeKlaerung) || sTechnischeKlaerung == "J")
+                    // Only "J" reads as true. A blank column reads as false, and setting false
+                    // writes blank again.
+                    if (sTechnischeKlaerung == "J")
                     {
                         return true;
                     }
@@ -1116,8 +1116,8 @@ namespace ZallaFen
                     this.dblEinzelpreisBrutto = GetUGLWert(sLine.Substring(129, 11).Trim(), 2);
                     string sValue = sLine.Substring(140, 1);
                     // Price unit digits 0 to 3 map to 1, 10, 100 and 1000. Any other digit leaves
-                    // iPreiseinheit at 0, which GetUGLPreiseinheit maps to Unbekannt, so "-1" is
-                    // written into this one-character slot and shifts every following field.
+                    // iPreiseinheit at 0, which GetUGLPreiseinheit maps to Unbekannt, so a blank
+                    // is written into this one-character slot.
                     switch (DataHandler.CInt(sValue))
                     {
                         case 0:
@@ -1172,10 +1172,9 @@ namespace ZallaFen
             }
 
             /// <summary>
-            /// Only the first text record is kept as an object. Its three info fields are folded
-            /// into Infotext1, separated by single spaces, and later records append their non-empty
-            /// fields there too. On write, Infotext1 longer than 40 characters is passed to Fill
-            /// with width 40, so whatever Fill does with overflow decides whether text is lost.
+            /// Only the first text record is kept as an object. Its three info fields and the
+            /// non-empty fields of later records are joined by single spaces and spread over the
+            /// three 40-character slots; text beyond 120 characters is cut on write.
             /// </summary>
             public void AddText(UGLTextPosition textPos)
             {
@@ -1194,20 +1193,21 @@ namespace ZallaFen
                     // InfotextComplete concatenates all three.
                     Texte.Infotext2 = "";
                     Texte.Infotext3 = "";
+                    Texte.InfotextComplete = Texte.Infotext1;
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(DataHandler.CString(textPos.Infotext1)))
                     {
-                        Texte.Infotext1 += " " + DataHandler.CString(textPos.Infotext1);
+                        Texte.InfotextComplete += " " + DataHandler.CString(textPos.Infotext1);
                     }
                     if (!string.IsNullOrEmpty(DataHandler.CString(textPos.Infotext2)))
                     {
-                        Texte.Infotext1 += " " + DataHandler.CString(textPos.Infotext2);
+                        Texte.InfotextComplete += " " + DataHandler.CString(textPos.Infotext2);
                     }
                     if (!string.IsNullOrEmpty(DataHandler.CString(textPos.Infotext3)))
                     {
-                        Texte.Infotext1 += " " + DataHandler.CString(textPos.Infotext3);
+                        Texte.InfotextComplete += " " + DataHandler.CString(textPos.Infotext3);
                     }
                 }
             }
@@ -1245,7 +1245,16 @@ namespace ZallaFen
                 sContent = sContent + StringUtilities.PadRight(GetUGLWert(dblEinzelpreisBrutto, 2), "0", 11);
                 // Writes the price unit as a code digit from the enum value (1 to 0, 10 to 1, 100
                 // to 2, 1000 to 3), which reverses the read mapping.
-                sContent = sContent + ((int)UGLFileHandler.GetUGLPreiseinheit(iPreiseinheit)).ToString();
+                // An unknown unit is written as a blank.
+                UGLPreiseinheiten ePreiseinheit = UGLFileHandler.GetUGLPreiseinheit(iPreiseinheit);
+                if (ePreiseinheit != UGLPreiseinheiten.Unbekannt)
+                {
+                    sContent = sContent + ((int)ePreiseinheit).ToString();
+                }
+                else
+                {
+                    sContent = sContent + " ";
+                }
                 sContent = sContent + StringUtilities.PadRight(GetUGLWert(dblPositionswertNetto, 2), "0", 11);
                 sContent = sContent + StringUtilities.PadRight(GetUGLWert(dblRabatt1, 2), "0", 5);
                 sContent = sContent + StringUtilities.PadRight(GetUGLWert(dblRabatt2, 2), "0", 5);
@@ -1511,11 +1520,12 @@ namespace ZallaFen
                     int iLen = sText.Length;
                     // Splits the text into up to three 40-character slots. Example: 95 characters
                     // give slots of 40, 40 and 15. Beyond 120 characters the third slot overflows
-                    // its field, and when the text is short, slots not written keep their old
-                    // content.
+                    // its field, and when the text is short, slots not needed are cleared.
                     if (iLen <= 40)
 	                {
                         sInfoText1 = sText;
+                        sInfoText2 = "";
+                        sInfoText3 = "";
 	                }
                     else
                     {
@@ -1523,6 +1533,7 @@ namespace ZallaFen
                         if (iLen <= 80)
                         {
                             sInfoText2 = sText.Substring(40, iLen - 40);
+                            sInfoText3 = "";
                         }
                         else
                         {
