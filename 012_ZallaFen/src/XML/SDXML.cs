@@ -837,7 +837,7 @@ namespace ZallaFen.XML
 			XmlNodeType Node = XmlNodeType.None ;
 			try
 			{       
-				XmlTextReader reader = GetXmlTextReader ();
+				using (XmlTextReader reader = GetXmlTextReader ())
 				// The first node starting on the given line decides the result. If no node starts
 				// there, the result is None.
 				while (reader.Read())
@@ -861,7 +861,7 @@ namespace ZallaFen.XML
             String Value = "";
             try
             {
-                XmlTextReader reader = GetXmlTextReader();
+                using (XmlTextReader reader = GetXmlTextReader())
                 // The loop keeps going after a match, so when several nodes start on the same
                 // line, the last one's value is returned.
                 while (reader.Read())
@@ -976,6 +976,7 @@ namespace ZallaFen.XML
 				int TextCount = 0;
 				int WhiteCount = 0;
 
+				using (reader)
 				while (reader.Read())
 				{
 					// Wie gehts?
