@@ -480,7 +480,7 @@ namespace
                                 SetupControls();
                             }
                             break;
-                        case "Item":
+                        case "SelectItem":
                             SelectItem theItem = cmbFields.Properties.Items[i] as SelectItem;
 
                             if (theItem.Fieldname == value)
