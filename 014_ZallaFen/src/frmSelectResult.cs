@@ -677,9 +677,9 @@ namespace ZallaFen
 				// Wahlsatzauswahl
 				if (selRows.Length > 0)
 				{
-					// The walk below starts at this handle and uses it as an index into
-					// dtResult.Rows.
-					int firstHandle = selRows[0];
+					// The walk below starts at the index in dtResult.Rows of the row behind this
+					// handle.
+					int firstHandle = dtResult.Rows.IndexOf(gridView1.GetDataRow(selRows[0]));
 					string newEntryValue = gridView1.GetRowCellValue(selRows[0], "Status").ToString();
 					if (DataHandler.CBoolean(newEntryValue))
 					{
@@ -711,7 +711,7 @@ namespace ZallaFen
 							{
 								if (i == firstHandle)
 								{
-									gridView1.SetRowCellValue(i, "Status", newEntryValue);
+									gridView1.SetRowCellValue(selRows[0], "Status", newEntryValue);
 								}
 								else
 								{
@@ -740,11 +740,11 @@ namespace ZallaFen
                       break;
                     }
                     // gleiche Position ändern ( alt/neu/alt)
-                    gridView1.SetRowCellValue(i, "Status", newEntryValue);
+                    dtResult.Rows[i]["Status"] = newEntryValue;
                   }
                   else
                   {
-                    gridView1.SetRowCellValue(i, "Status", newEntryValue);
+                    dtResult.Rows[i]["Status"] = newEntryValue;
                   }
                 }
               }
