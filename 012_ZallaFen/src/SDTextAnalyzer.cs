@@ -136,8 +136,6 @@ namespace ZallaFen
                 ? ocrExportPath
                 : Path.Combine(ocrExportPath, Routines.FileName(filePath, false) + ".pdf");
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
-            // GenerateReadablePDF writes only over a file that is already there.
-            if (!File.Exists(target)) File.WriteAllBytes(target, new byte[0]);
             List<Image> images = new List<Image>(pages);
             if (helper.GenerateReadablePDF(target, Routines.FileName(filePath, true), images, ExHandler.enuExHandling.ThrowException))
                 Log("Durchsuchbare PDF-Datei geschrieben: " + target);

@@ -341,9 +341,9 @@ namespace MelroLix
 		public bool GenerateReadablePDF(string sFilePath, string sTitle, List<System.Drawing.Image> images, ExHandler.enuExHandling onEx, bool bTextOnly = false)
 		{
 			bool bResult = false;
-			// Nothing is written unless the target file already exists; otherwise false is
-			// returned with no message.
-			if (File.Exists(sFilePath))
+			// Nothing is written without a target path; otherwise false is returned with no
+			// message.
+			if (!String.IsNullOrWhiteSpace(sFilePath))
 			{
 				WaitForm.ShowWaitForm(GetMessageCaption, "Schreibe Text in PDF Datei ...");
 				try
@@ -362,12 +362,11 @@ namespace MelroLix
 							for (int i =0; i < images.Count; i++)
 							{
 								// After the first page, processing continues only while every
-								// earlier AddPage succeeded; a failed or unloadable first image
-								// stops the pages that follow.
+								// earlier image loaded and its AddPage succeeded; a failed or
+								// unloadable image stops the pages that follow.
 								if ((bResult) || (i == 0 ))
 								{
-									// NoHandling is passed, so a load failure is handled only as
-									// that mode allows and the page is skipped.
+									// A load failure is ignored here and counts as a failed page.
 									Pix pix = LoadFromStream(images[i], ExHandler.enuExHandling.IgnoreException);
 									if (pix != null)
 									{
@@ -376,13 +375,16 @@ namespace MelroLix
 											bResult = pdfRenderer.AddPage(imagePage);
 										}
 									}
+									else
+									{
+										bResult = false;
+									}
 								}
 							}
 						}
 					}
-					// Set even when the engine is null or a page failed, so any run that ends
-					// without an exception reports success.
-					bResult = true;
+					// Success is reported only when the engine exists and every page was added.
+					bResult = bResult && (_engine != null);
 				}
 				catch (Exception ex)
 				{
