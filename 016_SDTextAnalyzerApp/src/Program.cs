@@ -409,8 +409,9 @@ namespace SDTextAnalyzerApp
 				}
 				return null;
 			}
-			catch(Exception)
+			catch(Exception exception)
 			{
+				ExHandlerFunctions.HandleException(exception, "SDTextAnalyzer", ExHandler.enuExHandling.LogException);
 				return null;
 			}
 		}
