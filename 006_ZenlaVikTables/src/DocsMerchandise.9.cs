@@ -454,7 +454,7 @@ namespace ZenlaVik.Tables
                                 // The rate comes from the amounts. For example, net 100 and gross
                                 // 119 give (119 / 100 - 1) * 100 = 19. Gross below net would give
                                 // a negative rate, which is set to 0 below.
-                                clsVouchers.VAT1 = Routines.RoundCommercial(
+                                clsVouchers.VAT1 = DataHandler.CDouble(clsVouchers.NetAmount) == 0 ? 0 : Routines.RoundCommercial(
                                         (DataHandler.CDouble(clsVouchers.GrossAmount) /
                                          DataHandler.CDouble(clsVouchers.NetAmount) - 1) * 100, 2);
                                 if (DataHandler.CDouble(clsVouchers.VAT1) < 0)
@@ -886,7 +886,7 @@ namespace ZenlaVik.Tables
                                 clsVouchers.GrossAmount = sums[1];
                                 // The same rate derivation as above. For example, 50 net and 53.5
                                 // gross give 7.
-                                clsVouchers.VAT1 = Routines.RoundCommercial(
+                                clsVouchers.VAT1 = DataHandler.CDouble(clsVouchers.NetAmount) == 0 ? 0 : Routines.RoundCommercial(
                                     (DataHandler.CDouble(clsVouchers.GrossAmount) /
                                      DataHandler.CDouble(clsVouchers.NetAmount) - 1) * 100, 2);
                                 if (DataHandler.CDouble(clsVouchers.VAT1) < 0)
@@ -1433,7 +1433,7 @@ namespace ZenlaVik.Tables
                                 // Here the rate is rounded to 1 decimal, unlike the 2 decimals
                                 // used for other document types. For example, net 100 and gross
                                 // 107.7 give 7.7.
-                                clsVouchers.VAT1 = Routines.RoundCommercial(
+                                clsVouchers.VAT1 = DataHandler.CDouble(clsVouchers.NetAmount) == 0 ? 0 : Routines.RoundCommercial(
                                         (DataHandler.CDouble(clsVouchers.GrossAmount) /
                                          DataHandler.CDouble(clsVouchers.NetAmount) - 1) * 100, 1);
                                 if (DataHandler.CDouble(clsVouchers.VAT1) < 0)
