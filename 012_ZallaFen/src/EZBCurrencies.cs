@@ -467,9 +467,10 @@ namespace ZallaFen
                     if (currNode.Attributes.Count == 2)
                     {
                         sKuerzel = currNode.Attributes.GetNamedItem("currency").Value;
-                        // Swaps the dot for a comma before conversion, for example "1.0812" is
-                        // passed as "1,0812".
-                        dKurs = DataHandler.CDouble(currNode.Attributes.GetNamedItem("rate").Value.Replace(".", ","));
+                        // The rate uses a dot as decimal separator, for example "1.0812", and is
+                        // parsed with the invariant culture, independent of the current culture;
+                        // a rate that does not parse gives 0.
+                        double.TryParse(currNode.Attributes.GetNamedItem("rate").Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dKurs);
                         sCurrencyname = GetNameFromKuerzel(sKuerzel);
 
                         // Rate Cubes without a currency code are dropped, although their rate has
