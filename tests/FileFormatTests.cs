@@ -325,6 +325,9 @@ namespace ZallaFen.Tests
             Assert.Equal(-10.0, d.Positionen[0].PositionswertNetto);
             Assert.True(new Ugl.Writer(copy, d).WriteFile());
             Assert.Equal(discount, File.ReadAllText(copy));
+
+            // A position made without a price unit keeps its fields in place: a blank for the unit.
+            Assert.Equal(" 00000000000", new Ugl.UGLPosition().GetString().Substring(140, 12));
         }
 
         [Fact]

@@ -114,6 +114,7 @@ namespace ZallaFen.Tests
                 string path = SDGridHelper.GetDefaultGridLayoutPath(grid, Folder, "7");
                 Assert.EndsWith("Layout\\grdArticles_frmArticles_7.xml", path);
                 Directory.CreateDirectory(Path.Combine(Folder, "Layout"));
+                grid.RepositoryItems.Add(new RepositoryItemMemoEdit { Name = "rep_Gone" });   // no column of that field
                 RepositoryItemMemoEdit memo = new RepositoryItemMemoEdit { Name = "rep_Name" };
                 grid.RepositoryItems.Add(memo);
                 view.Columns["Name"].ColumnEdit = memo;
@@ -462,6 +463,17 @@ namespace ZallaFen.Tests
                 Assert.Same(positions, back);
                 Assert.Equal("Status", back.Columns[0].ColumnName);
                 Assert.Equal(new[] { "1", "1", "1", "1", "", "" }, back.Rows.Cast<DataRow>().Select(r => DataHandler.CString(r["Status"])));
+
+                // Sorted by text, "Paket" is row 3 on screen; a double-click still toggles its block of the table.
+                DriveDialog<frmSelectResult>(f =>
+                {
+                    ColumnView v = (ColumnView)Find<GridControl>(f, "gridRecords").MainView;
+                    v.Columns["Text"].SortOrder = DevExpress.Data.ColumnSortOrder.Ascending;
+                    v.FocusedRowHandle = 3;
+                    Protected(Shown(v.GridControl), typeof(Control), "OnDoubleClick", EventArgs.Empty);
+                }, f => Click(f, "btnOK"));
+                back = frmSelectResult.ShowSelectDialog(Positions(), "Positionen", IntPtr.Zero, true);
+                Assert.Equal(new[] { "", "1", "1", "1", "", "" }, back.Rows.Cast<DataRow>().Select(r => DataHandler.CString(r["Status"])));
             });
         }
     }

@@ -275,6 +275,7 @@ namespace ZallaFen.Tests
             Assert.Equal("Card", card.GridType);
             Assert.Equal("2", card.ControlIndex);
             Assert.Equal("u7", card.UserId);
+            Assert.Equal("grdArticles_card_2_frmArticles*.xml", card.SearchPattern);
             var bar = new SDXmlLayoutFile(Path.Combine(mDir, "frmMain_u7_barManager1.xml"));
             Assert.Equal(SDLayoutType.LayoutTypeBar, bar.LayoutType);
             Assert.Equal("frmMain", bar.FormName);
@@ -378,6 +379,7 @@ namespace ZallaFen.Tests
             public int Calls;
             public string mnuSave_Click() { Calls++; return "saved " + Name; }
             public int Add(int x, int y) { return x + y; }
+            public void btnOpen_Tick(object sender, EventArgs e) { Calls += 10; }
         }
 
         public class SampleForm : Form { }
@@ -392,6 +394,8 @@ namespace ZallaFen.Tests
             Assert.Equal("saved A1", r.InvokeMethod("Click"));
             Assert.Equal(1, obj.Calls);
             Assert.Null(r.InvokeMethod("Nothing"));
+            r.InvokeMethod("Tick");
+            Assert.Equal(11, obj.Calls);
             Assert.Equal(5, r.InvokeMember("Add", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, obj, new object[] { 2, 3 }));
             Assert.True(new ReflectionHelper(new SampleForm()).IsAssignableFrom(typeof(SampleForm)));
 

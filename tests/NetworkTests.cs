@@ -88,6 +88,9 @@ namespace ZallaFen.Tests
                             Assert.Equal("1 € = 0,9589 CHF", chf["Description1"]);
                             Assert.Equal("1 CHF = 1,04286 €", chf["Description2"]);
                         }
+                        // A culture with a decimal point reads the same rates.
+                        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                        using (var ezb = new EZBCurrencies()) Assert.Equal(1.0932, ezb.GetAktuellerKurs("USD"));
                     });
                 }
                 finally { EZBCurrencies.Url = old; }
@@ -189,7 +192,7 @@ namespace ZallaFen.Tests
                     Assert.Equal(new DateTime(2024, 3, 8), friday.UsedDate);
                     Assert.Equal(new[] { "Aluminium", "Kupfer", "Zink" }, friday.Metallliste.Select(m => m.Metallname));
                     Assert.Equal(2213.5, friday.Metallliste[0].Preis);
-                    Assert.Equal(85.67, friday.GetMetallliste().Rows[1]["PreisProKG"]);
+                    Assert.Equal(8.567, friday.GetMetallliste().Rows[1]["PreisProKG"]);
 
                     // Tuesday the 12th has no prices: back day by day to the 8th.
                     var back = new MetalOnline(new DateTime(2024, 3, 13));
@@ -200,6 +203,9 @@ namespace ZallaFen.Tests
                     var none = new MetalOnline(new DateTime(2024, 4, 30));
                     Assert.Equal(new DateTime(2024, 4, 24), none.UsedDate);
                     Assert.Empty(none.Metallliste);
+                    // A culture with a decimal point reads the same prices.
+                    Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                    Assert.Equal(2213.5, new MetalOnline(new DateTime(2024, 3, 11)).Metallliste[0].Preis);
                 });
                 Assert.Equal(new[] { "12", "11", "10", "9", "8" },
                     server.Requests.Skip(1).Take(5).Select(u => u.Split('/')[6]));
@@ -300,6 +306,7 @@ namespace ZallaFen.Tests
                 Assert.True(ftp.InitClient());
                 Assert.True(ftp.UploadFile(TempFile("123.ler", "LER-Daten"), dir + "/123.ler"));
                 Assert.True(ftp.UploadFile(TempFile("order.xml", "<order/>"), dir + "/order.xml"));
+                Assert.True(ftp.UploadFile(TempFile("keep.xml", "<keep/>"), dir + "/keep.xml"));
                 ftp.Disconnect();
 
                 // Tomra reference file over SFTP: barcode 000123 finds 123.ler, fetched and removed.
@@ -319,6 +326,9 @@ namespace ZallaFen.Tests
                 Assert.True(tomra.GetReferenceFile("124", TempFile("keep.ler"), false));
                 Assert.Equal("LER-Daten 2", File.ReadAllText(TempFile("keep.ler")));
                 Assert.True(tomra.FtpClient.FileExists(dir + "/124.ler"));
+                // A download that fails (no local folder) leaves the file on the server.
+                Assert.False(tomra.GetReferenceFile("124", Path.Combine(TempFile("fehlt"), "x.ler"), true));
+                Assert.True(tomra.FtpClient.FileExists(dir + "/124.ler"));
                 tomra.Disconnect();
 
                 // FTP document by name, moved to save/ with a time stamp first.
@@ -330,6 +340,9 @@ namespace ZallaFen.Tests
                 Assert.Matches("^" + dir + "/save/order_\\d{8}_\\d{6}\\.xml$", docs.AllFiles(dir + "/save").Single());
                 Assert.DoesNotContain(dir + "/order.xml", docs.AllFiles());
                 Assert.Empty(docs.ErrorList);
+                // A failed download (the local folder is a file) leaves the remote file in place.
+                Assert.False(docs.GetFile("keep.xml", TempFile("order.xml") + "/keep.xml", true, false));
+                Assert.Contains(dir + "/keep.xml", docs.AllFiles());
                 docs.Disconnect();
             }
             finally

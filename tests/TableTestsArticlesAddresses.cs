@@ -330,6 +330,7 @@ namespace ZallaFen.Tests
                 line.FieldValSet("Minutes", 30); line.FieldValSet("SalaryPerHour", 60); line.FieldValSet("PurchasePriceMisc", 5); line.FieldValSet("MerchandiseArticle", false);
                 line.Update();
                 Assert.Equal(90.0, calc.SumPurchase(true), 6);
+                Assert.False(calc.HasGroups);                                           // no group ('T') line
 
                 int copy = calc.Copy();
                 Assert.NotEqual(0, copy);

@@ -26,7 +26,7 @@ namespace ZallaFen.Tests
             using (var con = MariaDb.Open())
             {
                 MariaDb.Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
-                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements");
+                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements", "tblRelations");
                 MariaDb.InlandVat();
                 MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode, MustHaveStock) VALUES (@p0, @p1, @p2), (@p3, @p4, @p5)", "ART-1", "Schraube", 1, "ART-2", "Mutter", 1);
                 var types = new DocsTypes(con);
@@ -115,6 +115,27 @@ namespace ZallaFen.Tests
                 // A duplicate account ends in Update's throwing error path.
                 accounts.Add(); accounts.FieldValSet("ID", "8400");
                 Assert.Equal(MySqlErrorCode.DuplicateKeyEntry, Assert.Throws<MySqlException>(() => accounts.Update()).ErrorCode);
+
+                // A final invoice deducts the payment of 59.50 on its part invoice (net 50 at 19 %) as net 50 and VAT 9.50.
+                var part = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeInvoice);
+                part.Add(); part.VATSettings = 10; part.IdAccount = "8400"; part.Recipient.IdCountry = 49; part.IdDocSpecification = DocsMerchandise.cDocSpecIncvoicePart; part.Update();
+                AddLine(part, 1, "ART-1", 1, 50, 1);
+                MariaDb.Sql("INSERT INTO tblVouchers (IdCompany, IdDocType, IdDoc, AmountOfPayment, VAT1) VALUES (1, 30, @p0, 59.5, 19)", part.IdDoc.ToString());
+                MariaDb.Sql("UPDATE tblDocs SET PartInvoiceSumFromPayments=1, IdDocSpecification=@p0 WHERE IdDocType=30 AND IdDoc=1", DocsMerchandise.cDocSpecIncvoiceFinal);
+                Assert.True(invoice.Read("1", ExHandler.enuExHandling.IgnoreException));
+                invoice.PartInvoices.Add(1, 30, DataHandler.CInt(part.IdDoc), 1);
+                Assert.Equal(new[] { 60, 70.2, 10.2 }, invoice.CalcDocSums(true, true, false, 0, 0));
+                Assert.Equal(new[] { 60, 10.2 }, new[] { invoice.SumNet(), invoice.SumVAT() });
+                invoice.PartInvoices.DeleteAll();
+                // Closing it keeps the delivered quantity of lines that have no follow-up lines.
+                invoice.UpdateStatus("CompletelyProcessed", true);
+                Assert.Equal(0.0, DataHandler.CDouble(MariaDb.Sql("SELECT SUM(QuantityDelivered) FROM tblDocs_Details WHERE IdDocType=30 AND IdDoc=1")));
+                // An invoice of net 0 gets its voucher at rate 0.
+                var free = new DocsMerchandise(con, 1, DocsMerchandise.cDocTypeInvoice);
+                free.Add(); free.VATSettings = 10; free.IdAccount = "8400"; free.Recipient.IdCountry = 49; free.Update();
+                AddLine(free, 1, "ART-1", 1, 0, 1);
+                free.Process(false, false, false, true);
+                Assert.Equal(1, free.VouchersCount());
             }
             closer.Stop();
         }

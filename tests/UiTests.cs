@@ -97,6 +97,8 @@ namespace ZallaFen.Tests
                 DriveDialog<frmInputBox>(f => { Find<ComboBox>(f, "comboBox").SelectedIndex = 2; Find<Button>(f, "buttonOK").PerformClick(); });
                 InputBoxResult pick = frmInputBox.Show("Wahl:", "Auswahl", "", null, Table(), "ID", "Name");
                 Assert.Equal("3", pick.Text);
+                DriveDialog<frmInputBox>(f => Find<Button>(f, "buttonOK").PerformClick());
+                Assert.True(frmInputBox.Show("Wahl:", "Auswahl", "", null, Table(), "ID", "Name").OK);
 
                 bool stayedOpen = false;
                 InputBoxValidatingHandler validator = (s, e) => { if (e.Text == "bad") { e.Cancel = true; e.Message = "ungültig"; } };
@@ -195,11 +197,15 @@ namespace ZallaFen.Tests
                 Application.DoEvents();
                 combi.LookUpEdit.ItemIndex = 2;
                 Assert.Equal("3", combi.Text);
+                combi.LookUpEdit.ItemIndex = -1;
+                Assert.Equal("", combi.Text);
 
                 // An unknown code and clearing leave the list on no row; its context menu offers the data source.
                 combi.TextBox.Focus();
                 Application.DoEvents();
+                combi.Modified = false;
                 combi.TextBox.Text = "XX";
+                Assert.True(combi.Modified);
                 Assert.Equal(-1, combi.LookUpEdit.SelectedIndex);
                 Assert.Equal("", combi.LookUpEdit.Text);
                 combi.TextBox.Text = "1";
@@ -382,6 +388,9 @@ namespace ZallaFen.Tests
                 Assert.Equal("Zeile", memo.Text);
                 Assert.Equal("2", ScreenHandler.AcceptFromComboBox(cmb));
                 Assert.False(ScreenHandler.IsModified(form));
+                TextBox plain = new TextBox();   // a standard text box is locked as well
+                ScreenHandler.SetEditMode(plain, false, true);
+                Assert.True(plain.ReadOnly && !ScreenHandler.IsEditable(plain));
 
                 string dir = Path.Combine(Path.GetTempPath(), "zf-ui-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
