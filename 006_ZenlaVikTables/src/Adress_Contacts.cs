@@ -205,7 +205,7 @@ namespace ZenlaVik.Tables
 		{
 			get 
             { 
-                if (mclsConstants == null) mclsConstants = new Constants(_conDb);
+                if (mclsConstants == null) mclsConstants = new Constants(_conDb, Transaction);
 				mclsConstants.Transaction = this.Transaction;
 				return mclsConstants;
             }

@@ -180,7 +180,7 @@ namespace ZenlaVik.Tables
             get
             {
                 if (mclsConstants == null)
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
 
                 // The transaction is copied on every access, so the shared Constants handler
                 // always works in this handler's current transaction.

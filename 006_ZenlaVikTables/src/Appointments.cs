@@ -1231,7 +1231,7 @@ namespace ZenlaVik.Tables
             {
                 if (this.mclsConstants == null)
                 {
-                    this.mclsConstants = new Constants(this._conDb);
+                    this.mclsConstants = new Constants(this._conDb, this.Transaction);
                 }
                 this.mclsConstants.Transaction = this.Transaction;
                 return this.mclsConstants;

@@ -57,7 +57,7 @@ namespace ZenlaVik.Tables
             {
                 if (mclsConstants == null)
                 {
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
                 }
 
                 // The cached instance is reused, so the current transaction is reassigned on every

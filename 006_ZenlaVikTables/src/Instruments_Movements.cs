@@ -243,8 +243,8 @@ namespace ZenlaVik.Tables
             set { FieldValSet("IdAdress", value); }
         }
         /// <summary>
-        /// Created without a transaction, then given this instance's current transaction on every
-        /// call, so it always follows the current one.
+        /// Created in this instance's current transaction, then given it again on every call, so it
+        /// always follows the current one.
         /// </summary>
         public Constants Constants
         {
@@ -252,15 +252,15 @@ namespace ZenlaVik.Tables
             {
                 if (mclsConstants == null)
                 {
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
                 }
                 mclsConstants.Transaction = Transaction;
                 return mclsConstants;
             }
         }
         /// <summary>
-        /// The Instruments handler is created without a transaction and takes this instance's
-        /// current one on every call.
+        /// The Instruments handler is created in this instance's current transaction and takes it
+        /// again on every call.
         /// </summary>
         public Instruments Instruments
         {
@@ -268,7 +268,7 @@ namespace ZenlaVik.Tables
             {
                 if (mclsInstruments == null)
                 {
-                    mclsInstruments = new Instruments(_conDb);
+                    mclsInstruments = new Instruments(_conDb, Transaction);
                 }
                 mclsInstruments.Transaction = Transaction;
                 return mclsInstruments;

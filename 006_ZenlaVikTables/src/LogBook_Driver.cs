@@ -240,14 +240,14 @@ namespace ZenlaVik.Tables
             {
                 if (mclsConstants == null)
                 {
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
                 }
                 mclsConstants.Transaction = Transaction;
                 return mclsConstants;
             }
         }
         /// <summary>
-        /// The Cars handler is created without a transaction and takes this instance's current one
+        /// The Cars handler is created in this instance's current transaction and takes it again
         /// on every access.
         /// </summary>
         public Cars Cars
@@ -256,7 +256,7 @@ namespace ZenlaVik.Tables
             {
                 if (mclsCars == null)
                 {
-                    mclsCars = new Cars(_conDb);
+                    mclsCars = new Cars(_conDb, Transaction);
                 }
                 mclsCars.Transaction = Transaction;
                 return mclsCars;

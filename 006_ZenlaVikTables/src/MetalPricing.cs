@@ -111,7 +111,7 @@ namespace ZenlaVik.Tables
             get
             {
                 if (mclsConstants == null)
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
 
                 // The transaction is handed on at every access, because this handler's own
                 // transaction can change after the constants handler is built.

@@ -217,11 +217,11 @@ namespace ZenlaVik.Tables
         {
             get
             {
-                // Created on the connection alone; the transaction is set on every access so it
+                // Created in the current transaction, which is set again on every access so it
                 // always follows this object's current transaction.
                 if (mclsConstants == null)
                 {
-                    mclsConstants = new Constants(_conDb);
+                    mclsConstants = new Constants(_conDb, Transaction);
                 }
                 mclsConstants.Transaction = Transaction;
                 return mclsConstants;
@@ -234,11 +234,11 @@ namespace ZenlaVik.Tables
         {
             get
             {
-                // Created on the connection alone; the transaction is set on every access so room
+                // Created in the current transaction, which is set again on every access so room
                 // queries run within this object's current transaction.
                 if (mclsRooms == null)
                 {
-                    mclsRooms = new Rooms(_conDb);
+                    mclsRooms = new Rooms(_conDb, Transaction);
                 }
                 mclsRooms.Transaction = Transaction;
                 return mclsRooms;
