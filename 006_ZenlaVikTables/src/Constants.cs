@@ -728,6 +728,7 @@ namespace ZenlaVik.Tables
                     this.Command.ExecuteNonQuery();
                     //Edit-Mode
                     this._iEditMode = ZallaFen.TableHandler.enuEditModes.EditModeUpdate;
+                    this.msIdOld = strID;
                 }
             }
             catch (Exception ex)
