@@ -249,6 +249,8 @@ namespace ZallaFen.Tests
                 group.Add();
                 group.Type = "S"; group.Groupname = "Gold"; group.Amount = 15;
                 group.Update();
+                group.Amount = 20; group.Update();                                            // a second save of the new group
+                Assert.Equal(20.0, Convert.ToDouble(MariaDb.Sql("SELECT Amount FROM tblRebatGroups WHERE ID='S_Gold'")));
                 Assert.True(group.Read("S", "Gold", enuExHandling.ThrowException));
                 Assert.Equal("S_Gold", group.ID);
                 group.Edit();
@@ -259,6 +261,8 @@ namespace ZallaFen.Tests
                 {
                     form.Controls.Add(box);
                     group.FillListControl("S", box);
+                    Assert.Equal(1, box.Items.Count);
+                    group.FillListControl(null, box);                                        // no type: the groups of both types
                     Assert.Equal(1, box.Items.Count);
                 }
 

@@ -238,6 +238,8 @@ namespace ZallaFen.Tests
 
                 // Error groups with their codes.
                 var g = new Error_Groups(mCon);
+                g.mbUseSqlValidation = true;                              // its own INSERT and UPDATE are no injection
+                Assert.False(TableHandler.CheckForSqlInjection("Notable"));
                 g.Add();
                 g.ID = "T13E"; g.Description = "Elektrik";
                 g.FieldValSet("IdObjectMainGroup", "M1"); g.FieldValSet("IdObjectSubGroup", "S1");
@@ -270,6 +272,8 @@ namespace ZallaFen.Tests
                 Assert.Equal("Sicherung", MariaDb.Sql("SELECT Details FROM tblError_Codes WHERE ID = 'E02' AND `Grouping` = @p0 AND ErrorType = 'A'", "T13E"));
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblError_Codes WHERE ID = 'E01' AND `Grouping` = @p0", "T13E"));
                 Assert.False(codes.Read2("T13E", "E03", "A", enuExHandling.IgnoreException));
+                using (var tx = mCon.BeginTransaction())                  // the codes of a group in a transaction
+                    Assert.True(new Error_Groups(mCon, tx).Codes.Read2("T13E", "E01", "A", enuExHandling.ThrowException));
                 var codeList = Filled(form, new ListBox(), x => codes.FillListControl("T13E", "A", x));
                 Assert.Equal(new[] { "E01 - Kurzschluss E01", "E02 - Kurzschluss E02" }, Texts(codeList));
 
@@ -415,6 +419,8 @@ namespace ZallaFen.Tests
             Assert.True(a.Locate(0, "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveFirst, enuExHandling.ThrowException));
             Assert.Equal(ids[0], Convert.ToInt32(a.IdAuto));
             Assert.Equal(0, Convert.ToInt32(a.IdState));
+            Assert.True(a.Locate(ids[0], "", "", "", TableHandler.enuMoveDirections.MoveNext, enuExHandling.IgnoreException));   // no source filter
+            Assert.Equal(ids[1], Convert.ToInt32(a.IdAuto));
             Assert.True(a.Locate(ids[0], "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveNext, enuExHandling.ThrowException));
             Assert.Equal("Foto.jpg", a.FileName);
             Assert.False(a.Locate(ids[1], "tblDocs", "", "457|12|3", TableHandler.enuMoveDirections.MoveNext, enuExHandling.IgnoreException));

@@ -107,6 +107,11 @@ namespace ZallaFen.Tests
                 Assert.False(offer.Read("2", ExHandler.enuExHandling.IgnoreException));
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs_Details WHERE IdDocType=10 AND IdDoc=2"));
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblDocs_Recipients WHERE IdDocType=10 AND IdDoc=2"));
+                // MovePrevious steps to the adjacent recipient line.
+                MariaDb.Sql("INSERT INTO tblDocs_Recipients (IdCompany, IdDocType, IdDoc, Line) VALUES (1, 10, 1, 2), (1, 10, 1, 3)");
+                Assert.True(offer.Read("1", ExHandler.enuExHandling.IgnoreException));
+                Assert.True(offer.Recipient.MovePrevious("3", ExHandler.enuExHandling.IgnoreException));
+                Assert.Equal(2, DataHandler.CInt(offer.Recipient.Line));
 
                 // An invoice needs an existing account: its Update throws before anything is written.
                 invoice.Add(); invoice.IdAccount = "9999";

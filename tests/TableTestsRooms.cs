@@ -348,6 +348,8 @@ namespace ZallaFen.Tests
                 }
                 Assert.Equal(CheckState.Checked, newsletter);
                 Assert.Equal(CheckState.Unchecked, phone);                   // stored for the employee only
+                perm.FillListPrivacy(list, "", Privacy_Permissions.enuTypeOfContact.Contact);   // a new contact: all listed, none checked
+                Assert.True(list.Items.Count >= 2);
                 perm.Delete("99002", Privacy_Permissions.enuTypeOfContact.Adress);
                 perm.Delete("zt1", Privacy_Permissions.enuTypeOfContact.Employee);
                 Assert.Equal(0, perm.Count("99002", Privacy_Permissions.enuTypeOfContact.Adress));

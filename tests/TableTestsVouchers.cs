@@ -133,6 +133,7 @@ namespace ZallaFen.Tests
                 MariaDb.Sql("UPDATE tblVouchers SET IdDoc=@p0 WHERE IdAuto=@p1", idDoc.ToString(), id2);
                 VouchersCB_Protocoll prot = new VouchersCB_Protocoll(con);
                 Assert.True(prot.InsertNewRecord(doc, 7, "zt", (int)enuSDVoucherBookingType.BookCash, "Barverkauf", "jws", 12.5, 119, enuExHandling.ThrowException));
+                Assert.True(doc.Read(idDoc.ToString(), enuExHandling.ThrowException));   // the document keeps no ended transaction
                 Assert.True(prot.ReadLastRecord(1, 7, enuExHandling.ThrowException));
                 Assert.Equal(119.0, DataHandler.CDouble(prot.GrossAmount), 6);
                 Assert.Equal(100.0, DataHandler.CDouble(prot.NetAmount), 6);
