@@ -64,7 +64,7 @@ namespace ZallaFen.Tests
         // X1: new document, data fields from a parameter string, the detail table, a header with page
         // numbers, save and load, view state and printing through the preview.
         [Fact]
-        public void X1_FormLetterIsWrittenSavedLoadedExportedAndPrinted()
+        public void FormLetterIsWrittenSavedLoadedExportedAndPrinted()
         {
             string doc = TempFile("R-4711.rechnung"), ps = TempFile("R-4711.ps");
             RunSta(() =>
@@ -240,7 +240,7 @@ namespace ZallaFen.Tests
 
         // X2: the preview shows text, RTF and images; for Outlook and unknown files it says why not.
         [Fact]
-        public void X2_PreviewShowsTextRtfAndImagesAndSaysWhyNot()
+        public void PreviewShowsTextRtfAndImagesAndSaysWhyNot()
         {
             File.WriteAllText(TempFile("brief.txt"), "Liebe Kundin,\r\nanbei die Rechnung über 1.234,50 €.\r\n", new UTF8Encoding(true));
             File.WriteAllText(TempFile("liefer.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\f0\fs28 {\b Lieferschein} L-815\par\fs20 3 St\u252?ck\par}");

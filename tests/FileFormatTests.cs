@@ -39,7 +39,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void F1_Datanorm4FileIsRead()
+        public void Datanorm4FileIsRead()
         {
             string path = TempFile(string.Join("\r\n",
                 V4Header("150315", "04"),
@@ -87,7 +87,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void F2_Datanorm5RecordsAreBuiltWrittenAndReadBack()
+        public void Datanorm5RecordsAreBuiltWrittenAndReadBack()
         {
             var head = new V5.RecordTypeV { Datenkennzeichen = "A", DatumErstellung = new DateTime(2024, 3, 15, 9, 30, 0), Waehrungskennzeichen = "EUR", AnschriftOrt = "Bonn" };
             var art = new V5.RecordTypeA { Verarbeitungsmerker = "N", ArtikelNr = "4711", Kurztext1 = "Muffe Größe 2", Mengeneinheit = "Stk", PreiskennzeichenAsObject = "1", Preiseinheit = "0", Preis = "12,55" };
@@ -231,7 +231,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void F3_EdifactOrdersAreReadAndWrittenBack()
+        public void EdifactOrdersAreReadAndWrittenBack()
         {
             // The first line carries its VAT value (MOA+124), which read and written back stays.
             var reader = new Edi.Reader(TempFile(Orders.Replace("MOA+203:125.50'", "MOA+203:125.50'\nMOA+124:23.85'"), Encoding.Default));
@@ -287,7 +287,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void F4_UglFileIsReadAndWrittenBack()
+        public void UglFileIsReadAndWrittenBack()
         {
             string content = string.Join(Environment.NewLine,
                 Kop(),
@@ -362,7 +362,7 @@ namespace ZallaFen.Tests
         // ---------------------------------------------------------------- Tomra
 
         [Fact]
-        public void F5_TomraBarcodeFindsItsLerFile()
+        public void TomraBarcodeFindsItsLerFile()
         {
             // prefix 4, store 7, setup 1, reference 6, deposit in cents 6
             var code = new TomraBarcode("9912" + "1234567" + "3" + "000042" + "000250");

@@ -105,7 +105,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G1_LayoutSavedRestoredAndReloaded()
+        public void LayoutSavedRestoredAndReloaded()
         {
             RunSta(() =>
             {
@@ -148,7 +148,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G2_SelectionFilteredRowsSearchAndClipboard()
+        public void SelectionFilteredRowsSearchAndClipboard()
         {
             RunSta(() =>
             {
@@ -180,7 +180,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G3_ColumnsBuiltAndSet()
+        public void ColumnsBuiltAndSet()
         {
             RunSta(() =>
             {
@@ -235,7 +235,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G4_CardAndLayoutViewsAndBack()
+        public void CardAndLayoutViewsAndBack()
         {
             RunSta(() =>
             {
@@ -274,7 +274,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G5_CalculatedColumnsInTheirDialog()
+        public void CalculatedColumnsInTheirDialog()
         {
             RunSta(() =>
             {
@@ -322,7 +322,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G6_FormatConditionInItsDialog()
+        public void FormatConditionInItsDialog()
         {
             RunSta(() =>
             {
@@ -353,7 +353,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void G7_QuickSearchFiltersAndHighlights()
+        public void QuickSearchFiltersAndHighlights()
         {
             RunSta(() =>
             {
@@ -394,7 +394,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U9_ResultWindowShowPickExportStatus()
+        public void ResultWindowShowPickExportStatus()
         {
             RunSta(() =>
             {

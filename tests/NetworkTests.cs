@@ -66,7 +66,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N1_EcbRatesAndDateComeFromTheFeed()
+        public void EcbRatesAndDateComeFromTheFeed()
         {
             string old = EZBCurrencies.Url;
             using (var server = LocalWebServer.ByName(Data))
@@ -98,7 +98,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N2_ForecastForACityAndForAZip()
+        public void ForecastForACityAndForAZip()
         {
             using (var server = LocalWebServer.OpenWeatherMap(Data))
             {
@@ -137,7 +137,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N3_CoordinatesOfAPlaceAndTheMapLink()
+        public void CoordinatesOfAPlaceAndTheMapLink()
         {
             string old = GoogleMaps.GeocodeUrl;
             using (var server = LocalWebServer.Geocoder(Data))
@@ -168,7 +168,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N4_FeedItemsMakeTheNewsTable()
+        public void FeedItemsMakeTheNewsTable()
         {
             using (var server = LocalWebServer.ByName(Data))
             {
@@ -181,7 +181,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N5_MetalPricesAndTheStepBackOverDaysWithoutAluminium()
+        public void MetalPricesAndTheStepBackOverDaysWithoutAluminium()
         {
             using (var server = LocalWebServer.MetalPrices(Data))
             {
@@ -214,7 +214,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N6_MailWithCopiesAndAttachmentReachesTheSink()
+        public void MailWithCopiesAndAttachmentReachesTheSink()
         {
             using (var sink = new SmtpSink())
             {
@@ -240,7 +240,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N7_FtpWebClientUploadsListsDownloadsRenamesDeletes()
+        public void FtpWebClientUploadsListsDownloadsRenamesDeletes()
         {
             NeedService("vsftpd", FtpPort);
             string name = "n7_" + Guid.NewGuid().ToString("N") + ".txt";
@@ -270,7 +270,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N8_WinScpClientOverFtpsAndSftpWithTomraAndDocsHelpers()
+        public void WinScpClientOverFtpsAndSftpWithTomraAndDocsHelpers()
         {
             NeedService("vsftpd", FtpPort);
             NeedService("sshd", SshPort);
@@ -352,7 +352,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N9_ThunderbirdGetsTheComposeArguments()
+        public void ThunderbirdGetsTheComposeArguments()
         {
             string exe = Path.Combine(Root, "stubs", "Thunderbird", "thunderbird.exe");
             string log = TempFile("thunderbird.log");
@@ -379,7 +379,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N10_ConsolidateGetsTheCommandFile()
+        public void ConsolidateGetsTheCommandFile()
         {
             string exe = Path.Combine(Root, "stubs", "Consolidate", "C5.exe");
             string log = TempFile("consolidate.log");
@@ -419,7 +419,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N11_MessageSentAndReceivedThroughTheQueue()
+        public void MessageSentAndReceivedThroughTheQueue()
         {
             NeedService("rabbitmq-server", 5672);
             string name = "n11_" + Guid.NewGuid().ToString("N");
@@ -445,7 +445,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N12_OutlookItemsEndInTheErrorHandlingWithoutCom()
+        public void OutlookItemsEndInTheErrorHandlingWithoutCom()
         {
             Assert.Null(SDOutlook.GetApplication(ExHandler.enuExHandling.IgnoreException));
             Assert.IsType<NotImplementedException>(Record.Exception(() => SDOutlook.GetApplication(ExHandler.enuExHandling.ThrowException)));
@@ -453,7 +453,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N13_ExcelSheetsEndInTheErrorHandlingWithoutCom()
+        public void ExcelSheetsEndInTheErrorHandlingWithoutCom()
         {
             var excel = new SDExcel { ExcelPath = TempFile("Preise.xls"), ExcelSheet = "Preise" };
             Assert.False(excel.CreateExcelFile(ExHandler.enuExHandling.IgnoreException));
@@ -468,7 +468,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void N14_AccessSettingsWithoutAnOleDbConnection()
+        public void AccessSettingsWithoutAnOleDbConnection()
         {
             // Every data call opens an OleDbConnection, which Mono cannot: only the settings run here.
             var access = new SDAccess { AccessPath = TempFile("Daten.mdb"), AccessTable = "tblKunden", AccessPassword = "geheim" };

@@ -69,7 +69,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void P1_ImageTextIsWrittenBesideTheImage()
+        public void ImageTextIsWrittenBesideTheImage()
         {
             string image = Page("rechnung.png", "Rechnung Nummer 4711", "Müller Straße");
             Run("FilePath=" + image, "ShowMessages=false");
@@ -167,7 +167,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void P2_TextOfAFileGoesIntoItsAttachmentRecord()
+        public void TextOfAFileGoesIntoItsAttachmentRecord()
         {
             Page("auftrag.png", "Auftrag Nummer 815");
             Attachments(new[] { "1|10|815", "auftrag.png", "ContentId=ab12" }, new[] { "1|10|815", "anders.png", null });
@@ -184,7 +184,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void P3_AttachmentsOfASourceAreFoundAlsoByTheirAlternatePath()
+        public void AttachmentsOfASourceAreFoundAlsoByTheirAlternatePath()
         {
             Page("gutschrift.png", "Gutschrift Kunde");
             File.Move(Page("beleg.png", "Beleg Nummer 77"), Path.Combine(mDir, "01_10_00000077_beleg.png"));
@@ -197,7 +197,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void P4_TheBatchFillsOnlyEmptyDetailsAfterYesOnItsPrompt()
+        public void TheBatchFillsOnlyEmptyDetailsAfterYesOnItsPrompt()
         {
             Page("leer.png", "Rechnung ohne Text");
             Page("voll.png", "Rechnung mit Text");

@@ -14,7 +14,7 @@ namespace ZallaFen.Tests
     public class TableTestsArticlesAddresses
     {
         [Fact]
-        public void T1_AddressWithContactsHistoryRelationsAndSums()
+        public void AddressWithContactsHistoryRelationsAndSums()
         {
             using (MySqlConnection con = MariaDb.Open())
             {
@@ -133,7 +133,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T2_ArticleWithAssemblyBulkPricesStockAndMovements()
+        public void ArticleWithAssemblyBulkPricesStockAndMovements()
         {
             using (MySqlConnection con = MariaDb.Open())
             {
@@ -237,7 +237,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T3_PriceListWithDetailsRebatGroupsAndShop()
+        public void PriceListWithDetailsRebatGroupsAndShop()
         {
             using (MySqlConnection con = MariaDb.Open())
             {
@@ -312,7 +312,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T5_CalculationWithDetails()
+        public void CalculationWithDetails()
         {
             using (MySqlConnection con = MariaDb.Open())
             {

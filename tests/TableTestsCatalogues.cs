@@ -41,7 +41,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T12_SpecificationBookDownToDetails()
+        public void SpecificationBookDownToDetails()
         {
             foreach (string table in new[] { "PositionsDetails", "Positions", "SubGroups", "Groups" })
                 MariaDb.Sql("DELETE FROM tblSpecification_" + table + " WHERE IdBook LIKE @p0", "T12%");
@@ -178,7 +178,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T13_ConstantsAndErrorCatalogues()
+        public void ConstantsAndErrorCatalogues()
         {
             MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = @p0", "T13GRP");
             MariaDb.Sql("DELETE FROM tblError_Codes WHERE `Grouping` = @p0", "T13E");
@@ -292,7 +292,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T14_ComplaintWithTeamAndActions()
+        public void ComplaintWithTeamAndActions()
         {
             MariaDb.Sql("DELETE FROM tblComplaint_Action");
             MariaDb.Sql("DELETE FROM tblComplaint_Team");
@@ -390,7 +390,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T15_FileAttachments()
+        public void FileAttachmentsLocatedQueriedAndCopied()
         {
             MariaDb.Sql("DELETE FROM tblFileAttachments");
             MariaDb.Sql("DELETE FROM tblConstants WHERE `Grouping` = 'DMSSTATE' AND Nr = 3");

@@ -23,7 +23,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T11_EmployeesPermissionsSetupWorkingTimesLogins()
+        public void EmployeesPermissionsSetupWorkingTimesLogins()
         {
             MariaDb.Run(con =>
             {

@@ -18,7 +18,7 @@ namespace ZallaFen.Tests
     public class TableTestsRooms
     {
         [Fact]
-        public void T7_AppointmentsWithContactsAndReminder()
+        public void AppointmentsWithContactsAndReminder()
         {
             MariaDb.Run(con =>
             {
@@ -67,7 +67,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T8_RoomsInstrumentsCarsAndDriversLog()
+        public void RoomsInstrumentsCarsAndDriversLog()
         {
             MariaDb.Run(con =>
             {
@@ -154,7 +154,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T9_ServiceObjectsWithDetailsAndHistory()
+        public void ServiceObjectsWithDetailsAndHistory()
         {
             MariaDb.Run(con =>
             {
@@ -254,7 +254,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T10_PrivacyRegisterPermissionsRequests()
+        public void PrivacyRegisterPermissionsRequests()
         {
             MariaDb.Run(con =>
             {

@@ -32,7 +32,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void T6_VouchersAccountsCashBookProtocolCashBox()
+        public void VouchersAccountsCashBookProtocolCashBox()
         {
             MariaDb.Run(con =>
             {

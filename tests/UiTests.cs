@@ -63,7 +63,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U1_WaitFormShownAndClosedFromAnotherThread()
+        public void WaitFormShownAndClosedFromAnotherThread()
         {
             RunSta(() =>
             {
@@ -81,7 +81,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U2_InputBoxLineLinesPickAndValidation()
+        public void InputBoxLineLinesPickAndValidation()
         {
             RunSta(() =>
             {
@@ -118,7 +118,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U3_SkinColoursCaptionPainterAndSkinInfo()
+        public void SkinColoursCaptionPainterAndSkinInfo()
         {
             RunSta(() =>
             {
@@ -143,7 +143,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U4_CheckedItemsGiveSqlInList()
+        public void CheckedItemsGiveSqlInList()
         {
             RunSta(() =>
             {
@@ -177,7 +177,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U5_CombiBoxKeyAndLookupRow()
+        public void CombiBoxKeyAndLookupRow()
         {
             RunSta(() =>
             {
@@ -217,7 +217,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U6_EmptyDateStaysEmpty()
+        public void EmptyDateStaysEmpty()
         {
             RunSta(() =>
             {
@@ -263,7 +263,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U7_DoubleListBoxMovesWithoutDuplicates()
+        public void DoubleListBoxMovesWithoutDuplicates()
         {
             RunSta(() =>
             {
@@ -296,7 +296,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U8_ComparatorsGiveWhereFragments()
+        public void ComparatorsGiveWhereFragments()
         {
             RunSta(() =>
             {
@@ -350,7 +350,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U10_ListsPositionsAndParamStrings()
+        public void ListsPositionsAndParamStrings()
         {
             RunSta(() =>
             {
@@ -416,7 +416,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U11_LayoutSavedAndRestoredPerUser()
+        public void LayoutSavedAndRestoredPerUser()
         {
             RunSta(() =>
             {
@@ -440,7 +440,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void U12_SuperTipTitleContentFooterAndIcon()
+        public void SuperTipTitleContentFooterAndIcon()
         {
             SuperToolTip tip = new SuperToolTip();
             SuperTipHelper.SetTitleItem(tip, "Titel");
@@ -460,7 +460,7 @@ namespace ZallaFen.Tests
         }
 
         [Fact]
-        public void F19_IntrastatCodeListsFillComboBox()
+        public void IntrastatCodeListsFillComboBox()
         {
             RunSta(() =>
             {
