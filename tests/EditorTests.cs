@@ -17,7 +17,7 @@ using static ZallaFen.Tests.Helpers;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// The document editor (X1, PelriTra) and the file preview (X2, PelleTroControl) on the TX Text
+    /// The document editor (PelriTra) and the file preview (PelleTroControl) on the TX Text
     /// Control stand-in, each hosted in a form as a calling program does, on an STA thread under Xvfb.
     /// Printing needs the CUPS queue that .ci/run sets up.
     /// </summary>
@@ -61,7 +61,7 @@ namespace ZallaFen.Tests
             return tx.Tables.GetItem(1000).Cells.GetItem(row, col).Text;
         }
 
-        // X1: new document, data fields from a parameter string, the detail table, a header with page
+        // The editor: new document, data fields from a parameter string, the detail table, a header with page
         // numbers, save and load, view state and printing through the preview.
         [Fact]
         public void FormLetterIsWrittenSavedLoadedExportedAndPrinted()
@@ -238,7 +238,7 @@ namespace ZallaFen.Tests
             return text;
         }
 
-        // X2: the preview shows text, RTF and images; for Outlook and unknown files it says why not.
+        // The preview shows text, RTF and images; for Outlook and unknown files it says why not.
         [Fact]
         public void PreviewShowsTextRtfAndImagesAndSaysWhyNot()
         {

@@ -11,7 +11,7 @@ using Ugl = ZallaFen.UGLFileHandler;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The file jobs F1-F5 run as a caller would: files written here, read and written by the library.</summary>
+    /// <summary>The file-format tests run as a caller would: files written here, read and written by the library.</summary>
     public class FileFormatTests : IDisposable
     {
         private readonly List<string> mFiles = new List<string>();

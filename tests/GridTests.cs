@@ -22,7 +22,7 @@ using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The grid jobs G1-G7 and the result window U9, on a form as the program builds it, under Xvfb.</summary>
+    /// <summary>The grid and the result window, on a form as the program builds it, under Xvfb.</summary>
     public class GridTests
     {
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "zallafen-grid");

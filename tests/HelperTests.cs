@@ -18,7 +18,7 @@ using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The helper jobs F6–F20 and the core rules they rest on, called as a program would call them.</summary>
+    /// <summary>The helpers and the core rules they rest on, called as a program would call them.</summary>
     public class HelperTests : IDisposable
     {
         private readonly string mDir = Path.Combine(Path.GetTempPath(), "HelperTests_" + Guid.NewGuid().ToString("N"));
@@ -152,7 +152,7 @@ namespace ZallaFen.Tests
             Assert.Equal(new DateTime(2026, 3, 2), DateTimeUtilities.FirstDayOfWeek(2026, 10));
         }
 
-        // F6 Geo
+        // Geo
         [Fact]
         public void GeoDistanceBearingAndOrder()
         {
@@ -194,7 +194,7 @@ namespace ZallaFen.Tests
             Assert.Equal("true", new ParamString(lines[4]).GetValue("EndCoordinate"));
         }
 
-        // F7 Protocol
+        // Protocol
         [Fact]
         public void ProtocolFileStartsWithItsDescriptionAndAppends()
         {
@@ -216,7 +216,7 @@ namespace ZallaFen.Tests
             Assert.Throws<Exception>(() => new ProtocolHandler("x", Path.Combine(mDir, "missing", "p.txt"), false, ProtocolHandler.enuExHandling.ExThrow));
         }
 
-        // F8 XML
+        // XML
         [Fact]
         public void XmlFileIsCreatedFilledAndQueried()
         {
@@ -262,7 +262,7 @@ namespace ZallaFen.Tests
             Assert.Null(SDXML.GetXmlDocFromString("<Root>"));
         }
 
-        // F9 Layout files
+        // Layout files
         [Fact]
         public void LayoutFileNamesAreBuiltParsedAndFound()
         {
@@ -292,7 +292,7 @@ namespace ZallaFen.Tests
             Assert.Null(SDLayoutFileHelpers.GetAllFilesForControl(""));
         }
 
-        // F10 FTP settings
+        // FTP settings
         [Fact]
         public void FtpSettingsRoundTripAsJson()
         {
@@ -308,7 +308,7 @@ namespace ZallaFen.Tests
             Assert.Throws<FileNotFoundException>(() => FtpConnectionHelper.LoadFromJson(TempFile("none.json")));
         }
 
-        // F11 SQL fragments
+        // SQL fragments
         [Fact]
         public void SqlSearchFragmentsPerWordAndDatabase()
         {
@@ -328,7 +328,7 @@ namespace ZallaFen.Tests
             });
         }
 
-        // F12 Custom formats
+        // Custom formats
         [Fact]
         public void CustomFormatsFillDefaultsAndReadMySqlValues()
         {
@@ -342,7 +342,7 @@ namespace ZallaFen.Tests
             });
         }
 
-        // F13 Property metadata
+        // Property metadata
         public class ArticleInfo
         {
             [DisplayName("Artikelnummer"), Category("Stamm"), Description("Die Nummer"), DefaultValue("A-1")]
@@ -372,7 +372,7 @@ namespace ZallaFen.Tests
             Assert.Equal("System.String", ps.GetValue("Type"));
         }
 
-        // F14 Reflection
+        // Reflection
         public class Sample
         {
             public string Name { get; set; }
@@ -409,7 +409,7 @@ namespace ZallaFen.Tests
             Assert.NotSame(one, create.CreateInstance());
         }
 
-        // F15 Assembly inspection
+        // Assembly inspection
         [Fact]
         public void AssemblyFileIsInspected()
         {
@@ -429,7 +429,7 @@ namespace ZallaFen.Tests
             Assert.Equal(ProcessorArchitecture.None, AssemblyHelper.GetProcessorArchitecture(TempFile("none.dll")));
         }
 
-        // F16 C# scripting
+        // C# scripting
         /// <summary>
         /// CSharpScripting also references the DLLs beside the entry assembly, so it is called from a
         /// small host program (the test runner has no entry assembly), run in its own domain.
@@ -457,7 +457,7 @@ namespace ZallaFen.Tests
             finally { AppDomain.Unload(domain); }
         }
 
-        // F17 Encryption
+        // Encryption
         [Fact]
         public void EncryptionAnswersEmptyUnderMono()
         {
@@ -465,7 +465,7 @@ namespace ZallaFen.Tests
             Assert.Equal("", new SDEncryption().Encrypt("Passwort 123"));
         }
 
-        // F18 Fonts, colours, GUIDs
+        // Fonts, colours, GUIDs
         [Fact]
         public void ColoursGuidsAndFonts()
         {
@@ -493,7 +493,7 @@ namespace ZallaFen.Tests
             }
         }
 
-        // F20 Rich text
+        // Rich text
         [Fact]
         public void KeywordsAreColouredInARichTextBox()
         {

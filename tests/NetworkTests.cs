@@ -18,7 +18,7 @@ using static ZallaFen.Tests.Helpers;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// The network jobs N1–N14 against local servers and stand-ins on 127.0.0.1: the web services
+    /// The network calls against local servers and stand-ins on 127.0.0.1: the web services
     /// and the SMTP sink are started by each test; vsftpd, sshd (user wtest) and rabbitmq-server are
     /// started by .ci/run.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The program SDTextAnalyzerApp started as a user starts it (P1: OCR of a file into a text file).</summary>
+    /// <summary>The program SDTextAnalyzerApp started as a user starts it (OCR of a file into a text file).</summary>
     public class ProgramTests : IDisposable
     {
         private const string TessData = "/usr/share/tesseract-ocr/5/tessdata";
@@ -136,7 +136,7 @@ namespace ZallaFen.Tests
             Assert.False(File.Exists(Path.Combine(mDir, "kaputt_result.txt")));
         }
 
-        // The database jobs (P2-P4) against the local MariaDB that .ci/run starts, on the shipped schema.
+        // The runs with a database use the local MariaDB that .ci/run starts, on the shipped schema.
         private string Ini(string database)
         {
             string ini = Path.Combine(mDir, "db.ini");

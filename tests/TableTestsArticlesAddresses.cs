@@ -10,7 +10,7 @@ using static ZallaFen.ExHandler;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The table classes of the jobs T1, T2, T3 and T5 on the local MariaDB.</summary>
+    /// <summary>The table classes of addresses, articles, price lists and calculations on the local MariaDB.</summary>
     public class TableTestsArticlesAddresses
     {
         [Fact]

@@ -10,7 +10,7 @@ using static ZallaFen.ExHandler;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// The catalogue tables of ZenlaVik.Tables on the local MariaDB (T12–T15): specification books,
+    /// The catalogue tables of ZenlaVik.Tables on the local MariaDB: specification books,
     /// constants and error catalogues, complaints, file attachments. Each test clears its own rows.
     /// </summary>
     public class TableTestsCatalogues : IDisposable

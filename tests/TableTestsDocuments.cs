@@ -6,7 +6,7 @@ using ZenlaVik.Tables;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>Documents (T4) on the local MariaDB: each test clears the tables it uses at its start.</summary>
+    /// <summary>Documents on the local MariaDB: each test clears the tables it uses at its start.</summary>
     public class TableTestsDocuments
     {
         private static void AddLine(DocsMerchandise doc, int line, string article, double quantity, double price, int idVat)

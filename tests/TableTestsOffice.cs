@@ -11,7 +11,7 @@ using enuExHandling = ZallaFen.ExHandler.enuExHandling;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// The office tables on the local MariaDB (jobs T7-T11): each test works on rows of its own
+    /// The office tables on the local MariaDB: each test works on rows of its own
     /// (IDs starting with "zt"), clears them first and deletes what it inserts.
     /// </summary>
     public class TableTestsOffice

@@ -12,7 +12,7 @@ using enuExHandling = ZallaFen.ExHandler.enuExHandling;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// The appointment, room, service-object and privacy tables on the local MariaDB (jobs T7-T10): each test works on rows of its own
+    /// The appointment, room, service-object and privacy tables on the local MariaDB: each test works on rows of its own
     /// (IDs starting with "zt"), clears them first and deletes what it inserts.
     /// </summary>
     public class TableTestsRooms

@@ -10,7 +10,7 @@ using enuExHandling = ZallaFen.ExHandler.enuExHandling;
 namespace ZallaFen.Tests
 {
     /// <summary>
-    /// Vouchers, accounts, cash book, cash-box protocol and cash box on the local MariaDB (job T6):
+    /// Vouchers, accounts, cash book, cash-box protocol and cash box on the local MariaDB:
     /// the test clears the tables it uses at its start and deletes what it inserts.
     /// </summary>
     public class TableTestsVouchers

@@ -20,7 +20,7 @@ using static ZallaFen.Tests.Helpers;
 
 namespace ZallaFen.Tests
 {
-    /// <summary>The windows and controls (jobs U1-U12, F19), each run on its own STA thread under Xvfb.</summary>
+    /// <summary>The windows and controls, each run on its own STA thread under Xvfb.</summary>
     public class UiTests
     {
         private static void WaitUntil(Func<bool> condition)
