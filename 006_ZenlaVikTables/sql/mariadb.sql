@@ -4,7 +4,7 @@
 -- The primary key of each table is the key its class reads and writes by (TableHandler.SqlWhere).
 -- A numbering column outside the key (IdAuto, ID) carries a plain index, which MariaDB asks of AUTO_INCREMENT.
 
--- T1 addresses, contacts, history, cities, countries, companies, relations
+-- addresses, contacts, history, cities, countries, companies, relations
 
 CREATE TABLE IF NOT EXISTS tblAdress (
   ID VARCHAR(50) NOT NULL,
@@ -173,7 +173,7 @@ CREATE TABLE IF NOT EXISTS tblRelations (
   PRIMARY KEY (IdAuto)
 );
 
--- T2 articles, assemblies, bulk prices, groups, measures, movements, serial numbers, stock, suppliers, types, metal pricing
+-- articles, assemblies, bulk prices, groups, measures, movements, serial numbers, stock, suppliers, types, metal pricing
 
 CREATE TABLE IF NOT EXISTS tblArticles (
   ID VARCHAR(50) NOT NULL,
@@ -423,7 +423,7 @@ CREATE TABLE IF NOT EXISTS tblMetalPricing (
   PRIMARY KEY (IdAuto)
 );
 
--- T3 price lists, rebate groups, web-shop links
+-- price lists, rebate groups, web-shop links
 
 CREATE TABLE IF NOT EXISTS tblPriceLists (
   ID VARCHAR(50) NOT NULL,
@@ -473,7 +473,7 @@ CREATE TABLE IF NOT EXISTS tblIDS_Users (
   PRIMARY KEY (IdAuto)
 );
 
--- T4 documents: header, details, assemblies, specifications, recipients, recurrences, ids, types, service, calculation, VAT, part invoices
+-- documents: header, details, assemblies, specifications, recipients, recurrences, ids, types, service, calculation, VAT, part invoices
 
 CREATE TABLE IF NOT EXISTS tblDocs (
   IdCompany INT NOT NULL,
@@ -830,7 +830,7 @@ CREATE TABLE IF NOT EXISTS tblVAT_Settings (
   PRIMARY KEY (ID)
 );
 
--- T5 calculations
+-- calculations
 
 CREATE TABLE IF NOT EXISTS tblCalculations (
   IdCompany INT NOT NULL,
@@ -940,7 +940,7 @@ CREATE TABLE IF NOT EXISTS tblCalculations_Details (
   PRIMARY KEY (IdCompany, IdDocType, IdDoc, Line)
 );
 
--- T6 vouchers, accounts, cash book, cash-box protocol, cash box
+-- vouchers, accounts, cash book, cash-box protocol, cash box
 
 CREATE TABLE IF NOT EXISTS tblVouchers (
   IdAuto INT NOT NULL AUTO_INCREMENT,
@@ -1031,7 +1031,7 @@ CREATE TABLE IF NOT EXISTS tblCashBox (
   PRIMARY KEY (IDCashBox)
 );
 
--- T7 appointments
+-- appointments
 
 CREATE TABLE IF NOT EXISTS tblAppointments (
   ID VARCHAR(50) NOT NULL,
@@ -1069,7 +1069,7 @@ CREATE TABLE IF NOT EXISTS tblAppointments_Contacts (
   PRIMARY KEY (IdAuto)
 );
 
--- T8 rooms and instruments with their bookings, cars and the driver's log
+-- rooms and instruments with their bookings, cars and the driver's log
 
 CREATE TABLE IF NOT EXISTS tblRooms (
   ID VARCHAR(50) NOT NULL,
@@ -1196,7 +1196,7 @@ CREATE TABLE IF NOT EXISTS tblLogBook_Driver (
   PRIMARY KEY (IdAuto)
 );
 
--- T9 service objects
+-- service objects
 
 CREATE TABLE IF NOT EXISTS tblObjects (
   IdCompany INT NOT NULL,
@@ -1290,7 +1290,7 @@ CREATE TABLE IF NOT EXISTS tblObjects_Groups (
   PRIMARY KEY (ID, `Grouping`)
 );
 
--- T10 privacy register, data types, documentation, recipients, permissions, requests
+-- privacy register, data types, documentation, recipients, permissions, requests
 
 CREATE TABLE IF NOT EXISTS tblPrivacy_Relations (
   IdAuto INT NOT NULL AUTO_INCREMENT,
@@ -1380,7 +1380,7 @@ CREATE TABLE IF NOT EXISTS tblPrivacy_Request (
   PRIMARY KEY (IdAuto)
 );
 
--- T11 employees, permissions, setup, working times, logins
+-- employees, permissions, setup, working times, logins
 
 CREATE TABLE IF NOT EXISTS tblEmployees (
   ID VARCHAR(15) NOT NULL,
@@ -1469,7 +1469,7 @@ CREATE TABLE IF NOT EXISTS tblLogins (
   PRIMARY KEY (IdAuto)
 );
 
--- T12 specifications: books, groups, subgroups, positions, position details
+-- specifications: books, groups, subgroups, positions, position details
 
 CREATE TABLE IF NOT EXISTS tblSpecification_Books (
   ID VARCHAR(50) NOT NULL,
@@ -1565,7 +1565,7 @@ CREATE TABLE IF NOT EXISTS tblSpecification_PositionsDetails (
   KEY (ID)
 );
 
--- T13 constants, error catalogues, application values
+-- constants, error catalogues, application values
 
 CREATE TABLE IF NOT EXISTS tblConstants (
   ID VARCHAR(50) NOT NULL,
@@ -1600,7 +1600,7 @@ CREATE TABLE IF NOT EXISTS tblApplication (
   PRIMARY KEY (ID)
 );
 
--- T14 complaints
+-- complaints
 
 CREATE TABLE IF NOT EXISTS tblComplaint (
   IdComplaint INT NOT NULL AUTO_INCREMENT,
@@ -1648,7 +1648,7 @@ CREATE TABLE IF NOT EXISTS tblComplaint_Team (
   PRIMARY KEY (IdAuto)
 );
 
--- T15 file attachments
+-- file attachments
 
 CREATE TABLE IF NOT EXISTS tblFileAttachments (
   IdAuto INT NOT NULL AUTO_INCREMENT,
