@@ -6,9 +6,9 @@ namespace ZallaFen
         /// The databases the SQL builders tell apart. The hundred value marks the dialect that
         /// DataHandler writes: 1xx Access/Jet, 2xx SQL Server, 3xx MySQL and MariaDB, 4xx PostgreSQL,
         /// 5xx SQLite, 6xx Oracle, 8xx other OLE DB/ODBC sources.
-        /// Each spelling of the tree is pointed at its member by the SQL of its branch (IIF, CLng, TOP:
+        /// Each member's hundred follows the SQL of its branches (IIF, CLng, TOP:
         /// Access; CONVERT, ISNULL, GETDATE: SQL Server; LIMIT, IFNULL, CONCAT, backticks: MySQL;
-        /// LIMIT with ||, ::casts: PostgreSQL); two spellings that stand as separate case labels of
+        /// LIMIT with ||, ::casts: PostgreSQL); two names that stand as separate case labels of
         /// one switch are two members of the same hundred.
         /// </summary>
         public enum SupportedDatabases

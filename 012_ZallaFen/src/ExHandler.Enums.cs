@@ -5,9 +5,9 @@ namespace ZallaFen
         /// <summary>
         /// How a caught exception is handled. The value is a set of flags that ExHandler reads:
         /// Show (message box), Log (log file), Throw (raised again to the caller); no flag ignores it.
-        /// The many spellings of the tree are pointed at the member whose flags do what the call site
-        /// needs (rethrow, log, show, ignore); a spelling that stands as its own case label beside
-        /// another of the same meaning gets its own member, told apart by a bit above 0x1000.
+        /// Each member's flags do what its call sites need (rethrow, log, show, ignore); a member that
+        /// stands as its own case label beside another of the same meaning is told apart by a bit
+        /// above 0x1000.
         /// </summary>
         public enum enuExHandling
         {
@@ -30,9 +30,8 @@ namespace ZallaFen
 
         /// <summary>
         /// The numbered messages of ThrowException and DlgQuestion; the value is the message number
-        /// and ExHandler.MessageText holds the text. The spellings of the tree are pointed at the
-        /// member of the number they name (RecordNotFound = 101 …); messages without a number of
-        /// their own count from 200.
+        /// and ExHandler.MessageText holds the text. Each member has the number of the message it
+        /// names (RecordNotFound = 101 …); messages without a number of their own count from 200.
         /// </summary>
         public enum enuMsgNoPs
         {
