@@ -125,7 +125,7 @@ namespace ZenlaVik.Tables
             {
                 // For doc type 30 the partial invoices come from stored links. For other types
                 // they are found in tblDocs through their source fields.
-                if (miIdDocType == 30)
+                if (miIdDocType == DocsMerchandise.cDocTypeInvoice)
                 {
                     // Sorting by TargetId is a string sort: "1|30|10" comes before "1|30|9".
                     dtLinks = mclsRelations.Query("tblDocs", "ID", SourceId, "", "", "", enuExHandling.LogException, " ORDER BY TargetId ASC");
@@ -147,13 +147,13 @@ namespace ZenlaVik.Tables
 
                     // Documents that come from the same source are included as well, unless that
                     // source is itself type 30.
-                    if (CInt(miSourceIdDocType) > 0 && CInt(miSourceIdDocType) != 30 && CInt(miSourceIdDoc) > 0)
+                    if (CInt(miSourceIdDocType) > 0 && CInt(miSourceIdDocType) != DocsMerchandise.cDocTypeInvoice && CInt(miSourceIdDoc) > 0)
                     {
                         sCmd += " OR (SourceIdCompany=" + miIdCompany + " AND SourceIdDocType=" + CInt(miSourceIdDocType) + " AND SourceIdDoc=" + CInt(miSourceIdDoc) + ")";
                     }
 
                     // Suche nur Teilrechnungen ...
-                    sCmd += ") AND IdDocSpecification IN (" + 3010 + ", " + 3011 + ") AND IdDocType=30";
+                    sCmd += ") AND IdDocSpecification IN (" + DocsMerchandise.cDocSpecIncvoicePart + ", " + DocsMerchandise.cDocSpecIncvoiceDeposit + ") AND IdDocType=30";
                     DataSet ds = new DataSet();
                     IDataAdapter IAdapter = SDDBConnection.GetAdapter(mclsRelations.Connection, Transaction, sCmd);
                     IAdapter.Fill(ds);
@@ -211,7 +211,7 @@ namespace ZenlaVik.Tables
                             s = row["TargetId"].ToString().Split(ca);
                             // Only links that point to type 30 are listed. The first part is the
                             // company and the third is the document id.
-                            if (CInt(s[1]) == 30)
+                            if (CInt(s[1]) == DocsMerchandise.cDocTypeInvoice)
                             {
                                 dr = dt.NewRow();
                                 dr["IdCompany"] = s[0];
