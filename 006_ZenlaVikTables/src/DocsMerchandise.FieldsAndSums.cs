@@ -539,9 +539,9 @@ namespace ZenlaVik.Tables {
 		/// <param name="iIdDocType">Document to check</param>
 		/// <returns>Whether the passed document type is a purchase document or not</returns>
 		public static bool IsPurchaseDoc(int iIdDocType) {
-			// Types 50, 52, 59 and the supplier delivery note type are purchase documents; every
+			// Supplier orders, price requests, invoices and delivery notes are purchase documents; every
 			// other type counts as a sales document.
-			if (iIdDocType == 50 || iIdDocType == 52 || iIdDocType == 59 || iIdDocType == cDocTypeSupplierDeliveryNote) {
+			if (iIdDocType == cDocTypeSupplierOrder || iIdDocType == cDocTypeSupplierPriceRequest || iIdDocType == cDocTypeSupplierInvoice || iIdDocType == cDocTypeSupplierDeliveryNote) {
 				return true;
 			}
 			return false;
