@@ -125,19 +125,19 @@ namespace ZenlaVik.Tables
                     case cDocTypeSupplierOrder:
                         return new int[] { cDocTypeSupplierDeliveryNote };
 
-                    case 52:
+                    case cDocTypeSupplierPriceRequest:
                         return new int[] { cDocTypeSupplierOrder, cDocTypeSupplierDeliveryNote };
 
                     case cDocTypeSupplierDeliveryNote:
                         return new int[] { cDocTypeSupplierInvoice };
 
-                    case 85:
+                    case cDocTypeTemplateOrder:
                         return new int[] { cDocTypeOrder };
 
                     case cDocTypeTemplateOrderService:
                         return new int[] { cDocTypeOrderService };
 
-                    case 87:
+                    case cDocTypeTemplateInvoice:
                         return new int[] { cDocTypeInvoice };
 
                     default:
@@ -972,14 +972,14 @@ namespace ZenlaVik.Tables
                     }
                 }
 
-                // Document types 85, 87 and cDocTypeTemplateOrderService act as templates. They
+                // Template documents (orders, service orders, invoices) stay templates. They
                 // are neither marked as processed nor passed to Process, so they can be converted
                 // again.
                 switch (DataHandler.CInt(IdDocType))
                 {
-                    case 85:
+                    case cDocTypeTemplateOrder:
                     case cDocTypeTemplateOrderService:
-                    case 87:
+                    case cDocTypeTemplateInvoice:
                         break;
 
                     default:
