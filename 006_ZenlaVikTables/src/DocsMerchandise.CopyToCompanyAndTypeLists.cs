@@ -623,7 +623,7 @@ namespace ZenlaVik.Tables
 						dr["Text"] = DocText(Convert.ToInt32(dr["IdDocType"]));
 						dt.Rows.Add(dr);
 						break;
-					case 21:
+					case cDocTypeOrderManufacturing:
 						dr = dt.NewRow();
 						dr["IdDocType"] = cDocTypeOrder;
 						dr["Text"] = DocText(Convert.ToInt32(dr["IdDocType"]));
@@ -705,7 +705,7 @@ namespace ZenlaVik.Tables
 						dr["Text"] = DocText(Convert.ToInt32(dr["IdDocType"]));
 						dt.Rows.Add(dr);
 						break;
-					case 59:
+					case cDocTypeSupplierInvoice:
 						dr = dt.NewRow();
 						dr["IdDocType"] = cDocTypeSupplierDeliveryNote;
 						dr["Text"] = DocText(Convert.ToInt32(dr["IdDocType"]));
