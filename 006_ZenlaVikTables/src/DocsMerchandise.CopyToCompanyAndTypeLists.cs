@@ -90,7 +90,7 @@ namespace ZenlaVik.Tables
 				dt = Details.Query("", "", ExHandler.enuExHandling.ThrowException);
 				// Lines are renumbered from 1 in query order. For example, source lines 1, 3, 7
 				// become 1, 2, 3.
-				int linje = 1;
+				int line = 1;
 
 				foreach (DataRow dr1 in dt.Rows)
 				{
@@ -104,7 +104,7 @@ namespace ZenlaVik.Tables
 						}
 					}
 
-					tmpDoc.Details.Line = linje;
+					tmpDoc.Details.Line = line;
 					// Nothing of the copy has been delivered yet, so delivered quantity starts at
 					// zero.
 					tmpDoc.Details.QuantityDelivered = 0;
@@ -168,7 +168,7 @@ namespace ZenlaVik.Tables
 
 					tmpDoc.Details.Update();
 
-					linje++;
+					line++;
 				}
 				// end doc Details
 
