@@ -195,9 +195,9 @@ namespace ZenlaVik.Tables
                         oTable.Rows.Add(oDRow);
                         break;
 
-                    // Document types 30 and 35 share the stock, turnover, gross and paid rows.
-                    case 30:
-                    case 35:
+                    // Invoices and credit advices share the stock, turnover, gross and paid rows.
+                    case cDocTypeInvoice:
+                    case cDocTypeCreditAdvice:
                         oDRow = oTable.NewRow();
                         oDRow["Fieldname"] = "Vom Lager abgebucht";
                         oDRow["Fieldvalue"] = DataHandler.CJaNein(StockUpdated);
@@ -219,7 +219,7 @@ namespace ZenlaVik.Tables
                         oTable.Rows.Add(oDRow);
                         break;
 
-                    case 50:
+                    case cDocTypeSupplierOrder:
 
                         oDRow = oTable.NewRow();
                         oDRow["Fieldname"] = "Geliefert";
