@@ -102,13 +102,13 @@ namespace ZenlaVik.Tables
                 aRow["Fieldname"] = "vom";
                 aRow["Fieldvalue"] = DataHandler.FormatValue(DocDate,"d");
                 aTbl.Rows.Add(aRow);
-                // Type 95 shows sender and recipient with an e-mail address and a sent date; type
-                // 96 swaps the roles, so the address fields are captioned as sender. Type 90 shows
+                // An e-mail shows sender and recipient with an e-mail address and a sent date; an
+                // incoming e-mail swaps the roles, so the address fields are captioned as sender. A letter shows
                 // a postal address and the printed flag. Every other type takes the default branch
                 // with totals and status.
                 switch (aIdDocType)
                 {
-                    case 95:
+                    case cDocTypeEMail:
                         aRow = aTbl.NewRow();
                         aRow["Fieldname"] = "Absender";
                         aRow["Fieldvalue"] = Recipients.EmailFrom.ToString();
@@ -147,7 +147,7 @@ namespace ZenlaVik.Tables
                         }
                         aTbl.Rows.Add(aRow);
                         break;
-                    case 96:
+                    case cDocTypeEMailIn:
                         aRow = aTbl.NewRow();
                         aRow["Fieldname"] = "Empfänger";
                         aRow["Fieldvalue"] = Recipients.Email.ToString();
@@ -173,7 +173,7 @@ namespace ZenlaVik.Tables
                         aRow["Fieldvalue"] = Subject.ToString();
                         aTbl.Rows.Add(aRow);
                         break;
-                    case 90:
+                    case cDocTypeLetter:
                         aRow = aTbl.NewRow();
                         aRow["Fieldname"] = "Empfänger-ID";
                         aRow["Fieldvalue"] = IdAdress.ToString();
@@ -440,10 +440,10 @@ namespace ZenlaVik.Tables
                                 }
                                 aTbl.Rows.Add(aRow);
                                 break;
-                            // Types 30 and 35 show stock, movement, part invoice and payment
+                            // Invoices and credit advices show stock, movement, part invoice and payment
                             // figures.
-                            case 30:
-                            case 35:
+                            case cDocTypeInvoice:
+                            case cDocTypeCreditAdvice:
                                 aRow = aTbl.NewRow();
                                 aRow["Fieldname"] = "Vom Lager abgebucht";
                                 aRow["Fieldvalue"] = DataHandler.CJaNein(StockUpdated);
@@ -461,7 +461,7 @@ namespace ZenlaVik.Tables
                                 aRow["Fieldvalue"] = AmountOfPayment.ToString("#,##0.00");
                                 aTbl.Rows.Add(aRow);
                                 break;
-                            case 50:
+                            case cDocTypeSupplierOrder:
                                 aRow = aTbl.NewRow();
                                 aRow["Fieldname"] = "Geliefert";
                                 if (this.QuantityDelivered == 0)
