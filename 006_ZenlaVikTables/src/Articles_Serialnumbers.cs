@@ -446,10 +446,10 @@ namespace ZenlaVik.Tables{
 				switch (IdDocType) {
 					// These document types are matched against the purchase columns; every other
 					// type is matched against the sale columns.
-					case 50:
-					case 52:
-					case 57:
-					case 59:
+					case DocsMerchandise.cDocTypeSupplierOrder:
+					case DocsMerchandise.cDocTypeSupplierPriceRequest:
+					case DocsMerchandise.cDocTypeSupplierDeliveryNote:
+					case DocsMerchandise.cDocTypeSupplierInvoice:
 						goingForPurchase = true;
 						break;
 				}
