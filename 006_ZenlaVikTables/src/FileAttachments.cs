@@ -264,11 +264,11 @@ namespace ZenlaVik.Tables
             {
                 string sqlStatement = "INSERT INTO tblFileAttachments (SourceTable, SourceField, SourceId, FilePath, FileName, Details, FreeField1,FreeField2, FreeField3, FreeField4, FreeField5, UserCreated, DateCreated, IdState, Version) ";
 
-                // Document types 95 and 96 are keyed by a single "ID" field in company|type|doc
+                // E-mails and incoming e-mails are keyed by a single "ID" field in company|type|doc
                 // order. All other types use "IdDoc|IdDocType|IdCompany" in doc|type|company
                 // order. The source and destination are tested separately, so a copy can cross
                 // from one key form to the other.
-                if (IdDocTypeDestination == 95 || IdDocTypeDestination == 96)
+                if (IdDocTypeDestination == DocsMerchandise.cDocTypeEMail || IdDocTypeDestination == DocsMerchandise.cDocTypeEMailIn)
                     sqlStatement += "SELECT SourceTable, 'ID', '" + GenerateEmailID(IdDocDestination, IdDocTypeDestination, IdCompanyDestination) + "', ";
                 else
                     sqlStatement += "SELECT SourceTable, 'IdDoc|IdDocType|IdCompany', '" + GenerateDocID(IdDocDestination, IdDocTypeDestination, IdCompanyDestination) + "', ";
@@ -277,7 +277,7 @@ namespace ZenlaVik.Tables
                 // because values are matched by position.
                 sqlStatement += "FilePath, FileName, Details, FreeField1, FreeField2, FreeField3, FreeField4, FreeField5, UserCreated, DateCreated, IdState, Version FROM tblFileAttachments ";
                 
-                if (IdDocTypeSource == 95 || IdDocTypeSource == 96)
+                if (IdDocTypeSource == DocsMerchandise.cDocTypeEMail || IdDocTypeSource == DocsMerchandise.cDocTypeEMailIn)
                     sqlStatement += SqlWhere("tblDocs", "ID", GenerateEmailID(IdDocSource, IdDocTypeSource, IdCompanySource));
                 else
                     sqlStatement += SqlWhere("tblDocs", "IdDoc|IdDocType|IdCompany", GenerateDocID(IdDocSource, IdDocTypeSource, IdCompanySource));
