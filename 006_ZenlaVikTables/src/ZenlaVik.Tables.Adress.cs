@@ -1492,7 +1492,7 @@ namespace ZenlaVik.Tables
 				}
 
 				//Need to subtract the values from special warehouse
-				if (docType == 30) {
+				if (docType == DocsMerchandise.cDocTypeInvoice) {
 
 					//Close reader
 					if (idrData != null)
