@@ -628,13 +628,13 @@ namespace ZallaFen
                     {
                         case "GroupControl":
                             DevExpress.XtraEditors.GroupControl grpbx = ctlX as DevExpress.XtraEditors.GroupControl;
-                            grpbx.AppearanceCaption.Font = (Font)FontHelper.GetFontFromFont((Font)grpbx.AppearanceCaption.Font, FontName);
+                            grpbx.AppearanceCaption.Font = FontHelper.GetFontFromFont(grpbx.AppearanceCaption.Font, FontName);
                             grpbx.AppearanceCaption.Options.UseFont = true;
 
                             break;
                         case "XtraTabControl":
                             var tctl = (ctlX as DevExpress.XtraTab.XtraTabControl);
-                            tctl.Appearance.Font = (Font)FontHelper.GetFontFromFont(tctl.Font, FontName);
+                            tctl.Appearance.Font = FontHelper.GetFontFromFont(tctl.Font, FontName);
                             tctl.Appearance.Options.UseFont = true;
                             // The page headers share the control font just set, so tabs and
                             // content match.
@@ -686,10 +686,10 @@ namespace ZallaFen
 
                             // The editor font is copied to all appearance states, so the font
                             // stays the same when disabled, focused or read-only.
-                            timeEdit.Properties.Appearance.Font = (Font)timeEdit.Font;
-                            timeEdit.Properties.AppearanceDisabled.Font = (Font)timeEdit.Font;
-                            timeEdit.Properties.AppearanceFocused.Font = (Font)timeEdit.Font;
-                            timeEdit.Properties.AppearanceReadOnly.Font = (Font)timeEdit.Font;
+                            timeEdit.Properties.Appearance.Font = timeEdit.Font;
+                            timeEdit.Properties.AppearanceDisabled.Font = timeEdit.Font;
+                            timeEdit.Properties.AppearanceFocused.Font = timeEdit.Font;
+                            timeEdit.Properties.AppearanceReadOnly.Font = timeEdit.Font;
                             SuperTipHelper.AssignFont(timeEdit.SuperTip, FontName);
                             break;
                         case "CheckBox":
@@ -709,21 +709,21 @@ namespace ZallaFen
                         case "RadioGroup":
                             DevExpress.XtraEditors.RadioGroup tcmsradX = ctlX as DevExpress.XtraEditors.RadioGroup;
                             tcmsradX.Font = FontHelper.GetFontFromFont(tcmsradX.Font, FontName);
-                            tcmsradX.Properties.Appearance.Font = (Font)tcmsradX.Font;
+                            tcmsradX.Properties.Appearance.Font = tcmsradX.Font;
                             SuperTipHelper.AssignFont(tcmsradX.SuperTip, FontName);
                             break;
                         case "SDTreeList":
                         case "TreeList":
                             DevExpress.XtraTreeList.TreeList tclX = ctlX as DevExpress.XtraTreeList.TreeList;
                             tclX.Font = FontHelper.GetFontFromFont(tclX.Font, FontName);
-                            tclX.Appearance.Row.Font = (Font)tclX.Font;
-                            tclX.Appearance.HeaderPanel.Font = (Font)tclX.Font;
-                            tclX.Appearance.GroupFooter.Font = (Font)tclX.Font;
+                            tclX.Appearance.Row.Font = tclX.Font;
+                            tclX.Appearance.HeaderPanel.Font = tclX.Font;
+                            tclX.Appearance.GroupFooter.Font = tclX.Font;
                             break;
                         case "SDListBox":
                             Controls.IO.SDListBox tclbX = ctlX as Controls.IO.SDListBox;
                             tclbX.Font = FontHelper.GetFontFromFont(tclbX.Font, FontName);
-                            tclbX.Appearance.Font = (Font)tclbX.Font;
+                            tclbX.Appearance.Font = tclbX.Font;
                             SuperTipHelper.AssignFont(tclbX.SuperTip, FontName);
                             break;
                         case "SimpleButton":
@@ -741,9 +741,9 @@ namespace ZallaFen
                                 {
                                     case "PopupMenu":
                                         PopupMenu ddbXMnu = ddbX.DropDownControl as PopupMenu;
-                                        ddbXMnu.MenuAppearance.Menu.Font = (Font)ddbX.Font;
+                                        ddbXMnu.MenuAppearance.Menu.Font = ddbX.Font;
                                         ddbXMnu.MenuAppearance.Menu.Options.UseFont = true;
-                                        ddbXMnu.MenuAppearance.MenuBar.Font = (Font)ddbX.Font;
+                                        ddbXMnu.MenuAppearance.MenuBar.Font = ddbX.Font;
                                         ddbXMnu.MenuAppearance.MenuBar.Options.UseFont = true;
                                         // The bar items of the attached menu manager get the
                                         // button's new font.
@@ -757,7 +757,7 @@ namespace ZallaFen
                         case "SDDateTimePicker":
                             DevExpress.XtraEditors.DateEdit datX = ctlX as DevExpress.XtraEditors.DateEdit;
                             datX.Font = FontHelper.GetFontFromFont(datX.Font, FontName);
-                            datX.Properties.AppearanceDropDown.Font = (Font)FontHelper.GetFontFromFont(datX.Properties.AppearanceDropDown.Font, FontName);
+                            datX.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(datX.Properties.AppearanceDropDown.Font, FontName);
                             datX.Properties.AppearanceDropDownHeader.Font = datX.Properties.AppearanceDropDown.Font;
                             SuperTipHelper.AssignFont(datX.SuperTip, FontName);
                             break;
@@ -773,7 +773,7 @@ namespace ZallaFen
                         case "SDCalcEdit":
                             Controls.IO.SDCalcEdit calcX = ctlX as Controls.IO.SDCalcEdit;
                             calcX.Font = FontHelper.GetFontFromFont(calcX.Font, FontName);
-                            calcX.Properties.AppearanceDropDown.Font = (Font)FontHelper.GetFontFromFont(calcX.Properties.AppearanceDropDown.Font, FontName);
+                            calcX.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(calcX.Properties.AppearanceDropDown.Font, FontName);
                             SuperTipHelper.AssignFont(calcX.SuperTip, FontName);
                             break;
                         case "SDMultiLineTextBox":
@@ -784,13 +784,13 @@ namespace ZallaFen
                         case "SDComboBox":
                             Controls.IO.SDComboBox cmbX = ctlX as Controls.IO.SDComboBox;
                             cmbX.Font = FontHelper.GetFontFromFont(cmbX.Font, FontName);
-                            cmbX.Properties.AppearanceDropDown.Font = (Font)FontHelper.GetFontFromFont(cmbX.Properties.AppearanceDropDown.Font, FontName);
+                            cmbX.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(cmbX.Properties.AppearanceDropDown.Font, FontName);
                             SuperTipHelper.AssignFont(cmbX.SuperTip, FontName);
                             break;
                         case "SDCheckedComboBox":
                             Controls.IO.SDCheckedComboBox tccepX2 = ctlX as Controls.IO.SDCheckedComboBox;
                             tccepX2.Font = FontHelper.GetFontFromFont(tccepX2.Font, FontName);
-                            tccepX2.Properties.AppearanceDropDown.Font = (Font)FontHelper.GetFontFromFont(tccepX2.Properties.AppearanceDropDown.Font, FontName);
+                            tccepX2.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(tccepX2.Properties.AppearanceDropDown.Font, FontName);
                             SuperTipHelper.AssignFont(tccepX2.SuperTip, FontName);
 
                             break;
@@ -801,8 +801,8 @@ namespace ZallaFen
                         case "SDCombiBox":
                             Controls.IO.SDCombiBox ccombX = ctlX as Controls.IO.SDCombiBox;
                             ccombX.LookUpEdit.Font = FontHelper.GetFontFromFont(ccombX.LookUpEdit.Font, FontName);
-                            ccombX.LookUpEdit.Properties.AppearanceDropDown.Font = (Font)FontHelper.GetFontFromFont(ccombX.LookUpEdit.Properties.AppearanceDropDown.Font, FontName);
-                            ccombX.LookUpEdit.Properties.AppearanceDropDownHeader.Font = (Font)FontHelper.GetFontFromFont(ccombX.LookUpEdit.Properties.AppearanceDropDownHeader.Font, FontName);
+                            ccombX.LookUpEdit.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(ccombX.LookUpEdit.Properties.AppearanceDropDown.Font, FontName);
+                            ccombX.LookUpEdit.Properties.AppearanceDropDownHeader.Font = FontHelper.GetFontFromFont(ccombX.LookUpEdit.Properties.AppearanceDropDownHeader.Font, FontName);
                             // The text box is sized from the lookup font just set, so both parts
                             // of the combination match.
                             ccombX.TextBox.Font = FontHelper.GetFontFromFont(ccombX.LookUpEdit.Font, FontName);
@@ -811,7 +811,7 @@ namespace ZallaFen
                         case "CheckedListBoxControl":
                         case "SDCheckedListBoxControl":
                             DevExpress.XtraEditors.CheckedListBoxControl clbX = ctlX as DevExpress.XtraEditors.CheckedListBoxControl;
-                            clbX.Appearance.Font = (Font)FontHelper.GetFontFromFont(clbX.Appearance.Font, FontName);
+                            clbX.Appearance.Font = FontHelper.GetFontFromFont(clbX.Appearance.Font, FontName);
                             clbX.Appearance.Options.UseFont = true;
                             SuperTipHelper.AssignFont(clbX.SuperTip, FontName);
                             break;
@@ -822,7 +822,7 @@ namespace ZallaFen
                             // the rows.
                             foreach (DevExpress.Utils.AppearanceObject pScreenCategory in pgDX.Appearance)
                             {
-                                pScreenCategory.Font = (Font)FontHelper.GetFontFromFont(pScreenCategory.Font, FontName);
+                                pScreenCategory.Font = FontHelper.GetFontFromFont(pScreenCategory.Font, FontName);
                             }
                             break;
                     }
@@ -2545,21 +2545,21 @@ namespace ZallaFen
                     case "btnNew4":
                     case "btnNew":
                     case "btnNewObject":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 38, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 38, ImageList16, ImageList32);
                         break;
 
                     case "btnArticleDeeplink":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 61, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 61, ImageList16, ImageList32);
                         break;
 
                     case "btnAssembly":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 78, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 78, ImageList16, ImageList32);
                         break;
                     case "btnPrintDocs":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 105, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 105, ImageList16, ImageList32);
                         break;
                     case "btnSDMap":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 132, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 132, ImageList16, ImageList32);
                         break;
 
                     case "btnEdit1":
@@ -2567,7 +2567,7 @@ namespace ZallaFen
                     case "btnEdit3":
                     case "btnEdit4":
                     case "btnEdit":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 22, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 22, ImageList16, ImageList32);
                         break;
 
                     case "btnDelete1":
@@ -2575,7 +2575,7 @@ namespace ZallaFen
                     case "btnDelete3":
                     case "btnDelete4":
                     case "btnDelete":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 56, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 56, ImageList16, ImageList32);
                         break;
 
                     case "btnCopy":
@@ -2583,99 +2583,99 @@ namespace ZallaFen
                     case "btnCopy2":
                     case "btnCopy3":
                     case "btnCopy4":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 18, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 18, ImageList16, ImageList32);
                         break;
 
                     case "btnCheck":
                     case "btnCheck1":
                     case "btnCheck2":
                     case "btnOk":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 40, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 40, ImageList16, ImageList32);
                         break;
 
                     case "btnOkAndNew":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 105, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 105, ImageList16, ImageList32);
                         break;
 
                     case "btnAdd":
                     case "btnAdd1":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 101, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 101, ImageList16, ImageList32);
                         break;
                     case "btnCancel":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 15, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 15, ImageList16, ImageList32);
                         break;
 
                     case "btnDocConvertTo":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 107, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 107, ImageList16, ImageList32);
                         break;
 
                     case "btnContacts":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 59, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 59, ImageList16, ImageList32);
                         break;
 
                     case "btnRefresh":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 46, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 46, ImageList16, ImageList32);
                         break;
 
                     case "btnSearch":
                     case "btnFind":
                     case "btnFilter":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 50, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 50, ImageList16, ImageList32);
                         break;
 
                     case "btnInfo":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 31, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 31, ImageList16, ImageList32);
                         break;
 
                     case "btnNext":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 27, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 27, ImageList16, ImageList32);
                         break;
 
                     case "btnPrevious":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 3, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 3, ImageList16, ImageList32);
                         break;
 
                     case "btnPrint":
                     case "btnPrint2":
                     case "btnPrint3":
                     case "btnFinishCashSale":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 45, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 45, ImageList16, ImageList32);
                         break;
 
                     case "btnDocumentHistory":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 28, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 28, ImageList16, ImageList32);
                         break;
 
                     case "btnStandardSupplier":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 1, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 1, ImageList16, ImageList32);
                         break;
 
                     case "btnAnalyse":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 14, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 14, ImageList16, ImageList32);
                         break;
 
                     case "btnArrowLeft":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 66, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 66, ImageList16, ImageList32);
                         break;
 
                     case "btnArrowRight":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 67, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 67, ImageList16, ImageList32);
                         break;
 
                     case "btnEuro":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 16, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 16, ImageList16, ImageList32);
                         break;
                     case "btnAppointment":
                     case "btnCalendar":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 2, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 2, ImageList16, ImageList32);
                         break;
 
                     case "btnSend":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 52, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 52, ImageList16, ImageList32);
                         break;
 
                     case "btnCollectDeliveryNotes":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 105, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 105, ImageList16, ImageList32);
                         break;
 
                     case "btnPreview":
@@ -2683,153 +2683,153 @@ namespace ZallaFen
                     case "btnShowDoc1":
                     case "btnShowDoc2":
                     case "btnShowDoc3":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 76, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 76, ImageList16, ImageList32);
                         break;
 
                     case "btnPocketPC":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 42, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 42, ImageList16, ImageList32);
                         break;
 
                     case "btnRecieve":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 80, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 80, ImageList16, ImageList32);
                         break;
 
                     case "btnChangeSum":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 7, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 7, ImageList16, ImageList32);
                         break;
 
                     case "btnCouldbe":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 83, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 83, ImageList16, ImageList32);
                         break;
 
                     case "btnCharts":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 29, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 29, ImageList16, ImageList32);
                         break;
 
                     case "btnToday":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 8, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 8, ImageList16, ImageList32);
                         break;
 
                     case "btnWorkWeek":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 11, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 11, ImageList16, ImageList32);
                         break;
 
                     case "btnWholeWeek":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 10, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 10, ImageList16, ImageList32);
                         break;
 
                     case "btnScheduler":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 32, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 32, ImageList16, ImageList32);
                         break;
 
                     case "btnMonth":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 9, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 9, ImageList16, ImageList32);
                         break;
 
                     case "btnAddLine":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 101, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 101, ImageList16, ImageList32);
                         break;
 
                     case "btnCreateDataSheet":
                     case "btnCreateStatusSheet":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 60, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 60, ImageList16, ImageList32);
                         break;
 
                     case "btnOpenFile":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 41, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 41, ImageList16, ImageList32);
                         break;
 
                     case "btnNullAll":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 103, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 103, ImageList16, ImageList32);
                         break;
 
                     case "btnCheckFile":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 88, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 88, ImageList16, ImageList32);
                         break;
 
                     case "btnXMLExport":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 25, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 25, ImageList16, ImageList32);
                         break;
 
                     case "btnXMLImport":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 30, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 30, ImageList16, ImageList32);
                         break;
 
                     case "btnShowArticle":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 64, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 64, ImageList16, ImageList32);
                         break;
 
                     case "btnShowAdress":
                     case "btnShowAdressAlternate":
                     case "btnShowAlternateAdress":
                     case "btnShowAdressTransmitted":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 17, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 17, ImageList16, ImageList32);
                         break;
 
                     case "btnShowSpecification":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 116, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 116, ImageList16, ImageList32);
                         break;
 
                     case "btnDocumentOptions":
                     case "btnOptions":
                     case "btnRecurrenceDetails":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 74, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 74, ImageList16, ImageList32);
                         break;
 
                     case "btnAdditionalFunctions":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 73, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 73, ImageList16, ImageList32);
                         break;
 
                     case "btnGenerateServiceOrder":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 33, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 33, ImageList16, ImageList32);
                         break;
 
                     case "btnSelectUnselect":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 96, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 96, ImageList16, ImageList32);
                         break;
 
                     case "btnShowObject":
                     case "btnObjectDetails":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 65, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 65, ImageList16, ImageList32);
                         break;
 
                     case "btnExport":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 94, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 94, ImageList16, ImageList32);
                         break;
 
                     case "btnScanner":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 127, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 127, ImageList16, ImageList32);
                         break;
 
                     case "btnPivotGrid":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 113, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 113, ImageList16, ImageList32);
                         break;
 
                     case "btnArticleList":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 68, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 68, ImageList16, ImageList32);
                         break;
 
                     case "btnActivity":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 115, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 115, ImageList16, ImageList32);
                         break;
 
                     case "btnGenerateAES":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 34, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 34, ImageList16, ImageList32);
                         break;
 
                     case "btnGetCertificate":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 75, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 75, ImageList16, ImageList32);
                         break;
 
                     case "btnLabelsPrint":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 71, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 71, ImageList16, ImageList32);
                         break;
 
                     case "btnSHKConnect":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 126, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 126, ImageList16, ImageList32);
                         break;
                     case "btnShowDirectory":
-                        btnX.Image = (Image)GetCorrectImage(btnX, 41, ImageList16, ImageList32);
+                        btnX.Image = GetCorrectImage(btnX, 41, ImageList16, ImageList32);
                         break;
 
                     default:
@@ -2838,7 +2838,7 @@ namespace ZallaFen
                         // unknown names stay unchanged.
                         if (btnX.Name.Contains("btnFont"))
                         {
-                            btnX.Image = (Image)GetCorrectImage(btnX, 97, ImageList16, ImageList32);
+                            btnX.Image = GetCorrectImage(btnX, 97, ImageList16, ImageList32);
                         }
                         break;
                 }
@@ -2862,8 +2862,8 @@ namespace ZallaFen
             {
                 for (int i = 0; i < bMX.Items.Count; i++)
                 {
-                    bMX.Items[i].Appearance.Font = (Font)font;
-                    bMX.Items[i].AppearanceDisabled.Font = (Font)font;
+                    bMX.Items[i].Appearance.Font = font;
+                    bMX.Items[i].AppearanceDisabled.Font = font;
                 }
             }
             catch (Exception ex)
@@ -2884,11 +2884,11 @@ namespace ZallaFen
                     // bar items.
                     if (font == null)
                     {
-                        font = FontHelper.GetFontFromFont((Font)bMX.Items[i].Appearance.Font, GlobalSettings.WinFormsDefaultFontName, GlobalSettings.WinFormsDefaultFontSize);
+                        font = FontHelper.GetFontFromFont(bMX.Items[i].Appearance.Font, GlobalSettings.WinFormsDefaultFontName, GlobalSettings.WinFormsDefaultFontSize);
                     }
 
-                    bMX.Items[i].Appearance.Font = (Font)font;
-                    bMX.Items[i].AppearanceDisabled.Font = (Font)font;
+                    bMX.Items[i].Appearance.Font = font;
+                    bMX.Items[i].AppearanceDisabled.Font = font;
                 }
             }
             catch (Exception ex)
