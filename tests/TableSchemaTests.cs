@@ -28,7 +28,7 @@ namespace ZallaFen.Tests
                 foreach (var c in classes)
                 {
                     object[] args = c.Parameters.Select(p => p.ParameterType == typeof(IDbConnection) ? con
-                        : p.ParameterType == typeof(string) ? (object)"" : Activator.CreateInstance(p.ParameterType)).ToArray();
+                        : p.ParameterType == typeof(string) ? "" : Activator.CreateInstance(p.ParameterType)).ToArray();
                     try
                     {
                         var table = (TableHandlerDb)Activator.CreateInstance(c.Type, args);

@@ -437,7 +437,7 @@ namespace ZenlaVik.Tables
             {
                 sWhere = this.CheckWhereHaving(sWhere, ShowAppointmentsFromEmployees);
                 bool bInverted = DataHandler.CBoolean(bCompletelyProcessed);
-                sWhere = sWhere + " IsProcessed" + "=" + DataHandler.CSqlVal((Object)!bInverted, enuPeldaTix.TypeBoolean, this.mDatabaseType);
+                sWhere = sWhere + " IsProcessed" + "=" + DataHandler.CSqlVal(!bInverted, enuPeldaTix.TypeBoolean, this.mDatabaseType);
             }
             if (DataHandler.CString(sIdAppointmentType) != "")
             {

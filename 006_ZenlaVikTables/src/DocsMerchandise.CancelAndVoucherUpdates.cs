@@ -12,7 +12,7 @@ namespace ZenlaVik.Tables
 		{
 			IDbDataParameter p = Command.CreateParameter();
 			p.ParameterName = name;
-			p.Value = value ?? (object)DBNull.Value;
+			p.Value = value ?? DBNull.Value;
 			Command.Parameters.Add(p);
 		}
 

@@ -190,7 +190,7 @@ namespace ZenlaVik.Tables
                         }
                         else
                         {
-                            oDRow["Fieldvalue"] = ((Boolean)(QuantityDelivered>=QuantityOrdered))?"Komplett":"Teilweise";
+                            oDRow["Fieldvalue"] = (QuantityDelivered>=QuantityOrdered)?"Komplett":"Teilweise";
                         }
                         oTable.Rows.Add(oDRow);
                         break;
@@ -229,7 +229,7 @@ namespace ZenlaVik.Tables
                         }
                         else
                         {
-                            oDRow["Fieldvalue"] = ((Boolean)(QuantityDelivered>=QuantityOrdered))?"Komplett":"Teilweise";
+                            oDRow["Fieldvalue"] = (QuantityDelivered>=QuantityOrdered)?"Komplett":"Teilweise";
                         }
                         oTable.Rows.Add(oDRow);
                         break;

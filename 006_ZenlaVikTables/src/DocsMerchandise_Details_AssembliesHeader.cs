@@ -967,7 +967,7 @@ namespace ZenlaVik.Tables
 					}
 
 					// Guards against division by zero.
-					int unit = (int) Convert.ToInt32(this.PurchasePriceUnit);
+					int unit = Convert.ToInt32(this.PurchasePriceUnit);
 
 					if (unit == 0)
 						unit = 1;

@@ -311,7 +311,7 @@ namespace ZenlaVik.Tables
             {
                 // Line must be an integer from 1 to 999. CatchAndReturn is passed here, so onEx
                 // only applies if CheckValue itself throws.
-                CheckValue(id, enuPeldaTix.TypeInt32, (int)1, (int)999, enuExHandling.IgnoreException, "Line");
+                CheckValue(id, enuPeldaTix.TypeInt32, 1, 999, enuExHandling.IgnoreException, "Line");
                 return true;
             }
             catch (Exception exc)

@@ -457,7 +457,7 @@ namespace ZallaFen
             {
                 for (int i = 0; i < xnlList.Count; i++)
                 {
-                    currNode = (XmlNode)xnlList.Item(i);
+                    currNode = xnlList.Item(i);
 
                     // Zeitangabe ist transportiert
                     if (currNode.Attributes.Count == 1)

@@ -269,7 +269,7 @@ namespace ZallaFen
                 DXMenuItem tsiClearLayout = new DXMenuItem("Layout löschen");
                 // The menu item keeps its LayoutControl in Tag, because the click handler is
                 // static and has no other way back to the control.
-                tsiClearLayout.Tag = (object)sender;
+                tsiClearLayout.Tag = sender;
                 if (oItem != null)
                 {
                     tsiClearLayout.Image = oItem.ContextMenuImage;

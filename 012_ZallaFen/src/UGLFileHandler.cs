@@ -1954,7 +1954,7 @@ namespace ZallaFen
             {
                 get
                 {
-                    UGLPosition position = (UGLPosition)this.collection[index];
+                    UGLPosition position = this.collection[index];
                     string displayName = "Position " + (index+1).ToString();
 
                     return displayName;

@@ -281,7 +281,7 @@ namespace ZallaFen {
                         case "AdvBandedGridView":
                         case "SDAdvBandedGridView":
                             gridViewAdvBandedX = (DevExpress.XtraGrid.Views.BandedGrid.AdvBandedGridView)ctlX.DefaultView;
-                          ((System.Windows.Forms.Control)ctlX).Visible = false;
+                          ctlX.Visible = false;
                           // ForceInitialize makes sure the view is fully created before its
                           // columns are cleared and the layout is read.
                           ctlX.ForceInitialize();
@@ -305,12 +305,12 @@ namespace ZallaFen {
                                 gridViewAdvBandedX.RestoreLayoutFromXml(Path, GetLayout());
                             } finally {
                                 ctlX.EndUpdate();
-                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                                ctlX.Visible = true;
                             }
                             break;
                         case "BandedGridView":
                             gridViewX = (DevExpress.XtraGrid.Views.BandedGrid.BandedGridView)ctlX.DefaultView;
-                            ((System.Windows.Forms.Control)ctlX).Visible = false;
+                            ctlX.Visible = false;
                             ctlX.ForceInitialize();
                             ctlX.BeginUpdate();
                             for (int ib = 0; ib < gridViewX.Bands.Count; ib++) {
@@ -324,12 +324,12 @@ namespace ZallaFen {
                                 gridViewX.RestoreLayoutFromXml(Path, GetLayout());
                             } finally {
                                 ctlX.EndUpdate();
-                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                                ctlX.Visible = true;
                             }
                             break;
                         case "GridView":
                             gridView1X = (DevExpress.XtraGrid.Views.Grid.GridView)ctlX.DefaultView;
-                            ((System.Windows.Forms.Control)ctlX).Visible = false;
+                            ctlX.Visible = false;
                             ctlX.ForceInitialize();
                             ctlX.BeginUpdate();
                             gridView1X.Columns.Clear();
@@ -338,12 +338,12 @@ namespace ZallaFen {
                                 gridView1X.RestoreLayoutFromXml(Path, GetLayout());
                             } finally {
                                 ctlX.EndUpdate();
-                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                                ctlX.Visible = true;
                             }
                             break;
                         case "CardView":
                             cardViewX = (DevExpress.XtraGrid.Views.Card.CardView)ctlX.DefaultView;
-                            ((System.Windows.Forms.Control)ctlX).Visible = false;
+                            ctlX.Visible = false;
                             ctlX.ForceInitialize();
                             ctlX.BeginUpdate();
                             cardViewX.Columns.Clear();
@@ -352,12 +352,12 @@ namespace ZallaFen {
                                 cardViewX.RestoreLayoutFromXml(Path, GetLayout());
                             } finally {
                                 ctlX.EndUpdate();
-                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                                ctlX.Visible = true;
                             }
                             break;
                         case "LayoutView":
                             layoutView1X = (DevExpress.XtraGrid.Views.Layout.LayoutView)ctlX.DefaultView;
-                        ((System.Windows.Forms.Control)ctlX).Visible = false;
+                        ctlX.Visible = false;
                         ctlX.ForceInitialize();
                             ctlX.BeginUpdate();
                             layoutView1X.Columns.Clear();
@@ -366,7 +366,7 @@ namespace ZallaFen {
                                 layoutView1X.RestoreLayoutFromXml(Path, GetLayout());
                             } finally {
                                 ctlX.EndUpdate();
-                                ((System.Windows.Forms.Control)ctlX).Visible = true;
+                                ctlX.Visible = true;
                             }
                             break;
                     } //switch (sGridViewType) {
@@ -1049,7 +1049,7 @@ namespace ZallaFen {
             // Repository items of other types keep their font. Editors get their own font, built
             // from their current one, so their styles stay as they were.
             foreach (RepositoryItem it in gridCtlX.RepositoryItems) {
-                switch (((object)it).GetType().Name) {
+                switch (it.GetType().Name) {
                     case "RepositoryItemComboBox":
                         RepositoryItemComboBox repComboBoxX = (RepositoryItemComboBox)it;
                         repComboBoxX.Appearance.BeginUpdate();

@@ -189,7 +189,7 @@ namespace ZallaFen.DBConnection
                         try
                         {
                             column.DefaultValue = column.DataType == typeof(bool)
-                                ? (object)(value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase))
+                                ? (value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase))
                                 : Convert.ChangeType(value, column.DataType, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (Exception)

@@ -59,28 +59,28 @@ namespace
                 ZallaFen.FontHelper.GetFontFromFont(cmbFields.Font, fontname, fontsize);
 
             cmbFields.Properties.AppearanceDropDown.Font =
-                (Font)ZallaFen.FontHelper.GetFontFromFont(
+                ZallaFen.FontHelper.GetFontFromFont(
                 cmbFields.Properties.AppearanceDropDown.Font, fontname, fontsize);
 
             cmbCompare.Font =
                 ZallaFen.FontHelper.GetFontFromFont(cmbCompare.Font, fontname, fontsize);
 
             cmbCompare.Properties.AppearanceDropDown.Font =
-                (Font)ZallaFen.FontHelper.GetFontFromFont(
+                ZallaFen.FontHelper.GetFontFromFont(
                 cmbCompare.Properties.AppearanceDropDown.Font, fontname, fontsize);
 
             cmbContent.Font =
                 ZallaFen.FontHelper.GetFontFromFont(cmbContent.Font, fontname, fontsize);
 
             cmbContent.Properties.AppearanceDropDown.Font =
-                (Font)ZallaFen.FontHelper.GetFontFromFont(
+                ZallaFen.FontHelper.GetFontFromFont(
                 cmbContent.Properties.AppearanceDropDown.Font, fontname, fontsize);
 
             cmbContent2.Font =
                 ZallaFen.FontHelper.GetFontFromFont(cmbContent2.Font, fontname, fontsize);
 
             cmbContent2.Properties.AppearanceDropDown.Font =
-                (Font)ZallaFen.FontHelper.GetFontFromFont(
+                ZallaFen.FontHelper.GetFontFromFont(
                 cmbContent2.Properties.AppearanceDropDown.Font, fontname, fontsize);
 
             txtContent.Font =
@@ -1330,7 +1330,7 @@ namespace
                     {
                         ctlX.Text = value.ToString();
                         ctlX.EditValue = (DateTime?)DataHandler.CDate(value);
-                        ctlX.DateTime = (DateTime)DataHandler.CDate(value);
+                        ctlX.DateTime = DataHandler.CDate(value);
                     }
                 }
                 else
