@@ -61,8 +61,7 @@ namespace ZallaFen
         {
             // Only the low 24 bits are used and alpha is 255: 0x123456 gives R=0x12, G=0x34,
             // B=0x56.
-            Color color = Color.FromArgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
-            return color;
+            return Color.FromArgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
         }
 
         public static Color ColorFromInt(int rgb)

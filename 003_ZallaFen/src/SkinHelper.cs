@@ -413,8 +413,7 @@ namespace ZallaFen
         {
             // Strips the "Skin" prefix, so SkinSplitterHorz becomes "SplitterHorz". A value cast
             // from an int that matches no member has no name, and the Substring call then fails.
-            string strReturn = System.Enum.GetName(typeof(DevExpressColorElementType), colType).Substring(4);
-            return strReturn;
+            return System.Enum.GetName(typeof(DevExpressColorElementType), colType).Substring(4);
         }
 
         /// <summary>

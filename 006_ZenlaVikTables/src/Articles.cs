@@ -138,8 +138,7 @@ namespace ZenlaVik.Tables
             {
                 try
                 {
-                    double dblSum = PurchasePriceIncludingAssemblies(true) - PurchasePriceIncludingAssemblies(false);
-                    return dblSum;
+                    return PurchasePriceIncludingAssemblies(true) - PurchasePriceIncludingAssemblies(false);
                 }
                 catch (Exception ex)
                 {
@@ -1312,8 +1311,7 @@ namespace ZenlaVik.Tables
                 DataSet myDataSet = new DataSet(Tablename);
                 IDataAdapter conDbAdapter = SDDBConnection.GetAdapter(_conDb, Transaction, sql);
                 conDbAdapter.Fill(myDataSet);
-                DataTable dt = myDataSet.Tables[0];
-                return dt;
+                return myDataSet.Tables[0];
             }
             catch (Exception ex)
             {
@@ -1682,8 +1680,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
                 }
                 Command.CommandText = sSQl;
-                double dRetVal = DataHandler.CDouble(Command.ExecuteScalar());
-                return dRetVal;
+                return DataHandler.CDouble(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {
@@ -1736,8 +1733,7 @@ namespace ZenlaVik.Tables
                 {
                     string sSQL = "SELECT (" + sCalculation + ") AS Result";
                     Command.CommandText = sSQL;
-                    double onResult = DataHandler.CDouble(Command.ExecuteScalar());
-                    return onResult;
+                    return DataHandler.CDouble(Command.ExecuteScalar());
                 }
             }
             catch (Exception ex)
@@ -1922,8 +1918,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
                 }
                 Command.CommandText = sSQl;
-                float fRetVal = DataHandler.CFloat(Command.ExecuteScalar());
-                return fRetVal;
+                return DataHandler.CFloat(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {
@@ -1947,8 +1942,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
                 }
                 Command.CommandText = sSQl;
-                double dRetVal = DataHandler.CDouble(Command.ExecuteScalar());
-                return dRetVal;
+                return DataHandler.CDouble(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {
@@ -1976,8 +1970,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
                 }
                 Command.CommandText = sSQl;
-                double dRetVal = DataHandler.CDouble(Command.ExecuteScalar());
-                return dRetVal;
+                return DataHandler.CDouble(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {
@@ -2002,8 +1995,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdArticle='" + EscapeSqlText(idArticle) + "'";
                 }
                 Command.CommandText = sSQl;
-                double dRetVal = DataHandler.CDouble(Command.ExecuteScalar());
-                return dRetVal;
+                return DataHandler.CDouble(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {
@@ -2033,8 +2025,7 @@ namespace ZenlaVik.Tables
                     sSQl = sSQl + " AND IdCompany=" + SqlInteger(idCompany);
                 }
                 Command.CommandText = sSQl;
-                double dRetVal = DataHandler.CDouble(Command.ExecuteScalar());
-                return dRetVal;
+                return DataHandler.CDouble(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {

@@ -892,8 +892,7 @@ namespace ZenlaVik.Tables
 			{
 				// Returns a new wrapper around the base string each time, so changes made to it
 				// are never stored back.
-				ParamString clsTemp = new ParamString(base.ParamString.String);
-				return clsTemp;
+				return new ParamString(base.ParamString.String);
 			}
 			set{base.ParamString = value;}
 		}

@@ -669,8 +669,7 @@ namespace ZenlaVik.Tables
         {
             // Nr is padded to four digits, for example Grouping "PAYMENT" and Nr 7 give
             // "PAYMENT_0007"; Nr 12345 keeps all five digits.
-            string strID = string.Format(Grouping.ToString() + "_{0:0000}", System.Convert.ToInt32(Nr));
-            return strID;
+            return string.Format(Grouping.ToString() + "_{0:0000}", System.Convert.ToInt32(Nr));
         }
 
         /// <summary>

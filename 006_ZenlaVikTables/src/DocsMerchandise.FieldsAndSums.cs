@@ -276,8 +276,7 @@ namespace ZenlaVik.Tables {
 			get {
 				// A new ParamString from the base string only, without the recipient and service
 				// order fields the override adds.
-				ParamString clsParamString = new ParamString(base.ParamString.String);
-				return clsParamString;
+				return new ParamString(base.ParamString.String);
 			}
 		}
 

@@ -610,8 +610,7 @@ namespace ZenlaVik.Tables
                     sSQL += " WHERE IdInstrument='" + idInstrument.Replace("'", "''") + "'";
                 }
                 Command.CommandText = sSQL;
-                int iCount = DataHandler.CInt(Command.ExecuteScalar());
-                return iCount;
+                return DataHandler.CInt(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {

@@ -411,8 +411,7 @@ namespace ZenlaVik.Tables
                 }
                 Command.CommandText = sql;
                 // The sum is in days; multiplying by 24 gives hours, e.g. 1.5 days give 36.
-                double dRet = DataHandler.CDouble(Command.ExecuteScalar()) * 24; //Tag in Stunden umrechnen
-                return dRet;
+                return DataHandler.CDouble(Command.ExecuteScalar()) * 24; //Tag in Stunden umrechnen
             }
             catch (Exception ex)
             {
@@ -472,8 +471,7 @@ namespace ZenlaVik.Tables
                  + "))";
 
                 Command.CommandText = sql;
-                double dRet = DataHandler.CDouble(Command.ExecuteScalar()) * 24; //Tag in Stunden umrechnen
-                return dRet;
+                return DataHandler.CDouble(Command.ExecuteScalar()) * 24; //Tag in Stunden umrechnen
             }
             catch (Exception ex)
             {
@@ -590,8 +588,7 @@ namespace ZenlaVik.Tables
                 }
 
                 Command.CommandText = sql;
-                int iCount = DataHandler.CInt(Command.ExecuteScalar());
-                return iCount;
+                return DataHandler.CInt(Command.ExecuteScalar());
             }
             catch (Exception ex)
             {

@@ -1084,8 +1084,7 @@ public class Cars : TableHandlerDb
       
       this.Command.CommandText = strSql;
 
-      double functionReturnValue = DataHandler.CDouble(this.Command.ExecuteScalar());
-      return functionReturnValue;
+      return DataHandler.CDouble(this.Command.ExecuteScalar());
     }
     catch (Exception ex)
     {
@@ -1109,8 +1108,7 @@ public class Cars : TableHandlerDb
       
       this.Command.CommandText = strSql;
 
-      double functionReturnValue = DataHandler.CDouble(this.Command.ExecuteScalar());
-      return functionReturnValue;
+      return DataHandler.CDouble(this.Command.ExecuteScalar());
     }
     catch (Exception ex)
     {

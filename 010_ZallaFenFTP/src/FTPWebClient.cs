@@ -97,8 +97,7 @@ namespace ZallaFen.FTP
 
         NetworkCredential GetCredentials()
         {
-            NetworkCredential cred = new NetworkCredential(_Username, _Password);
-            return cred;
+            return new NetworkCredential(_Username, _Password);
         }
 
         /// <summary>
@@ -238,8 +237,7 @@ namespace ZallaFen.FTP
         string GetDirectoryFromPath(string file)
         {
             //file "/old/file"
-            string retVal = Path.GetDirectoryName(file);
-            return retVal;
+            return Path.GetDirectoryName(file);
         }
 
         /// <summary>

@@ -1514,8 +1514,7 @@ namespace ZallaFen
 			{
 				get
 				{
-					string sRet = Enum.GetName(typeof(EdiFileHandler.EdiMessageFunction), DataHandler.CInt(this.sMessageFunctionCode));
-					return sRet;
+					return Enum.GetName(typeof(EdiFileHandler.EdiMessageFunction), DataHandler.CInt(this.sMessageFunctionCode));
 				}
 			}
 			[DisplayName("Belegnummer")]

@@ -237,8 +237,7 @@ namespace ZallaFen
 		{
 			// Month and day are not zero-padded, e.g. 2/3 of a year gives
 			// ".../2/3/metallpreise.xml".
-			string sReturn = "http://lme.gefi.at/daily/" + _Date.Year.ToString() + "/" + _Date.Month.ToString() + "/" + _Date.Day + "/metallpreise.xml";
-			return sReturn;
+			return "http://lme.gefi.at/daily/" + _Date.Year.ToString() + "/" + _Date.Month.ToString() + "/" + _Date.Day + "/metallpreise.xml";
 		}
 
 		/// <summary>

@@ -1389,8 +1389,7 @@ namespace ZallaFen
             }
             public UGLZuschlagsdaten Copy()
             {
-                UGLZuschlagsdaten copy = new UGLZuschlagsdaten(sTmpCopyLine);
-                return copy;
+                return new UGLZuschlagsdaten(sTmpCopyLine);
             }
 
             public override string ToString()
@@ -1574,8 +1573,7 @@ namespace ZallaFen
 
             public UGLTextPosition Copy()
             {
-                UGLTextPosition copy = new UGLTextPosition(sTmpCopyLine);
-                return copy;
+                return new UGLTextPosition(sTmpCopyLine);
             }
 
             public override string ToString()

@@ -265,8 +265,7 @@ namespace SDTextAnalyzerApp
 		private static ZallaFen.SDTextAnalyzer InitializeAnalyzer(string sFilePath, bool bShowProgress, bool bShowMessage, string sOCRExportPath, bool bDeleteImageFiles, StreamWriter logFileHandler)
 		{
 			logFileHandler.WriteLine("Initialisiere Textanalyse: " + sFilePath);
-			ZallaFen.SDTextAnalyzer sDTextAnalyzer = new ZallaFen.SDTextAnalyzer(sFilePath, true, bShowMessage, bShowProgress, sOCRExportPath, bDeleteImageFiles, logFileHandler);
-			return sDTextAnalyzer;
+			return new ZallaFen.SDTextAnalyzer(sFilePath, true, bShowMessage, bShowProgress, sOCRExportPath, bDeleteImageFiles, logFileHandler);
 		}
 
 		/// <summary>

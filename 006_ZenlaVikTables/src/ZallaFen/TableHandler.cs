@@ -183,8 +183,7 @@ namespace ZallaFen
                     }
                     sFields.Append(_arrFields[i].Fieldname + "=" + _arrFields[i].DefaultVal);
                 }
-                ParamString P = new ParamString(sFields.ToString());
-                return P;
+                return new ParamString(sFields.ToString());
             }
         }
 
@@ -291,8 +290,7 @@ namespace ZallaFen
                             break;
                     }
                 }
-                ParamString P = new ParamString(sbFields.ToString());
-                return P;
+                return new ParamString(sbFields.ToString());
             }
             set
             {

@@ -378,8 +378,7 @@ namespace ZallaFen.XML
                 {
                     // Read attributes of the declaration line
                     ParamString ps = GetAttributes(1);
-                    Encoding enc = Encoding.GetEncoding(ps.GetValue("encoding").ToString());
-                    return enc;
+                    return Encoding.GetEncoding(ps.GetValue("encoding").ToString());
                 }
             }
             catch
