@@ -702,15 +702,15 @@ namespace ZallaFen
                             SuperTipHelper.AssignFont(tcChkB.SuperTip, FontName);
                             break;
                         case "CheckEdit":
-                            CheckEdit tctmsChkB = ctlX as CheckEdit;
-                            tctmsChkB.Font = FontHelper.GetFontFromFont(tctmsChkB.Font, FontName);
-                            SuperTipHelper.AssignFont(tctmsChkB.SuperTip, FontName);
+                            CheckEdit chkEditX = ctlX as CheckEdit;
+                            chkEditX.Font = FontHelper.GetFontFromFont(chkEditX.Font, FontName);
+                            SuperTipHelper.AssignFont(chkEditX.SuperTip, FontName);
                             break;
                         case "RadioGroup":
-                            DevExpress.XtraEditors.RadioGroup tcmsradX = ctlX as DevExpress.XtraEditors.RadioGroup;
-                            tcmsradX.Font = FontHelper.GetFontFromFont(tcmsradX.Font, FontName);
-                            tcmsradX.Properties.Appearance.Font = tcmsradX.Font;
-                            SuperTipHelper.AssignFont(tcmsradX.SuperTip, FontName);
+                            DevExpress.XtraEditors.RadioGroup radX = ctlX as DevExpress.XtraEditors.RadioGroup;
+                            radX.Font = FontHelper.GetFontFromFont(radX.Font, FontName);
+                            radX.Properties.Appearance.Font = radX.Font;
+                            SuperTipHelper.AssignFont(radX.SuperTip, FontName);
                             break;
                         case "SDTreeList":
                         case "TreeList":
@@ -777,9 +777,9 @@ namespace ZallaFen
                             SuperTipHelper.AssignFont(calcX.SuperTip, FontName);
                             break;
                         case "SDMultiLineTextBox":
-                            Controls.IO.SDMultiLineTextBox tmltct = ctlX as Controls.IO.SDMultiLineTextBox;
-                            tmltct.Font = FontHelper.GetFontFromFont(tmltct.Font, FontName);
-                            SuperTipHelper.AssignFont(tmltct.SuperTip, FontName);
+                            Controls.IO.SDMultiLineTextBox mltxtX = ctlX as Controls.IO.SDMultiLineTextBox;
+                            mltxtX.Font = FontHelper.GetFontFromFont(mltxtX.Font, FontName);
+                            SuperTipHelper.AssignFont(mltxtX.SuperTip, FontName);
                             break;
                         case "SDComboBox":
                             Controls.IO.SDComboBox cmbX = ctlX as Controls.IO.SDComboBox;
@@ -788,15 +788,15 @@ namespace ZallaFen
                             SuperTipHelper.AssignFont(cmbX.SuperTip, FontName);
                             break;
                         case "SDCheckedComboBox":
-                            Controls.IO.SDCheckedComboBox tccepX2 = ctlX as Controls.IO.SDCheckedComboBox;
-                            tccepX2.Font = FontHelper.GetFontFromFont(tccepX2.Font, FontName);
-                            tccepX2.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(tccepX2.Properties.AppearanceDropDown.Font, FontName);
-                            SuperTipHelper.AssignFont(tccepX2.SuperTip, FontName);
+                            Controls.IO.SDCheckedComboBox chkCmbX = ctlX as Controls.IO.SDCheckedComboBox;
+                            chkCmbX.Font = FontHelper.GetFontFromFont(chkCmbX.Font, FontName);
+                            chkCmbX.Properties.AppearanceDropDown.Font = FontHelper.GetFontFromFont(chkCmbX.Properties.AppearanceDropDown.Font, FontName);
+                            SuperTipHelper.AssignFont(chkCmbX.SuperTip, FontName);
 
                             break;
                         case "SDSelect":
-                            ZallaFen.Controls.SDSelect tctmsselectX = ctlX as ZallaFen.Controls.SDSelect;
-                            tctmsselectX.SetFont(FontName);
+                            ZallaFen.Controls.SDSelect selectX = ctlX as ZallaFen.Controls.SDSelect;
+                            selectX.SetFont(FontName);
                             break;
                         case "SDCombiBox":
                             Controls.IO.SDCombiBox ccombX = ctlX as Controls.IO.SDCombiBox;
@@ -1022,9 +1022,9 @@ namespace ZallaFen
                         ((DevExpress.XtraEditors.DateEdit)ctlX).Refresh();
                         break;
                     case "SDTrackBar":
-                        Controls.IO.SDTrackBar tctmsTrack = (Controls.IO.SDTrackBar)ctlX;
-                        tctmsTrack.TrackBar.Refresh();
-                        tctmsTrack.Label.Refresh();
+                        Controls.IO.SDTrackBar trackX = (Controls.IO.SDTrackBar)ctlX;
+                        trackX.TrackBar.Refresh();
+                        trackX.Label.Refresh();
                         break;
                 }
             }
