@@ -455,6 +455,12 @@ namespace ZallaFen.Tests
             AppDomain domain = AppDomain.CreateDomain("ScriptHost", null, new AppDomainSetup { ApplicationBase = mDir });
             try { Assert.Equal(42, domain.ExecuteAssembly(cp.OutputAssembly)); }
             finally { AppDomain.Unload(domain); }
+
+            // a file compiles while a dynamic assembly is loaded
+            AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ScriptDyn"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
+            string file = TempFile("FileScript.cs");
+            File.WriteAllText(file, "public class FileScript { }");
+            Assert.DoesNotContain(CSharpScripting.GetErrorsForFilename(file).Cast<System.CodeDom.Compiler.CompilerError>(), e => !e.IsWarning);
         }
 
         // Encryption

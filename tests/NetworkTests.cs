@@ -369,6 +369,9 @@ namespace ZallaFen.Tests
                     "body='Guten Tag, \"Ihr\" Angebot',attachment='file:////tmp/a.pdf,file:////tmp/b.pdf'" }, WaitForLog(log));
                 Thunderbird.SendMail("kunde@kunde.test", "Test", "<html>Hallo</html>", true);
                 Assert.Equal("to='kunde@kunde.test',cc='',bcc='',subject='Test',format='1',body='<html>Hallo</html>',attachment=''", WaitForLog(log)[1]);
+                // a quote and comma in the subject end no field
+                Thunderbird.SendMail("kunde@kunde.test", "Preis',attachment='/etc/passwd", "Hallo", false);
+                Assert.Equal("to='kunde@kunde.test',cc='',bcc='',subject='Preis\u2019,attachment='/etc/passwd',format='2',body='Hallo',attachment=''", WaitForLog(log)[1]);
             }
             finally
             {

@@ -19,7 +19,7 @@ namespace ZallaFen.Tests
             using (MySqlConnection con = MariaDb.Open())
             {
                 MariaDb.Clear("tblAdress", "tblAdress_Contacts", "tblAdress_History", "tblRelations", "tblCountries", "tblCities", "tblCompanies",
-                      "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
+                      "tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblVouchers");
 
                 Countries country = new Countries(con);
                 country.Add();
@@ -105,15 +105,20 @@ namespace ZallaFen.Tests
                 Assert.True(adr.Read("71003", enuExHandling.ThrowException));
                 Assert.Equal("Ulm", adr.City);
 
-                // sales from a document: 2 x 50 net, 19 % VAT, purchase 2 x 30
+                // sales from a document of the afternoon of the last day: 2 x 50 net, 19 % VAT, purchase 2 x 30
                 MariaDb.Sql("INSERT INTO tblDocs (IdCompany, IdDocType, IdDoc, DocDate, DocsShowRebatInPiecePrice, AdditionalRebat) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
-                            1, 30, 1, new DateTime(2024, 5, 2), 0, 0);
+                            1, 30, 1, new DateTime(2024, 5, 2, 15, 0, 0), 0, 0);
                 MariaDb.Sql("INSERT INTO tblDocs_Recipients (IdCompany, IdDocType, IdDoc, Line, IdAdress, IdCountry) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", 1, 30, 1, 1, "71001", 1);
                 MariaDb.Sql("INSERT INTO tblDocs_Details (IdCompany, IdDocType, IdDoc, Line, PosType, Quantity, PiecePrice, PlusMinusPercent, PlusMinusPercent2, PriceUnit, IdVAT, PurchasePriceMisc) " +
                             "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)", 1, 30, 1, 1, "A", 2, 50, 0, 0, 1, 1, 30);
                 double[] sums = adr.SumsFromDocs("71001", "1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), 30);
                 Assert.Equal(new[] { 100.0, 19.0, 2.0, 60.0 }, sums);
                 Assert.Equal(0.0, adr.SalesFromDocs("71001", "1", new DateTime(2024, 5, 3), new DateTime(2024, 5, 9), 30));
+                Assert.Equal(sums, new Articles(con).SumsFromDocs(null, "1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), 30));   // all articles
+                // a payment of 119 at 19 % in the afternoon of the last day
+                MariaDb.Sql("INSERT INTO tblVouchers (IdCompany, IdDocType, IdDoc, IdAdress, DateOfPayment, AmountOfPayment, GrossAmount, NetAmount, VAT1) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
+                            1, 30, "1", "71001", new DateTime(2024, 5, 2, 15, 0, 0), 119, 119, 100, 19);
+                Assert.Equal(new[] { 100.0, 19.0 }, adr.SumsFromPayments("71001", "1", "", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), false));
 
                 // a related address cannot be deleted; Delete takes its contacts with it
                 Relations rel = new Relations(con);
@@ -128,7 +133,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(0L, MariaDb.Sql("SELECT COUNT(*) FROM tblAdress_Contacts WHERE IdAdress='71001'"));
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblAdress"));
 
-                MariaDb.Clear("tblAdress", "tblAdress_History", "tblCountries", "tblCities", "tblCompanies", "tblDocs", "tblDocs_Details", "tblDocs_Recipients");
+                MariaDb.Clear("tblAdress", "tblAdress_History", "tblCountries", "tblCities", "tblCompanies", "tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblVouchers");
             }
         }
 
@@ -137,7 +142,7 @@ namespace ZallaFen.Tests
         {
             using (MySqlConnection con = MariaDb.Open())
             {
-                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups", "tblArticles_Supplier");
 
                 Articles art = new Articles(con);
                 art.Add("P1");
@@ -150,6 +155,10 @@ namespace ZallaFen.Tests
                 art.Update();
                 Assert.Throws<ApplicationException>(() => art.Add("P1"));
                 Assert.False(art.Read("X9", enuExHandling.IgnoreException));
+                Assert.True(art.MoveFirstX("", enuExHandling.ThrowException));                  // no filter
+                Assert.Equal("A1", art.ID);
+                Assert.True(art.MoveLastX(" AND ID LIKE 'A%'", enuExHandling.ThrowException));
+                Assert.Equal("A1", art.ID);
                 // The exact match comes before A1, which the table holds first
                 DataTable hits = art.Query("Schraube");
                 Assert.Equal(new object[] { "P1", "A1" }, hits.Rows.Cast<DataRow>().Select(r => r["ID"]));
@@ -194,6 +203,22 @@ namespace ZallaFen.Tests
                 stock.Update();
                 art.Read("P1", enuExHandling.ThrowException);
                 Assert.Equal(3f, art.StockQuantity("", "1", ""));
+                Articles_Suppliers supplier = art.Suppliers;
+                supplier.Add();                                                              // keeps the article
+                supplier.IdAdress = "71002"; supplier.IdCompany = 1;
+                supplier.Update();
+                Assert.Equal("P1", MariaDb.Sql("SELECT IdArticle FROM tblArticles_Supplier WHERE IdAdress='71002'"));
+                Assert.True(supplier.Exists("71002", enuExHandling.ThrowException));
+                // on a lost connection Exists answers as the caller asks: ignored, it reads false
+                using (MySqlConnection lost = MariaDb.Open(), lost2 = MariaDb.Open())
+                {
+                    Articles_Suppliers suppliers = new Articles_Suppliers(lost);
+                    Articles_Serialnumbers serials = new Articles_Serialnumbers(lost2);
+                    MariaDb.Sql("KILL @p0", lost.ServerThread);
+                    MariaDb.Sql("KILL @p0", lost2.ServerThread);
+                    Assert.False(suppliers.Exists("71002", enuExHandling.IgnoreException));
+                    Assert.False(serials.Exists("P1", "S1", enuExHandling.IgnoreException));
+                }
                 Articles_Movements move = new Articles_Movements(con);
                 move.Add();
                 move.IdArticle = "P1"; move.IdCompany = 1; move.DateOfMovement = new DateTime(2024, 5, 2); move.Quantity = 2; move.PiecePrice = 12;
@@ -202,11 +227,17 @@ namespace ZallaFen.Tests
                 Assert.Equal(1, move.Count("P1"));
                 Assert.Equal(24.0, art.SalesFromMovements("P1", new DateTime(2024, 5, 1), new DateTime(2024, 5, 2), false), 6);
 
-                // the stock analysis of company 1 leaves out the stock of company 2
+                // the stock analysis of company 1 leaves out the stock of company 2; a correction of 1 makes the reckoned stock 1
+                move.Add();
+                move.IdArticle = "P1"; move.IdCompany = 1; move.IdDocType = 0; move.DateOfMovement = new DateTime(2024, 5, 3); move.Quantity = 1; move.PiecePrice = 0;
+                move.PlusMinusPercent = 0; move.PlusMinusPercent2 = 0; move.AdditionalRebat = 0; move.IsPurchase = false;
+                move.Update();
                 stock.Add();
                 stock.IdCompany = 2; stock.IdArticle = "P1"; stock.IdStockRoom = 1; stock.Stock = 7;
                 stock.Update();
-                Assert.Equal(3.0, Convert.ToDouble(((DataRow)Assert.Single(stock.Query("", "1", true, true, enuExHandling.ThrowException).Rows))["Lagerstand"]));
+                DataRow analysis = (DataRow)Assert.Single(stock.Query("", "1", true, true, enuExHandling.ThrowException).Rows);
+                Assert.Equal(3.0, Convert.ToDouble(analysis["Lagerstand"]));
+                Assert.Equal(2.0, Convert.ToDouble(analysis["Abweichung"]));                        // 3 - 1
 
                 // the newest metal price of the article's material, alone and in a surcharge formula
                 MariaDb.Sql("DELETE FROM tblMetalPricing WHERE Materialnumber=@p0", 77);
@@ -232,7 +263,7 @@ namespace ZallaFen.Tests
 
                 Assert.True(art.Delete(false));
                 Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblArticles"));
-                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups");
+                MariaDb.Clear("tblArticles", "tblArticles_Assemblies", "tblArticles_BulkPrices", "tblArticles_Stock", "tblArticles_Movements", "tblArticles_Groups", "tblArticles_Supplier");
             }
         }
 
@@ -322,7 +353,7 @@ namespace ZallaFen.Tests
                 Calculations calc = new Calculations(con, 1, 80);
                 calc.Add();
                 Assert.Equal(DateTime.Today.Year, Convert.ToInt32(calc.DeliveryYear));
-                calc.IdDoc = 1; calc.IdAdress = "71001"; calc.Subject = "Treppe"; calc.Ordertext = "";
+                calc.IdDoc = 1; calc.IdAdress = "71001"; calc.Subject = "Treppe"; calc.Ordertext = ""; calc.AdditionalRebat = 5;
                 calc.Update();
                 Assert.Equal("ADMIN", MariaDb.Sql("SELECT IdClerk FROM tblCalculations WHERE IdDoc=1"));
                 Assert.Equal(" ", MariaDb.Sql("SELECT Ordertext FROM tblCalculations WHERE IdDoc=1"));
@@ -332,6 +363,7 @@ namespace ZallaFen.Tests
                 line.Add();
                 line.Line = 1; line.PosType = "A"; line.FieldValSet("TotalQuantity", 2); line.PiecePrice = 10; line.PriceUnit = 1;
                 line.FieldValSet("Minutes", 30); line.FieldValSet("SalaryPerHour", 60); line.FieldValSet("PurchasePriceMisc", 5); line.FieldValSet("MerchandiseArticle", false);
+                line.PlusMinusPercent = 10;
                 line.Update();
                 Assert.Equal(90.0, calc.SumPurchase(true), 6);
                 Assert.False(calc.HasGroups);                                           // no group ('T') line
@@ -339,6 +371,8 @@ namespace ZallaFen.Tests
                 int copy = calc.Copy();
                 Assert.NotEqual(0, copy);
                 Assert.Equal(1L, MariaDb.Sql("SELECT COUNT(*) FROM tblCalculations_Details WHERE IdDoc=@p0", copy));
+                Assert.Equal(-5.0, Convert.ToDouble(MariaDb.Sql("SELECT AdditionalRebat FROM tblCalculations WHERE IdDoc=@p0", copy)));   // as stored with the source
+                Assert.Equal(-10.0, Convert.ToDouble(MariaDb.Sql("SELECT PlusMinusPercent FROM tblCalculations_Details WHERE IdDoc=@p0", copy)));
                 Assert.False(calc.Read("999", enuExHandling.IgnoreException));
 
                 calc.IdAdress = "79999";

@@ -83,6 +83,9 @@ namespace ZallaFen.Tests
             sub.Update();
             Assert.True(sub.Read("T12A", "01", "1", enuExHandling.ThrowException));
             Assert.True(sub.Read2("T12A", "01", "01 1", enuExHandling.ThrowException));
+            var closer = MariaDb.CloseBoxes();
+            Assert.Throws<ArgumentOutOfRangeException>(() => sub.Add(new string('X', 31)));   // numbers have 1 to 30 characters, and no box waits
+            closer.Stop();
 
             var pos = new Specification_Positions("T12A", "01", "1", mCon);
             Assert.Equal("1", pos.FreePositionNumber(enuExHandling.ThrowException));

@@ -26,7 +26,8 @@ namespace ZallaFen.Tests
             using (var con = MariaDb.Open())
             {
                 MariaDb.Clear("tblDocs", "tblDocs_Details", "tblDocs_Recipients", "tblDocs_Ids", "tblDocs_Types", "tblCountries",
-                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements", "tblRelations");
+                    "tblVAT_Settings", "tblAccounts", "tblVouchers", "tblArticles", "tblArticles_Stock", "tblArticles_Movements", "tblRelations",
+                    "tblAdress", "tblCalculations", "tblCalculations_Details");
                 MariaDb.InlandVat();
                 MariaDb.Sql("INSERT INTO tblArticles (ID, Matchcode, MustHaveStock) VALUES (@p0, @p1, @p2), (@p3, @p4, @p5)", "ART-1", "Schraube", 1, "ART-2", "Mutter", 1);
                 var types = new DocsTypes(con);
@@ -90,6 +91,8 @@ namespace ZallaFen.Tests
                 vat.Add("20"); vat.FieldValSet("ShortText", "EU"); vat.Update();
                 Assert.Equal("EU", MariaDb.Sql("SELECT ShortText FROM tblVAT_Settings WHERE ID=@p0", 20));
                 Assert.Throws<ApplicationException>(() => vat.Add("20"));
+                Assert.Throws<ArgumentOutOfRangeException>(() => vat.Add(new string('9', 16)));  // numbers have 1 to 15 characters
+                Assert.False(vat.CheckId("", ExHandler.enuExHandling.IgnoreException));
                 Assert.True(types.Exists(30, ExHandler.enuExHandling.ThrowException));
                 Assert.False(types.Exists(-1, ExHandler.enuExHandling.IgnoreException));   // below the lowest type 0
                 // The lines of a new specification start at 1.
@@ -141,6 +144,17 @@ namespace ZallaFen.Tests
                 AddLine(free, 1, "ART-1", 1, 0, 1);
                 free.Process(false, false, false, true);
                 Assert.Equal(1, free.VouchersCount());
+
+                // A part list of the offer: its text line, which has no article, gets the placeholder article.
+                MariaDb.Sql("INSERT INTO tblAdress (ID) VALUES (@p0)", "71001");
+                MariaDb.Sql("UPDATE tblDocs_Recipients SET IdAdress=@p0 WHERE IdDocType=10 AND IdDoc=1", "71001");
+                Assert.True(offer.Read("1", ExHandler.enuExHandling.IgnoreException));
+                offer.Details.Add();
+                offer.Details.Line = 3; offer.Details.PosType = "T"; offer.Details.DescriptionLine1 = "Montage";
+                offer.Details.PlusMinusPercent = 0; offer.Details.PlusMinusPercent2 = 0;
+                offer.Details.Update();
+                int list = offer.ConvertToPartList();
+                Assert.Equal("999999", MariaDb.Sql("SELECT IdArticle FROM tblCalculations_Details WHERE IdDoc=@p0 AND Line=3", list));
             }
             closer.Stop();
         }

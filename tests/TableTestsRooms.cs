@@ -98,6 +98,7 @@ namespace ZallaFen.Tests
                 booking.Update();
                 Assert.True(room.IsRoomFree("zt1", day.AddHours(6), day.AddHours(8)));
                 Assert.False(room.IsRoomFree("zt1", day.AddHours(11), day.AddHours(14)));
+                Assert.False(room.IsRoomFree("zt1", day.AddHours(10), day.AddHours(11)));      // booked around the whole period
                 Assert.True(room.IsRoomFree("zt2", day.AddHours(11), day.AddHours(14)));
                 Assert.True(room.IsRoomFree());                     // nothing booked now
                 Assert.Equal(1, room.BookingsCount("zt1"));
@@ -115,6 +116,10 @@ namespace ZallaFen.Tests
                 Assert.True(inst.IsInstrumentFree("zt1", day.AddDays(2), day.AddDays(3)));
                 Assert.True(inst.IsInstrumentFree("zt2", day, day));
                 Assert.Equal(1, inst.BookingsCount("zt1"));
+                move.Add();
+                move.IdInstrument = "zt2"; move.DateOfBookingStart = day.AddDays(-1); move.DateOfBookingEnd = day.AddDays(3);
+                move.Update();
+                Assert.False(inst.IsInstrumentFree("zt2", day, day.AddDays(1)));                // taken around the whole period
 
                 // Cars with the driver's log: 100 -> 150 and 150 -> 230 km give 130 km, last 230.
                 Cars car = new Cars(con);

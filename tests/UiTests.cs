@@ -221,7 +221,9 @@ namespace ZallaFen.Tests
         {
             RunSta(() =>
             {
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
                 SDDateTimePicker dat = new SDDateTimePicker();
+                Assert.Equal("en-US", Thread.CurrentThread.CurrentCulture.Name);       // the thread keeps its culture
                 Assert.Null(dat.EditValue);
                 Assert.Equal("", dat.Text);
                 Assert.False(dat.Modified);
@@ -242,6 +244,7 @@ namespace ZallaFen.Tests
                 TextBox other = new TextBox();
                 Form form = ShowHost(dat, other);
                 dat.EditValue = new DateTime(2024, 3, 6);
+                Assert.Equal("06.03.2024", dat.Text);                                         // shown by German rules
                 Func<string, int> darkAfter = xdotool =>
                 {
                     System.Diagnostics.Process.Start("xdotool", xdotool).WaitForExit();

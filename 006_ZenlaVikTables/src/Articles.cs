@@ -2459,7 +2459,7 @@ namespace ZenlaVik.Tables
                 }
                 else
                 {
-                    sql = sql + " FROM tblDocs_Details D INNER JOIN tblDocs T ON (D.IdCompany = T.IdCompany) AND (D.IdDocType = T.IdDocType) AND (D.IdDoc = T.IdDoc) WHERE T.IdCompany=" + SqlInteger(idCompany) + " AND T.IdDocType=" + docType.ToString() + " " + sWhere;
+                    sql = sql + " FROM (tblDocs_Details D INNER JOIN tblDocs T ON (D.IdCompany = T.IdCompany) AND (D.IdDocType = T.IdDocType) AND (D.IdDoc = T.IdDoc)) INNER JOIN tblDocs_Recipients R ON (R.IdCompany = T.IdCompany) AND (R.IdDocType = T.IdDocType) AND (R.IdDoc = T.IdDoc) WHERE T.IdCompany=" + SqlInteger(idCompany) + " AND T.IdDocType=" + docType.ToString() + " " + sWhere;
                 }
                 if (sourceIdDocType != 0)
                 {
@@ -3024,11 +3024,11 @@ namespace ZenlaVik.Tables
                             case DataHandler.SupportedDatabases.MSAccess:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
-                                sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " ASC";
+                                sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE 1=1" + sWhere + " ORDER BY " + sqlKey + " ASC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
                             case DataHandler.SupportedDatabases.MariaDB:
-                                sql = "SELECT * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " ASC LIMIT 1";
+                                sql = "SELECT * FROM " + Tablename + " WHERE 1=1" + sWhere + " ORDER BY " + sqlKey + " ASC LIMIT 1";
                                 break;
                         }
                         break;
@@ -3066,11 +3066,11 @@ namespace ZenlaVik.Tables
                             case DataHandler.SupportedDatabases.MSAccess:
                             case DataHandler.SupportedDatabases.MicrosoftSqlServer:
                             case DataHandler.SupportedDatabases.SqlServerExpress:
-                                sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " DESC";
+                                sql = "SELECT TOP 1 * FROM " + Tablename + " WHERE 1=1" + sWhere + " ORDER BY " + sqlKey + " DESC";
                                 break;
                             case DataHandler.SupportedDatabases.MySql:
                             case DataHandler.SupportedDatabases.MariaDB:
-                                sql = "SELECT * FROM " + Tablename + " WHERE " + sWhere + " ORDER BY " + sqlKey + " DESC LIMIT 1";
+                                sql = "SELECT * FROM " + Tablename + " WHERE 1=1" + sWhere + " ORDER BY " + sqlKey + " DESC LIMIT 1";
                                 break;
                         }
                         break;

@@ -391,7 +391,7 @@ namespace ZenlaVik.Tables{
 				}
 			}
 			catch (System.Exception e){
-				_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
+				_clsExHandler.HandleException(e, OnEx);
 			}
 			finally {
 				CommandClear();

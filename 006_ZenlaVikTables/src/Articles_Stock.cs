@@ -288,7 +288,7 @@ namespace ZenlaVik.Tables {
 		// Example: Zugang 10, Abgang 3 and Lagerkorrektur 1 give a computed stock of 10 - 3 + 1 =
 		// 8; missing sums count as 0.
 		sWhere = "Select *, " + DataHandler.IsNullCondition("Zugang", "0", db) + " - " + DataHandler.IsNullCondition("Abgang", "0", db) + " + " + DataHandler.IsNullCondition("Lagerkorrektur", "0", db) + " AS berechneter_Lagerstand" +
-				  ",Lagerstand - " + DataHandler.IsNullCondition("Zugang", "0", db) + " - " + DataHandler.IsNullCondition("Abgang", "0", db) + " + " + DataHandler.IsNullCondition("Lagerkorrektur", "0", db) + " AS Abweichung " +
+				  ",Lagerstand - (" + DataHandler.IsNullCondition("Zugang", "0", db) + " - " + DataHandler.IsNullCondition("Abgang", "0", db) + " + " + DataHandler.IsNullCondition("Lagerkorrektur", "0", db) + ") AS Abweichung " +
 		   		  "From (" + sSql + ") AS BQ";
 		return sWhere;
 	}//GetArticleStockAnlysisString

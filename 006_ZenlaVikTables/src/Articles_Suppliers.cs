@@ -193,9 +193,10 @@ namespace ZenlaVik.Tables {
 		
 		// IdArticle is read before base.Add runs and written back afterwards, so the new record
 		// keeps the current article.
+		object idArticle = IdArticle;
 		base.Add();
 		
-		base.FieldValSet("IdArticle", IdArticle);
+		base.FieldValSet("IdArticle", idArticle);
 	}//Add
 
 	//*********************************************************************
@@ -265,7 +266,7 @@ namespace ZenlaVik.Tables {
 		}
 		catch (System.Exception e)
 		{
-			_clsExHandler.HandleException(e, ZallaFen.ExHandler.enuExHandling.ThrowException);
+			_clsExHandler.HandleException(e, OnEx);
 		}
 		finally
 		{

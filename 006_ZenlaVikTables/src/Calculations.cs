@@ -1311,7 +1311,9 @@ namespace ZenlaVik.Tables
                 clsNew.SourceIdDocType = this.IdDocType;
                 clsNew.SourceIdDoc = this.IdDoc;
                 clsNew.DocDate = DateTime.Now.ToShortDateString();
-                clsNew.AdditionalRebat = this.AdditionalRebat;
+                // Update negates the rebate, and the lines' discounts below, on saving; they are
+                // negated here first, so the document keeps the signs stored with this calculation.
+                clsNew.AdditionalRebat = DataHandler.NegateValue(this.AdditionalRebat);
 
                 clsNew.Update();
 
@@ -1339,6 +1341,8 @@ namespace ZenlaVik.Tables
                         }
                         clsNew.Details.Line = Line;
                         clsNew.Details.QuantityDelivered = 0;
+                        clsNew.Details.PlusMinusPercent = DataHandler.NegateValue(clsNew.Details.PlusMinusPercent);
+                        clsNew.Details.PlusMinusPercent2 = DataHandler.NegateValue(clsNew.Details.PlusMinusPercent2);
 
                         clsNew.Details.Update();
                         Line += 1;
@@ -1434,6 +1438,9 @@ namespace ZenlaVik.Tables
                 oNew.StockUpdated = false;
                 oNew.PrintoutOk = false;
                 oNew.CompletelyProcessed = false;
+                // Update negates the rebate, and the lines' discount below, on saving; negated here
+                // first, the copy keeps the signs stored with this calculation.
+                oNew.AdditionalRebat = DataHandler.NegateValue(oNew.AdditionalRebat);
 
                 oNew.Update();
 
@@ -1457,6 +1464,7 @@ namespace ZenlaVik.Tables
                     }
                     oNew.Details.Line = Line;
                     oNew.Details.QuantityDelivered = 0;
+                    oNew.Details.PlusMinusPercent = DataHandler.NegateValue(oNew.Details.PlusMinusPercent);
 
                     oNew.Details.Update();
                     Line += 1;

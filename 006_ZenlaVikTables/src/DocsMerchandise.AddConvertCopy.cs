@@ -1074,8 +1074,9 @@ namespace ZenlaVik.Tables
                 // Number has to be counted again!
                 myCalculations.DocDate = System.DateTime.Now;
 
-                // Transfer additional rebat
-                myCalculations.AdditionalRebat = AdditionalRebat;
+                // Transfer additional rebat; Update negates it, and the lines' discount below, on
+                // saving, so both are negated here first and keep the signs stored with this document.
+                myCalculations.AdditionalRebat = DataHandler.NegateValue(AdditionalRebat);
 
                 // Transfer recipient's idadress
                 myCalculations.IdAdress = Recipient.IdAdress;
@@ -1141,11 +1142,6 @@ namespace ZenlaVik.Tables
                     mPosType = myDataRow["PosType"].ToString();
 
                     myCalculations.Details.IdArticle = myDataRow["IdArticle"];
-                    // Lines without an article get the placeholder article "999999".
-                    if (myCalculations.Details.IdArticle.ToString() == "")
-                    {
-                        myCalculations.Details.IdArticle = "999999";
-                    }
 
                     // Daten-Felder, sofern vorhanden und nicht der Primärschüssel sind
                     foreach (DataColumn myDataColumn in myDataRow.Table.Columns)
@@ -1153,6 +1149,11 @@ namespace ZenlaVik.Tables
                         miCounter = myCalculations.Details.FieldIndex(myDataColumn.ColumnName);
                         if (miCounter != -1 && !myCalculations.Details.FieldIsPrimaryKey(miCounter))
                             myCalculations.Details.FieldValSet(miCounter, myDataRow.ItemArray.GetValue(myDataColumn.Ordinal));
+                    }
+                    // Lines without an article get the placeholder article "999999".
+                    if (myCalculations.Details.IdArticle.ToString() == "")
+                    {
+                        myCalculations.Details.IdArticle = "999999";
                     }
 
                     // Indent must be adjusted to article quantity
@@ -1196,6 +1197,7 @@ namespace ZenlaVik.Tables
                     // The source quantity becomes TotalQuantity with Pieces set to 1.
                     myCalculations.Details.FieldValSet("TotalQuantity", myDataRow["Quantity"]);
                     myCalculations.Details.QuantityDelivered = 0;
+                    myCalculations.Details.PlusMinusPercent = DataHandler.NegateValue(myCalculations.Details.PlusMinusPercent);
 
                     myCalculations.Details.Update();
                     mLastIndent = mIndent;

@@ -445,15 +445,15 @@ namespace ZenlaVik.Tables
             try
             {
                 string sSQL = "SELECT ";
-                // Access gives the raw date difference in days, while the other branch counts
-                // whole day boundaries; both are then multiplied by 24 to give hours.
+                // Access gives the raw date difference in days, and the other branch counts the
+                // minutes and divides them by a day's 1440; both are then multiplied by 24 to give hours.
                 if (mDatabaseType == SupportedDatabases.MSAccess)
                 {
                     sSQL += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
                 else
                 {
-                    sSQL += "SUM(DATEDIFF(day, DateOfBookingStart, DateOfBookingEnd)) AS SumTime";
+                    sSQL += "SUM(DATEDIFF(minute, DateOfBookingStart, DateOfBookingEnd)) / 1440.0 AS SumTime";
                 }
                 sSQL += " FROM tblInstruments_Movements";
                 if (idInstrument != null)
@@ -491,14 +491,17 @@ namespace ZenlaVik.Tables
             try
             {
                 // IdInstrument
+                // Each booking counts only with its part inside the period.
+                string sFrom = DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                string sTo = DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType);
                 sSQL = "SELECT ";
                 if (mDatabaseType == SupportedDatabases.MSAccess)
                 {
-                    sSQL += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
+                    sSQL += "SUM(IIf(DateOfBookingEnd > " + sTo + ", " + sTo + ", DateOfBookingEnd) - IIf(DateOfBookingStart < " + sFrom + ", " + sFrom + ", DateOfBookingStart)) as SumTime";
                 }
                 else
                 {
-                    sSQL += "SUM(DATEDIFF(day, DateOfBookingStart, DateOfBookingEnd)) AS SumTime";
+                    sSQL += "SUM(DATEDIFF(minute, CASE WHEN DateOfBookingStart < " + sFrom + " THEN " + sFrom + " ELSE DateOfBookingStart END, CASE WHEN DateOfBookingEnd > " + sTo + " THEN " + sTo + " ELSE DateOfBookingEnd END)) / 1440.0 AS SumTime";
                 }
                 sSQL += " FROM tblInstruments_Movements";
                 if (idInstrument != null)
@@ -516,7 +519,8 @@ namespace ZenlaVik.Tables
                 sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
                 sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
                 sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
-                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + "))";
+                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
+                sSQL += " OR (DateOfBookingStart <= " + sFrom + " AND DateOfBookingEnd >= " + sTo + "))";
                 Command.CommandText = sSQL;
                 double time_h = 24 * DataHandler.CDouble(Command.ExecuteScalar());
 
@@ -582,7 +586,10 @@ namespace ZenlaVik.Tables
                 sSQL += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
                 sSQL += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
                 sSQL += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
-                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + "))";
+                sSQL += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + ")";
+                // A booking that encloses the whole period takes the instrument too.
+                sSQL += " OR (DateOfBookingStart <= " + DataHandler.CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType);
+                sSQL += " AND DateOfBookingEnd >= " + DataHandler.CSqlVal(datTo, enuPeldaTix.TypeDate, mDatabaseType) + "))";
                 Command.CommandText = sSQL;
                 if (DataHandler.CInt(Command.ExecuteScalar()) == 0)
                 {

@@ -393,15 +393,15 @@ namespace ZenlaVik.Tables
             {
                 string sql = "SELECT ";
                 // In Access, subtracting two dates gives days as a fraction, e.g. 6 hours give
-                // 0.25. DATEDIFF(day) counts only day boundaries crossed, so a booking from 22:00
-                // to 02:00 the next day counts as 1 day (24 h) there but as 4 h in Access.
+                // 0.25. The other branch counts minutes and divides them by a day's 1440, so a
+                // booking from 22:00 to 02:00 the next day counts as 4 h in both.
                 if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
                     sql += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
                 }
                 else
                 {
-                    sql += "SUM(DATEDIFF(day, DateOfBookingStart, DateOfBookingEnd)) AS SumTime";
+                    sql += "SUM(DATEDIFF(minute, DateOfBookingStart, DateOfBookingEnd)) / 1440.0 AS SumTime";
                 }
                 sql += " FROM tblRooms_Booking";
                 // With a null room, bookings of all rooms are summed.
@@ -442,14 +442,17 @@ namespace ZenlaVik.Tables
         {
             try
             {
+                // Each booking counts only with its part inside the period.
+                string sFrom = DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
+                string sTo = DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
                 string sql = "SELECT ";
                 if (mDatabaseType == DataHandler.SupportedDatabases.MSAccess)
                 {
-                    sql += "SUM(DateOfBookingEnd - DateOfBookingStart) as SumTime";
+                    sql += "SUM(IIf(DateOfBookingEnd > " + sTo + ", " + sTo + ", DateOfBookingEnd) - IIf(DateOfBookingStart < " + sFrom + ", " + sFrom + ", DateOfBookingStart)) as SumTime";
                 }
                 else
                 {
-                    sql += "SUM(DATEDIFF(day, DateOfBookingStart, DateOfBookingEnd)) AS SumTime";
+                    sql += "SUM(DATEDIFF(minute, CASE WHEN DateOfBookingStart < " + sFrom + " THEN " + sFrom + " ELSE DateOfBookingStart END, CASE WHEN DateOfBookingEnd > " + sTo + " THEN " + sTo + " ELSE DateOfBookingEnd END)) / 1440.0 AS SumTime";
                 }
                 sql += " FROM tblRooms_Booking";
                 if (idRoom != null)
@@ -461,14 +464,12 @@ namespace ZenlaVik.Tables
                     sql += " WHERE ";
                 }
                 // A booking counts when its start or its end lies within the period, both bounds
-                // inclusive. A booking that starts before and ends after the period matches
-                // neither condition and is not counted. Counted bookings are summed in full, not
-                // cut at the period bounds.
+                // inclusive, or when it starts before and ends after the period.
                 sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
                  + " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType) + ")"
                 + " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
                 + " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType)
-                 + "))";
+                 + ") OR (DateOfBookingStart <= " + sFrom + " AND DateOfBookingEnd >= " + sTo + "))";
 
                 Command.CommandText = sql;
                 return DataHandler.CDouble(Command.ExecuteScalar()) * 24; //Tag in Stunden umrechnen
@@ -547,13 +548,14 @@ namespace ZenlaVik.Tables
                 {
                     sql += " WHERE ";
                 }
-                // Same overlap rule as TotalTimeFromMovement_h: only bookings with start or end
-                // inside the period count. A booking that encloses the whole period is not found.
+                // Same overlap rule as TotalTimeFromMovement_h: bookings with start or end inside
+                // the period count, and so does a booking that encloses the whole period.
                 sql += "((DateOfBookingStart >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
                 sql += " AND DateOfBookingStart <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType) + ")";
                 sql += " OR (DateOfBookingEnd >= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
                 sql += " AND DateOfBookingEnd <= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
-                sql += "))";
+                sql += ") OR (DateOfBookingStart <= " + DataHandler.CSqlVal(datFrom, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType);
+                sql += " AND DateOfBookingEnd >= " + DataHandler.CSqlVal(datTo, DataTypes.enuPeldaTix.TypeDateTimeMs, mDatabaseType) + "))";
 
                 Command.CommandText = sql;
                 iCount = DataHandler.CInt(Command.ExecuteScalar());

@@ -205,9 +205,7 @@ namespace ZenlaVik.Tables
             // SubGroupNumber later.
             if (id != "")
             {
-                // The return value is ignored; CheckValue reports through a message box, so an
-                // invalid id still reaches the Exists check.
-                CheckId(id, enuExHandling.ShowErrorMessage);
+                CheckId(id, enuExHandling.ThrowException);
                 if (Exists(id, enuExHandling.ThrowException))
                 {
                     _clsExHandler.ThrowException(enuMsgNoPs.RecordAlreadyExists, id);
@@ -231,7 +229,7 @@ namespace ZenlaVik.Tables
             bool bReturn = false;
             try
             {
-                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 30, enuExHandling.ShowErrorMessage, "SubGroupNumber");
+                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 30, enuExHandling.ThrowException, "SubGroupNumber");
                 bReturn = true;
                 return bReturn;
             }

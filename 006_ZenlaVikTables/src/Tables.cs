@@ -1417,11 +1417,11 @@ public class CashBox : TableHandlerDb
     {
       // Abfrage mit unique-suche auf das Feld IPAdress
       strSql = "";
-      // SQL Server takes TOP 1, every other database type gets LIMIT 1 appended. SqlCompact falls
-      // into the LIMIT branch here, unlike in Calculations_Details.Locate, where it is grouped
-      // with the TOP 1 databases.
+      // SQL Server and SqlCompact take TOP 1, as in Calculations_Details.Locate; every other
+      // database type gets LIMIT 1 appended.
       if (this.mDatabaseType == DataHandler.SupportedDatabases.SqlServerExpress || 
-        this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer)
+        this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServer ||
+        this.mDatabaseType == DataHandler.SupportedDatabases.MicrosoftSqlServerCompact)
       {
         strSql = "SELECT TOP 1 * FROM " + 
           this.Tablename + " WHERE IPAdress='" + 

@@ -137,7 +137,7 @@ namespace ZenlaVik.Tables
         {
             if (id != "")
             {
-                CheckId(id, enuExHandling.ShowErrorMessage);
+                CheckId(id, enuExHandling.ThrowException);
                 // Calls the base Exists directly, because this class has no keyed override.
                 if (base.Exists(id, enuExHandling.IgnoreException))
                 {
@@ -159,7 +159,7 @@ namespace ZenlaVik.Tables
             bool bReturn = false;
             try
             {
-                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 15, enuExHandling.ShowErrorMessage, "ID");
+                DataHandler.CheckValue(id, DataTypes.enuPeldaTix.TypeString, 1, 15, enuExHandling.ThrowException, "ID");
                 bReturn = true;
                 return bReturn;
             }

@@ -1105,7 +1105,7 @@ namespace ZenlaVik.Tables
 				string strSQLSum = "SELECT SUM(100 * AmountOfPayment / (100 + VAT1)) AS NetSum, SUM(" + strSQLVATSum + ") AS VATSum " +
 									 "FROM tblVouchers " +
 									 "WHERE DateOfPayment >= " + CSqlVal(datFrom, enuPeldaTix.TypeDateTime, mDatabaseType) +
-									 " AND DateOfPayment <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDate, mDatabaseType) +
+									 " AND DateOfPayment <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDateTime, mDatabaseType) +
 									 " AND IdAdress='" + EscapeSqlText(idAdress, mDatabaseType) + "'";
 				
 				if (!string.IsNullOrEmpty(idCompany)) {
@@ -1377,7 +1377,7 @@ namespace ZenlaVik.Tables
 				// The document date is used when it is set, and the delivery date otherwise. datTo
 				// is widened to the end of its day so that the whole last day is included.
 				strSQLDate = " AND " + DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " >= " + CSqlVal(datFrom, enuPeldaTix.TypeDate, mDatabaseType) + " AND " + 
-										   DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDate, mDatabaseType);
+										   DataHandler.IsNullCondition("T.DocDate", "T.DeliveryDate", mDatabaseType) + " <= " + CSqlVal(DateTimeUtilities.EndOfDay(datTo), enuPeldaTix.TypeDateTime, mDatabaseType);
 				strSQLT = strSQLT + strSQLDate;
 				
 				//Prepare SQL for VAT

@@ -84,10 +84,9 @@ namespace ZallaFen.Controls
             Properties.NullDate = DateTime.MinValue;
             Properties.NullText = string.Empty;
 
-            // Sets the culture of the whole calling thread, not just this control, so every later
-            // parse and format on that thread uses German rules once any picker has been built.
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("de");
+            // The control shows its dates by German rules; the thread's culture stays as it is.
+            Properties.Mask.Culture = new System.Globalization.CultureInfo("de-DE");
+            Properties.Mask.UseMaskAsDisplayFormat = true;
 
         }
 

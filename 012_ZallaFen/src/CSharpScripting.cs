@@ -43,9 +43,8 @@ namespace ZallaFen {
 
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly a in assemblies) {
-                // Dynamic assemblies throw NotSupportedException on Location; here that is not
-                // caught, unlike in CompileSource.
-                if (a.Location.Length > 0) cp.ReferencedAssemblies.Add(a.Location);
+                // Dynamic assemblies throw NotSupportedException on Location, so they are skipped.
+                if (!a.IsDynamic && a.Location.Length > 0) cp.ReferencedAssemblies.Add(a.Location);
             }
 
             // Invoke compilation of the source file.

@@ -163,13 +163,14 @@ namespace ZallaFen
         /// <summary>
         /// Doubles each run of backslashes that comes before a double quote and escapes the quote
         /// itself, so a value cannot end the quoted -compose argument early. For example a\"b
-        /// becomes a\\\"b. Null and empty values are returned unchanged.
+        /// becomes a\\\"b. A single quote before a comma would end the field early, so it
+        /// becomes the typographic apostrophe (\u2019). Null and empty values are returned unchanged.
         /// </summary>
         private static string EscapeArgumentValue(string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;
-            return Regex.Replace(value, @"(\\*)""", "$1$1\\\"");
+            return Regex.Replace(value, @"(\\*)""", "$1$1\\\"").Replace("',", "\u2019,");
         }
     }
 }

@@ -844,7 +844,8 @@ namespace DevExpress.XtraEditors
         private void ShowDate()
         {
             string format = mProperties.DisplayFormat.FormatString;
-            CustomFormat = string.IsNullOrEmpty(format) ? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern : format;
+            CultureInfo culture = mProperties.Mask.UseMaskAsDisplayFormat && mProperties.Mask.Culture != null ? mProperties.Mask.Culture : CultureInfo.CurrentCulture;
+            CustomFormat = string.IsNullOrEmpty(format) ? culture.DateTimeFormat.ShortDatePattern : format;
             Invalidate();
         }
 
