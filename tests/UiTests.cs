@@ -221,7 +221,6 @@ namespace ZallaFen.Tests
         {
             RunSta(() =>
             {
-                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
                 SDDateTimePicker dat = new SDDateTimePicker();
                 Assert.Equal("en-US", Thread.CurrentThread.CurrentCulture.Name);       // the thread keeps its culture
                 Assert.Null(dat.EditValue);
@@ -262,7 +261,7 @@ namespace ZallaFen.Tests
                 Assert.Equal(0, darkAfter("key Delete mousemove " + away.X + " " + away.Y + " click 1"));
                 Assert.Null(dat.EditValue);
                 form.Close();
-            });
+            }, "en-US");
         }
 
         [Fact]
