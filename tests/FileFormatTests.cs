@@ -172,6 +172,8 @@ namespace ZallaFen.Tests
             "CTA+PD+EK:Anna Muster'\n" +
             "COM+anna@example.com:EM'\n" +
             "NAD+SU+4098765000002::9++Lieferant AG+Ring 5+Bonn++53111+DE'\n" +
+            "NAD+CN+4012345000016::9++Lager Süd+Hafenweg 2+Berlin++12099+DE'\n" +
+            "DTM+727:202403180800:203'\n" +
             "TAX+7+VAT+++:::19'\n" +
             "PAT+1+AGREE:::30 Tage netto:'\n" +
             "LIN+1+1+4711:IN++1'\n" +
@@ -190,7 +192,7 @@ namespace ZallaFen.Tests
             "MOA+124:31.45'\n" +
             "MOA+125:165.50'\n" +
             "MOA+128:196.95'\n" +
-            "UNT+30+MSG1'\n" +
+            "UNT+31+MSG1'\n" +
             "UNZ+1+REF1'\n";
 
         private static void AssertOrder(Edi.EdiDocument d)
@@ -210,6 +212,8 @@ namespace ZallaFen.Tests
             Assert.Equal("Anna Muster", d.Buyer.PurchaseContact.Name);
             Assert.Equal("anna@example.com", d.Buyer.PurchaseContact.Email);
             Assert.Equal("Bonn", d.Supplier.City);
+            Assert.Equal("Lager Süd", d.Consignee.Name);
+            Assert.Equal(new DateTime(2024, 3, 18, 8, 0, 0), d.PlacementDate);
             Assert.Equal(19.0, d.Tax);
             Assert.Equal("30 Tage netto", d.TermsOfPayment);
             Assert.Equal(2, d.Positions.Count);

@@ -127,12 +127,13 @@ namespace ZallaFen.Tests
                     Assert.Equal(-2.5, zip.ForeCasts.Single().TemperatureLow);
                     Assert.Equal(" mit 36 Km/h", zip.ForeCasts.Single().WindSpeed);
 
-                    var unknown = new OpenWeatherMap("DE,Atlantis");
+                    var unknown = new OpenWeatherMap("Atlantis,DE");
                     Assert.Null(unknown.ForeCasts);
                     Assert.Equal("Es trat ein Fehler beim Download auf !", unknown.CurrentLocation);
                 });
                 Assert.Equal("http://api.openweathermap.org/data/2.5/forecast?zip=1010,AT&mode=xml&APPID=YOUR_OPENWEATHERMAP_API_KEY&lang=de&units=metric",
                     server.Requests[1]);
+                Assert.StartsWith("http://api.openweathermap.org/data/2.5/forecast?q=Atlantis,DE&", server.Requests[2]);
             }
         }
 
@@ -249,6 +250,11 @@ namespace ZallaFen.Tests
             Assert.Contains(name, ftp.ListFiles(""));
             Assert.True(ftp.DownloadFile("/" + name, TempFile("down.txt")));
             Assert.Equal("Zeile 1\r\nZeile 2", File.ReadAllText(TempFile("down.txt")));
+            // A local file that is there stays, unless the caller asks to overwrite it.
+            Assert.Throws<IOException>(() => ftp.DownloadFile("/" + name, TempFile("down.txt", "lokal")));
+            Assert.Equal("lokal", File.ReadAllText(TempFile("down.txt")));
+            Assert.True(ftp.DownloadFile("/" + name, TempFile("down.txt"), true));
+            Assert.Equal("Zeile 1\r\nZeile 2", File.ReadAllText(TempFile("down.txt")));
             Assert.True(ftp.RenameFile("/" + name, "/x" + name));
             List<string> files = ftp.ListFiles("");
             Assert.Contains("x" + name, files);
@@ -299,6 +305,10 @@ namespace ZallaFen.Tests
                 Assert.False(ftps.DeleteFile(dir + "/b.txt"));
                 ftps.Disconnect();
                 Assert.False(ftps.IsConnected);
+                // SCP with the default options opens its session too.
+                var scp = new WinSCPClient(new FtpConnectionParams { HostName = "127.0.0.1", Port = SshPort, Username = FtpUser, Password = FtpPassword, Protocol = ConnectionProtocol.Scp });
+                Assert.True(scp.InitClient());
+                scp.Disconnect();
 
                 // Plain FTP; the constructor without a port asks the protocol's own port (21), no longer -1.
                 Assert.IsNotType<ArgumentOutOfRangeException>(Record.Exception(() => new WinSCPClient("127.0.0.1", "nobody", "none").InitClient()));

@@ -201,8 +201,16 @@ namespace ZallaFen.Tests
                 stock.Edit();
                 stock.Stock = 3;
                 stock.Update();
+                Assert.Equal(3f, art.StockQuantity("P1", "", "1", ""));                    // P1 keeps stock, though the loaded article doesn't
                 art.Read("P1", enuExHandling.ThrowException);
                 Assert.Equal(3f, art.StockQuantity("", "1", ""));
+                // a production order of company 2 is no allocation of company 1
+                MariaDb.Sql("DELETE FROM tblDocs WHERE IdDocType=21");
+                MariaDb.Sql("DELETE FROM tblDocs_Details WHERE IdDocType=21");
+                MariaDb.Sql("INSERT INTO tblDocs (IdCompany, IdDocType, IdDoc, CompletelyProcessed, QuantityProduction) VALUES (2, 21, 1, 0, 1)");
+                MariaDb.Sql("INSERT INTO tblDocs_Details (IdCompany, IdDocType, IdDoc, Line, PosType, IdArticle, Quantity, QuantityDelivered) VALUES (2, 21, 1, 1, 'A', 'P1', 4, 0)");
+                Assert.Equal(0f, art.AllocatedStock("1"));
+                Assert.Equal(4f, art.AllocatedStock(""));
                 Articles_Suppliers supplier = art.Suppliers;
                 supplier.Add();                                                              // keeps the article
                 supplier.IdAdress = "71002"; supplier.IdCompany = 1;

@@ -120,6 +120,11 @@ namespace ZallaFen.Tests
             posB.Add("1"); posB.DescriptionLine1 = "Position B"; posB.Update();
             posB.Copy("2");
             Assert.Equal(2L, MariaDb.Sql("SELECT COUNT(*) FROM tblSpecification_Positions WHERE IdBook=@p0 AND SubGroupNumber=@p1", "T12B", "1"));
+            // Before any Read, the sub-groups keep the handler's own book on every get.
+            var groupsC = new Specification_Groups("T12B", mCon);
+            groupsC.GroupNumber = "01";
+            Assert.NotNull(groupsC.SubGroups);
+            Assert.True(groupsC.SubGroups.Read("2", enuExHandling.ThrowException));
 
             Assert.True(pos.Read("T12A", "01", "1", "2", enuExHandling.ThrowException));
             Specification_PositionsDetails details = pos.Details;
@@ -248,8 +253,10 @@ namespace ZallaFen.Tests
                 g.FieldValSet("IdObjectMainGroup", "M1"); g.FieldValSet("IdObjectSubGroup", "S1");
                 g.Update();
                 g.Add();
-                g.ID = "T13E2";
+                g.ID = "T13E2"; g.Description = "Richard, unendlich";      // a name holds "char", a word the infinity fix
                 g.Update();
+                Assert.Equal("Richard, unendlich", MariaDb.Sql("SELECT Description FROM tblError_Groups WHERE ID = 'T13E2'"));
+                Assert.True(TableHandler.CheckForSqlInjection("SELECT CHAR(39)"));
                 Assert.True(g.Read2("M1", "S1", enuExHandling.ThrowException));
                 Assert.Equal("Elektrik", g.Description);
                 Assert.False(g.Read2("M1", "S9", enuExHandling.IgnoreException));

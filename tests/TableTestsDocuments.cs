@@ -144,6 +144,9 @@ namespace ZallaFen.Tests
                 AddLine(free, 1, "ART-1", 1, 0, 1);
                 free.Process(false, false, false, true);
                 Assert.Equal(1, free.VouchersCount());
+                // Processed without stock first, it books its stock on the next call.
+                free.Process(true, false, false, true);
+                Assert.Equal(-3.0, DataHandler.CDouble(MariaDb.Sql("SELECT SUM(Stock) FROM tblArticles_Stock WHERE IdArticle='ART-1'")));
 
                 // A part list of the offer: its text line, which has no article, gets the placeholder article.
                 MariaDb.Sql("INSERT INTO tblAdress (ID) VALUES (@p0)", "71001");

@@ -378,38 +378,44 @@ namespace ZallaFen
                     this.Properties.ReadOnly = false;
 
 
-                    // Clears the selection first, so no item stays selected when nothing matches.
-                    this.SelectedIndex = -1;
-                    for (int i = 0; i < this.Properties.Items.Count; i++)
+                    try
                     {
-                        if (this.Properties.Items[i].GetType().Name.Contains("SDComboBoxItem"))
+                        // Clears the selection first, so no item stays selected when nothing matches.
+                        this.SelectedIndex = -1;
+                        for (int i = 0; i < this.Properties.Items.Count; i++)
                         {
-                            SDComboBoxItem4Input o = (SDComboBoxItem4Input)this.Properties.Items[i];
+                            if (this.Properties.Items[i].GetType().Name.Contains("SDComboBoxItem"))
+                            {
+                                SDComboBoxItem4Input o = (SDComboBoxItem4Input)this.Properties.Items[i];
 
-                            // A match on either the stored value or the shown text counts. For
-                            // example, "01" matches an item with value "01" or with display text
-                            // "01".
-                            if (val.ToString() == o.Value.ToString() || val.ToString() == o.Field)
-                            {
-                                bFound = true;
-                                this.SelectedIndex = i;
-                                break;
+                                // A match on either the stored value or the shown text counts. For
+                                // example, "01" matches an item with value "01" or with display text
+                                // "01".
+                                if (val.ToString() == o.Value.ToString() || val.ToString() == o.Field)
+                                {
+                                    bFound = true;
+                                    this.SelectedIndex = i;
+                                    break;
+                                }
                             }
-                        }
-                        else
-                        {
-                            if (DataHandler.CString(this.Properties.Items[i]) == DataHandler.CString(val))
+                            else
                             {
-                                bFound = true;
-                                this.SelectedIndex = i;
-                                break;
+                                if (DataHandler.CString(this.Properties.Items[i]) == DataHandler.CString(val))
+                                {
+                                    bFound = true;
+                                    this.SelectedIndex = i;
+                                    break;
+                                }
                             }
                         }
                     }
-                    // Restores the Enabled and ReadOnly state that was opened up above.
-                    base.Enabled = enabled_old;
-                    this.Properties.ReadOnly = readonly_old;
-                    this.Properties.EndUpdate();
+                    finally
+                    {
+                        // Restores the Enabled and ReadOnly state that was opened up above.
+                        base.Enabled = enabled_old;
+                        this.Properties.ReadOnly = readonly_old;
+                        this.Properties.EndUpdate();
+                    }
                 }
 
                 return bFound;

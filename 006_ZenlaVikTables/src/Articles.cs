@@ -784,6 +784,10 @@ namespace ZenlaVik.Tables
 
                 // Production orders
                 sql = "SELECT SUM((P.Quantity - P.QuantityDelivered) * D.QuantityProduction) AS Qty FROM tblDocs AS D INNER JOIN tblDocs_Details AS P ON D.IdDoc = P.IdDoc AND D.IdDocType = P.IdDocType AND D.IdCompany = P.IdCompany WHERE P.IdDocType=21 AND P.IdArticle='" + sIdArticle + "' AND P.Quantity > P.QuantityDelivered AND D.CompletelyProcessed=0 AND P.PosType='A'";
+                if (idCompany != "")
+                {
+                    sql = sql + " AND D.IdCompany=" + SqlInteger(idCompany);
+                }
                 Command.CommandText = sql;
                 fResult = fResult + DataHandler.CFloat(Command.ExecuteScalar());
 
@@ -1628,7 +1632,15 @@ namespace ZenlaVik.Tables
             float fRetVal;
             try
             {
-                if (DataHandler.CBoolean(MustHaveStock))
+                // The stock flag is the one of the article asked for, not of the loaded record.
+                Command.CommandText = "SELECT MustHaveStock FROM " + Tablename + " WHERE ID=@ID";
+                IDbDataParameter pID = Command.CreateParameter();
+                pID.ParameterName = "@ID";
+                pID.Value = sID;
+                Command.Parameters.Add(pID);
+                bool mustHaveStock = DataHandler.CBoolean(Command.ExecuteScalar());
+                Command.Parameters.Clear();
+                if (mustHaveStock)
                 {
                     if (fieldname == "")
                     {

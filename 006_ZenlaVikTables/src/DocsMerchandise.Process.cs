@@ -294,10 +294,10 @@ namespace ZenlaVik.Tables
                                 }
                             } //end ForEach
 
-                            // The status flags are set only when rows were processed. A document
-                            // without detail rows keeps them false and is taken up again on the
-                            // next call.
-                            if (dt.Rows.Count > 0)
+                            // The status flags are set only when rows were booked. A document
+                            // without detail rows, or processed without updateStock, keeps them
+                            // false and is taken up again on the next call.
+                            if (dt.Rows.Count > 0 && updateStock)
                             {
                                 // These flags gate the block above, so the next call skips stock
                                 // booking unless updateStock is false and movements are still
@@ -726,7 +726,7 @@ namespace ZenlaVik.Tables
                                 }
                             } //end ForEach
 
-                            if (dt.Rows.Count > 0)
+                            if (dt.Rows.Count > 0 && updateStock)
                             {
                                 UpdateStatus("StockUpdated", true);
                                 UpdateStatus("MovementsUpdated", true);
@@ -1120,7 +1120,7 @@ namespace ZenlaVik.Tables
                                 }
                             } //end ForEach
 
-                            if (dt.Rows.Count > 0)
+                            if (dt.Rows.Count > 0 && updateStock)
                             {
                                 UpdateStatus("StockUpdated", true);
                                 UpdateStatus("MovementsUpdated", true);
@@ -1310,7 +1310,7 @@ namespace ZenlaVik.Tables
                                 }
                             } //end ForEach
 
-                            if (dt.Rows.Count > 0)
+                            if (dt.Rows.Count > 0 && updateStock)
                             {
                                 UpdateStatus("StockUpdated", true);
                                 UpdateStatus("MovementsUpdated", true);

@@ -68,9 +68,9 @@ namespace ZenlaVik.Tables
                 else
                 {
                     mclsSubGroups.Transaction = this.Transaction;
-                    // Later gets pass on the current book, group and transaction, so the cached
-                    // handler follows the current group.
-                    mclsSubGroups.IdBook = this.IdBook;
+                    // Later gets pass on the stored book and the current group and transaction,
+                    // so the cached handler follows the current group.
+                    mclsSubGroups.IdBook = this.msIdBook;
                     mclsSubGroups.GroupNumber = this.GroupNumber;
                 }
                 return mclsSubGroups;

@@ -80,19 +80,19 @@ namespace ZenlaVik.Tables
         {
             get
             {
-                // The details object is built once and then kept in step with the current record's
-                // key and transaction on every read. It must not keep an old position's key after
-                // another Read. The first construction takes the book, group and subgroup from the
-                // stored scope strings, not from the field values.
+                // The details object is built once and then kept in step with the current position
+                // and transaction on every read. It must not keep an old position's key after
+                // another Read. The book, group and subgroup always come from the stored scope
+                // strings, not from the field values.
                 if (mclsDetails == null)
                     mclsDetails = new Specification_PositionsDetails(
                         msIdBook, msIdGroup, msIdSubGroup, PositionNumber.ToString(), _conDb, Transaction);
                 else
                 {
                     mclsDetails.Transaction = Transaction;
-                    mclsDetails.IdBook = IdBook;
-                    mclsDetails.GroupNumber = GroupNumber;
-                    mclsDetails.SubGroupNumber = SubGroupNumber;
+                    mclsDetails.IdBook = msIdBook;
+                    mclsDetails.GroupNumber = msIdGroup;
+                    mclsDetails.SubGroupNumber = msIdSubGroup;
                     mclsDetails.PositionNumber = PositionNumber;
                 }
 

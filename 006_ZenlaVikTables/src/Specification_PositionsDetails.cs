@@ -344,6 +344,7 @@ namespace ZenlaVik.Tables
 						break;
 					case DataHandler.SupportedDatabases.MySql:
 					case DataHandler.SupportedDatabases.MariaDB:
+					case DataHandler.SupportedDatabases.SQLite:
 						sqlstr = "SELECT * FROM " + Tablename
 							+ " WHERE IdBook='"+SqlText(sIdBook)
 							+"' AND GroupNumber = '"+SqlText(sIdGroup)

@@ -81,9 +81,8 @@ namespace ZenlaVik.Tables
         {
             get
             {
-                // The first call passes the stored book and group strings; later calls take IdBook
-                // and GroupNumber from the current record instead, so the two can differ if no
-                // record has been read.
+                // Every call passes the stored book and group strings; later calls take the
+                // subgroup number from the current record.
                 if (mclsPositions == null)
                 {
                     mclsPositions = new Specification_Positions(
@@ -94,8 +93,8 @@ namespace ZenlaVik.Tables
                     // Refreshed on every access so the positions handler works in the same
                     // transaction as this one, including one that Delete opened itself.
                     mclsPositions.Transaction = Transaction;
-                    mclsPositions.IdBook = IdBook;
-                    mclsPositions.GroupNumber = GroupNumber;
+                    mclsPositions.IdBook = msIdBook;
+                    mclsPositions.GroupNumber = msIdGroup;
                     mclsPositions.SubGroupNumber = SubGroupNumber;
                 }
                 return mclsPositions;

@@ -285,8 +285,8 @@ namespace ZallaFen.FTP
         }
 
         /// <summary>
-        /// Downloads a remote file with RETR and writes it directly to the final local path;
-        /// File.Create truncates any existing file.
+        /// Downloads a remote file with RETR and writes it directly to the final local path; an
+        /// existing local file is replaced only with overwrite, else the download throws.
         /// </summary>
         public bool DownloadFile(string pathRemoteFile, string pathLocalFile, bool overwrite = false)
         {
@@ -336,7 +336,7 @@ namespace ZallaFen.FTP
                     {
                         Stream responseStream = response.GetResponseStream();
 
-                        using (Stream fileStream = File.Create(pathLocalFile))
+                        using (Stream fileStream = new FileStream(pathLocalFile, overwrite ? FileMode.Create : FileMode.CreateNew))
                         {
                             responseStream.CopyTo(fileStream);
                         }

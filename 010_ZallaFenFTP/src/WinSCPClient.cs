@@ -200,10 +200,9 @@ namespace ZallaFen.FTP
                     
                     break;
                 case WinSCP.Protocol.Sftp:
+                case WinSCP.Protocol.Scp:
                     // Unknown SSH host keys are accepted on first connection.
                     retVal.SshHostKeyPolicy = SshHostKeyPolicy.AcceptNew;
-                    break;
-                case WinSCP.Protocol.Scp:
                     break;
                 case WinSCP.Protocol.Webdav:
                     break;

@@ -1934,6 +1934,10 @@ namespace ZallaFen
 				{
 					sRet += this.ePayerRecipient.GetString("PE");
 				}
+				if (this.eConsignee != null)
+				{
+					sRet += this.eConsignee.GetString("CN");
+				}
 				sRet = sRet + "TAX+7+VAT+++:::" + EdiFileHandler.ConvertFromDouble(this.dTax) + "'";
 				sRet = sRet + "CUX+2:" + this.sReferenceCurrency + ":3'";
 				sRet = sRet + "CUX+2:" + this.sOrderCurrency + ":9:";
@@ -1942,17 +1946,17 @@ namespace ZallaFen
 				{
 					sRet = sRet + "PAT+1+AGREE:::" + this.sPaymentTerms + ":'";
 				}
+				// The placement date stays before the line items, where the reader takes 727 as
+				// a header date.
+				if (!string.IsNullOrEmpty(this.sPlacementDate))
+				{
+					sRet = sRet + "DTM+727:" + this.sPlacementDate + ":203'";
+				}
 				// Line items are written in collection order. The reader attaches a segment to the
 				// last LIN, so item segments must stay directly after their own LIN.
 				for (int i = 0; i < this.colRecords.Count; i++)
 				{
 					sRet += this.colRecords[i].GetString();
-				}
-				// The placement date follows the line items, so on reread it falls under the last
-				// item and is ignored there, since only 2 and 69 are read inside items.
-				if (!string.IsNullOrEmpty(this.sPlacementDate))
-				{
-					sRet = sRet + "DTM+727:" + this.sPlacementDate + ":203'";
 				}
 				sRet += "UNS+S'";
 				// A stored total of zero is treated as absent, and the rounded sum over the

@@ -55,8 +55,8 @@ namespace ZallaFen
         public OpenWeatherMap(string Place)//: Ort/Land bzw. ZipCode  (Bad Väslau, AT / 2547)
         {
             // Without a comma, the whole text is the location and the country defaults to AT. With
-            // a comma, the part before it is the country and the part after it the location, e.g.
-            // "AT,2547" gives location 2547 and country AT. Nothing is trimmed, and parts after a
+            // a comma, the part before it is the location and the part after it the country, e.g.
+            // "2547,AT" gives location 2547 and country AT. Nothing is trimmed, and parts after a
             // second comma are ignored.
             if (!Place.Contains(","))
             {
@@ -65,8 +65,8 @@ namespace ZallaFen
             }
             else
             {
-                _sLocation = Place.Split(',')[1];
-                _sCountry = Place.Split(',')[0];
+                _sLocation = Place.Split(',')[0];
+                _sCountry = Place.Split(',')[1];
             }
             Init();
         }

@@ -991,7 +991,9 @@ namespace ZallaFen
                             break;
 
                         default :
-                            isInjection = true;
+                            // A word counts only whole, so "Richard" is no "char"; the comment marks always count.
+                            if (!char.IsLetter(sCheck[0]) || System.Text.RegularExpressions.Regex.IsMatch(text, @"\b" + sCheck + @"\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                                isInjection = true;
                             break;
                     }
                 }

@@ -913,9 +913,9 @@ namespace ZallaFen
                 if (!string.IsNullOrEmpty(sql))
                 {
                     //-unendlich und unendlich zu 0 ändern, da kann SQL nichts mit anfangen!
-                    sql = sql.Replace("-unendlich", "0");
-                    sql = sql.Replace("unendlich", "0");
-                    sql = sql.Replace("n. def.", "0");
+                    //Texte in Hochkommas bleiben, wie sie sind.
+                    sql = System.Text.RegularExpressions.Regex.Replace(sql, @"'(?:[^'\\]|''|\\.)*'|-?unendlich|n\. def\.",
+                        m => m.Value.StartsWith("'") ? m.Value : "0");
 
                     if (this.mbUseSqlValidation)
                     {
